@@ -1,0 +1,9 @@
+namespace Analytics
+{
+	/// <summary>
+	/// A marker event with no data.
+	/// </summary>
+	public class AfterAgeGateEvent : IAnalyticsEvent
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Analytics
+{
+	/// <summary>
+	/// Occurs when the app is launched.
+	/// </summary>
+	public class AppLaunch : IAnalyticsEvent
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no fields or behaviour of its own.
+/// </summary>
+public class BlockRays : MonoBehaviour
+{
+    public BlockRays()
+    {
+    }
+}

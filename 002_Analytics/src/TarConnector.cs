@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no behaviour beyond LevelObject.
+/// </summary>
+public class TarConnector : LevelObject
+{
+
+}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GamePlatformServicesData;
+using static GamePlatformServicesData;
 
 /// <summary>
 /// Counters are read from the HomePlayerProfile totals on each call, so the value sent reflects the

@@ -4,8 +4,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Battlepaint.Common;
-using Battlepaint.Extensions;
 
 /// <summary>
 /// Shows the player's friends as a scrolling list of selectable buttons, leaving out anyone already

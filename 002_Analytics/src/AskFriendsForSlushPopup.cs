@@ -2,8 +2,6 @@
 
 using UnityEngine;
 using System.Collections.Generic;
-using Battlepaint.Common;
-using Battlepaint.Extensions;
 
 public class AskFriendsForSlushPopup : FriendsSelectorPopup 
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PurchasablesData;
+using static PurchasablesData;
 
 public abstract class Booster : MonoBehaviour
 {

@@ -108,7 +108,8 @@ public class Damageable : MonoBehaviour
         PowerBoovs,
         PowerUps,
         BoovMove,
-        DeliveryLine
+        DeliveryLine,
+        Effect
     }
 
     /// <summary>

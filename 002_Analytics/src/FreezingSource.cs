@@ -77,7 +77,7 @@ public class FreezingSource : LevelObject
         for (int i = 0; i < LevelManager.Instance.Objects.Count; ++i)
         {
             levelObject = LevelManager.Instance.Objects[i];
-            if (levelObject is Boov && (levelObject as Boov).State == Boov.BoovState.Alive && !(levelObject as Boov).IsObstacle())
+            if (levelObject is Boov && (levelObject as Boov).State == Boov.StateNormal && !(levelObject as Boov).IsObstacle())
             {
                 FreezeCandidate freezeCandidate = new FreezeCandidate(levelObject as Boov);
                 FreezingSource source = null;

@@ -220,7 +220,7 @@ public class GoalUI : MonoBehaviour
         UpdateProgress();
         // No sound plays before the game starts, so filling the HUD at level load stays silent.
         if (LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.None &&
-            LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.PreGame)
+            LevelManager.Instance.CurrentState != LevelManager.GameLogicStates.Initializing)
         {
             AudioController.Play(GetProgressChangedSound());
         }

@@ -1,5 +1,5 @@
 using System.Collections;
-using MirrorsAnalytics;
+using static MirrorsAnalytics;
 using Analytics;
 
 public class HomeGAAnalyticsAdapter : BaseGAAnalyticsAdapter

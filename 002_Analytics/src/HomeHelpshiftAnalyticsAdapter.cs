@@ -245,7 +245,7 @@ public class HomeHelpshiftAnalyticsAdapter : BaseAnalyticsAdapter
 		string A = (e.ValidationApplied)?"True":"False";
 		string V;
 
-		if(e.ValidationRequestResult != RequestResult.Success)
+		if(e.ValidationRequestResult != RequestResult.Succeeded)
 		{
 			// A cancelled request is reported as "Skipped" rather than as a failure. Any other
 			// result that is not a success shows its error code, for example "Failed (503)".

@@ -494,7 +494,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
         }
         else if (purchasable.AnalyticCategory == PurchasablesData.AnalyticCategory.Booster)
         {
-            string when = (LevelManager.Instance != null && LevelManager.Instance.CompletionState != LevelManager.LevelCompletionState.Unknown) ? "post-game" : "pre-game";
+            string when = (LevelManager.Instance != null && LevelManager.Instance.CompletionState != LevelManager.GameCompletionStates.Playing) ? "post-game" : "pre-game";
 
             eventParams = new Dictionary<string, string>();
             eventParams["booster_ID"] = purchasable.Id;
@@ -577,7 +577,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
         Dictionary<string, string> eventParams = new Dictionary<string, string>();
 
         string flowOrder = "KillSwitch: " + (e.MirrorsKillSwitchOn ? "On" : "Off") + ", ApplyValidation: " + (e.ValidationApplied ? "True" : "False") + ", Validation: ";
-        if (e.ValidationRequestResult == RequestResult.OK)
+        if (e.ValidationRequestResult == RequestResult.Succeeded)
         {
             flowOrder += e.ReceiptIsValid ? "Valid" : "Invalid";
         }
@@ -763,7 +763,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
     {
         Dictionary<string, string> eventParams = new Dictionary<string, string>();
 
-        string eventName = "monetization.video_ad." + (e.Context == Analytics.VideoAdFlowEvent.PopupContext.WorldMap ? "world_map" : "level") + ".";
+        string eventName = "monetization.video_ad." + (e.Context == Analytics.VideoAdFlowEvent.Contexts.MapScreen ? "world_map" : "level") + ".";
         if (e.FlowPoint != Analytics.VideoAdFlowEvent.FlowPoints.VideoClosed && e.IsFirstTime)
         {
             eventName += "first_time_";
@@ -776,7 +776,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
                 break;
 
             case Analytics.VideoAdFlowEvent.FlowPoints.VideoStarted:
-                eventName += (e.Context == Analytics.VideoAdFlowEvent.PopupContext.WorldMap ? "play" : "click");
+                eventName += (e.Context == Analytics.VideoAdFlowEvent.Contexts.MapScreen ? "play" : "click");
 
                 eventParams.Add("Remaining_Coins", _remainingCoinsClassificator.GetClassification(HomePlayerProfile.Player.VirtualCurrency));
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SimpleAssetBundles;
 
 public class LevelManager : MonoBehaviour {
 	// Object prefabs, assigned/set in the editor
@@ -2560,7 +2559,7 @@ public class LevelManager : MonoBehaviour {
 			}
 		}
 		if (_baseLevel.Restriction is LimitedMoves)
-			((_baseLevel.Restriction as LimitedMoves).AddToMaximum(extraValue));
+			(_baseLevel.Restriction as LimitedMoves).AddToMaximum(extraValue);
 		
 		if (_baseLevel.Restriction is LimitedMoves)
 		{
@@ -2807,9 +2806,9 @@ public class LevelManager : MonoBehaviour {
 			if (_selectedObjs.Count == curPowerInMatch[i].BoovCount)
 			{
 				Boov.Powers power = curPowerInMatch[i].Power;
-				// Random power becomes a vertical lane until level 4 has been completed, except on
+				// An Omni power becomes a vertical lane until level 4 has been completed, except on
 				// level 4 itself.
-				if (power == Boov.Powers.Random && 
+				if (power == Boov.Powers.Omni && 
 					!HomePlayerProfile.Progression.GetLevelIsCompleted(4, false) && 
 					_baseLevel is Level &&
 					(_baseLevel as Level).LevelNumber != 4)
@@ -3051,7 +3050,7 @@ public class LevelManager : MonoBehaviour {
 			if (_objects[i] is Boov)
 			{
 				Boov boov = _objects[i] as Boov;
-				if (boov.Power != Boov.Powers.None && boov.Power != Boov.Powers.Random)
+				if (boov.Power != Boov.Powers.None && boov.Power != Boov.Powers.Omni)
 				{
 					remainingPowerBoovs.Add(boov);
 				}

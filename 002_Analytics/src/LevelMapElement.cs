@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Applifier;
 
 /// <summary>
 /// Level bubble on the map that shows the number, stars, Gorg icon and gift, and opens the

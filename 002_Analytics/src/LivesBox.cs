@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Applifier;
 
 /// <summary>
 /// Shows one filler sprite per life slot and shifts them up when more than 5 lives are allowed.

@@ -11,7 +11,6 @@ using System.Linq;
 using Swrve;
 using Swrve.Resources.Promotions;
 
-using Analytics = GarriTix.Analytics;
 
 
 [ExecuteInEditMode]
@@ -444,7 +443,7 @@ public class MapScreen : View
             AutoScroll();
         }
 
-        Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.TutorialEvent("3_entering_map"));
+        UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.TutorialEvent("3_entering_map"));
 
         BundleManager.UpdateAllLoadedMaterial();
 
@@ -787,7 +786,7 @@ public class MapScreen : View
         {
             // No coroutine here, so nothing restarts the chain. The flag is set true, and
             // StartProgressionAnimation clears it when it is next called.
-            Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.InAppMessageTrigger(Analytics.InAppMessageTrigger.Triggers.ShowPromotion));
+            UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.InAppMessageTrigger(Analytics.InAppMessageTrigger.Triggers.ShowPromotion));
             HomePlayerProfile.ExternalPromotions.SetAsShown(Database.Instance.ABTestingData.Promotion.Id);
             InAppMessageMustStartProgressionAnimation = true;
         }
@@ -1088,7 +1087,7 @@ public class MapScreen : View
         // Logged half a second after Init.
         yield return new WaitForSeconds(0.5f);
 
-        Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.InAppMessageTrigger(Analytics.InAppMessageTrigger.Triggers.MapShown));
+        UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.InAppMessageTrigger(Analytics.InAppMessageTrigger.Triggers.MapShown));
     }
 
     private void CreatePath()
@@ -1356,7 +1355,7 @@ public class MapScreen : View
 
             GameFlowManager.Instance._currentMapType = GameFlowManager.MapType.MiniMap;
 
-            Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.MiniLevelIconClick(GameFlowManager.Instance.MiniWorldNumber));
+            UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.MiniLevelIconClick(GameFlowManager.Instance.MiniWorldNumber));
         }
     }
     
@@ -2138,14 +2137,11 @@ public class MapScreen : View
                     }
             }
 
-            // Coin rewards have no try-out button; every other reward type has one.
-            if (Database.Instance.VideoAdData.CurrentMapScreenReward.RewardItem == VideoAdData.RewardType.Coin)
-                rewardItemPopup.SetContent(titleText, spriteName, nameText, descriptionText);
-            else
-                rewardItemPopup.SetContent(titleText, spriteName, nameText, descriptionText, tryOutNow: true);
+            // Every video reward shows through the popup's video-reward layout.
+            rewardItemPopup.SetContent(titleText, spriteName, nameText, descriptionText, false, isVideoReward: true);
 
-            Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.CurrencyGivenEvent(PurchasablesData.VirtualCurrency.Coin, rewardedCredits));
-            Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.VideoAdFlowEvent(Analytics.VideoAdFlowEvent.Contexts.MapScreen, Analytics.VideoAdFlowEvent.FlowPoints.RewardClaimed, HomePlayerProfile.VideoAd.FirstTimeTheaterVideoRewardClaimed));
+            UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.CurrencyGivenEvent(PurchasablesData.VirtualCurrency.Coin, rewardedCredits));
+            UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.VideoAdFlowEvent(Analytics.VideoAdFlowEvent.Contexts.MapScreen, Analytics.VideoAdFlowEvent.FlowPoints.RewardClaimed, HomePlayerProfile.VideoAd.FirstTimeTheaterVideoRewardClaimed));
 
             // Logged with the first-time value first, then cleared.
             HomePlayerProfile.VideoAd.FirstTimeTheaterVideoRewardClaimed = false;
@@ -2154,7 +2150,7 @@ public class MapScreen : View
 
     private void OnVideoAdClosed()
     {
-        Analytics.UnityService<Analytics.AnalyticsService>.Instance.LogEvent(new Analytics.VideoAdFlowEvent(Analytics.VideoAdFlowEvent.Contexts.MapScreen, Analytics.VideoAdFlowEvent.FlowPoints.VideoClosed));
+        UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.VideoAdFlowEvent(Analytics.VideoAdFlowEvent.Contexts.MapScreen, Analytics.VideoAdFlowEvent.FlowPoints.VideoClosed));
 
         if (!SupersonicAdsManager.Instance.MapScreenVideosAreAvailable)
         {

@@ -65,8 +65,8 @@ public class MessageCenterMenu : View
             // Swrve messages with an EndDateTick of zero never expire; slush gifts are dropped
             // while ProgressionGate is false. The && binds tighter than ||, so the two rules are
             // independent.
-            if (_messages[i].Type == MessageData.MessageType.SWRVE && _messages[i].EndDateTick != 0 && _messages[i].EndDateTick < DateTime.UtcNow.Ticks ||
-                _messages[i].Type == MessageData.MessageType.SLUSH_GIFT && !HomePlayerProfile.Progression.ProgressionGate)
+            if ((MessageData.MessageType)_messages[i].Type == MessageData.MessageType.FromSwrve && _messages[i].EndDateTick != 0 && _messages[i].EndDateTick < DateTime.UtcNow.Ticks ||
+                (MessageData.MessageType)_messages[i].Type == MessageData.MessageType.SlushReceived && !HomePlayerProfile.Progression.ProgressionGate)
             {
                 // Deleted messages get no button and do not count toward the unread total.
                 HomePlayerProfile.Messages.DeleteMessage(_messages[i].Id);
@@ -92,9 +92,9 @@ public class MessageCenterMenu : View
     /// </summary>
     private void CreateMessageButton(MessageData message)
     {
-        switch (message.Type)
+        switch ((MessageData.MessageType)message.Type)
         {
-            case MessageData.MessageType.EMBEDDED:
+            case MessageData.MessageType.Embedded:
                 EmbeddedMessageButton embeddedButton = ((GameObject)Instantiate(EmbeddedMessageButtonPrefab)).GetComponent<EmbeddedMessageButton>();
                 embeddedButton.Id = message.Id;
                 string title = SellariaLocalization.Instance.GetValue(message.Title);
@@ -112,7 +112,7 @@ public class MessageCenterMenu : View
                 embeddedButton.SetMessageRead(message.Read);
                 _messageButtons.Add(embeddedButton.gameObject);
                 break;
-            case MessageData.MessageType.FB_ASK_LIFE_REPLY:
+            case MessageData.MessageType.FacebookLifeReceived:
                 LifeReceivedMessageButton lifeButton = ((GameObject)Instantiate(LifeReceivedMessageButtonPrefab)).GetComponent<LifeReceivedMessageButton>();
                 lifeButton.Id = message.Id;
                 string fbName = message.ShortText;
@@ -126,7 +126,7 @@ public class MessageCenterMenu : View
                 lifeButton.DownloadFBPicture(message.ImageUrl);
                 _messageButtons.Add(lifeButton.gameObject);
                 break;
-            case MessageData.MessageType.SWRVE:
+            case MessageData.MessageType.FromSwrve:
                 SwrveInAppMessageButton swrveButton = ((GameObject)Instantiate(SwrveInAppMessageButtonPrefab)).GetComponent<SwrveInAppMessageButton>();
                 swrveButton.Id = message.Id;
                 string swrveName = message.ShortText;
@@ -143,7 +143,7 @@ public class MessageCenterMenu : View
                 swrveButton.Message = message.Message;
                 _messageButtons.Add(swrveButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_GIFT:
+            case MessageData.MessageType.SlushReceived:
                 SlushReceivedMessageButton slushButton = ((GameObject)Instantiate(SlushReceivedMessageButtonPrefab)).GetComponent<SlushReceivedMessageButton>();
                 slushButton.Id = message.Id;
                 string slushName = message.ShortText;
@@ -155,12 +155,12 @@ public class MessageCenterMenu : View
                 slushButton.FriendName.text = slushName;
                 _messageButtons.Add(slushButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_LIFE:
+            case MessageData.MessageType.ExtraLifeReceived:
                 ExtraLifeMessageButton extraLifeButton = ((GameObject)Instantiate(ExtraLifeMessageButtonPrefab)).GetComponent<ExtraLifeMessageButton>();
                 extraLifeButton.Id = message.Id;
                 _messageButtons.Add(extraLifeButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_GIZMOS:
+            case MessageData.MessageType.ExtraOhRefillReceived:
                 ExtraAbilityRefillMessageButton gravityGizmoButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
                 gravityGizmoButton.Id = message.Id;
                 // Each ability gift reuses the same prefab; only AbilityId and the label differ.
@@ -168,35 +168,35 @@ public class MessageCenterMenu : View
                 gravityGizmoButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_OhBoovMoveName");
                 _messageButtons.Add(gravityGizmoButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_TIPS:
+            case MessageData.MessageType.ExtraTipRefillReceived:
                 ExtraAbilityRefillMessageButton musicalMixUpButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
                 musicalMixUpButton.Id = message.Id;
                 musicalMixUpButton.AbilityId = "MusicalMixUp";
                 musicalMixUpButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_TipBoovMoveName");
                 _messageButtons.Add(musicalMixUpButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_SMEKS:
+            case MessageData.MessageType.ExtraSmekRefillReceived:
                 ExtraAbilityRefillMessageButton shushStickButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
                 shushStickButton.Id = message.Id;
                 shushStickButton.AbilityId = "ShushStick";
                 shushStickButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_SmekBoovMoveName");
                 _messageButtons.Add(shushStickButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_LUCYS:
+            case MessageData.MessageType.ExtraLucyRefillReceived:
                 ExtraAbilityRefillMessageButton lucyButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
                 lucyButton.Id = message.Id;
                 lucyButton.AbilityId = "TheGiftOfReshuffle";
                 lucyButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_LucyBoovMoveName");
                 _messageButtons.Add(lucyButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_PIGS:
+            case MessageData.MessageType.ExtraPigRefillReceived:
                 ExtraAbilityRefillMessageButton pigButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
                 pigButton.Id = message.Id;
                 pigButton.AbilityId = "PigBuffer";
                 pigButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_PigBoovMoveName");
                 _messageButtons.Add(pigButton.gameObject);
                 break;
-            case MessageData.MessageType.SLUSH_EXTRA_SPINS:
+            case MessageData.MessageType.ExtraWheelSpinReceived:
                 ExtraWheelSpinMessageButton extraSpinsButton = ((GameObject)Instantiate(ExtraWheelSpinMessageButtonPrefab)).GetComponent<ExtraWheelSpinMessageButton>();
                 extraSpinsButton.Id = message.Id;
                 _messageButtons.Add(extraSpinsButton.gameObject);

@@ -99,7 +99,7 @@ public class Oh : BoovCharacter
                 {
                     if (LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Ended)
                     {
-                        SetState(StateNone);
+                        SetState(StateNormal);
                     }
 
                     break;
@@ -124,7 +124,7 @@ public class Oh : BoovCharacter
 
             SpecialAbilityUsed();
 
-            SetState(StateNone);
+            SetState(StateNormal);
 
             GameHUD.Instance.SlidePowerupsToTheRight();
 
@@ -191,7 +191,7 @@ public class Oh : BoovCharacter
         if (_currentState == StateChoosingBoov)
         {
             base.CancelSpecialMove();
-            SetState(StateNone);
+            SetState(StateNormal);
         }
     }
 

@@ -117,7 +117,7 @@ public class ProgressionGatePopup : View {
 
     protected void OnUnlockedNow() {
         if (MapScreen.Instance != null) {
-            var gateMapElement = MapScreen.Instance.GetGateMapElement(HomePlayerProfile.Progression.ProgressionGateId);
+            var gateMapElement = MapScreen.Instance.GetGateMapElement(GameFlowManager.Instance.LastCompletedProgressionGateIdThisSession);
             if (gateMapElement != null) {
                 gateMapElement.HideGateOnMap(true);
             }

@@ -145,7 +145,7 @@ public class PurchasesManager : MonoBehaviour
 		bool success = false;
 		int totalPrice = GetTotalPrice(purchasable, amount, priceModifiers);
 
-		if(purchasable.Currency == PurchasablesData.CurrencyType.Virtual)
+		if(purchasable.Currency == PurchasablesData.VirtualCurrency.Coin)
 		{
 			success = HomePlayerProfile.Player.UseVirtualCurrency(totalPrice);
 		}
@@ -325,7 +325,7 @@ public class PurchasesManager : MonoBehaviour
 	{
 		// Analytics: we are only interested in validation requests that took too much time to complete or timed out or failed.
 		int completeTimeInSeconds = (int)(Time.time - _timeBeforePurchaseValidation);
-		if(result != RequestResult.Success && request.ResponseBody.ContainsKey("ErrorCode"))
+		if(result != RequestResult.Succeeded && request.ResponseBody.ContainsKey("ErrorCode"))
 		{
 			if(request.ResponseBody["ErrorCode"].ToString() == "ServerTimeOut")
 			{
@@ -357,7 +357,7 @@ public class PurchasesManager : MonoBehaviour
 		validationAnalyticEvent.ValidationApplied = Database.Instance.ABTestingData.ApplyReceiptValidation;
 		validationAnalyticEvent.ReceiptIsValid = request.IsPurchaseValid;
 
-		if(result == RequestResult.Success) // If the request succeeded, we need to deliver the purchased goods/services ourselves and finish transaction.
+		if(result == RequestResult.Succeeded) // If the request succeeded, we need to deliver the purchased goods/services ourselves and finish transaction.
 		{
 			if(!Database.Instance.ABTestingData.ApplyReceiptValidation) // If the user's test group isn't supposed to have receipt validation
 			{
@@ -620,7 +620,7 @@ public class PurchasesManager : MonoBehaviour
 		        {
 		        	ProgressionGateManager.Instance.UnlockCurrentProgressionGate(false);
 
-		        	UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.GateUnlocked(HomePlayerProfile.Progression.ProgressionGateId, Analytics.GateUnlocked.Vias.PayingFee));
+		        	UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.GateUnlocked(GameFlowManager.Instance.LastCompletedProgressionGateIdThisSession, Analytics.GateUnlocked.Vias.PayingFee));
 		            break;
 		        }
 		        case PurchasablesData.PurchasableItemType.CharacterMoveRefill:

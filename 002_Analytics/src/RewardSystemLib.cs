@@ -110,7 +110,7 @@ public class RewardSystemLib : MonoBehaviour
                 if (isMiniLevel) 
                     HomePlayerProfile.Powerup.SetMinilevelPowerUpUnlocked(item.Id);
                 else
-                    HomePlayerProfile.Powerup.SetPowerUpUnlocked(item.Id);
+                    HomePlayerProfile.Powerup.SetPowerUpUnlocked(item.Id, true);
                 break;
             case RewardablesData.UnlockableItem.Type.CharacterBoovMove:
                 HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(item.Id);

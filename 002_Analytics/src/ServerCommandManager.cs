@@ -677,13 +677,11 @@ public class ServerCommandManager : MonoBehaviour
 	private void SendLivesToFriendsCallback(IAppRequestResult response)
 	{
 		// Each recipient gets a life-sent timestamp in UTC, and OnLivesSend fires only when the
-		// reply holds a "to" list.
+		// reply holds a "to" value (a comma-separated string).
 		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> dictionary && dictionary.ContainsKey("to"))
 		{
-			List<object> list = dictionary["to"] as List<object>;
-			foreach (object item in list)
+			foreach (string text in ExtractParts(',', dictionary["to"].ToString()))
 			{
-				string text = item as string;
 				HomePlayerProfile.LifeGifting.SetLifeSent(text, DateTime.UtcNow);
 			}
 			if (this.OnLivesSend != null)

@@ -124,7 +124,7 @@ public class Smek : BoovCharacter
 		if(_staffHitHeatTS != 0 && Time.timeSinceLevelLoad - _staffHitHeatTS < 8f)
 		{
 			BoovMoodManager.BoovMoodInfo info = new BoovMoodManager.BoovMoodInfo();
-			info.Mood = (Time.timeSinceLevelLoad - _staffHitHeatTS < 0.75f) ? BoovMoodManager.BoovMoods.Angry : BoovMoodManager.BoovMoods.Anxious;
+			info.Mood = (Time.timeSinceLevelLoad - _staffHitHeatTS < 0.75f) ? BoovMoodManager.BoovMoods.Red : BoovMoodManager.BoovMoods.Yellow;
 			
 			return info;
 		}
@@ -343,7 +343,7 @@ public class Smek : BoovCharacter
 		
 		Animator.SetTrigger( "Trigger_CatchStick" );
 
-		SetState(StateStopped);
+		SetState(StateNormal);
 
 		MaskLower.SetActive( false );
 		MaskUpper.SetActive( false );
@@ -379,7 +379,7 @@ public class Smek : BoovCharacter
 			MaskLower.SetActive( false );
 			MaskUpper.SetActive( false );
 			
-			SetState(StateStopped);
+			SetState(StateNormal);
 			
 			//Used to know when to apply the cooldown, and when we are not in animation state
 			_specialMoveActivated = false;

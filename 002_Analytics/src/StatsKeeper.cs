@@ -1,5 +1,4 @@
 using UnityEngine;
-using Metagame;
 
 /// <summary>
 /// Counts sessions and keeps the weekly and gift-popup counters. Runs the session-start logic again

@@ -165,7 +165,7 @@ public class Switch : Bomb
     public void SwitchColor()
     {
         // Only switch if the switch is in its normal state.
-        if (_currentState == State.Normal)
+        if (_currentState == StateNormal)
         {
             // Applying the stored colour also picks a new _nextColor through the override.
             SetOriginalColor(_nextColor);

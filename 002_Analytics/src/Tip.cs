@@ -161,7 +161,7 @@ public class Tip : Character
 		// The ability applies at once here, so the move is marked inactive straight away.
 		_specialMoveActivated = false;
 		
-		SetState(StateStopped);
+		SetState(StateNormal);
 
         _onSpecialAbilityUsed();
 
@@ -219,7 +219,7 @@ public class Tip : Character
 	{
         if( _currentState == StateDancing )
         {
-            SetState(StateStopped);
+            SetState(StateNormal);
 			
 			base.CancelSpecialMove();
 			

@@ -35,9 +35,9 @@ public abstract class TransitionEffect : MonoBehaviour
   /// The distort effects check this flag; with it off they show or hide at once and call back right
   /// away.
   /// </summary>
-  public void EnableAnimation(bool state)
+  public void EnableAnimation(bool value)
   {
-    _animationEnabled = state;
+    _animationEnabled = value;
   }
 
   /// <summary>

@@ -27,7 +27,7 @@ public class TransitionSlideFromSide : TransitionEffect
     _closeTransition = GetComponent<TransitionSlideToSide>();
   }
 
-  public override void StartEffect(Action callback)
+  public override void StartEffect(Action callback = null)
   {
     gameObject.SetActive(true);
 

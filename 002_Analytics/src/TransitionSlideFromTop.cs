@@ -32,7 +32,7 @@ public class TransitionSlideFromTop : TransitionEffect
     _closeTransition = GetComponent<TransitionSlideToTop>();
   }
 
-  public override void StartEffect(Action callback)
+  public override void StartEffect(Action callback = null)
   {
     gameObject.SetActive(true);
 

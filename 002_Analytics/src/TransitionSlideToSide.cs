@@ -27,7 +27,7 @@ public class TransitionSlideToSide : TransitionEffect
     _openTransition = GetComponent<TransitionSlideFromSide>();
   }
 
-  public override void StartEffect(Action callback)
+  public override void StartEffect(Action callback = null)
   {
     gameObject.SetActive(true);
 

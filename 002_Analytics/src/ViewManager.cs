@@ -178,7 +178,7 @@ public class ViewManager : MonoBehaviour
 			_currentView.LoseFocus();
 		}
 
-		if (viewToShow.Type == ViewType.Screen)
+		if (viewToShow.Type == View.ViewTypes.Screen)
 		{
 			if (_currentView != null)
 			{
@@ -194,7 +194,7 @@ public class ViewManager : MonoBehaviour
 					item = _history[index];
 					item.View.ViewGameObject.SetActive(false);
 					index--;
-				} while (item.View.Type != ViewType.Screen && index >= 0);
+				} while (item.View.Type != View.ViewTypes.Screen && index >= 0);
 			}
 			_currentScreen = viewToShow;
 		}
@@ -202,7 +202,7 @@ public class ViewManager : MonoBehaviour
 		{
 			if (_currentView != null)
 			{
-				if (_currentView.Type == ViewType.Screen)
+				if (_currentView.Type == View.ViewTypes.Screen)
 				{
 					_history.Add(new HistoryItem(_currentView, true));
 				}
@@ -237,7 +237,7 @@ public class ViewManager : MonoBehaviour
 		_previousView = _currentView;
 
 		// Restore everything down to the previous screen
-		if (_currentView.Type == ViewType.Screen && _history.Count > 0)
+		if (_currentView.Type == View.ViewTypes.Screen && _history.Count > 0)
 		{
 			int index = _history.Count - 1;
 			HistoryItem item;
@@ -248,7 +248,7 @@ public class ViewManager : MonoBehaviour
 				item = _history[index];
 				item.View.ViewGameObject.SetActive(item.Shown);
 				index--;
-			} while (item.View.Type != ViewType.Screen && index >= 0);
+			} while (item.View.Type != View.ViewTypes.Screen && index >= 0);
 		}
 
 		if (_history.Count > 0)
@@ -256,7 +256,7 @@ public class ViewManager : MonoBehaviour
 			// When a popup closes onto another popup, the input blocker stays active; it is
 			// cleared only when a screen is back on top.
 			_currentView = _history[_history.Count - 1].View;
-			if (_currentView.Type == ViewType.Screen)
+			if (_currentView.Type == View.ViewTypes.Screen)
 			{
 				_currentScreen = _currentView;
 				ClearInputBlocker();

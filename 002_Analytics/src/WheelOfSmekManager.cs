@@ -153,11 +153,11 @@ public class WheelOfSmekManager : MonoBehaviour
         moodInfo.Mood = BoovMoodManager.BoovMoods.Normal;
 
         int hash = SmekAnimator.GetCurrentAnimatorStateInfo(0).nameHash;
-        // A staff hit shows Heat for 0.75 s, then Urgent1 until 4 s have passed; zero means no hit
+        // A staff hit shows Red for 0.75 s, then Yellow until 4 s have passed; zero means no hit
         // yet.
         if (_staffHitHeatTS != 0 && Time.timeSinceLevelLoad - _staffHitHeatTS < 4)
         {
-            moodInfo.Mood = (Time.timeSinceLevelLoad - _staffHitHeatTS < 0.75f) ? BoovMoodManager.BoovMoods.Heat : BoovMoodManager.BoovMoods.Urgent1;
+            moodInfo.Mood = (Time.timeSinceLevelLoad - _staffHitHeatTS < 0.75f) ? BoovMoodManager.BoovMoods.Red : BoovMoodManager.BoovMoods.Yellow;
         }
         else if (hash == Animator.StringToHash("Base Layer.Smek_Victory"))
         {

@@ -91,9 +91,9 @@ namespace Analytics
                 {
                     if (ConflictDetected)
                     {
-                        // UNSELECTED gives "UnresolvedConflict"; any value other than Local is
+                        // None gives "UnresolvedConflict"; any value other than Local is
                         // reported as "KeepOnline".
-                        eventName += ConflictResolution == HomePlayerProfile.ConflictResolution.UNSELECTED 
+                        eventName += ConflictResolution == HomePlayerProfile.ConflictResolution.None 
                                 ? "UnresolvedConflict" : "Conflict_" + (ConflictResolution == HomePlayerProfile.ConflictResolution.Local?"KeepLocal":"KeepOnline");
                     }
                     else

@@ -72,6 +72,7 @@ namespace Bundlr {
         Resource.DecrReference();
         Resource = null;
         DisposeRequest();
+        GC.SuppressFinalize(this);
       }
 
       #region Properties

@@ -1,0 +1,7 @@
+namespace Bundlr
+{
+	public interface AssetRequest : ResourceRequest
+	{
+		UnityEngine.Object Object { get; }
+	}
+}

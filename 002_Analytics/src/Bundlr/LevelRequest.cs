@@ -1,0 +1,6 @@
+namespace Bundlr
+{
+	public interface LevelRequest : ResourceRequest
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace Loadr
+{
+	public interface AssetRequest : ResourceRequest
+	{
+		UnityEngine.Object Asset { get; }
+	}
+}

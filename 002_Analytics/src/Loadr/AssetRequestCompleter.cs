@@ -1,0 +1,7 @@
+namespace Loadr
+{
+	public interface AssetRequestCompleter : RequestCompleter
+	{
+		void Resolve(UnityEngine.Object asset);
+	}
+}

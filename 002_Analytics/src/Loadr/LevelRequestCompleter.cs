@@ -1,0 +1,7 @@
+namespace Loadr
+{
+	public interface LevelRequestCompleter : RequestCompleter
+	{
+		void Resolve();
+	}
+}

@@ -1,0 +1,8 @@
+namespace Loadr
+{
+	public interface LoaderBuilder
+	{
+		LoaderBuilder SetProvider(ResourceProvider provider);
+		Loader Build();
+	}
+}

@@ -1,0 +1,10 @@
+using Async;
+using UnityEngine;
+
+namespace Loadr
+{
+	public interface ResourceRequest : AsyncFeedback
+	{
+		YieldInstruction Load();
+	}
+}

@@ -1,0 +1,211 @@
+// The start's commands, one per line: frames N, send OBJECT METHOD [ARG], tap X Y, drag X1 Y1 X2 Y2, screen, tree,
+// quit. Lines starting with # are comments.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Commands
+	{
+		const int DragSteps = 10;
+
+		// Runs one command line; false once the run is over (quit, or the game called Application.Quit).
+		public static bool Run(string line, TextWriter output)
+		{
+			string[] words = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+				return true;
+			output.WriteLine("> " + line.Trim());
+			try
+			{
+				switch (words[0])
+				{
+					case "frames":
+						Engine.Frames(int.Parse(words[1], CultureInfo.InvariantCulture));
+						break;
+					case "send":
+						Send(words[1], words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null, output);
+						break;
+					case "tap":
+						Tap(F(words[1]), F(words[2]));
+						break;
+					case "drag":
+						Drag(F(words[1]), F(words[2]), F(words[3]), F(words[4]));
+						break;
+					case "screen":
+						PrintScreen(output);
+						break;
+					case "tree":
+						foreach (GameObject root in Engine.Roots())
+							PrintTree(root, 0, output);
+						break;
+					case "quit":
+						Engine.Quit();
+						return false;
+					default:
+						output.WriteLine("unknown command: " + words[0]);
+						break;
+				}
+			}
+			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+			{
+				output.WriteLine("bad command: " + line.Trim());
+			}
+			if (Engine.QuitRequested)
+			{
+				Engine.Quit();
+				return false;
+			}
+			return true;
+		}
+
+		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		static IEnumerable<GameObject> All()
+		{
+			Stack<Transform> stack = new Stack<Transform>();
+			List<GameObject> roots = Engine.Roots();
+			for (int i = roots.Count - 1; i >= 0; i--)
+				stack.Push(roots[i].transform);
+			while (stack.Count > 0)
+			{
+				Transform t = stack.Pop();
+				yield return t.gameObject;
+				for (int i = t.childCount - 1; i >= 0; i--)
+					stack.Push(t.GetChild(i));
+			}
+		}
+
+		static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+		public static GameObject Find(string nameOrPath)
+		{
+			Func<GameObject, bool> match = nameOrPath.Contains("/")
+				? (Func<GameObject, bool>)(go => PathOf(go.transform) == nameOrPath.TrimStart('/') || PathOf(go.transform).EndsWith("/" + nameOrPath))
+				: go => go.name == nameOrPath;
+			List<GameObject> found = All().Where(match).ToList();
+			return found.FirstOrDefault(go => go.activeInHierarchy) ?? found.FirstOrDefault();
+		}
+
+		static void Send(string target, string method, string arg, TextWriter output)
+		{
+			GameObject go = Find(target);
+			if (go == null)
+			{
+				output.WriteLine("no object " + target);
+				return;
+			}
+			object value = arg;
+			if (arg != null)
+			{
+				foreach (Component c in go.GetComponents<Component>())
+				{
+					for (Type t = c.GetType(); t != null && value is string; t = t.BaseType)
+					{
+						MethodInfo mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+							.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == 1);
+						if (mi != null)
+							value = Convert(arg, mi.GetParameters()[0].ParameterType);
+					}
+				}
+			}
+			go.SendMessage(method, value, SendMessageOptions.RequireReceiver);
+		}
+
+		static object Convert(string arg, Type type)
+		{
+			if (type.IsEnum)
+				return Enum.Parse(type, arg, true);
+			if (type == typeof(string) || type == typeof(object))
+				return arg;
+			return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+		}
+
+		static void Tap(float x, float y)
+		{
+			Engine.SetMouse(x, y, true);
+			Engine.Frames(2);
+			Engine.SetMouse(x, y, false);
+			Engine.Frame();
+		}
+
+		static void Drag(float x1, float y1, float x2, float y2)
+		{
+			Engine.SetMouse(x1, y1, true);
+			Engine.Frame();
+			for (int i = 1; i <= DragSteps; i++)
+			{
+				float k = (float)i / DragSteps;
+				Engine.SetMouse(x1 + (x2 - x1) * k, y1 + (y2 - y1) * k, true);
+				Engine.Frame();
+			}
+			Engine.SetMouse(x2, y2, false);
+			Engine.Frame();
+		}
+
+		static void PrintTree(GameObject go, int depth, TextWriter output)
+		{
+			string comps = string.Join(", ", go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name));
+			output.WriteLine(new string(' ', depth * 2) + go.name + (comps.Length > 0 ? " [" + comps + "]" : "") + (go.activeSelf ? "" : " (inactive)"));
+			foreach (Transform child in go.transform)
+				PrintTree(child.gameObject, depth + 1, output);
+		}
+
+		static bool IsView(Type t)
+		{
+			for (; t != null; t = t.BaseType)
+				if (t.Name == "View")
+					return true;
+			return false;
+		}
+
+		static bool Shown(Component c) { return c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled); }
+
+		// The headless screen: every shown view (active GameObject with an enabled component whose class is or
+		// derives from a class named View) with the texts of the active components under it that have a string
+		// `text` property (tk2dTextMesh and the like); texts outside any view last.
+		static void PrintScreen(TextWriter output)
+		{
+			Dictionary<GameObject, List<string>> texts = new Dictionary<GameObject, List<string>>();
+			List<GameObject> views = new List<GameObject>();
+			List<string> loose = new List<string>();
+			foreach (GameObject go in All().Where(g => g.activeInHierarchy))
+			{
+				if (go.GetComponents<Component>().Any(c => IsView(c.GetType()) && Shown(c)))
+				{
+					views.Add(go);
+					texts[go] = new List<string>();
+				}
+				foreach (Component c in go.GetComponents<Component>())
+				{
+					PropertyInfo p = c.GetType().GetProperty("text", BindingFlags.Instance | BindingFlags.Public);
+					if (p == null || p.PropertyType != typeof(string) || !Shown(c) || p.GetIndexParameters().Length > 0)
+						continue;
+					string text = (string)p.GetValue(c);
+					Transform owner = go.transform;
+					while (owner != null && !texts.ContainsKey(owner.gameObject))
+						owner = owner.parent;
+					(owner != null ? texts[owner.gameObject] : loose).Add(text);
+				}
+			}
+			foreach (GameObject view in views)
+			{
+				string types = string.Join(", ", view.GetComponents<Component>().Where(c => IsView(c.GetType())).Select(c => c.GetType().Name));
+				output.WriteLine("view " + PathOf(view.transform) + " [" + types + "]");
+				foreach (string text in texts[view])
+					output.WriteLine("  \"" + (text ?? "").Replace("\n", "\\n") + "\"");
+			}
+			if (loose.Count > 0)
+			{
+				output.WriteLine("texts outside views:");
+				foreach (string text in loose)
+					output.WriteLine("  \"" + (text ?? "").Replace("\n", "\\n") + "\"");
+			}
+		}
+	}
+}

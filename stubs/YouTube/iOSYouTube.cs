@@ -1,0 +1,6 @@
+// Stand-in for the iOS YouTube player plugin component (iOSYouTube): does nothing on desktop.
+using UnityEngine;
+
+public class iOSYouTube : MonoBehaviour
+{
+}

@@ -1,0 +1,21 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void BootSceneLoadsMain()
+		{
+			Engine.Reset();
+			Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+			Player.Scenes.Register();
+			Engine.LoadScene("Boot");
+			Engine.Frames(3);
+			Assert.Null(Object.FindObjectOfType<GameSceneLoader>());
+			Assert.NotNull(GameObject.Find("Main"));
+		}
+	}
+}

@@ -26,7 +26,7 @@ public class BoundsHelper
 		{
 			Bounds bounds = tk2dBaseSprite.GetBounds();
 			// Only the centre is moved into world space. The size stays as GetBounds returned it.
-			bounds.center = tk2dBaseSprite.transform.localToWorldMatrix * bounds.center;
+			bounds.center = tk2dBaseSprite.transform.localToWorldMatrix.MultiplyPoint(bounds.center);
 			result.Encapsulate(bounds);
 		}
 

@@ -1,5 +1,5 @@
-// Stands in for the studio's backend client (Mirrors): commits requests, which complete at once against the local
-// store, and keeps the login kill switch (on until a login turns it off).
+// Stands in for the studio's backend client (Mirrors): commits requests, which complete on the next frame against the
+// local store, and keeps the login kill switch (on until a login turns it off).
 public class MirrorsManager
 {
 	public bool KillSwitch { get; private set; } = true;
@@ -11,6 +11,6 @@ public class MirrorsManager
 
 	public void Commit(MirrorsRequest request)
 	{
-		request.Process(KillSwitch);
+		UnityEngine.Lifecycle.sLater.Add(() => request.Process(KillSwitch));
 	}
 }

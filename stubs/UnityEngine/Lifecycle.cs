@@ -13,6 +13,8 @@ namespace UnityEngine
 		internal static int sSuspend;
 		static List<GameObject> sScene = new List<GameObject>();
 		static List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
+		// Work that stand-ins of outside services finish on the next frame, as a reply from a server would arrive.
+		internal static readonly List<Action> sLater = new List<Action>();
 		static List<(Object obj, double due)> sDestroyQueue = new List<(Object, double)>();
 		static List<(string name, bool additive, AsyncOperation op)> sLoads = new List<(string, bool, AsyncOperation)>();
 		internal static Dictionary<string, Action> sScenes = new Dictionary<string, Action>();
@@ -313,6 +315,7 @@ namespace UnityEngine
 			}
 			RunUpdates(1);
 			Invokes.Run();
+			RunLater();
 			Coroutines.Run(Coroutines.PhaseUpdate);
 			RunUpdates(2);
 			ProcessDestroyQueue();
@@ -321,6 +324,17 @@ namespace UnityEngine
 			ProcessLoads();
 			sBehaviours.RemoveAll(b => b.mDestroyed);
 			sScene.RemoveAll(g => g.mDestroyed);
+		}
+
+		static void RunLater()
+		{
+			Action[] due = sLater.ToArray();
+			sLater.Clear();
+			foreach (Action action in due)
+			{
+				try { action(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 		}
 
 		internal static void SendAll(string message, object value)
@@ -347,6 +361,7 @@ namespace UnityEngine
 			sLoads.Clear();
 			Coroutines.sAll.Clear();
 			Invokes.Clear();
+			sLater.Clear();
 		}
 	}
 }

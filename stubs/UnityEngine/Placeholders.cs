@@ -1,7 +1,8 @@
 // Part of the engine stand-in for the missing scenes and prefabs: every null inspector reference of a built object
 // (public or [SerializeField] field of a GameObject or Component type) gets a blank placeholder - a child GameObject
-// named after the field, carrying the component; serialized lists, arrays and strings start empty and an
-// AnimationCurve is a linear 0..1 curve over 1 s. Placeholders are filled in turn, down to Depth levels.
+// named after the field, carrying the component; a null asset field (material, texture, ...) gets a blank one;
+// serialized lists, arrays and strings start empty and an AnimationCurve is a linear 0..1 curve over 1 s.
+// Placeholders are filled in turn, down to Depth levels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,6 +58,15 @@ namespace UnityEngine
 					if (placeholder != null)
 						f.SetValue(c, placeholder);
 				}
+				else if (typeof(Object).IsAssignableFrom(t) && !typeof(ScriptableObject).IsAssignableFrom(t) && !Object.Alive(v as Object))
+				{
+					Object asset = MakeAsset(t);
+					if (asset != null)
+					{
+						asset.name = f.Name;
+						f.SetValue(c, asset);
+					}
+				}
 			}
 		}
 
@@ -76,6 +86,25 @@ namespace UnityEngine
 				foreach (Component c in child.mComponents.ToArray())
 					FillComponent(c, depth - 1);
 			return comp;
+		}
+
+		// A blank asset (material, texture, ...): the first public constructor that accepts default arguments.
+		static Object MakeAsset(Type t)
+		{
+			if (t.IsAbstract)
+				return null;
+			foreach (ConstructorInfo ctor in t.GetConstructors())
+			{
+				try
+				{
+					object[] args = ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+					return (Object)ctor.Invoke(args);
+				}
+				catch (TargetInvocationException)
+				{
+				}
+			}
+			return null;
 		}
 
 		internal static Type Concrete(Type t)

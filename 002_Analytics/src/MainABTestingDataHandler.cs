@@ -493,7 +493,7 @@ public class MainABTestingDataHandler : BaseABTestingDataHandler
 	
 	private BaseLevel.RestrictionType? GetRestrictionType(string restrictionTypeCode)
 	{
-		string restrictionTypeCodeLowerCase = restrictionTypeCode;
+		string restrictionTypeCodeLowerCase = restrictionTypeCode.ToLower();
 		switch (restrictionTypeCodeLowerCase)
 		{
 		case "moves":

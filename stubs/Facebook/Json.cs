@@ -1,65 +1,18 @@
 // Stand-in for the Facebook SDK's MiniJSON (Facebook.MiniJSON.Json): JSON text to and from dictionaries
-// (Dictionary<string, object>), lists (List<object>), strings, longs, doubles and bools.
-using System.Collections.Generic;
-using System.Text.Encodings.Web;
-using System.Text.Json;
-
+// (Dictionary<string, object>), lists (List<object>), strings, longs, doubles and bools; hands on to the
+// SellariaMiniJSON stand-in, which reads and writes the same shapes.
 namespace Facebook.MiniJSON
 {
 	public static class Json
 	{
-		private static readonly JsonSerializerOptions sOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
 		public static object Deserialize(string json)
 		{
-			try
-			{
-				using (JsonDocument doc = JsonDocument.Parse(json))
-				{
-					return ToObject(doc.RootElement);
-				}
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
+			return SellariaMiniJSON.Json.Deserialize(json);
 		}
 
 		public static string Serialize(object obj)
 		{
-			return JsonSerializer.Serialize(obj, sOptions);
-		}
-
-		private static object ToObject(JsonElement e)
-		{
-			switch (e.ValueKind)
-			{
-			case JsonValueKind.Object:
-				Dictionary<string, object> dict = new Dictionary<string, object>();
-				foreach (JsonProperty p in e.EnumerateObject())
-				{
-					dict[p.Name] = ToObject(p.Value);
-				}
-				return dict;
-			case JsonValueKind.Array:
-				List<object> list = new List<object>();
-				foreach (JsonElement item in e.EnumerateArray())
-				{
-					list.Add(ToObject(item));
-				}
-				return list;
-			case JsonValueKind.String:
-				return e.GetString();
-			case JsonValueKind.Number:
-				long l;
-				return e.TryGetInt64(out l) ? (object)l : e.GetDouble();
-			case JsonValueKind.True:
-				return true;
-			case JsonValueKind.False:
-				return false;
-			default:
-				return null;
-			}
+			return SellariaMiniJSON.Json.Serialize(obj);
 		}
 	}
 }

@@ -166,20 +166,21 @@ namespace Player
 
 		static bool Shown(Component c) { return c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled); }
 
-		// The headless screen: every shown view (active GameObject with an enabled component whose class is or
-		// derives from a class named View) with the texts of the active components under it that have a string
-		// `text` property (tk2dTextMesh and the like); texts outside any view last.
+		// The headless screen: every shown view (active GameObject with a component whose class is or derives from a
+		// class named View; a view out of focus may disable its component but stays on screen) with the texts of the active components under it that have a string
+		// `text` property (tk2dTextMesh and the like), each after its path below the view; sibling texts at the same
+		// path (lists) on one line, the first and last shown; empty single texts left out; texts outside any view last.
 		static void PrintScreen(TextWriter output)
 		{
-			Dictionary<GameObject, List<string>> texts = new Dictionary<GameObject, List<string>>();
+			Dictionary<GameObject, List<KeyValuePair<string, string>>> texts = new Dictionary<GameObject, List<KeyValuePair<string, string>>>();
 			List<GameObject> views = new List<GameObject>();
-			List<string> loose = new List<string>();
+			List<KeyValuePair<string, string>> loose = new List<KeyValuePair<string, string>>();
 			foreach (GameObject go in All().Where(g => g.activeInHierarchy))
 			{
-				if (go.GetComponents<Component>().Any(c => IsView(c.GetType()) && Shown(c)))
+				if (go.GetComponents<Component>().Any(c => IsView(c.GetType())))
 				{
 					views.Add(go);
-					texts[go] = new List<string>();
+					texts[go] = new List<KeyValuePair<string, string>>();
 				}
 				foreach (Component c in go.GetComponents<Component>())
 				{
@@ -187,24 +188,35 @@ namespace Player
 					if (p == null || p.PropertyType != typeof(string) || !Shown(c) || p.GetIndexParameters().Length > 0)
 						continue;
 					string text = (string)p.GetValue(c);
-					Transform owner = go.transform;
-					while (owner != null && !texts.ContainsKey(owner.gameObject))
-						owner = owner.parent;
-					(owner != null ? texts[owner.gameObject] : loose).Add(text);
+					string path = go.name;
+					Transform owner = go.transform.parent;
+					for (; owner != null && !texts.ContainsKey(owner.gameObject); owner = owner.parent)
+						path = owner.name + "/" + path;
+					(owner != null ? texts[owner.gameObject] : loose).Add(new KeyValuePair<string, string>(owner != null ? path : PathOf(go.transform), text));
 				}
 			}
 			foreach (GameObject view in views)
 			{
 				string types = string.Join(", ", view.GetComponents<Component>().Where(c => IsView(c.GetType())).Select(c => c.GetType().Name));
 				output.WriteLine("view " + PathOf(view.transform) + " [" + types + "]");
-				foreach (string text in texts[view])
-					output.WriteLine("  \"" + (text ?? "").Replace("\n", "\\n") + "\"");
+				PrintTexts(texts[view], output);
 			}
 			if (loose.Count > 0)
 			{
 				output.WriteLine("texts outside views:");
-				foreach (string text in loose)
-					output.WriteLine("  \"" + (text ?? "").Replace("\n", "\\n") + "\"");
+				PrintTexts(loose, output);
+			}
+		}
+
+		static void PrintTexts(List<KeyValuePair<string, string>> texts, TextWriter output)
+		{
+			foreach (IGrouping<string, string> group in texts.GroupBy(t => t.Key, t => "\"" + (t.Value ?? "").Replace("\n", "\\n") + "\""))
+			{
+				List<string> values = group.ToList();
+				if (values.Count > 1)
+					output.WriteLine("  " + group.Key + " x" + values.Count + ": " + (values.Count > 3 ? values[0] + " ... " + values[values.Count - 1] : string.Join(" ", values)));
+				else if (values[0] != "\"\"")
+					output.WriteLine("  " + group.Key + ": " + values[0]);
 			}
 		}
 	}

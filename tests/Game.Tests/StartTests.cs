@@ -2,6 +2,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+// Every test drives the one engine stand-in, whose state is static: no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests
 {
 	public class StartTests

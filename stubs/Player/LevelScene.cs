@@ -1,0 +1,201 @@
+// The "Level" scene (level play): its root objects with the game's own components, wired as the scene held them.
+// Three cameras look at three parts of the world, so that the rays of one never meet the colliders of another: the
+// board's (GameCamera, 100 pixels to a unit, its top edge pinned at y -0.48 by GameCamera), the HUD's (x 50) and the
+// character's (x 100); the views sit further aside (x 1000). The board's pieces live under LevelObjects (scale 0.01:
+// one local unit to a pixel), in the fixed grid's columns (x -465 + 98 c) and rows (y -205 - 98 r). LevelManager is
+// the first root, so that it wakes and starts (loading the level) before the HUD that reads the level.
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		const float kPixelsToUnits = 0.01f;
+		static readonly string[] sLevelViews = { "GoalBanner", "PauseMenu", "LevelQuitWarning", "LevelPassMenu", "LevelPassSlushiousMenu",
+			"LevelFailContinue", "LevelFailQuit", "FeelingBoovieBanner", "RechargePowerUpPopup", "GetCoinsMenu", "BuyLivesMenu",
+			"IAPResultPopup", "PlayerProfileSwitchPopup" };
+
+		static void BuildLevel()
+		{
+			GameObject root = new GameObject("LevelManager");
+			LevelManager level = root.AddComponent<LevelManager>();
+			level.GameCamera = LevelCamera("GameCamera", new Vector3(-2.2f, -6.16f, -10f));
+			level.GameCamera.gameObject.tag = "MainCamera";
+			level.GameCamera.gameObject.AddComponent<tk2dCamera>();
+			level.GameCamera.gameObject.AddComponent<GameCamera>();
+			level.UICamera = LevelCamera("UICamera", new Vector3(50f, 0f, -10f));
+			level.CharacterCamera = LevelCamera("CharacterCamera", new Vector3(100f, 0f, -10f));
+
+			GameObject fx = new GameObject("FXHelper");
+			FXHelper fxHelper = fx.AddComponent<FXHelper>();
+			ParticleSystem effect = Resources.Load<ParticleSystem>("Levels/FX/Effect");
+			foreach (string name in EffectNames())
+				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = effect });
+			BannerManager banners = fx.AddComponent<BannerManager>();
+			foreach (string id in new[] { "ReshuffleBanner", "GenericFTUEBanner" })
+				banners.Banners.Add(new BannerManager.Banner { Id = id, BannerPrefab = Child(fx, id, 0f, 0f) });
+
+			GameHUD hud = BuildHUD(level.UICamera);
+
+			// The views the level opens, under a ViewManager of its own (Main's goes with the Main scene).
+			GameObject views = new GameObject("LevelViews");
+			views.transform.position = new Vector3(1000f, 0f, 0f);
+			MainViews.BuildViewManager(views, sLevelViews).Camera = MainViews.NewCamera("ViewCamera", views);
+
+			level.GoalContainer = hud.GoalContainer;
+			level.LevelObjectsParent = Child(root, "LevelObjects", 0f, 0f).transform;
+			level.LevelObjectsParent.localScale = Vector3.one * kPixelsToUnits;
+			level.Vaccum = Child(root, "Vacuum", -2.2f, 0.5f).transform;
+			level.FloorMarker = Child(root, "FloorMarker", -2.2f, -8.5f);
+			level.Ceiling = Child(root, "Ceiling", -2.2f, -1.56f);
+			level.CharacterTransformParent = Add<CharacterAnchor>(root, "CharacterAnchor", 100f, -4f).transform;
+			level.CharacterTransformParent.GetComponent<CharacterAnchor>().UnityCamera = level.CharacterCamera;
+			level.PowerUpOneUI = hud.Powerups[0].gameObject;
+			level.PowerUpTwoUI = hud.Powerups[1].gameObject;
+			level.PowerUpThreeUI = hud.Powerups[2].gameObject;
+			level.ThresholdDistance = 0.1f;
+			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 6, Power = Boov.Powers.VerticalLane });
+			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 8, Power = Boov.Powers.Bomb });
+			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 10, Power = Boov.Powers.Rainbow });
+			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 12, Power = Boov.Powers.Omni });
+			foreach (string name in new[] { "Boov", "ScorePop", "Bomb", "MysteryBox" })
+				level.LevelObjectPrefabs.Add(LevelObjectPrefab(name));
+
+			foreach (string id in Character.kAvailableCharacters)
+				CharacterPrefab(id);
+
+			foreach (GameObject go in new[] { root, fx, hud.gameObject, views })
+				Placeholders.Fill(go);
+			// The fanfare's parts are added at the level's end (hidden in the inspector, the scene held none).
+			Object.DestroyImmediate(level.TimeOrMovesLeftComponent.gameObject);
+			Object.DestroyImmediate(level.PowerBoovsClearerComponent.gameObject);
+			level.TimeOrMovesLeftComponent = null;
+			level.PowerBoovsClearerComponent = null;
+		}
+
+		// A character's prefab (Resources/Characters/<id>, components in prefabs.txt); a Boov character's mood manager
+		// is the one on its own object, with a skin material for each mood (BoovMoodManager.BoovMoods order).
+		static void CharacterPrefab(string id)
+		{
+			GameObject prefab = Resources.Load<GameObject>("Characters/" + id);
+			BoovCharacter boov = prefab.GetComponent<BoovCharacter>();
+			if (boov != null && boov.MoodManager.gameObject != prefab)
+			{
+				Object.DestroyImmediate(boov.MoodManager.gameObject);
+				boov.MoodManager = prefab.GetComponent<BoovMoodManager>();
+				foreach (string mood in System.Enum.GetNames(typeof(BoovMoodManager.BoovMoods)))
+					boov.MoodManager.MoodMaterials.Add(new Material((Shader)null) { name = mood });
+			}
+		}
+
+		static Camera LevelCamera(string name, Vector3 position)
+		{
+			Camera camera = new GameObject(name).AddComponent<Camera>();
+			camera.orthographicSize = 5.68f;
+			camera.transform.position = position;
+			return camera;
+		}
+
+		static GameObject Child(GameObject parent, string name, float x, float y)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			go.transform.position = new Vector3(x, y, 0f);
+			return go;
+		}
+
+		static T Add<T>(GameObject parent, string name, float x, float y) where T : Component
+		{
+			return Child(parent, name, x, y).AddComponent<T>();
+		}
+
+		static tk2dTextMesh Text(GameObject parent, string name, float x, float y)
+		{
+			return Add<tk2dTextMesh>(parent, name, x, y);
+		}
+
+		// The HUD under the UI camera: top bar (score, goals, pause, lives, coins; each eased in and out), the special
+		// move meter, the power-ups along the bottom.
+		static GameHUD BuildHUD(Camera uiCamera)
+		{
+			GameObject go = new GameObject("GameHUD");
+			go.transform.position = new Vector3(50f, 0f, 0f);
+			GameHUD hud = go.AddComponent<GameHUD>();
+			go.AddComponent<GameHUDPersp>();
+			hud.ScoreMeter = Add<ScoreMeter>(go, "ScoreMeter", 47.5f, 5.2f);
+			hud.GoalContainer = Add<GoalContainer>(go, "GoalContainer", 50f, 5.2f);
+			hud.GoalContainer.IsMainGoalContainer = true;
+			hud.GoalContainer.ScoreLabel = Text(hud.GoalContainer.gameObject, "ScoreLabel", 50f, 4.8f).gameObject;
+			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
+				hud.GoalContainer.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
+			hud.PauseButton = Add<tk2dUIItem>(go, "PauseButton", 52.7f, 5.2f);
+			hud.PauseButton.gameObject.AddComponent<BoxCollider>();
+			hud.PauseButton.sendMessageTarget = go;
+			hud.PauseButton.SendMessageOnClickMethodName = "OnPauseClicked";
+			hud.LifeContainer = Add<NewLivesBox>(go, "LivesBox", 48f, 4.5f);
+			hud.LifeContainer.LifeAmount = Text(hud.LifeContainer.gameObject, "LifeAmount", 48f, 4.5f).gameObject;
+			hud.LifeContainer.Chrono = Text(hud.LifeContainer.gameObject, "Chrono", 48f, 4.3f).gameObject;
+			hud.VirtualCurrencyContainer = Add<VirtualCurrencyBox>(go, "CoinsBox", 52f, 4.5f);
+			hud.MoveCounter = Add<MoveCounter>(go, "MoveCounter", 47.5f, 4.8f);
+			hud.GameTimer = Add<GameTimer>(go, "GameTimer", 47.5f, 4.8f);
+			foreach (Component part in new Component[] { hud.ScoreMeter, hud.GoalContainer, hud.PauseButton, hud.LifeContainer, hud.VirtualCurrencyContainer })
+				part.gameObject.AddComponent<EaseInEaseOutAnimator>();
+			hud.Background = Child(go, "Background", 50f, 0f);
+			hud.Background.AddComponent<MeshRenderer>();
+			hud.SpecialMoveMeter = Add<SpecialMoveMeter>(go, "SpecialMoveMeter", 53f, -4f);
+			hud.PowerupsContainer = Child(go, "Powerups", 50f, -5f);
+			hud.PowerupsAnimator = hud.PowerupsContainer.AddComponent<EaseInEaseOutAnimator>();
+			hud.Powerups = new PowerUp[]
+			{
+				Add<Rainbowfy>(hud.PowerupsContainer, "Rainbowfy", 48f, -5f),
+				Add<CrossClear>(hud.PowerupsContainer, "CrossClear", 50f, -5f),
+				Add<MagneticPowerup>(hud.PowerupsContainer, "MagneticPowerup", 52f, -5f),
+			};
+			foreach (PowerUp powerUp in hud.Powerups)
+				powerUp.gameObject.AddComponent<BoxCollider>();
+			Add<CancelSpecialMoveButton>(go, "CancelSpecialMoveButton", 53f, -3f).gameObject.AddComponent<EaseInEaseOutAnimator>();
+			hud.AnchorTopLeft = Add<tk2dCameraAnchor>(go, "AnchorTopLeft", 0f, 0f);
+			hud.AnchorTopRight = Add<tk2dCameraAnchor>(go, "AnchorTopRight", 0f, 0f);
+			hud.AnchorTopLeft.AnchorCamera = hud.AnchorTopRight.AnchorCamera = uiCamera;
+			hud.AnchorTopRight.AnchorPoint = TextAnchor.UpperRight;
+			hud.GoalContainerAnchorPointLeft = Child(hud.AnchorTopLeft.gameObject, "GoalsLeft", 48.5f, 5.2f);
+			hud.GoalContainerAnchorPointRight = Child(hud.AnchorTopRight.gameObject, "GoalsRight", 51.5f, 5.2f);
+			return hud;
+		}
+
+		// A board piece's prefab (Resources/Levels/Objects/<name>, components in prefabs.txt) with what its
+		// children carried: the sprites the piece draws and the damage table.
+		static GameObject LevelObjectPrefab(string name)
+		{
+			GameObject prefab = Resources.Load<GameObject>("Levels/Objects/" + name);
+			Boov boov = prefab.GetComponent<Boov>();
+			if (boov != null && boov.Sprite.GetComponent<tk2dSprite>() == null)
+			{
+				foreach (GameObject sprite in new[] { boov.Sprite, boov.PowerSpriteObject, boov.ItemSpriteObject, boov.RainbowBoovObject })
+					sprite.AddComponent<tk2dSprite>();
+				prefab.GetComponent<CircleCollider2D>().radius = 49f;
+			}
+			Damageable damageable = prefab.GetComponent<Damageable>();
+			if (damageable != null)
+				damageable.DamageTable = Resources.Load<DamageTable>("Levels/DamageTable");
+			return prefab;
+		}
+
+		static IEnumerable<string> EffectNames()
+		{
+			foreach (string name in ("Foomp Coin Bomb BoovTile_SpecialCreation BoovPower_White BoovRainbow RainbowSplatter BoovLineExplode_Rainbow " +
+				"BabyBoovRelease FX_ClusterPop GorgMove_Boov FrozenHit FrozenDeath ColorSwitchTile CounterExtraMoves CounterExtraTime PowerUpBar " +
+				"LevelStars_Sml LevelStars_Med LevelStars_Lrg FX_Level_NewHighScore FX_CoinUI MysteryBoxLoop GiftOpening").Split(' '))
+				yield return name;
+			foreach (string color in new[] { "Purple", "Red", "Green", "Yellow", "Blue", "Orange", "Pink", "Rainbow", "White" })
+			{
+				yield return "BoovPower_" + color;
+				yield return "BoovExplode_" + color;
+			}
+			foreach (string size in new[] { "Large", "Medium", "Small", "Normal" })
+				yield return "BoovDots_" + size;
+		}
+	}
+}

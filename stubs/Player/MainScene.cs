@@ -1,0 +1,472 @@
+// The "Main" scene (menus and map): its root objects with the game's own components. The managers that last the run
+// sit on GameFlowManager's root (kept across loads; a rebuilt Main discards its copy before the rest wakes); the
+// cameras and the ViewManager with its views on the "Main" root. The views are prefabs
+// built once (MainViews.Table: one per view name the code opens, carrying its view class) with the parts their code
+// reaches: buttons wired as tk2d buttons (tk2dUIItem.SimulateClick sends the handler), lists, the age gate's wheels,
+// the map's level bubbles. MainViews.BuildViewManager(root, names) serves other scenes too.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		static void BuildMain()
+		{
+			GameObject flow = new GameObject("GameFlowManager");
+			flow.AddComponent<GameFlowManager>();
+			flow.AddComponent<AppPersistentData>();
+			flow.AddComponent<Database>();
+			flow.AddComponent<HomePlayerProfile>();
+			flow.AddComponent<ServerCommandManager>();
+			flow.AddComponent<PurchasesManager>();
+			flow.AddComponent<LifeSystem>();
+			flow.AddComponent<SupersonicAdsManager>();
+			flow.AddComponent<StatsKeeper>();
+			flow.AddComponent<AchievementManager>();
+			flow.AddComponent<RewardFeedBackManager>();
+			flow.AddComponent<ProgressionGateManager>();
+			flow.AddComponent<SwrveService>();
+			flow.AddComponent<HelpshiftManager>();
+			flow.AddComponent<AvatarImageManager>();
+			flow.AddComponent<HomeLocalNotificationManager>();
+			MainViews.BuildWorldMap(flow.AddComponent<WorldMap>());
+			Placeholders.Fill(flow);
+			// The characters ship with the game; the other bundles come from the CDN.
+			Resources.Load<BundleManager>("BundleManager").MasterBundleListAlwaysInGame = Character.kAvailableCharacters.ToList();
+
+			GameObject main = new GameObject("Main");
+			main.AddComponent<FXHelper>();
+			main.AddComponent<BannerManager>();
+			MainViews.NewCamera("MainCamera", main);
+			Camera uiCamera = MainViews.NewCamera("UICamera", main);
+			MainViews.BuildViewManager(main, MainViews.Table.Keys).Camera = uiCamera;
+			Placeholders.Fill(main);
+		}
+	}
+
+	public static class MainViews
+	{
+		// Every view name the code opens, with its view class (View or GenericPopup where the game has none).
+		public static readonly Dictionary<string, Type> Table = new Dictionary<string, Type>
+		{
+			{ "About", typeof(AboutMenu) },
+			{ "AskFriendsForLivesPopup", typeof(AskFriendsForLivesPopup) },
+			{ "AskFriendsForSlushPopup", typeof(AskFriendsForSlushPopup) },
+			{ "BuyLivesMenu", typeof(BuyLivesMenu) },
+			{ "CDN_Downloading", typeof(CDN_Downloading) },
+			{ "CDN_Failed", typeof(CDN_Failed) },
+			{ "CDN_MoreLevel", typeof(CDN_Morelevel) },
+			{ "CDN_Success", typeof(CDN_Success) },
+			{ "FeelingBoovieBanner", typeof(FeelingBoovieBanner) },
+			{ "GetCoinsMenu", typeof(CoinStoreInList) },
+			{ "GiveLivesPopup", typeof(GiveLivesMenu) },
+			{ "GoalBanner", typeof(GoalBanner) },
+			{ "IAPDisclaimer", typeof(IAPDisclaimer) },
+			{ "IAPResultPopup", typeof(IAPResultPopup) },
+			{ "IncentiveFacebookConnectPopup", typeof(GenericPopup) },
+			{ "IncentiveFacebookInviteFriendsPopup", typeof(GenericPopup) },
+			{ "LevelFailContinue", typeof(View) },
+			{ "LevelFailQuit", typeof(View) },
+			{ "LevelPassMenu", typeof(LevelPassMenu) },
+			{ "LevelPassSlushiousMenu", typeof(LevelPassSlushiousMenu) },
+			{ "LevelQuitWarning", typeof(LevelQuitWarning) },
+			{ "MainMenu", typeof(MainMenu) },
+			{ "MapScreen", typeof(MapScreen) },
+			{ "MessageCenterPopup", typeof(MessageCenterMenu) },
+			{ "MessagePopup", typeof(MessagePopup) },
+			{ "NewVersion", typeof(NewVersion) },
+			{ "NewWorldUnlockedPopup", typeof(NewWorldUnlockedPopup) },
+			{ "NotificationConfirmationPopup", typeof(NotificationConfirmationPopup) },
+			{ "PauseMenu", typeof(PauseMenu) },
+			{ "PlayerProfileConflictPopup", typeof(PlayerProfileConflictPopup) },
+			{ "PlayerProfileSwitchPopup", typeof(PlayerProfileSwitchPopup) },
+			{ "ProgressionGatePopup", typeof(ProgressionGatePopupWithFriends) },
+			{ "ProgressionGatePopupNoFBRequest", typeof(ProgressionGatePopup) },
+			{ "RateThisAppPopup", typeof(GenericPopup) },
+			{ "RechargePowerUpPopup", typeof(RechargePowerUpPopup) },
+			{ "RewardItemPopup", typeof(RewardItemPopup) },
+			{ "SelectCharacterPopup", typeof(SelectCharacter) },
+			{ "ServerDownPopup", typeof(GenericPopup) },
+			{ "Settings", typeof(OptionsMenu) },
+			{ "SlushiousChallengePopup", typeof(View) },
+			{ "SpecialOfferMenu", typeof(SpecialOfferMenu) },
+			{ "StarsMenu", typeof(StarsMenu) },
+			{ "TheaterPopup", typeof(GenericPopup) },
+		};
+
+		static readonly string[] sScreens = { "IAPDisclaimer", "MainMenu", "MapScreen" };
+		static int sLevelCount;
+
+		// A pixel-perfect camera (one unit a pixel), tagged with its name.
+		public static Camera NewCamera(string tag, GameObject root)
+		{
+			Camera camera = Part(root.transform, tag, typeof(Camera)).GetComponent<Camera>();
+			camera.gameObject.tag = tag;
+			camera.orthographicSize = Screen.height / 2f;
+			return camera;
+		}
+
+		// The levels of the map, Resources/Levels/Level<N>.json from 1 up, shared by four worlds (the achievements
+		// name worlds 1 to 4).
+		public static void BuildWorldMap(WorldMap map)
+		{
+			List<Level> levels = new List<Level>();
+			for (Level level; (level = Resources.Load<Level>("Levels/Level" + (levels.Count + 1))) != null; )
+				levels.Add(level);
+			map.Worlds = new List<WorldMap.World>();
+			map.MiniWorld = new WorldMap.World { Id = "MiniWorld", Levels = new List<Level>() };
+			int perWorld = Mathf.Max(1, Mathf.CeilToInt(levels.Count / 4f));
+			for (int w = 0; w < 4; w++)
+				map.Worlds.Add(new WorldMap.World { Id = "World" + (w + 1), Levels = levels.Skip(w * perWorld).Take(perWorld).ToList() });
+			map.MaxLevel = sLevelCount = levels.Count;
+		}
+
+		// The map's top bar: the lives box (tap: BuyLives) and the coins box (tap: BuyCoins).
+		static void BuildTopBar(GameObject root)
+		{
+			InMenusTopBar bar = Part(root.transform, "TopBar", typeof(InMenusTopBar)).GetComponent<InMenusTopBar>();
+			bar.LifeContainer = Part(bar.transform, "LivesBox", typeof(NewLivesBox), typeof(EaseInEaseOutAnimator)).GetComponent<NewLivesBox>();
+			bar.LifeContainer.LifeAmount = Label(bar.LifeContainer.transform, "LifeAmount", "");
+			bar.LifeContainer.Chrono = Part(bar.LifeContainer.transform, "Chrono", typeof(tk2dTextMesh));
+			bar.LifeContainer.AddButton = Button(bar.LifeContainer.gameObject, Part(bar.LifeContainer.transform, "AddButton", null), "BuyLives");
+			bar.VirtualCurrencyContainer = Part(bar.transform, "CoinsBox", typeof(VirtualCurrencyBox)).GetComponent<VirtualCurrencyBox>();
+			Button(bar.VirtualCurrencyContainer.gameObject, Part(bar.VirtualCurrencyContainer.transform, "AddButton", null), "BuyCoins");
+		}
+
+		// A ViewManager under root with one view prefab per name.
+		public static ViewManager BuildViewManager(GameObject root, IEnumerable<string> names)
+		{
+			ViewManager manager = Part(root.transform, "ViewManager", typeof(ViewManager)).GetComponent<ViewManager>();
+			foreach (string name in names)
+				manager.ViewList.Add(ViewPrefab(name, Table[name]));
+			manager.GenericPopup = (GenericPopup)ViewPrefab("GenericPopup", typeof(GenericPopup));
+			manager.ScreenInputBlocker = Resources.Load<BoxCollider>("ScreenInputBlocker").gameObject;
+			return manager;
+		}
+
+		// The view prefab of that name, built once (Resources keeps it for the run): the class, the parts its code
+		// reaches, then blank placeholders for the other inspector references.
+		static View ViewPrefab(string name, Type type)
+		{
+			GameObject go = Resources.Load<GameObject>("Views/" + name);
+			View view = go.GetComponent<View>();
+			if (view != null)
+				return view;
+			view = (View)go.AddComponent(type);
+			view.Name = name;
+			view.Type = sScreens.Contains(name) ? View.ViewTypes.Screen : View.ViewTypes.Popup;
+			Shape(view);
+			if (view.Type == View.ViewTypes.Popup)
+			{
+				// Popups open and close with the distort effects (0.3 s): OnShown and OnClosed come at their end.
+				GameObject overlay = Part(go.transform, "WhiteOverlay", null);
+				overlay.SetActive(false);
+				TransitionDistortOpen open = go.AddComponent<TransitionDistortOpen>();
+				open.TransitionEffectType = TransitionEffect.TransitionType.Show;
+				open.ObjectTransform = go.transform;
+				open.WhiteOverlay = overlay;
+				open.Duration = 0.3f;
+				TransitionDistortClose close = go.AddComponent<TransitionDistortClose>();
+				close.TransitionEffectType = TransitionEffect.TransitionType.Close;
+				close.ObjectTransform = go.transform;
+				close.WhiteOverlay = overlay;
+				close.Duration = 0.3f;
+			}
+			Placeholders.Fill(go);
+			// The age gate's wheels have no scrollbar: one would cancel their snapping.
+			foreach (tk2dUISnappableScrollableArea wheel in go.GetComponentsInChildren<tk2dUISnappableScrollableArea>(true))
+				wheel.scrollBar = null;
+			return view;
+		}
+
+		static void Shape(View view)
+		{
+			switch (view)
+			{
+				case IAPDisclaimer disclaimer:
+					BuildAgeGate(Part(disclaimer.transform, "AgeCheck", typeof(AgeCheckCOPPA)).GetComponent<AgeCheckCOPPA>());
+					Button(disclaimer, "NextButton", "OnNextButtonClick");
+					break;
+				case MainMenu menu:
+					menu.PlayButton = Button(menu, "PlayButton", "PlayClick");
+					menu.LoginButton = Button(menu, "LoginButton", "LogInClicked");
+					menu.PlayAsGuestButton = Button(menu, "PlayAsGuestButton", "PlayAsGuestClick");
+					// The exit clip carries the car off screen, past x 650 where the menu moves on; no clip plays here,
+					// so the car stands where that clip ends.
+					menu.NPC = Part(menu.transform, "NPC", typeof(Animator)).GetComponent<Animator>();
+					menu.NPC.transform.localPosition = new Vector3(651f, 0f, 0f);
+					break;
+				case MapScreen map:
+					BuildMap(map);
+					break;
+				case SelectCharacter select:
+					BuildSelectCharacter(select);
+					break;
+				case BuyLivesMenu lives:
+					lives.RefillButton = Button(lives, "RefillButton", "Refill");
+					lives.LifePoolButton = Button(lives, "LifePoolButton", "ExtendLifePool");
+					lives.UnlimitedLivesPriceButton = Button(lives, "UnlimitedLivesPriceButton", "BuyUnlimitedLives");
+					lives.AskFriendsButton = Button(lives, "AskFriendsButton", "AskFriendsForLife");
+					lives.UnlimitedLivesButton = Part(lives.transform, "UnlimitedLivesButton", typeof(UIAnimator));
+					Button(lives, "OKButton", "OnOKClicked");
+					break;
+				case CoinStore store:
+					// One slot per pack of the store's listing, 100 units apart (tap a slot's BuyButton: Buy).
+					store.ItemsPanel = Part(store.transform, "ItemsPanel", null);
+					for (int i = 0; i < 3; i++)
+					{
+						StoreItemUI item = Part(store.ItemsPanel.transform, "Pack" + (i + 1), typeof(StoreItemUI)).GetComponent<StoreItemUI>();
+						item.transform.localPosition = new Vector3(0f, 100f * i, 0f);
+						Button(item.gameObject, Part(item.transform, "BuyButton", null), "Buy");
+						store.StoreItemUIs.Add(item);
+					}
+					Button(store, "CloseButton", "Close");
+					break;
+				case IAPResultPopup result:
+					result.CloseButton = Button(result, "CloseButton", "Close");
+					break;
+				case OptionsMenu options:
+					options.MusicBtn = Item(options, "MusicButton", "OnMusicToggle");
+					options.SoundBtn = Item(options, "SoundButton", "OnSoundToggle");
+					options.HowToPlayBtn = Item(options, "HowToPlayButton", "HowToPlayClicked");
+					options.AboutBtn = Item(options, "AboutButton", "AboutClicked");
+					options.RestoreBtn = Item(options, "RestoreButton", "RestoreClicked");
+					options.LogOutBtn = Item(options, "LogOutButton", "LogOutClicked");
+					options.LogInBtn = Item(options, "LogInButton", "LogInClicked");
+					Button(options, "ColorBlindButton", "OnColorBlindToggle");
+					Button(options, "HelpButton", "HelpClicked");
+					Button(options, "ToSButton", "ToSClicked");
+					Button(options, "PrivacyPolicyButton", "PrivacyPolicyClicked");
+					Button(options, "CloseButton", "Close");
+					options.HelpshiftNotificationCount = Label(options.transform, "HelpshiftNotificationCount", "");
+					break;
+				case MessageCenterMenu messages:
+					messages.EmbeddedMessageButtonPrefab = Resources.Load<GameObject>("Menus/EmbeddedMessageButton");
+					messages.LifeReceivedMessageButtonPrefab = Resources.Load<GameObject>("Menus/LifeReceivedMessageButton");
+					messages.SwrveInAppMessageButtonPrefab = Resources.Load<GameObject>("Menus/SwrveInAppMessageButton");
+					messages.SlushReceivedMessageButtonPrefab = Resources.Load<GameObject>("Menus/SlushReceivedMessageButton");
+					messages.ExtraLifeMessageButtonPrefab = Resources.Load<GameObject>("Menus/ExtraLifeMessageButton");
+					messages.ExtraAbilityRefillMessageButtonPrefab = Resources.Load<GameObject>("Menus/ExtraAbilityRefillMessageButton");
+					messages.ExtraWheelSpinMessageButtonPrefab = Resources.Load<GameObject>("Menus/ExtraWheelSpinMessageButton");
+					Button(messages, "CloseButton", "Close");
+					break;
+				case StarsMenu stars:
+					stars.StarsMenuItemPrefab = Resources.Load<GameObject>("Menus/StarsMenuItem");
+					stars.XButtonCollider = Button(stars, "XButton", "Close").GetComponent<BoxCollider>();
+					break;
+				case FriendsSelectorPopup friends:
+					friends.FriendButtonPrefab = Resources.Load<GameObject>("Menus/FriendButton");
+					break;
+				case ProgressionGatePopupWithFriends gate:
+					gate.AskFriendButton = Button(gate, "AskFriendButton", "AskFriends");
+					break;
+				case PlayerProfileConflictPopup conflict:
+					conflict.LocalProfileUI = ProfileInfo(Button(conflict, "LocalProfileButton", "OnLocalProfileChoosen"));
+					conflict.OnlineProfileUI = ProfileInfo(Button(conflict, "OnlineProfileButton", "OnOnlineProfileChoosen"));
+					break;
+				case RewardItemPopup reward:
+					reward.NextButton = Button(reward, "NextButton", "OnNextClicked");
+					reward.GiftOpenCollider = Button(reward, "GiftButton", "OnGiftClicked").GetComponent<Collider>();
+					break;
+				case NewVersion version:
+					Button(version, "NextButton", "OnNextButtonClick");
+					Button(version, "CloseButton", "OnCloseButtonClick");
+					break;
+				case NotificationConfirmationPopup notifications:
+					Button(notifications, "YesButton", "OnPermissionGiven");
+					Button(notifications, "NoButton", "OnPermissionDenied");
+					Button(notifications, "LaterButton", "OnPermissionPostponed");
+					break;
+				case GenericPopup popup:
+					popup.LabelText = Part(popup.transform, "LabelText", typeof(tk2dTextMesh), typeof(AutoTextResizer)).GetComponent<tk2dTextMesh>();
+					Button(popup, "OkButton", "OnOkClicked");
+					Button(popup, "CancelButton", "OnCancelClicked");
+					break;
+			}
+		}
+
+		static PlayerProfileConflictPopup.PlayerProfileInfoUI ProfileInfo(GameObject button)
+		{
+			return new PlayerProfileConflictPopup.PlayerProfileInfoUI
+			{
+				ButtonCollider = button.GetComponent<Collider>(),
+				InfoLine = Part(button.transform, "InfoLine", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>(),
+				Coins = Part(button.transform, "Coins", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>(),
+				CollectedStars = Part(button.transform, "CollectedStars", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>(),
+			};
+		}
+
+		// The age gate's three wheels (days, months, years), each a snapping scroll area over its entries, one entry
+		// 40 units high.
+		static void BuildAgeGate(AgeCheckCOPPA gate)
+		{
+			gate.Days = Wheel(gate.transform, "Days", "Day", Enumerable.Range(1, 31).Select(d => d.ToString()));
+			gate.Months = Wheel(gate.transform, "Months", "Month", Enumerable.Range(1, 12).Select(m => SellariaLocalization.Instance.GetValue("AgeMonth" + m.ToString("00"))));
+			gate.Years = Wheel(gate.transform, "Years", "Year", Enumerable.Range(1920, DateTime.Today.Year - 1919).Select(y => y.ToString()));
+			gate.DayButton = Label(gate.transform, "DayButton", "");
+			gate.MonthButton = Label(gate.transform, "MonthButton", "");
+			gate.YearButton = Label(gate.transform, "YearButton", "");
+		}
+
+		static tk2dUISnappableScrollableArea Wheel(Transform parent, string name, string entryName, IEnumerable<string> entries)
+		{
+			tk2dUISnappableScrollableArea wheel = Part(parent, name, typeof(tk2dUISnappableScrollableArea)).GetComponent<tk2dUISnappableScrollableArea>();
+			tk2dUILayoutContainerSizer content = Part(wheel.transform, "Content", typeof(tk2dUILayoutContainerSizer)).GetComponent<tk2dUILayoutContainerSizer>();
+			content.horizontal = false;
+			int count = 0;
+			foreach (string entry in entries)
+			{
+				GameObject item = Label(content.transform, entryName, entry, "Entry" + count);
+				item.transform.localPosition = new Vector3(0f, -40f * count++, 0f);
+				content.AddLayout(item.AddComponent<tk2dUILayout>(), new tk2dUILayoutItem());
+			}
+			wheel.contentContainer = content.gameObject;
+			wheel.VisibleAreaLength = 40f;
+			wheel.ContentLength = 40f * count;
+			wheel.allowSnapping = true;
+			typeof(tk2dUISnappableScrollableArea).GetField("contentLayoutContainer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wheel, content);
+			return wheel;
+		}
+
+		// The map: one level bubble per level of the world map (named Level<N>, tap: OnClick), 200 units apart up
+		// the map, under Offset (the scrolled layer); the player icon, clouds and paths move with it.
+		static void BuildMap(MapScreen map)
+		{
+			BuildTopBar(map.gameObject);
+			SpecialOffersManager offers = map.gameObject.AddComponent<SpecialOffersManager>();
+			offers.SpecialOfferButton = Part(map.transform, "SpecialOfferButton", typeof(SpecialOfferButton)).GetComponent<SpecialOfferButton>();
+			offers.SpecialOfferButton.Counter = Label(offers.SpecialOfferButton.transform, "Counter", "");
+			offers.SpecialOfferButton.Timer = Part(offers.SpecialOfferButton.transform, "Timer", typeof(tk2dTextMesh));
+			map.SpecialButtonLayout = Part(map.transform, "SpecialButtons", typeof(tk2dUILayoutContainerSizer)).GetComponent<tk2dUILayoutContainerSizer>();
+			map.SpecialButtons = Enum.GetNames(typeof(MapScreen.SpecialButtonsIndex))
+				.Select(n => Part(map.SpecialButtonLayout.transform, n, typeof(tk2dUILayout)).GetComponent<tk2dUILayout>()).ToArray();
+			map.Offset = Part(map.transform, "Offset", null).transform;
+			map.NormalMap = Part(map.Offset, "NormalMap", null);
+			map.PlayerIcon = Parallax(map, Part(map.NormalMap.transform, "PlayerIcon", null), 0f).gameObject;
+			map.CloudParallax = Parallax(map, Part(map.NormalMap.transform, "Clouds", typeof(MapEndCloud)), 0f);
+			map.MapPath = Parallax(map, Part(map.NormalMap.transform, "MapPath", typeof(MapPath)), 0f).GetComponent<MapPath>();
+			map.MapPath.MapParallax = map.MapPath.GetComponent<MapParallax>();
+			map.MapPath.Transform = map.MapPath.transform;
+			map.MapPath.GameObject = map.MapPath.gameObject;
+			map.MapPath.gameObject.SetActive(false);
+			map.CarNPC = Part(map.transform, "CarNPC", typeof(Animator)).GetComponent<Animator>();
+			Part(map.CarNPC.transform, "Bubbles", typeof(ParticleSystem), typeof(PlayOnAwake));
+			map.RisingStarsFTUEComponent = Part(map.transform, "RisingStarsFTUE", typeof(RisingStarsFTUE)).GetComponent<RisingStarsFTUE>();
+			map.RisingStarsFTUEComponent.enabled = false;
+			NavigationMenu navigation = Part(map.transform, "NavigationMenu", typeof(NavigationMenu)).GetComponent<NavigationMenu>();
+			navigation.GameData = Resources.Load<GamePlatformServicesData>("GamePlatformServicesData");
+			navigation.MenuButton = Button(navigation.gameObject, Part(navigation.transform, "MenuButton", null), "OnMenuButtonClick");
+			string[] options = { "OnHomeClick", "OnOptionsClick", "OnHowToPlayClick", "OnLeaderboardClick" };
+			navigation.ButtonTransforms = options.Select(m => Button(navigation.gameObject, Part(navigation.transform, m.Substring(2, m.Length - 7) + "Button", null), m).transform).ToArray();
+			navigation.IconTransforms = navigation.ButtonTransforms.Select(b => Part(b, "Icon", null).transform).ToArray();
+			for (int n = 1; n <= sLevelCount; n++)
+			{
+				GameObject go = Part(map.NormalMap.transform, "Level" + n, typeof(LevelMapElement), typeof(BoxCollider));
+				Parallax(map, go, 200f * (n - 1));
+				LevelMapElement element = go.GetComponent<LevelMapElement>();
+				element.LevelIcon = Part(go.transform, "LevelIcon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+				element.LevelNumberText = Part(go.transform, "LevelNumber", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+				element.StarRatingObject = Part(go.transform, "Stars", typeof(StarRatingUI)).GetComponent<StarRatingUI>();
+				for (int s = 1; s <= 3; s++)
+					element.StarRatingObject.Stars.Add(Part(element.StarRatingObject.transform, "Star" + s, typeof(StarUI)).GetComponent<StarUI>());
+				element.Gift = Part(go.transform, "Gift", typeof(tk2dSprite));
+				map.LevelMapElements.Add(element);
+			}
+		}
+
+		static MapParallax Parallax(MapScreen map, GameObject go, float y)
+		{
+			MapParallax parallax = go.AddComponent<MapParallax>();
+			parallax.Map = map;
+			parallax.OriginalLocalPositionY = y;
+			go.transform.localPosition = new Vector3(0f, y, 0f);
+			return parallax;
+		}
+
+		// The character picker: the carousel of the playable characters (NextButton: OnPlayClicked).
+		static void BuildSelectCharacter(SelectCharacter select)
+		{
+			select.NextButton = Button(select, "NextButton", "OnPlayClicked");
+			select.UnlockButton = Button(select, "UnlockButton", "OnUnlockClicked");
+			select.HighscoreButton = Button(select, "HighscoreButton", "OnHighscoresClicked");
+			select.HighscoreButton.AddComponent<TransitionSlideFromSide>();
+			select.HighscoreButton.AddComponent<TransitionSlideToSide>();
+			select.HighscoreBanner = Part(select.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			select.CharactersScreen = Part(select.transform, "CharactersScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			select.Carousel = Part(select.CharactersScreen.transform, "Carousel", typeof(Carousel)).GetComponent<Carousel>();
+			select.Carousel.ItemContainer = Part(select.Carousel.transform, "Items", null);
+			select.Characters.AddRange(Character.kAvailableCharacters);
+			select.Carousel.Items = select.Characters.Select((id, i) =>
+			{
+				CharacterCarouselItem item = Part(select.Carousel.ItemContainer.transform, id, typeof(CharacterCarouselItem)).GetComponent<CharacterCarouselItem>();
+				item.CharacterId = id;
+				item.SpecialMoveId = Character.kAvailableSpecialMoves[i];
+				item.transform.localPosition = new Vector3(i, 0f, 0f);
+				item.Name = Part(item.transform, "Name", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+				item.Name.text = id;
+				return (CarouselItem)item;
+			}).ToArray();
+		}
+
+		// A part holding a text mesh child with the given text.
+		static GameObject Label(Transform parent, string name, string text, string key = null)
+		{
+			GameObject go = Part(parent, name, null, key);
+			Part(go.transform, "Text", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>().text = text;
+			return go;
+		}
+
+		// A tk2d button on the view that sends method to the view when tapped (tk2dUIItem.SimulateClick).
+		static GameObject Button(View view, string name, string method)
+		{
+			return Button(view.gameObject, Part(view.transform, name, null), method);
+		}
+
+		static tk2dUIItem Item(View view, string name, string method)
+		{
+			return Button(view, name, method).GetComponent<tk2dUIItem>();
+		}
+
+		static GameObject Button(GameObject target, GameObject button, string method)
+		{
+			button.AddComponent<BoxCollider>();
+			tk2dUIItem item = button.AddComponent<tk2dUIItem>();
+			item.sendMessageTarget = target;
+			item.SendMessageOnClickMethodName = method;
+			return button;
+		}
+
+		static GameObject Part(Transform parent, string name, Type component, Type component2 = null)
+		{
+			return Part(parent, name, component, null, component2);
+		}
+
+		// A child object carrying the components: in a scene, a new object; in a prefab under construction, itself a
+		// prefab (a Resources placeholder, made once per parent and key). Its other inspector references are filled
+		// with its root's.
+		static GameObject Part(Transform parent, string name, Type component, string key, Type component2 = null)
+		{
+			GameObject go = Engine.Roots().Contains(parent.root.gameObject) ? new GameObject(name)
+				: Resources.Load<GameObject>("Parts/" + parent.GetInstanceID().ToString(CultureInfo.InvariantCulture) + "/" + (key ?? name) + "/" + name);
+			foreach (Type t in new[] { component, component2 })
+				if (t != null)
+					go.AddComponent(t);
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		// Stands in for a particle system's play-on-awake: it starts when its object becomes active.
+		sealed class PlayOnAwake : MonoBehaviour
+		{
+			void OnEnable()
+			{
+				GetComponent<ParticleSystem>().Play();
+			}
+		}
+	}
+}

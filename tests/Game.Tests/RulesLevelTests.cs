@@ -1,0 +1,66 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	[Collection("Engine")]
+	public class RulesLevelTests : RulesTest
+	{
+		static Level Placed(int number, bool miniMap = false)
+		{
+			Level level = ScriptableObject.CreateInstance<Level>();
+			level.isMiniMapLevel = miniMap;
+			level.SetWorldMapInfo(miniMap ? 0 : 1, number);
+			return level;
+		}
+
+		[Fact]
+		public void AnUnplacedLevelIsLockedAndTheFirstIsOpen()
+		{
+			Managers();
+
+			Assert.False(ScriptableObject.CreateInstance<Level>().AreRequirementsMet());
+			Assert.True(Placed(1).AreRequirementsMet());
+		}
+
+		[Fact]
+		public void ALevelOpensOnceThePreviousIsDoneButNotBehindAPendingGate()
+		{
+			Managers();
+			HomePlayerProfile.Progression.SetLevelIsCompleted(3);
+
+			Assert.True(Placed(4).AreRequirementsMet());
+			Assert.False(Placed(5).AreRequirementsMet());
+
+			HomePlayerProfile.Progression.ProgressionGate = true;
+
+			Assert.False(Placed(4).AreRequirementsMet());
+			Assert.True(Placed(3).AreRequirementsMet());
+		}
+
+		[Fact]
+		public void AMiniMapLevelFollowsTheMiniMapProgressNotTheMainOne()
+		{
+			Managers();
+			HomePlayerProfile.Progression.SetLevelIsCompleted(5);
+			HomePlayerProfile.Progression.SetMiniLevelIsCompleted(1);
+			HomePlayerProfile.Progression.ProgressionGate = true;
+
+			Assert.True(Placed(2, true).AreRequirementsMet());
+			Assert.False(Placed(3, true).AreRequirementsMet());
+		}
+
+		[Fact]
+		public void StarRatingCountsTheThresholdsReached()
+		{
+			Level level = Placed(1);
+			level.StarRatingRequirements.AddRange(new[] { 1000, 2500, 5000 });
+
+			Assert.Equal(0, level.GetStarRatingForScore(999));
+			Assert.Equal(1, level.GetStarRatingForScore(1000));
+			Assert.Equal(2, level.GetStarRatingForScore(4999));
+			Assert.Equal(3, level.GetStarRatingForScore(80000));
+			Assert.Equal(0, ScriptableObject.CreateInstance<Level>().GetStarRatingForScore(80000));
+		}
+	}
+}

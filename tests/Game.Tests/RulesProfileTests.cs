@@ -1,0 +1,58 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Profile pages go to PlayerPrefs as JSON and come back on the next launch.
+	[Collection("Engine")]
+	public class RulesProfileTests : RulesTest
+	{
+		static void Relaunch()
+		{
+			HomePlayerProfile.Instance.SaveAllLocally();
+			Engine.Quit();
+			Engine.Reset();
+			Managers();
+		}
+
+		[Fact]
+		public void EveryKindOfValueComesBackAfterARelaunch()
+		{
+			DateTime unlock = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+			Managers();
+			HomePlayerProfile.Player.AddVirtualCurrency(52);
+			HomePlayerProfile.Player.RemoveLives(2);
+			HomePlayerProfile.Progression.SetLevelIsCompleted(4);
+			HomePlayerProfile.Progression.SetLevelStarRating(2, 3);
+			HomePlayerProfile.Progression.SetLevelBestScore(false, 2, 1234);
+			HomePlayerProfile.Progression.ProgressionGateAutoUnlockTime = unlock;
+			HomePlayerProfile.Progression.FirstTimeEver = false;
+			HomePlayerProfile.SpecialOffers.IncrementSpecialOfferPurchaseCount("Starter");
+
+			Relaunch();
+
+			Assert.Equal(77, HomePlayerProfile.Player.VirtualCurrency);
+			Assert.Equal(3, HomePlayerProfile.Player.Lives);
+			Assert.Equal(5, HomePlayerProfile.Progression.LevelReached);
+			Assert.Equal(3, HomePlayerProfile.Progression.GetLevelStarRating(2));
+			Assert.Equal(1234, HomePlayerProfile.Progression.GetLevelBestScore(2));
+			Assert.Equal(unlock.Ticks, HomePlayerProfile.Progression.ProgressionGateAutoUnlockTime.Ticks);
+			Assert.False(HomePlayerProfile.Progression.FirstTimeEver);
+			Assert.Equal(1, HomePlayerProfile.SpecialOffers.GetSpecialOfferPurchaseCount("Starter"));
+		}
+
+		[Fact]
+		public void AKeyThePageDoesNotKnowIsKeptWhenItIsSavedAgain()
+		{
+			Saved("Progression", "{\"lr\": 5, \"later\": \"kept\"}");
+			Managers();
+			HomePlayerProfile.Progression.SetLevelIsCompleted(5);
+
+			Relaunch();
+
+			Assert.Equal(6, HomePlayerProfile.Progression.LevelReached);
+			Assert.Contains("\"later\":\"kept\"", PlayerPrefs.GetString("PlayerProfile.LocalUser.Progression"));
+		}
+	}
+}

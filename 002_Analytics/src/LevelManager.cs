@@ -1905,6 +1905,8 @@ public class LevelManager : MonoBehaviour {
 	private void LoadLevel(BaseLevel baseLevel)
 	{
 		Reset();
+		// Leaving the app before the level ends costs a life at the next launch (LifeSystem).
+		HomePlayerProfile.Game.ShouldLoseLifeAtLaunch = true;
 		var level = baseLevel as Level;
 		SellariaAudioManager.PlayEvent(GetMusicEventName(baseLevel));
 		_currentState = GameLogicStates.None;

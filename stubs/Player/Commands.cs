@@ -167,9 +167,11 @@ namespace Player
 		static bool Shown(Component c) { return c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled); }
 
 		// The headless screen: every shown view (active GameObject with a component whose class is or derives from a
-		// class named View; a view out of focus may disable its component but stays on screen) with the texts of the active components under it that have a string
-		// `text` property (tk2dTextMesh and the like), each after its path below the view; sibling texts at the same
-		// path (lists) on one line, the first and last shown; empty single texts left out; texts outside any view last.
+		// class named View; a view out of focus may disable its component but stays on screen) with the texts of the
+		// active components under it that have a string `text` property (tk2dTextMesh and the like), each after its
+		// path below the view; sibling texts at the same path (lists) on one line, the first and last shown; empty
+		// single texts left out; then the view's active tk2d buttons (tk2dUIItem whose collider takes touches) by
+		// path; texts outside any view last.
 		static void PrintScreen(TextWriter output)
 		{
 			Dictionary<GameObject, List<KeyValuePair<string, string>>> texts = new Dictionary<GameObject, List<KeyValuePair<string, string>>>();
@@ -200,12 +202,30 @@ namespace Player
 				string types = string.Join(", ", view.GetComponents<Component>().Where(c => IsView(c.GetType())).Select(c => c.GetType().Name));
 				output.WriteLine("view " + PathOf(view.transform) + " [" + types + "]");
 				PrintTexts(texts[view], output);
+				List<string> buttons = view.GetComponentsInChildren<Component>().Where(c => c.GetType().Name == "tk2dUIItem" && Shown(c) && Owner(c.transform, texts) == view
+					&& (c.GetComponent<Collider>() == null || c.GetComponent<Collider>().enabled))
+					.Select(c => RelativePath(c.transform, view.transform)).ToList();
+				if (buttons.Count > 0)
+					output.WriteLine("  buttons: " + string.Join(", ", buttons));
 			}
 			if (loose.Count > 0)
 			{
 				output.WriteLine("texts outside views:");
 				PrintTexts(loose, output);
 			}
+		}
+
+		static GameObject Owner(Transform t, Dictionary<GameObject, List<KeyValuePair<string, string>>> views)
+		{
+			for (; t != null && !views.ContainsKey(t.gameObject); t = t.parent)
+			{
+			}
+			return t == null ? null : t.gameObject;
+		}
+
+		static string RelativePath(Transform t, Transform root)
+		{
+			return t == root || t.parent == root ? t.name : RelativePath(t.parent, root) + "/" + t.name;
 		}
 
 		static void PrintTexts(List<KeyValuePair<string, string>> texts, TextWriter output)

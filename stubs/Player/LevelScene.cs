@@ -76,10 +76,14 @@ namespace Player
 		}
 
 		// A character's prefab (Resources/Characters/<id>, components in prefabs.txt); a Boov character's mood manager
-		// is the one on its own object, with a skin material for each mood (BoovMoodManager.BoovMoods order).
+		// is the one on its own object, with a skin material for each mood (BoovMoodManager.BoovMoods order); Oh's
+		// gravity ball is animated.
 		static void CharacterPrefab(string id)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Characters/" + id);
+			Oh oh = prefab.GetComponent<Oh>();
+			if (oh != null && oh.TileBall.GetComponent<Animator>() == null)
+				oh.TileBall.gameObject.AddComponent<Animator>();
 			BoovCharacter boov = prefab.GetComponent<BoovCharacter>();
 			if (boov != null && boov.MoodManager.gameObject != prefab)
 			{
@@ -130,10 +134,7 @@ namespace Player
 			hud.GoalContainer.ScoreLabel = Text(hud.GoalContainer.gameObject, "ScoreLabel", 50f, 4.8f).gameObject;
 			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
 				hud.GoalContainer.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
-			hud.PauseButton = Add<tk2dUIItem>(go, "PauseButton", 52.7f, 5.2f);
-			hud.PauseButton.gameObject.AddComponent<BoxCollider>();
-			hud.PauseButton.sendMessageTarget = go;
-			hud.PauseButton.SendMessageOnClickMethodName = "OnPauseClicked";
+			hud.PauseButton = Button(go, "PauseButton", go, "OnPauseClicked", 52.7f, 5.2f).GetComponent<tk2dUIItem>();
 			hud.LifeContainer = Add<NewLivesBox>(go, "LivesBox", 48f, 4.5f);
 			hud.LifeContainer.LifeAmount = Text(hud.LifeContainer.gameObject, "LifeAmount", 48f, 4.5f).gameObject;
 			hud.LifeContainer.Chrono = Text(hud.LifeContainer.gameObject, "Chrono", 48f, 4.3f).gameObject;
@@ -166,7 +167,7 @@ namespace Player
 		}
 
 		// A board piece's prefab (Resources/Levels/Objects/<name>, components in prefabs.txt) with what its
-		// children carried: the sprites the piece draws and the damage table.
+		// children carried: the sprites the piece draws, a bomb's counter text, and the damage table.
 		static GameObject LevelObjectPrefab(string name)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Levels/Objects/" + name);
@@ -176,6 +177,8 @@ namespace Player
 				foreach (GameObject sprite in new[] { boov.Sprite, boov.PowerSpriteObject, boov.ItemSpriteObject, boov.RainbowBoovObject })
 					sprite.AddComponent<tk2dSprite>();
 				prefab.GetComponent<CircleCollider2D>().radius = 49f;
+				if (boov is Bomb bomb)
+					bomb.Counter.AddComponent<tk2dTextMesh>();
 			}
 			Damageable damageable = prefab.GetComponent<Damageable>();
 			if (damageable != null)

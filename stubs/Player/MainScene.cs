@@ -3,7 +3,8 @@
 // cameras and the ViewManager with its views on the "Main" root. The views are prefabs
 // built once (MainViews.Table: one per view name the code opens, carrying its view class) with the parts their code
 // reaches: buttons wired as tk2d buttons (tk2dUIItem.SimulateClick sends the handler), lists, the age gate's wheels,
-// the map's level bubbles. MainViews.BuildViewManager(root, names) serves other scenes too.
+// the map's level bubbles. MainViews.BuildViewManager(root, names) serves other scenes too (MainViews.Shapers: their own
+// shaping of their views).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,26 +26,32 @@ namespace Player
 			flow.AddComponent<ServerCommandManager>();
 			flow.AddComponent<PurchasesManager>();
 			flow.AddComponent<LifeSystem>();
-			flow.AddComponent<SupersonicAdsManager>();
+			flow.AddComponent<SupersonicAdsManager>().VideoProviders = new VideoAdProvider[] { flow.AddComponent<SupersonicAdsProvider>() };
 			flow.AddComponent<StatsKeeper>();
 			flow.AddComponent<AchievementManager>();
 			flow.AddComponent<RewardFeedBackManager>();
 			flow.AddComponent<ProgressionGateManager>();
 			flow.AddComponent<SwrveService>();
-			flow.AddComponent<HelpshiftManager>();
+			flow.AddComponent<HelpshiftManager>().CallbackGameObject = flow.AddComponent<HomeHelpshiftGameObject>();
 			flow.AddComponent<AvatarImageManager>();
 			flow.AddComponent<HomeLocalNotificationManager>();
+			flow.AddComponent<GCMPushNotification>();
+			flow.AddComponent<ADMPushNotification>();
 			MainViews.BuildWorldMap(flow.AddComponent<WorldMap>());
 			Placeholders.Fill(flow);
 			// The characters ship with the game; the other bundles come from the CDN.
 			Resources.Load<BundleManager>("BundleManager").MasterBundleListAlwaysInGame = Character.kAvailableCharacters.ToList();
 
 			GameObject main = new GameObject("Main");
-			main.AddComponent<FXHelper>();
-			main.AddComponent<BannerManager>();
+			// The menus' effects: coins and gift opening in the reward popup, a character's reveal in the picker.
+			FXHelper effects = main.AddComponent<FXHelper>();
+			foreach (string name in new[] { "FX_CoinUI", "GiftOpening", "CharacterReveal", "LockReveal" })
+				effects.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = Resources.Load<ParticleSystem>("FX/" + name) });
+			// The map's tutorial (rising stars) shows the generic banner.
+			main.AddComponent<BannerManager>().Banners.Add(new BannerManager.Banner { Id = "GenericFTUEBanner", BannerPrefab = MainViews.Banner(main) });
 			MainViews.NewCamera("MainCamera", main);
 			Camera uiCamera = MainViews.NewCamera("UICamera", main);
-			MainViews.BuildViewManager(main, MainViews.Table.Keys).Camera = uiCamera;
+			MainViews.BuildViewManager(main, MainViews.Table.Keys.Except(MainViews.LevelOnly)).Camera = uiCamera;
 			Placeholders.Fill(main);
 		}
 	}
@@ -99,8 +106,21 @@ namespace Player
 			{ "TheaterPopup", typeof(GenericPopup) },
 		};
 
+		// The views only a level opens; the Level scene's ViewManager has them.
+		public static readonly string[] LevelOnly = { "FeelingBoovieBanner", "GoalBanner", "LevelFailContinue", "LevelFailQuit", "LevelPassMenu",
+			"LevelPassSlushiousMenu", "LevelQuitWarning", "PauseMenu", "RechargePowerUpPopup" };
+
+		// Other scenes' shaping of their views by view class, run where Shape runs (before the placeholders).
+		public static readonly Dictionary<Type, Action<View>> Shapers = new Dictionary<Type, Action<View>>();
+
 		static readonly string[] sScreens = { "IAPDisclaimer", "MainMenu", "MapScreen" };
 		static int sLevelCount;
+		static List<int> sGates = new List<int>();
+
+		public static GameObject Banner(GameObject root)
+		{
+			return Part(root.transform, "GenericFTUEBanner", typeof(GenericFTUEBanner));
+		}
 
 		// A pixel-perfect camera (one unit a pixel), tagged with its name.
 		public static Camera NewCamera(string tag, GameObject root)
@@ -111,8 +131,9 @@ namespace Player
 			return camera;
 		}
 
-		// The levels of the map, Resources/Levels/Level<N>.json from 1 up, shared by four worlds (the achievements
-		// name worlds 1 to 4).
+		// The levels of the map, Resources/Levels/Level<N>.json from 1 up, shared out in order by four worlds (the
+		// achievements name worlds 1 to 4, so each needs a level: four levels at least); world W is closed by the
+		// progression gate Resources/Levels/Gate<W>.json where there is one.
 		public static void BuildWorldMap(WorldMap map)
 		{
 			List<Level> levels = new List<Level>();
@@ -120,10 +141,15 @@ namespace Player
 				levels.Add(level);
 			map.Worlds = new List<WorldMap.World>();
 			map.MiniWorld = new WorldMap.World { Id = "MiniWorld", Levels = new List<Level>() };
-			int perWorld = Mathf.Max(1, Mathf.CeilToInt(levels.Count / 4f));
 			for (int w = 0; w < 4; w++)
-				map.Worlds.Add(new WorldMap.World { Id = "World" + (w + 1), Levels = levels.Skip(w * perWorld).Take(perWorld).ToList() });
+				map.Worlds.Add(new WorldMap.World
+				{
+					Id = "World" + (w + 1),
+					Levels = levels.GetRange(w * levels.Count / 4, (w + 1) * levels.Count / 4 - w * levels.Count / 4),
+					Gate = Resources.Load<ProgressionGate>("Levels/Gate" + (w + 1)),
+				});
 			map.MaxLevel = sLevelCount = levels.Count;
+			sGates = map.Worlds.Where(w => w.Gate != null).Select(w => w.Levels.Count > 0 ? levels.IndexOf(w.Levels[w.Levels.Count - 1]) + 1 : 0).ToList();
 		}
 
 		// The map's top bar: the lives box (tap: BuyLives) and the coins box (tap: BuyCoins).
@@ -186,6 +212,9 @@ namespace Player
 
 		static void Shape(View view)
 		{
+			Action<View> shaper;
+			if (Shapers.TryGetValue(view.GetType(), out shaper))
+				shaper(view);
 			switch (view)
 			{
 				case IAPDisclaimer disclaimer:
@@ -210,9 +239,9 @@ namespace Player
 				case BuyLivesMenu lives:
 					lives.RefillButton = Button(lives, "RefillButton", "Refill");
 					lives.LifePoolButton = Button(lives, "LifePoolButton", "ExtendLifePool");
-					lives.UnlimitedLivesPriceButton = Button(lives, "UnlimitedLivesPriceButton", "BuyUnlimitedLives");
-					lives.AskFriendsButton = Button(lives, "AskFriendsButton", "AskFriendsForLife");
 					lives.UnlimitedLivesButton = Part(lives.transform, "UnlimitedLivesButton", typeof(UIAnimator));
+					lives.UnlimitedLivesPriceButton = Button(lives.gameObject, Part(lives.UnlimitedLivesButton.transform, "PriceButton", null), "BuyUnlimitedLives");
+					lives.AskFriendsButton = Button(lives, "AskFriendsButton", "AskFriendsForLife");
 					Button(lives, "OKButton", "OnOKClicked");
 					break;
 				case CoinStore store:
@@ -262,8 +291,16 @@ namespace Player
 				case FriendsSelectorPopup friends:
 					friends.FriendButtonPrefab = Resources.Load<GameObject>("Menus/FriendButton");
 					break;
-				case ProgressionGatePopupWithFriends gate:
-					gate.AskFriendButton = Button(gate, "AskFriendButton", "AskFriends");
+				case ProgressionGatePopup gate:
+					gate.PlayNextChallengeButton = Button(gate, "PlayNextChallengeButton", "SlushiousChallenges");
+					gate.PlayNextChallengeCollider = gate.PlayNextChallengeButton.GetComponent<BoxCollider>();
+					gate.UnlockGateNowButton = Button(gate, "UnlockGateNowButton", "UnlockNow");
+					Button(gate, "CloseButton", "Close");
+					if (gate is ProgressionGatePopupWithFriends friendsGate)
+					{
+						friendsGate.AskFriendButton = Button(gate, "AskFriendButton", "AskFriends");
+						friendsGate.UnlockGateByFriendsButton = Button(gate, "UnlockGateByFriendsButton", "UnlockGateByFriends");
+					}
 					break;
 				case PlayerProfileConflictPopup conflict:
 					conflict.LocalProfileUI = ProfileInfo(Button(conflict, "LocalProfileButton", "OnLocalProfileChoosen"));
@@ -271,7 +308,10 @@ namespace Player
 					break;
 				case RewardItemPopup reward:
 					reward.NextButton = Button(reward, "NextButton", "OnNextClicked");
-					reward.GiftOpenCollider = Button(reward, "GiftButton", "OnGiftClicked").GetComponent<Collider>();
+					reward.Gift = Button(reward, "Gift", "OnGiftClicked");
+					reward.GiftOpenCollider = reward.Gift.GetComponent<Collider>();
+					reward.GiftIcon = reward.Gift.AddComponent<tk2dSprite>();
+					reward.Gift.AddComponent<UIAnimator>();
 					break;
 				case NewVersion version:
 					Button(version, "NextButton", "OnNextButtonClick");
@@ -333,8 +373,9 @@ namespace Player
 			return wheel;
 		}
 
-		// The map: one level bubble per level of the world map (named Level<N>, tap: OnClick), 200 units apart up
-		// the map, under Offset (the scrolled layer); the player icon, clouds and paths move with it.
+		// The map: one level bubble per level of the world map (named Level<N>, tap: OnClick; its collider is on while
+		// the level is open), 200 units apart up the map under Offset (the scrolled layer), with the player icon, the
+		// clouds and the path template; the top bar, the special offers, the navigation menu.
 		static void BuildMap(MapScreen map)
 		{
 			BuildTopBar(map.gameObject);
@@ -366,7 +407,8 @@ namespace Player
 			navigation.IconTransforms = navigation.ButtonTransforms.Select(b => Part(b, "Icon", null).transform).ToArray();
 			for (int n = 1; n <= sLevelCount; n++)
 			{
-				GameObject go = Part(map.NormalMap.transform, "Level" + n, typeof(LevelMapElement), typeof(BoxCollider));
+				GameObject go = Part(map.NormalMap.transform, "Level" + n, typeof(LevelMapElement));
+				Button(go, go, "OnClick");
 				Parallax(map, go, 200f * (n - 1));
 				LevelMapElement element = go.GetComponent<LevelMapElement>();
 				element.LevelIcon = Part(go.transform, "LevelIcon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
@@ -376,6 +418,16 @@ namespace Player
 					element.StarRatingObject.Stars.Add(Part(element.StarRatingObject.transform, "Star" + s, typeof(StarUI)).GetComponent<StarUI>());
 				element.Gift = Part(go.transform, "Gift", typeof(tk2dSprite));
 				map.LevelMapElements.Add(element);
+			}
+			// A gate element (named Gate<N>, tap: its popup) above the last level of each world that has a gate.
+			for (int g = 0; g < sGates.Count; g++)
+			{
+				GameObject go = Part(map.NormalMap.transform, "Gate" + (g + 1), typeof(ProgressionGateMapElement));
+				Button(go, go, "ShowProgressionGatePopup");
+				Parallax(map, go, 200f * sGates[g] - 100f);
+				ProgressionGateMapElement gate = go.GetComponent<ProgressionGateMapElement>();
+				gate.PlayerIconTransform = Part(go.transform, "PlayerIconLocation", null).transform;
+				map.Gates.Add(gate);
 			}
 		}
 
@@ -393,6 +445,7 @@ namespace Player
 		{
 			select.NextButton = Button(select, "NextButton", "OnPlayClicked");
 			select.UnlockButton = Button(select, "UnlockButton", "OnUnlockClicked");
+			select.UnlockButton.SetActive(false);
 			select.HighscoreButton = Button(select, "HighscoreButton", "OnHighscoresClicked");
 			select.HighscoreButton.AddComponent<TransitionSlideFromSide>();
 			select.HighscoreButton.AddComponent<TransitionSlideToSide>();

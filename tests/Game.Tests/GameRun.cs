@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	// Drives the game as a player does: a new data folder, the start's scene table and boot scene, and the start's
+	// own commands (frames, send, tap, drag, screen). Each run begins as a new program would: the engine is reset and
+	// the singletons that a process would start without are dropped.
+	public class GameRun : IDisposable
+	{
+		public static readonly string Repo = FindRepo();
+		public readonly string Data;
+
+		public GameRun(string data = null, bool boot = true)
+		{
+			Data = data ?? Path.Combine(Path.GetTempPath(), "game-run-" + Path.GetRandomFileName());
+			Directory.CreateDirectory(Data);
+			NewProcess();
+			Engine.Echo = false;
+			Engine.PersistentDataPath = Data;
+			Engine.ResourcesRoot = Path.Combine(Repo, "Resources");
+			Engine.Reset();
+			Player.Scenes.Register();
+			if (boot)
+				Engine.LoadScene("Boot");
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+		}
+
+		// Runs the start's commands and gives back what they printed.
+		public string Do(params string[] commands)
+		{
+			StringWriter output = new StringWriter();
+			foreach (string command in commands)
+				Player.Commands.Run(command, output);
+			return output.ToString();
+		}
+
+		// Runs a command file of tests/commands up to the line that starts with `until` (else up to its quit), so
+		// the test can look at the result.
+		public string DoFile(string name, string until = "quit")
+		{
+			return Do(File.ReadAllLines(Path.Combine(Repo, "tests", "commands", name)).TakeWhile(l => !l.Trim().StartsWith(until)).ToArray());
+		}
+
+		// The first launch on this data folder: the age gate answered, the title screen shown.
+		public string PastAgeGate()
+		{
+			return DoFile("main-boot.txt", "send PlayAsGuestButton");
+		}
+
+		public static T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		public static View Shown()
+		{
+			return ViewManager.Instance.CurrentView;
+		}
+
+		// The start as its own program on a data folder, with a command file; gives back what it printed.
+		public static string RunProgram(string data, string commandsFile)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("dotnet")
+			{
+				WorkingDirectory = Repo,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+			};
+			foreach (string arg in new[] { typeof(Player.Program).Assembly.Location, "--data", data, commandsFile })
+				info.ArgumentList.Add(arg);
+			using (Process process = Process.Start(info))
+			{
+				process.StandardError.ReadToEndAsync();
+				string output = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				return output;
+			}
+		}
+
+		// The lazily made singletons of the game and the stand-ins (static sInstance fields, and UnityService's
+		// services) would not outlive a process: a new run starts without them.
+		static void NewProcess()
+		{
+			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
+			{
+				foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+				{
+					FieldInfo field = type.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+					if (field != null && !field.IsInitOnly && !field.FieldType.IsValueType)
+						field.SetValue(null, null);
+				}
+			}
+			foreach (Type service in new[] { typeof(UnityService<AnalyticsService>), typeof(UnityService<MirrorsManager>) })
+				service.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Facebook.Unity.FB.StandInUser = null;
+			SwrveSDK.ResourcesFile = null;
+		}
+
+		static string FindRepo()
+		{
+			return typeof(GameRun).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Repo").Value;
+		}
+	}
+}

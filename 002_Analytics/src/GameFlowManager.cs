@@ -261,11 +261,13 @@ public class GameFlowManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ends the session and goes back to the title screen, which then skips the boot checks.
+	/// Ends the session and goes back to the title screen, which then skips the boot checks; a profile loaded for the
+	/// switch (the local one after a sign-out) becomes the current one.
 	/// </summary>
 	public void ResetToMainMenu()
 	{
 		EndGameSession();
+		HomePlayerProfile.Instance.ActivatePendingLoadedProfile();
 		StartCoroutine(LoadScene(kMainSceneName, GameFlowStates.LoadingMenus, GameFlowStates.InMenus, "MainMenu", true));
 	}
 

@@ -440,6 +440,7 @@ public class ServerCommandManager : MonoBehaviour
 	{
 		Instance = this;
 		UnityService<MirrorsManager>.Instance.LoginKillSwitchDisable(false);
+		FB.Init(delegate { SetFacebookInit(FB.IsInitialized); });
 	}
 
 	private void OnDestroy()

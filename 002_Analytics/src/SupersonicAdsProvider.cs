@@ -33,7 +33,7 @@ public class SupersonicAdsProvider : VideoAdProvider
         Supersonic.Agent.initRewardedVideo(_kSupersonicApplicationKey, SystemInfo.deviceUniqueIdentifier);
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         SupersonicEvents.onRewardedVideoInitSuccessEvent -= OnSupersonicVideosBecameAvailable;
         SupersonicEvents.onRewardedVideoInitFailEvent -= InitFailed;

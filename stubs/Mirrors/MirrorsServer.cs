@@ -1,13 +1,16 @@
 // Stands in for the studio's backend server (Mirrors), kept on this machine: its data are JSON files under
 // Application.persistentDataPath/Mirrors (players.json: names, friends and saved states; scores.json: leaderboards;
-// subscribers.json; pushes.json: the notifications each player was sent); its settings are Resources/MirrorsServer.json.
+// subscribers.json; pushes.json: the notifications each player was sent); its settings are Resources/MirrorsServer.json
+// (or the file SettingsFile names).
 using System.Collections.Generic;
 using System.IO;
 using SellariaMiniJSON;
 using UnityEngine;
 
-internal static class MirrorsServer
+public static class MirrorsServer
 {
+	public static string SettingsFile;
+
 	private static string sFolder;
 
 	private static Dictionary<string, Dictionary<string, object>> sFiles = new Dictionary<string, Dictionary<string, object>>();
@@ -17,7 +20,8 @@ internal static class MirrorsServer
 		get
 		{
 			TextAsset asset = Resources.Load<TextAsset>("MirrorsServer");
-			return (asset != null ? Json.Deserialize(asset.text) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
+			string text = SettingsFile != null ? File.ReadAllText(SettingsFile) : asset != null ? asset.text : null;
+			return (text != null ? Json.Deserialize(text) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
 		}
 	}
 

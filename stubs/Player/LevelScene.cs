@@ -34,12 +34,14 @@ namespace Player
 			foreach (string name in EffectNames())
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = effect });
 			BannerManager banners = fx.AddComponent<BannerManager>();
-			foreach (string id in new[] { "ReshuffleBanner", "GenericFTUEBanner" })
-				banners.Banners.Add(new BannerManager.Banner { Id = id, BannerPrefab = Child(fx, id, 0f, 0f) });
+			banners.Banners.Add(new BannerManager.Banner { Id = "ReshuffleBanner", BannerPrefab = Child(fx, "ReshuffleBanner", 50f, 0f) });
+			banners.Banners.Add(new BannerManager.Banner { Id = "GenericFTUEBanner", BannerPrefab = Add<GenericFTUEBanner>(fx, "GenericFTUEBanner", 50f, 0f).gameObject });
 
 			GameHUD hud = BuildHUD(level.UICamera);
 
 			// The views the level opens, under a ViewManager of its own (Main's goes with the Main scene).
+			MainViews.Shapers[typeof(GoalBanner)] = ShapeGoalBanner;
+			MainViews.Shapers[typeof(LevelPassMenu)] = ShapeLevelPassMenu;
 			GameObject views = new GameObject("LevelViews");
 			views.transform.position = new Vector3(1000f, 0f, 0f);
 			MainViews.BuildViewManager(views, sLevelViews).Camera = MainViews.NewCamera("ViewCamera", views);
@@ -55,6 +57,8 @@ namespace Player
 			level.PowerUpOneUI = hud.Powerups[0].gameObject;
 			level.PowerUpTwoUI = hud.Powerups[1].gameObject;
 			level.PowerUpThreeUI = hud.Powerups[2].gameObject;
+			// Neighbours touch edge to edge (the grid's rows and columns, not its diagonals); chains of 6, 8, 10 and 12
+			// leave a lane, a bomb, a rainbow and an omni piece.
 			level.ThresholdDistance = 0.1f;
 			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 6, Power = Boov.Powers.VerticalLane });
 			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 8, Power = Boov.Powers.Bomb });
@@ -68,16 +72,61 @@ namespace Player
 
 			foreach (GameObject go in new[] { root, fx, hud.gameObject, views })
 				Placeholders.Fill(go);
-			// The fanfare's parts are added at the level's end (hidden in the inspector, the scene held none).
-			Object.DestroyImmediate(level.TimeOrMovesLeftComponent.gameObject);
-			Object.DestroyImmediate(level.PowerBoovsClearerComponent.gameObject);
-			level.TimeOrMovesLeftComponent = null;
-			level.PowerBoovsClearerComponent = null;
+		}
+
+		// The goal banner's own goal container (its widgets as the HUD's) and score label.
+		static void ShapeGoalBanner(View view)
+		{
+			GoalBanner banner = (GoalBanner)view;
+			banner.GoalContainer = ViewPart(view.transform, "GoalContainer", typeof(GoalContainer)).GetComponent<GoalContainer>();
+			banner.GoalContainer.ScoreLabel = ViewPart(banner.GoalContainer.transform, "ScoreLabel", typeof(tk2dTextMesh));
+			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
+				banner.GoalContainer.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
+		}
+
+		// The tally: its three stars, its sliding panels, the new-score badge, the buttons (next: to the map; retry; highscores;
+		// share).
+		static void ShapeLevelPassMenu(View view)
+		{
+			LevelPassMenu menu = (LevelPassMenu)view;
+			menu.StarRatingObject = ViewPart(view.transform, "StarRating", typeof(StarRatingUI)).GetComponent<StarRatingUI>();
+			for (int i = 1; i <= 3; i++)
+				menu.StarRatingObject.Stars.Add(ViewPart(menu.StarRatingObject.transform, "Star" + i, typeof(StarUI)).GetComponent<StarUI>());
+			menu.TallyScreenContainer = ViewPart(view.transform, "TallyScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			menu.HighscoreBanner = ViewPart(view.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			menu.HighscoreButton = ViewButton(view, "HighscoreButton", "OnHighscoresClicked", typeof(TransitionSlideFromSide), typeof(TransitionSlideToSide));
+			menu.NewScoreBadge = ViewPart(view.transform, "NewScoreBadge", typeof(PulseAnimator));
+			menu.FacebookShareButtonTransform = ViewButton(view, "ShareButton", "OnShareFacebookClick").transform;
+			menu.NextButton = ViewButton(view, "NextButton", "OnNextClicked");
+			menu.RetryButton = ViewButton(view, "RetryButton", "OnRetryClicked");
+		}
+
+		// A part of a view prefab under construction: itself a prefab (a Resources placeholder, one per parent and
+		// name) carrying the components.
+		static GameObject ViewPart(Transform parent, string name, params System.Type[] components)
+		{
+			GameObject go = Resources.Load<GameObject>("Parts/" + parent.GetInstanceID() + "/" + name + "/" + name);
+			foreach (System.Type type in components)
+				go.AddComponent(type);
+			go.transform.SetParent(parent, false);
+			return go;
+		}
+
+		// A tk2d button of a view prefab that sends method to the view when tapped.
+		static GameObject ViewButton(View view, string name, string method, params System.Type[] components)
+		{
+			GameObject go = ViewPart(view.transform, name, components);
+			go.AddComponent<BoxCollider>();
+			tk2dUIItem item = go.AddComponent<tk2dUIItem>();
+			item.sendMessageTarget = view.gameObject;
+			item.SendMessageOnClickMethodName = method;
+			return go;
 		}
 
 		// A character's prefab (Resources/Characters/<id>, components in prefabs.txt); a Boov character's mood manager
-		// is the one on its own object, with a skin material for each mood (BoovMoodManager.BoovMoods order); Oh's
-		// gravity ball is animated.
+		// is the one on its own object, tinting the character's own mesh (four materials, the skin fourth, as the
+		// debug menu reads it), with a skin material for each mood (BoovMoodManager.BoovMoods order); Oh's gravity
+		// ball is animated.
 		static void CharacterPrefab(string id)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Characters/" + id);
@@ -89,6 +138,10 @@ namespace Player
 			{
 				Object.DestroyImmediate(boov.MoodManager.gameObject);
 				boov.MoodManager = prefab.GetComponent<BoovMoodManager>();
+				Object.DestroyImmediate(boov.MoodManager.SkinnedMeshRenderer.gameObject);
+				boov.MoodManager.SkinnedMeshRenderer = boov.SkinnedMeshRenderer;
+				boov.SkinnedMeshRenderer.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+				boov.MoodManager.SkinMaterialIndex = 3;
 				foreach (string mood in System.Enum.GetNames(typeof(BoovMoodManager.BoovMoods)))
 					boov.MoodManager.MoodMaterials.Add(new Material((Shader)null) { name = mood });
 			}
@@ -157,6 +210,9 @@ namespace Player
 			foreach (PowerUp powerUp in hud.Powerups)
 				powerUp.gameObject.AddComponent<BoxCollider>();
 			Add<CancelSpecialMoveButton>(go, "CancelSpecialMoveButton", 53f, -3f).gameObject.AddComponent<EaseInEaseOutAnimator>();
+			// The messages of an activated power-up or special move show while it is on.
+			foreach (tk2dTextMesh message in new[] { hud.PowerupText = Text(go, "PowerupText", 50f, -3.5f), hud.PowerMoveText = Text(go, "PowerMoveText", 50f, -3.5f) })
+				message.gameObject.SetActive(false);
 			hud.AnchorTopLeft = Add<tk2dCameraAnchor>(go, "AnchorTopLeft", 0f, 0f);
 			hud.AnchorTopRight = Add<tk2dCameraAnchor>(go, "AnchorTopRight", 0f, 0f);
 			hud.AnchorTopLeft.AnchorCamera = hud.AnchorTopRight.AnchorCamera = uiCamera;

@@ -34,9 +34,13 @@ namespace Player
 			flow.AddComponent<SwrveService>();
 			flow.AddComponent<HelpshiftManager>().CallbackGameObject = flow.AddComponent<HomeHelpshiftGameObject>();
 			flow.AddComponent<AvatarImageManager>();
-			flow.AddComponent<HomeLocalNotificationManager>();
+			// The local notifications the game schedules, by name (no texts: no device shows them here).
+			flow.AddComponent<HomeLocalNotificationManager>().ListNotification = new[] { "LifeRefill", ProgressionGateManager.kProgressionGateNotificationId,
+				"ProgressionGateNotification_NextChallenge" }.Select(n => new NotificationLocalManager.NotificationData { NotificationName = n }).ToArray();
 			flow.AddComponent<GCMPushNotification>();
 			flow.AddComponent<ADMPushNotification>();
+			flow.AddComponent<FileLogger>();
+			MainViews.BuildDebugMenu(flow);
 			MainViews.BuildWorldMap(flow.AddComponent<WorldMap>());
 			Placeholders.Fill(flow);
 			// The characters ship with the game; the other bundles come from the CDN.
@@ -51,6 +55,8 @@ namespace Player
 			main.AddComponent<BannerManager>().Banners.Add(new BannerManager.Banner { Id = "GenericFTUEBanner", BannerPrefab = MainViews.Banner(main) });
 			MainViews.NewCamera("MainCamera", main);
 			Camera uiCamera = MainViews.NewCamera("UICamera", main);
+			// In front of the popups, which the ViewManager brings 100 units towards it.
+			uiCamera.transform.localPosition = new Vector3(0f, 0f, -500f);
 			MainViews.BuildViewManager(main, MainViews.Table.Keys.Except(MainViews.LevelOnly)).Camera = uiCamera;
 			Placeholders.Fill(main);
 		}
@@ -152,6 +158,24 @@ namespace Player
 			sGates = map.Worlds.Where(w => w.Gate != null).Select(w => w.Levels.Count > 0 ? levels.IndexOf(w.Levels[w.Levels.Count - 1]) + 1 : 0).ToList();
 		}
 
+		// The debug menu (tap DebugMenu: OnDebugClick shows or hides the menu generated at its start): one section per
+		// DebugSection class, and the widget prefabs - a header, and a slider, a button (tap: OnClick) and a label per field.
+		public static void BuildDebugMenu(GameObject root)
+		{
+			GameObject go = Part(root.transform, "DebugMenu", typeof(DebugMenu));
+			DebugMenu menu = go.GetComponent<DebugMenu>();
+			Button(go, go, "OnDebugClick");
+			menu.GeneratedMenu = Part(go.transform, "GeneratedMenu", null).transform;
+			menu.GeneratedMenu.gameObject.SetActive(false);
+			foreach (Type section in typeof(DebugSection).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(DebugSection))))
+				((DebugSection)Part(go.transform, section.Name, section).GetComponent(section)).SectionName = section.Name.Substring("DebugSection".Length);
+			menu.HeaderObject = Resources.Load<DebugFieldHeader>("Debug/Header").gameObject;
+			menu.FieldSlider = Resources.Load<DebugFieldSlider>("Debug/Slider").gameObject;
+			menu.FieldButton = Resources.Load<DebugFieldButton>("Debug/Button").gameObject;
+			Button(menu.FieldButton, menu.FieldButton, "OnClick");
+			menu.FieldLabel = Resources.Load<DebugFieldLabel>("Debug/Label").gameObject;
+		}
+
 		// The map's top bar: the lives box (tap: BuyLives) and the coins box (tap: BuyCoins).
 		static void BuildTopBar(GameObject root)
 		{
@@ -171,7 +195,10 @@ namespace Player
 			foreach (string name in names)
 				manager.ViewList.Add(ViewPrefab(name, Table[name]));
 			manager.GenericPopup = (GenericPopup)ViewPrefab("GenericPopup", typeof(GenericPopup));
-			manager.ScreenInputBlocker = Resources.Load<BoxCollider>("ScreenInputBlocker").gameObject;
+			// The blocker behind a popup covers the screen: a tap outside the popup lands on it.
+			BoxCollider blocker = Resources.Load<BoxCollider>("ScreenInputBlocker");
+			blocker.size = new Vector3(Screen.width, Screen.height, 1f);
+			manager.ScreenInputBlocker = blocker.gameObject;
 			return manager;
 		}
 
@@ -244,6 +271,11 @@ namespace Player
 					lives.AskFriendsButton = Button(lives, "AskFriendsButton", "AskFriendsForLife");
 					Button(lives, "OKButton", "OnOKClicked");
 					break;
+				case SpecialOfferMenu offer:
+					offer.NextButton = Button(offer, "NextButton", "OnNextClicked");
+					Button(offer, "BuyButton", "OnBuyClicked");
+					Button(offer, "CloseButton", "Close");
+					break;
 				case CoinStore store:
 					// One slot per pack of the store's listing, 100 units apart (tap a slot's BuyButton: Buy).
 					store.ItemsPanel = Part(store.transform, "ItemsPanel", null);
@@ -274,6 +306,11 @@ namespace Player
 					Button(options, "CloseButton", "Close");
 					options.HelpshiftNotificationCount = Label(options.transform, "HelpshiftNotificationCount", "");
 					break;
+				case PauseMenu pause:
+					pause.MusicToggleBtn = Toggle(pause, "MusicToggle", "OnMusicToggle");
+					pause.SFXToggleBtn = Toggle(pause, "SoundToggle", "OnSoundToggle");
+					pause.ColorBlindToggleBtn = Toggle(pause, "ColorBlindToggle", "OnColorBlindToggle");
+					break;
 				case MessageCenterMenu messages:
 					messages.EmbeddedMessageButtonPrefab = Resources.Load<GameObject>("Menus/EmbeddedMessageButton");
 					messages.LifeReceivedMessageButtonPrefab = Resources.Load<GameObject>("Menus/LifeReceivedMessageButton");
@@ -286,6 +323,11 @@ namespace Player
 					break;
 				case StarsMenu stars:
 					stars.StarsMenuItemPrefab = Resources.Load<GameObject>("Menus/StarsMenuItem");
+					// A row's collider claims its reward when tapped (the row prefab outlives a scene load: wired once).
+					StarsMenuItem row = stars.StarsMenuItemPrefab.GetComponent<StarsMenuItem>();
+					tk2dUIItem claim = row.Collider.GetComponent<tk2dUIItem>() ?? row.Collider.gameObject.AddComponent<tk2dUIItem>();
+					claim.sendMessageTarget = row.gameObject;
+					claim.SendMessageOnClickMethodName = "ClaimItem";
 					stars.XButtonCollider = Button(stars, "XButton", "Close").GetComponent<BoxCollider>();
 					break;
 				case FriendsSelectorPopup friends:
@@ -315,7 +357,7 @@ namespace Player
 					break;
 				case NewVersion version:
 					Button(version, "NextButton", "OnNextButtonClick");
-					Button(version, "CloseButton", "OnCloseButtonClick");
+					version.CloseButton = Button(version, "CloseButton", "OnCloseButtonClick");
 					break;
 				case NotificationConfirmationPopup notifications:
 					Button(notifications, "YesButton", "OnPermissionGiven");
@@ -383,6 +425,7 @@ namespace Player
 			offers.SpecialOfferButton = Part(map.transform, "SpecialOfferButton", typeof(SpecialOfferButton)).GetComponent<SpecialOfferButton>();
 			offers.SpecialOfferButton.Counter = Label(offers.SpecialOfferButton.transform, "Counter", "");
 			offers.SpecialOfferButton.Timer = Part(offers.SpecialOfferButton.transform, "Timer", typeof(tk2dTextMesh));
+			Button(offers.SpecialOfferButton.gameObject, offers.SpecialOfferButton.gameObject, "OnClick");
 			map.SpecialButtonLayout = Part(map.transform, "SpecialButtons", typeof(tk2dUILayoutContainerSizer)).GetComponent<tk2dUILayoutContainerSizer>();
 			map.SpecialButtons = Enum.GetNames(typeof(MapScreen.SpecialButtonsIndex))
 				.Select(n => Part(map.SpecialButtonLayout.transform, n, typeof(tk2dUILayout)).GetComponent<tk2dUILayout>()).ToArray();
@@ -399,6 +442,10 @@ namespace Player
 			Part(map.CarNPC.transform, "Bubbles", typeof(ParticleSystem), typeof(PlayOnAwake));
 			map.RisingStarsFTUEComponent = Part(map.transform, "RisingStarsFTUE", typeof(RisingStarsFTUE)).GetComponent<RisingStarsFTUE>();
 			map.RisingStarsFTUEComponent.enabled = false;
+			// The stars icon (tap: the stars menu) and, while the rising-stars tutorial is on, its collider over the icon.
+			map.RisingStarsFTUEComponent.StarsMenuIcon = Part(map.RisingStarsFTUEComponent.transform, "StarsMenuIcon", typeof(StarsMenuIcon)).GetComponent<StarsMenuIcon>();
+			Button(map.RisingStarsFTUEComponent.StarsMenuIcon.gameObject, map.RisingStarsFTUEComponent.StarsMenuIcon.gameObject, "OpenStarsMenu");
+			map.RisingStarsFTUEComponent.RisingStarsFTUECollider = Button(map.RisingStarsFTUEComponent.gameObject, Part(map.RisingStarsFTUEComponent.transform, "RisingStarsFTUECollider", null), "RisingStarsClicked").GetComponent<BoxCollider>();
 			NavigationMenu navigation = Part(map.transform, "NavigationMenu", typeof(NavigationMenu)).GetComponent<NavigationMenu>();
 			navigation.GameData = Resources.Load<GamePlatformServicesData>("GamePlatformServicesData");
 			navigation.MenuButton = Button(navigation.gameObject, Part(navigation.transform, "MenuButton", null), "OnMenuButtonClick");
@@ -450,6 +497,10 @@ namespace Player
 			select.HighscoreButton.AddComponent<TransitionSlideFromSide>();
 			select.HighscoreButton.AddComponent<TransitionSlideToSide>();
 			select.HighscoreBanner = Part(select.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			// The banner's strip of friends' high scores; an entry's avatar is a quad with a renderer.
+			Highscore strip = Part(select.HighscoreBanner.transform, "Highscore", typeof(Highscore)).GetComponent<Highscore>();
+			strip.LeaderboardEntryPrefab = Resources.Load<UILeaderboardEntry>("Menus/LeaderboardEntry");
+			strip.LeaderboardEntryPrefab.Image = Part(strip.LeaderboardEntryPrefab.transform, "Image", typeof(MeshRenderer), typeof(MeshFilter));
 			select.CharactersScreen = Part(select.transform, "CharactersScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
 			select.Carousel = Part(select.CharactersScreen.transform, "Carousel", typeof(Carousel)).GetComponent<Carousel>();
 			select.Carousel.ItemContainer = Part(select.Carousel.transform, "Items", null);
@@ -483,6 +534,15 @@ namespace Player
 		static tk2dUIItem Item(View view, string name, string method)
 		{
 			return Button(view, name, method).GetComponent<tk2dUIItem>();
+		}
+
+		// A tk2d toggle on the view: a tap flips it and sends method (with the toggle) to the view.
+		static tk2dUIToggleButton Toggle(View view, string name, string method)
+		{
+			tk2dUIToggleButton toggle = Button(view, name, null).AddComponent<tk2dUIToggleButton>();
+			toggle.sendMessageTarget = view.gameObject;
+			toggle.SendMessageOnToggleMethodName = method;
+			return toggle;
 		}
 
 		static GameObject Button(GameObject target, GameObject button, string method)

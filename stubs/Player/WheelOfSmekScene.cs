@@ -16,6 +16,7 @@ namespace Player
 			WheelOfSmekManager wheel = root.AddComponent<WheelOfSmekManager>();
 			wheel.UICamera = MainViews.NewCamera("UICamera", root);
 			wheel.Center = Child(root, "Center", 0f, 0f).transform;
+			// The spin slows by 8 slots a second each second: about two and a half seconds from the play button.
 			wheel.Friction = 8f;
 			for (int i = 0; i < kWheelSlots; i++)
 				wheel.Slots.Add(Add<WheelOfSmekRewardSlot>(root, "Slot" + i, 0f, 200f));

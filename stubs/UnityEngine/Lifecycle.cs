@@ -353,8 +353,10 @@ namespace UnityEngine
 		{
 			sSuspend = 0;
 			sAssetMode = 0;
-			foreach (GameObject root in Roots())
-				DestroyNow(root);
+			// What goes may make new objects (a singleton reached from OnDisable): they go too.
+			for (int pass = 0; pass < 10 && Roots().Count > 0; pass++)
+				foreach (GameObject root in Roots())
+					DestroyNow(root);
 			sScene.Clear();
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();

@@ -43,7 +43,8 @@ namespace UnityEngine
 			Serial.Defaults(c);
 			foreach (FieldInfo f in Serial.Fields(c.GetType()))
 			{
-				if (Serial.IsStub(f.DeclaringType))
+				// A field hidden in the inspector was never set there: it stays as the code leaves it.
+				if (Serial.IsStub(f.DeclaringType) || f.IsDefined(typeof(HideInInspector), true))
 					continue;
 				Type t = f.FieldType;
 				object v = f.GetValue(c);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +22,111 @@ namespace Game.Tests
 				using (GameRun again = new GameRun(run.Data))
 				{
 					Assert.DoesNotContain("[IAPDisclaimer]", again.Do("frames 30", "screen"));
+				}
+			}
+		}
+
+		[Fact]
+		public void Job02_TitleScreenOffersPlayOnlyToASupportedVersionAndPlayOpensTheMap()
+		{
+			string server = Path.Combine(Path.GetTempPath(), "mirrors-" + Path.GetRandomFileName() + ".json");
+			File.WriteAllText(server, "{\"MinimumRevision\": \"2.4.0\"}");
+			MirrorsServer.SettingsFile = server;
+			try
+			{
+				using (GameRun run = new GameRun())
+				{
+					run.PastAgeGate();
+					Assert.Equal("NewVersion", GameRun.Shown().Name);
+					string screen = run.Do("screen");
+					Assert.DoesNotContain("PlayAsGuestButton", screen);
+					Assert.DoesNotContain("CloseButton", screen);
+					run.Do("send NewVersion(Clone)/NextButton SimulateClick");
+					Assert.Equal(new[] { BundleVersion.DownloadLink }, Engine.OpenedUrls);
+					run.Do("quit");
+					MirrorsServer.SettingsFile = null;
+					using (GameRun again = new GameRun(run.Data))
+					{
+						again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+						Assert.Equal("MapScreen", GameRun.Shown().Name);
+						Assert.True(GameFlowManager.Instance.IsGameSessionStarted);
+						Assert.Equal(HomePlayerProfile.kLocalUserId, HomePlayerProfile.Instance.CurrentProfile.Id);
+					}
+				}
+			}
+			finally
+			{
+				MirrorsServer.SettingsFile = null;
+			}
+		}
+
+		[Fact]
+		public void Job03_PopupsStackOverTheMapAndATapOutsideClosesTheTopOne()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
+					"send NavigationMenu/OptionsButton SimulateClick", "frames 30");
+				View settings = GameRun.Shown();
+				run.Do("send Settings(Clone)/AboutButton SimulateClick", "frames 30");
+				Assert.Equal("About", GameRun.Shown().Name);
+				Assert.False(settings.gameObject.activeSelf);
+				run.Do("tap 20 20", "frames 30");
+				Assert.Same(settings, GameRun.Shown());
+				Assert.True(settings.gameObject.activeSelf);
+				Assert.True(ViewManager.Instance.InputBlocker.activeSelf);
+				run.Do("tap 20 20", "frames 30");
+				Assert.Equal("MapScreen", GameRun.Shown().Name);
+				Assert.False(ViewManager.Instance.InputBlocker.activeSelf);
+				run.Do("send NavigationMenu/LeaderboardButton SimulateClick", "frames 30");
+				GenericPopup popup = Assert.IsType<GenericPopup>(GameRun.Shown());
+				run.Do("send GenericPopup(Clone)/OkButton SimulateClick", "frames 30");
+				Assert.True(popup == null);
+				Assert.Equal("MapScreen", GameRun.Shown().Name);
+			}
+		}
+
+		[Fact]
+		public void Job04_TheMapShowsTheProgressAndItsBubblePlaysTheLevel()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				HomePlayerProfile.Progression.SetLevelIsCompleted(1);
+				HomePlayerProfile.Progression.SetLevelStarRating(1, 2);
+				run.Do("frames 1", "quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+					List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
+					Assert.Equal(new[] { 2, 0 }, new[] { bubbles[0].StarRatingObject.StarRating, bubbles[1].StarRatingObject.StarRating });
+					Assert.Equal(new[] { true, true, false }, bubbles.GetRange(0, 3).ConvertAll(b => b.GetComponent<BoxCollider>().enabled));
+					string picker = again.Do("send Level2 SimulateClick", "frames 30", "screen");
+					Assert.Contains("[SelectCharacter]", picker);
+					again.Do("send NextButton SimulateClick", "frames 90");
+					Assert.Equal(2, (LevelManager.Instance.Level as Level).LevelNumber);
+					Assert.Equal("Oh", GameFlowManager.Instance.SelectedCharacter);
+				}
+			}
+		}
+
+		[Fact]
+		public void Job05_AWonLevelRevealsTheNextOnTheMapWhichOffersIt()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.DoFile("main-boot.txt");
+				run.Do("quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					again.DoFile("level-win.txt");
+					List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
+					Assert.True(bubbles[0].StarRatingObject.StarRating > 0);
+					Assert.True(bubbles[1].GetComponent<BoxCollider>().enabled);
+					Assert.IsType<SelectCharacter>(GameRun.Shown());
+					Assert.Equal(2, (GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
 				}
 			}
 		}

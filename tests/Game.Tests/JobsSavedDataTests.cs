@@ -1,0 +1,101 @@
+using System.IO;
+using AppPersistentDataPages;
+using Facebook.Unity;
+using Helpshift;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Jobs 23-25: the saved data (player profile, save migration, settings), run from the start as a player does.
+	public class JobsSavedDataTests
+	{
+		[Fact]
+		public void Job23_AProfileChangedOnTwoDevicesAsksWhichToKeepAndTakesTheOnlineOne()
+		{
+			using (GameRun first = new GameRun())
+			{
+				first.PastAgeGate();
+				first.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/HomeButton SimulateClick", "frames 90");
+				FB.StandInUser = "alice";
+				first.Do("send LoginButton SimulateClick", "frames 150", "quit");
+				using (GameRun second = new GameRun())
+				{
+					Server(first.Data, second.Data);
+					second.PastAgeGate();
+					FB.StandInUser = "alice";
+					second.Do("send LoginButton SimulateClick", "frames 150", "send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick",
+						"frames 300", "send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnQuitClicked", "frames 30",
+						"send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 200", "send LivesBox/AddButton SimulateClick", "frames 30",
+						"send RefillButton SimulateClick", "frames 30", "quit");
+					Server(second.Data, first.Data);
+				}
+				using (GameRun again = new GameRun(first.Data))
+				{
+					FB.StandInUser = "alice";
+					string conflict = again.Do("frames 60", "send PlayButton SimulateClick", "frames 150", "screen");
+					Assert.Contains("LocalProfileButton/Coins: \"25\"", conflict);
+					Assert.Contains("OnlineProfileButton/Coins: \"15\"", conflict);
+					again.Do("send OnlineProfileButton SimulateClick", "frames 150");
+					Assert.Equal("fb_alice", HomePlayerProfile.Instance.CurrentProfile.Id);
+					Assert.Equal(15, HomePlayerProfile.Player.VirtualCurrency);
+					Assert.False(HomePlayerProfile.Instance.CurrentProfileHasConflicts);
+				}
+			}
+		}
+
+		[Fact]
+		public void Job24_AnOldLocalSaveShowsItsProgressOnTheMap()
+		{
+			using (GameRun run = new GameRun(null, false))
+			{
+				PlayerPrefs.SetString("PlayerProfile.LocalUser.Progression", "{\"lv\": {\"Level 1\": {\"c\": 1, \"s\": 3, \"sc\": 5600}, " +
+					"\"Level 2\": {\"c\": 1, \"s\": 1, \"sc\": 4100}, \"Level 3\": {\"e\": 1, \"p\": 1}}, \"fte\": false}");
+				Engine.LoadScene("Boot");
+				run.PastAgeGate();
+				string map = run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "screen");
+				Assert.Contains("StarsMenuIcon/Number: \"4\"", map);
+				Assert.Equal(new[] { 3, 1, 0 }, MapScreen.Instance.LevelMapElements.GetRange(0, 3).ConvertAll(e => e.StarRatingObject.StarRating));
+				Assert.Equal(new[] { true, true, true, false }, MapScreen.Instance.LevelMapElements.GetRange(0, 4).ConvertAll(e => e.GetComponent<BoxCollider>().enabled));
+				Assert.Equal(2, PlayerPrefs.GetInt("PlayerProfile.LocalUser.SaveInfo.SchemaVersion.Local"));
+			}
+		}
+
+		[Fact]
+		public void Job25_SettingsFromTheMapAreKeptAndShownInThePauseMenu()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
+					"send NavigationMenu/OptionsButton SimulateClick", "frames 30", "send MusicButton SimulateClick", "send SoundButton SimulateClick",
+					"send ColorBlindButton SimulateClick", "send ToSButton SimulateClick", "frames 20", "send HelpButton SimulateClick", "frames 30",
+					"send YesButton SimulateClick", "frames 30");
+				Assert.False(AudioController.MusicEnabled);
+				Assert.True(AudioController.SoundMuted);
+				Assert.Equal(new[] { "http://www.studio.example/legal-en/" }, Engine.OpenedUrls);
+				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.Helpshift));
+				Assert.Contains("showFAQs", HelpshiftSdk.getInstance().Calls);
+				run.Do("quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 30",
+						"send NextButton SimulateClick", "frames 300", "send PauseButton SimulateClick", "frames 30");
+					PauseMenu pause = GameRun.Find<PauseMenu>();
+					Assert.Equal(new[] { false, false, true }, new[] { pause.MusicToggleBtn.IsOn, pause.SFXToggleBtn.IsOn, pause.ColorBlindToggleBtn.IsOn });
+					again.Do("send PauseMenu(Clone)/MusicToggle SimulateClick", "send PauseMenu(Clone)/SoundToggle SimulateClick");
+					Assert.True(AppPersistentData.Settings.MusicOn && AppPersistentData.Settings.SoundOn);
+					Assert.True(AudioController.MusicEnabled && !AudioController.SoundMuted);
+				}
+			}
+		}
+
+		// The devices share the backend, whose store is kept in the data folder: it goes from one device's folder to the other's.
+		static void Server(string from, string to)
+		{
+			Directory.CreateDirectory(Path.Combine(to, "Mirrors"));
+			foreach (string file in Directory.GetFiles(Path.Combine(from, "Mirrors")))
+				File.Copy(file, Path.Combine(to, "Mirrors", Path.GetFileName(file)), true);
+		}
+	}
+}

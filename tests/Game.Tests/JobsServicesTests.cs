@@ -1,0 +1,222 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using AppPersistentDataPages;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Jobs 26-29 and 33-38: remote config, analytics, messages, achievements, support, notifications, bundles,
+	// debug tools, run from the start as a player does.
+	public class JobsServicesTests
+	{
+		// The Swrve stand-in's user resources and messages for this run: a file of the test's own, named through the
+		// stand-in's setting before the Main scene wakes.
+		static void SwrveData(GameRun run, string json)
+		{
+			SwrveSDK.ResourcesFile = Path.Combine(run.Data, "swrve.json");
+			File.WriteAllText(SwrveSDK.ResourcesFile, json);
+		}
+
+		// A later launch on the data folder that main-boot.txt leaves (age gate answered, level 1 entered from the map's
+		// first visit and left, which cost a life), up to the title screen.
+		internal static GameRun LaterLaunch()
+		{
+			GameRun first = new GameRun();
+			first.DoFile("main-boot.txt");
+			first.Do("quit");
+			return new GameRun(first.Data);
+		}
+
+		// What a tap on the debug menu's button for that field does (the menu shown first).
+		static void Cheat(GameRun run, string field)
+		{
+			run.Do("send DebugMenu SimulateClick", "frames 2");
+			Object.FindObjectsOfType<DebugFieldButton>().Single(b => b.FieldInfo.Name == field).GetComponent<tk2dUIItem>().SimulateClick();
+			run.Do("frames 30");
+		}
+
+		[Fact]
+		public void Job26_RemoteConfigFromSwrveChangesTheDatabaseAtBoot()
+		{
+			using (GameRun run = new GameRun())
+			{
+				SwrveData(run, "{\"resources\": [{\"uid\": \"RefillLife\", \"item_class\": \"virtual_purchasable\", \"price\": \"25\"}]}");
+				run.PastAgeGate();
+				Assert.Equal(25, ((PurchasablesData.VirtualCurrencyPurchasable)Database.Instance.PurchasablesData.GetPurchasableById("RefillLife")).Price);
+			}
+		}
+
+		[Fact]
+		public void Job27_AnsweringTheAgeGateLogsAnEventThatReachesSwrve()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				var logged = SwrveService.Instance.SDK.Events.Single(e => e.Key == "gameplay.tutorial.count_players_after_age_gate");
+				Assert.Equal("NO", logged.Value["Under_13_yo"]);
+			}
+		}
+
+		[Fact]
+		public void Job28_ASwrveMessageOnTheMapPausesTheGameAndItsButtonOpensTheLifeStoreAndFilesAnInboxMessage()
+		{
+			using (GameRun run = new GameRun())
+			{
+				SwrveData(run, "{\"messages\": [{\"trigger\": \"triggers.MapShown\", \"buttons\": [{\"action\": \"open_life_store;message_center;shortText=Lives on sale\"}, {}]}]}");
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				SwrveSDK sdk = SwrveService.Instance.SDK;
+				Assert.NotNull(sdk.CurrentFormat);
+				Assert.False(ViewManager.Instance.enabled);
+
+				sdk.PressButton(sdk.CurrentFormat.Buttons[0]);
+				run.Do("frames 60");
+				Assert.Null(sdk.CurrentFormat);
+				Assert.True(ViewManager.Instance.enabled);
+				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
+				MessageData message = Assert.Single(HomePlayerProfile.Messages.GetMessages());
+				Assert.Equal("Lives on sale", message.ShortText);
+				Assert.Equal("open_life_store", message.ActionType);
+			}
+		}
+
+		[Fact]
+		public void Job29_TheInboxDropsAnExpiredPushShowsTheOtherAndReadingItUsesItUp()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				Swrve.ISwrvePushNotificationListener pushes = SwrveService.Instance.SDK.PushNotificationListener;
+				pushes.OnNotificationReceived(new Dictionary<string, object> { { "text", "Old news" }, { "message_center", "true" }, { "shortText", "Old" }, { "endDate", "2001-01-01" } });
+				pushes.OnNotificationReceived(new Dictionary<string, object> { { "text", "Twice the coins this weekend" }, { "message_center", "true" }, { "shortText", "Coin weekend" } });
+				Cheat(run, "ShowMessageCenter");
+				Assert.Equal("MessageCenterPopup", GameRun.Shown().Name);
+				SwrveInAppMessageButton item = Assert.Single(Object.FindObjectsOfType<SwrveInAppMessageButton>());
+				Assert.Equal("Coin weekend", item.ShortText.text);
+				Assert.Single(HomePlayerProfile.Messages.GetMessages());
+
+				run.Do("send SwrveInAppMessageButton(Clone) OnClick", "frames 30");
+				MessagePopup popup = Assert.IsType<MessagePopup>(GameRun.Shown());
+				Assert.Equal("Twice the coins this weekend", popup.Message.text);
+				Assert.Empty(HomePlayerProfile.Messages.GetMessages());
+			}
+		}
+
+		[Fact]
+		public void Job37_TheDebugMenuListsEverySectionsFieldsAndItsCoinCheatAddsCoins()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				Cheat(run, "AddSmekCoin");
+				Assert.Equal(8, Object.FindObjectsOfType<DebugFieldHeader>().Length);
+				Assert.Contains(Object.FindObjectsOfType<DebugFieldSlider>(), s => s.FieldInfo.Name == "UnlockStars" && s.LabelValue.text == "0");
+				Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Contains("AmountText: \"75\"", run.Do("screen"));
+			}
+		}
+
+		[Fact]
+		public void Job38_TheGamesLogGoesToAFileInTheDataFolder()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				string log = Path.Combine(run.Data, "debug.log");
+				int before = File.ReadAllLines(log).Length;
+				run.Do("send NavigationMenu/LeaderboardButton SimulateClick", "frames 30");
+				Assert.Contains(File.ReadAllLines(log).Skip(before), line => line.Contains("Log") && line.EndsWith("AuthenticatePlayer******************"));
+			}
+		}
+
+		[Fact]
+		public void Job33_TheFirstLevelWonQueuesItsAchievementForTheGamePlatform()
+		{
+			using (GameRun run = LaterLaunch())
+			{
+				// The achievements' ids, as the navigation menu hands them over when it shows the platform's achievements.
+				GamePlatformServicesManager.Instance.SetGamePlatformServicesData(Resources.Load<GamePlatformServicesData>("GamePlatformServicesData"));
+				run.DoFile("level-win.txt");
+				// The platform stand-in never signs in, so the report waits in the manager for the next sign-in.
+				var queued = (Dictionary<string, float>)typeof(GamePlatformServicesManager).GetField("_achievementsToPost", BindingFlags.Instance | BindingFlags.NonPublic)
+					.GetValue(GamePlatformServicesManager.Instance);
+				Assert.Equal(1f, queued["first_level"]);
+				Assert.Contains(SwrveService.Instance.SDK.Events, e => e.Key == "gameplay.tutorial.11_complete_level1");
+			}
+		}
+
+		[Fact]
+		public void Job34_HelpFromTheSettingsAsksForNotificationsThenOpensTheFAQsWithTheBreadcrumbs()
+		{
+			using (GameRun run = new GameRun())
+			{
+				SwrveData(run, "{\"resources\": [{\"uid\": \"features\", \"item_class\": \"features\", \"Helpshift\": \"1\"}]}");
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
+					"send NavigationMenu/OptionsButton SimulateClick", "frames 30", "send HelpButton SimulateClick", "frames 30");
+				Assert.Equal("NotificationConfirmationPopup", GameRun.Shown().Name);
+				run.Do("send YesButton SimulateClick", "frames 30");
+				Helpshift.HelpshiftSdk support = Helpshift.HelpshiftSdk.getInstance();
+				Assert.Equal("showFAQs", support.Calls.Last());
+				Assert.Contains("Settings menu UI event: HelpButton", support.BreadCrumbs);
+				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.Helpshift));
+			}
+		}
+
+		[Fact]
+		public void Job35_OutOfLivesThePlayerAllowsRefillNotificationsAndLeavingTheAppSchedulesOne()
+		{
+			using (GameRun run = LaterLaunch())
+			{
+				run.Do("frames 30");
+				HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send IncentiveFacebookConnectPopup(Clone)/CancelButton SimulateClick", "frames 30");
+				Assert.Equal("NotificationConfirmationPopup", GameRun.Shown().Name);
+				run.Do("send YesButton SimulateClick", "frames 30");
+				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.LifeRefill));
+
+				// The device's part is the Android bridge, which this player lacks: the game cancels the pending refill
+				// notification and schedules the new one through it, and logs each failed call.
+				int bridgeCalls = 0;
+				System.Action<LogType, string> count = (type, text) => bridgeCalls += text.Contains("Android Java bridge") ? 1 : 0;
+				Engine.Logged += count;
+				Engine.Pause(true);
+				Engine.Logged -= count;
+				Assert.Equal(2, bridgeCalls);
+			}
+		}
+
+		[Fact]
+		public void Job36_BootDownloadsTheBundlesDueFromTheBundleServerAndKeepsTheOthersForLater()
+		{
+			using (GameRun run = new GameRun())
+			{
+				string server = Path.Combine(run.Data, "cdn");
+				Directory.CreateDirectory(server);
+				File.WriteAllText(Path.Combine(server, "dictionary.xml"), "<Dictionary><Resource Name=\"World2Map\"><Bundle Name=\"world2\" Size=\"5\"/></Resource>" +
+					"<Resource Name=\"World3Map\"><Bundle Name=\"world3\" Size=\"5\"/></Resource></Dictionary>");
+				File.WriteAllText(Path.Combine(server, "world2.bundle"), "world");
+				File.WriteAllText(Path.Combine(server, "world3.bundle"), "world");
+				// The bundle manager prefab's settings: the server, and two world packs, the second due once level 1 is done.
+				BundleManager settings = Resources.Load<BundleManager>("BundleManager");
+				settings.BundleServerPath = server;
+				settings.DictionaryName = "dictionary.xml";
+				settings.BundleExtention = "bundle";
+				settings.MasterBundleList = new List<string> { "World2", "World3" };
+				settings.SubBundleList = new[] { new BundleManager.aString { Value = new[] { "World2Map" } }, new BundleManager.aString { Value = new[] { "World3Map" } } };
+				settings.CustomBundleData = new[] { new BundleData.CustomSingleBundleData(), new BundleData.CustomSingleBundleData { LevelMinLimit = 1 } };
+
+				run.PastAgeGate();
+				Assert.Equal(new[] { "world2.bundle" }, Directory.GetFiles(Path.Combine(run.Data, "Bundles", "Files")).Select(Path.GetFileName));
+				Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
+				Assert.False(BundleManager.IsMasterBundleDownloaded("World3"));
+			}
+		}
+	}
+}

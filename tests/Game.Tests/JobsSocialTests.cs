@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Jobs 30-32: Facebook sign-in, friends and leaderboards, run from the start as a player does. The Facebook
+	// stand-in signs in only the user a test names; its token and store outlive a run, so each test starts and ends
+	// signed out with an empty store.
+	public class JobsSocialTests : System.IDisposable
+	{
+		public JobsSocialTests()
+		{
+			Dispose();
+		}
+
+		public void Dispose()
+		{
+			FB.LogOut();
+			FacebookLogin.LoginStatus = FacebookLogin.LoginStatusEnum.None;
+			FBStandIn.Names.Clear();
+			FBStandIn.Friends.Clear();
+			FBStandIn.Requests.Clear();
+		}
+
+		// A later launch (JobsServicesTests.LaterLaunch) with the backend's files (name, content pairs), up to the title
+		// screen; Ann (fb id "ann") is the Facebook user of the device, Bob her friend.
+		static GameRun LaterLaunch(params string[] backendFiles)
+		{
+			GameRun run = JobsServicesTests.LaterLaunch();
+			for (int i = 0; i < backendFiles.Length; i += 2)
+			{
+				Directory.CreateDirectory(Path.Combine(run.Data, "Mirrors"));
+				File.WriteAllText(Path.Combine(run.Data, "Mirrors", backendFiles[i]), backendFiles[i + 1]);
+			}
+			FB.StandInUser = "ann";
+			FBStandIn.AddUser("ann", "Ann Example", "bob");
+			FBStandIn.AddUser("bob", "Bob Example");
+			run.Do("frames 30");
+			return run;
+		}
+
+		[Fact]
+		public void Job30_SignInFromTheSettingsMovesTheGuestToFacebookAndSignOutBringsTheGuestBack()
+		{
+			using (GameRun run = LaterLaunch())
+			{
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
+					"send NavigationMenu/OptionsButton SimulateClick", "frames 30", "send LogInButton SimulateClick", "frames 60");
+				Assert.True(ServerCommandManager.Instance.IsLoggedInFacebook());
+				Assert.Equal("fb_ann", HomePlayerProfile.Instance.CurrentProfile.Id);
+				Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Contains("LogOutButton", run.Do("screen"));
+
+				run.Do("send LogOutButton SimulateClick", "frames 90");
+				Assert.Equal("MainMenu", GameRun.Shown().Name);
+				Assert.False(ServerCommandManager.Instance.IsLoggedInFacebook());
+				Assert.False(FB.IsLoggedIn);
+				Assert.Equal(HomePlayerProfile.kLocalUserId, HomePlayerProfile.Instance.CurrentProfile.Id);
+			}
+		}
+
+		[Fact]
+		public void Job31_AskingFriendsForALifeSignsInListsTheFriendsAndSendsTheRequest()
+		{
+			using (GameRun run = LaterLaunch())
+			{
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send LivesBox/AddButton SimulateClick", "frames 30",
+					"send AskFriendsButton SimulateClick", "frames 120");
+				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
+				Assert.Equal(new[] { "bob" }, Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId));
+
+				run.Do("send AskFriendsForLivesPopup(Clone) AskFriendsForLives", "frames 30");
+				Dictionary<string, object> request = Assert.Single(FBStandIn.Requests);
+				Assert.Equal("bob", ((Dictionary<string, object>)request["to"])["id"]);
+				Assert.Equal("askfor", request["action_type"]);
+				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
+			}
+		}
+
+		[Fact]
+		public void Job32_TheLevelPickerRanksTheFriendsHighScoresFromTheBackend()
+		{
+			using (GameRun run = LaterLaunch("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}}", "scores.json", "{\"level1\": {\"bob\": 5000}}"))
+			{
+				run.Do("send LoginButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 60");
+				List<UILeaderboardEntry> strip = Object.FindObjectsOfType<UILeaderboardEntry>().OrderBy(e => e.LabelPosition.text).ToList();
+				Assert.Equal(new[] { "BOB", "ANN" }, strip.Select(e => e.LabelName.text));
+				Assert.Equal("5,000", strip[0].LabelScore.text);
+			}
+		}
+	}
+}

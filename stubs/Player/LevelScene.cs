@@ -123,13 +123,14 @@ namespace Player
 			return go;
 		}
 
-		// A character's prefab (Resources/Characters/<id>, components in prefabs.txt); a Boov character's mood manager
-		// is the one on its own object, tinting the character's own mesh (four materials, the skin fourth, as the
-		// debug menu reads it), with a skin material for each mood (BoovMoodManager.BoovMoods order); Oh's gravity
-		// ball is animated.
+		// A character's prefab (Resources/Characters/<id>, components in prefabs.txt): its special move meter fills over 40
+		// foomped pieces; a Boov character's mood manager is the one on its own object, tinting the character's own mesh
+		// (four materials, the skin fourth, as the debug menu reads it), with a skin material for each mood
+		// (BoovMoodManager.BoovMoods order); Oh's gravity ball is animated.
 		static void CharacterPrefab(string id)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Characters/" + id);
+			prefab.GetComponent<Character>().SpecialMoveBoovCount = 40;
 			Oh oh = prefab.GetComponent<Oh>();
 			if (oh != null && oh.TileBall.GetComponent<Animator>() == null)
 				oh.TileBall.gameObject.AddComponent<Animator>();

@@ -307,6 +307,9 @@ namespace Player
 					options.HelpshiftNotificationCount = Label(options.transform, "HelpshiftNotificationCount", "");
 					break;
 				case PauseMenu pause:
+					// Not kept for reuse: closed on regaining focus from its quit/restart warning, it is destroyed before
+					// that focus transition would show it again.
+					pause.Cached = false;
 					pause.MusicToggleBtn = Toggle(pause, "MusicToggle", "OnMusicToggle");
 					pause.SFXToggleBtn = Toggle(pause, "SoundToggle", "OnSoundToggle");
 					pause.ColorBlindToggleBtn = Toggle(pause, "ColorBlindToggle", "OnColorBlindToggle");

@@ -87,22 +87,34 @@ namespace Game.Tests
 			}
 		}
 
-		// The lazily made singletons of the game and the stand-ins (static sInstance fields, and UnityService's
-		// services) would not outlive a process: a new run starts without them.
+		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field
+		// holding its own class, and UnityService's services), the destroyed objects' static event handlers, the
+		// Facebook session, the Facebook stand-in's users and requests, and the Swrve stand-in's data file.
 		static void NewProcess()
 		{
 			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
 			{
-				foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+				foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters && t.Namespace != "UnityEngine"))
 				{
-					FieldInfo field = type.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-					if (field != null && !field.IsInitOnly && !field.FieldType.IsValueType)
-						field.SetValue(null, null);
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+					{
+						if (field.IsInitOnly || field.IsLiteral)
+							continue;
+						if (field.FieldType == type)
+							field.SetValue(null, null);
+						else if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
+							field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object)).ToArray()));
+					}
 				}
 			}
 			foreach (Type service in new[] { typeof(UnityService<AnalyticsService>), typeof(UnityService<MirrorsManager>) })
 				service.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			Facebook.Unity.FB.LogOut();
 			Facebook.Unity.FB.StandInUser = null;
+			Facebook.Unity.FBStandIn.Names.Clear();
+			Facebook.Unity.FBStandIn.Friends.Clear();
+			Facebook.Unity.FBStandIn.Requests.Clear();
+			Facebook.Unity.FBStandIn.Posts.Clear();
 			SwrveSDK.ResourcesFile = null;
 		}
 

@@ -107,35 +107,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job37_TheDebugMenuListsEverySectionsFieldsAndItsCoinCheatAddsCoins()
-		{
-			using (GameRun run = new GameRun())
-			{
-				run.PastAgeGate();
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
-				Cheat(run, "AddSmekCoin");
-				Assert.Equal(8, Object.FindObjectsOfType<DebugFieldHeader>().Length);
-				Assert.Contains(Object.FindObjectsOfType<DebugFieldSlider>(), s => s.FieldInfo.Name == "UnlockStars" && s.LabelValue.text == "0");
-				Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
-				Assert.Contains("AmountText: \"75\"", run.Do("screen"));
-			}
-		}
-
-		[Fact]
-		public void Job38_TheGamesLogGoesToAFileInTheDataFolder()
-		{
-			using (GameRun run = new GameRun())
-			{
-				run.PastAgeGate();
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
-				string log = Path.Combine(run.Data, "debug.log");
-				int before = File.ReadAllLines(log).Length;
-				run.Do("send NavigationMenu/LeaderboardButton SimulateClick", "frames 30");
-				Assert.Contains(File.ReadAllLines(log).Skip(before), line => line.Contains("Log") && line.EndsWith("AuthenticatePlayer******************"));
-			}
-		}
-
-		[Fact]
 		public void Job33_TheFirstLevelWonQueuesItsAchievementForTheGamePlatform()
 		{
 			using (GameRun run = LaterLaunch())
@@ -216,6 +187,35 @@ namespace Game.Tests
 				Assert.Equal(new[] { "world2.bundle" }, Directory.GetFiles(Path.Combine(run.Data, "Bundles", "Files")).Select(Path.GetFileName));
 				Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
 				Assert.False(BundleManager.IsMasterBundleDownloaded("World3"));
+			}
+		}
+
+		[Fact]
+		public void Job37_TheDebugMenuListsEverySectionsFieldsAndItsCoinCheatAddsCoins()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				Cheat(run, "AddSmekCoin");
+				Assert.Equal(8, Object.FindObjectsOfType<DebugFieldHeader>().Length);
+				Assert.Contains(Object.FindObjectsOfType<DebugFieldSlider>(), s => s.FieldInfo.Name == "UnlockStars" && s.LabelValue.text == "0");
+				Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Contains("AmountText: \"75\"", run.Do("screen"));
+			}
+		}
+
+		[Fact]
+		public void Job38_TheGamesLogGoesToAFileInTheDataFolder()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				string log = Path.Combine(run.Data, "debug.log");
+				int before = File.ReadAllLines(log).Length;
+				run.Do("send NavigationMenu/LeaderboardButton SimulateClick", "frames 30");
+				Assert.Contains(File.ReadAllLines(log).Skip(before), line => line.Contains("Log") && line.EndsWith("AuthenticatePlayer******************"));
 			}
 		}
 	}

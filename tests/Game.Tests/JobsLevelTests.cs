@@ -1,0 +1,340 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+namespace Game.Tests
+{
+	// Jobs 6-14 and 20: level play and the Wheel of Smek, run from the start as a player does.
+	public class JobsLevelTests
+	{
+		// The first launch: the age gate answered, Play, and the map's first-time reveal takes the player into level 1
+		// (one colour on a fixed grid), where the board is ready for the first move. The save may be given something on
+		// the map first.
+		static GameRun InLevel1(Action save = null)
+		{
+			GameRun run = new GameRun();
+			run.PastAgeGate();
+			run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+			if (save != null)
+				save();
+			run.Do("frames 410");
+			return run;
+		}
+
+		// A save with these levels done (set on the first launch's map), launched again and played as a guest: the map.
+		static GameRun OnTheMapWithLevelsDone(params int[] levels)
+		{
+			string data;
+			using (GameRun first = new GameRun())
+			{
+				first.PastAgeGate();
+				first.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				foreach (int level in levels)
+					HomePlayerProfile.Progression.SetLevelIsCompleted(level);
+				first.Do("frames 1", "quit");
+				data = first.Data;
+			}
+			GameRun run = new GameRun(data);
+			run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+			return run;
+		}
+
+		[Fact]
+		public void Job06_TheSelectedLevelLoadsItsBoardRestrictionGoalsAndHUD()
+		{
+			using (GameRun run = InLevel1())
+			{
+				LevelManager level = LevelManager.Instance;
+				Assert.Equal(LevelManager.GameLogicStates.Playing, level.CurrentState);
+				Assert.Same(GameFlowManager.Instance.SelectedLevel, level.Level);
+				Assert.Equal(1, (level.Level as Level).LevelNumber);
+				Assert.Equal(42, level.Objects.OfType<Boov>().Count(b => b.Color == Boov.Colors.Blue));
+				Assert.Equal(5, Assert.IsType<LimitedMoves>(level.Level.Restriction).MovesLeft);
+				Assert.Equal(1600, Assert.IsType<EarnMinimumScore>(Assert.Single(level.Level.Goals)).MinimumScore);
+				string hud = run.Do("screen");
+				Assert.Contains("GameHUD/MoveCounter/CountLabel: \"5\"", hud);
+				Assert.Contains("GameHUD/GoalContainer/GoalsParent/EarnMinimumScoreUI(Clone)/CompletionTextMesh: \"0/1,600\"", hud);
+				Assert.DoesNotContain("GameTimer", hud);
+			}
+		}
+
+		[Fact]
+		public void Job07_AChainOfSixFoompsScoresLeavesALanePieceRefillsTheBoardAndCountsAMove()
+		{
+			using (GameRun run = InLevel1())
+			{
+				LevelManager level = LevelManager.Instance;
+				run.Do("drag 75 979 565 979", "frames 90");
+				Assert.Equal(50 + 100 + 150 + 200 + 250 + 300, level.CurrentScore);
+				Assert.Equal(level.CurrentScore, level.Level.Goals[0].GetCompletedValue());
+				Assert.Single(level.Objects.OfType<Boov>(), b => b.Power == Boov.Powers.VerticalLane);
+				Assert.Equal(42, level.Objects.Count);
+				Assert.Equal(LevelManager.GameLogicStates.Playing, level.CurrentState);
+				Assert.Equal(1, level.MoveCounter);
+				Assert.Equal(4, ((LimitedMoves)level.Level.Restriction).MovesLeft);
+			}
+		}
+
+		[Fact]
+		public void Job08_ALostLevelCostsALifeAndShowsTheFailPopupAWonOneSavesItsStarsAndShowsTheTally()
+		{
+			using (GameRun run = InLevel1())
+			{
+				// Five moves of three pieces (300 points each) fall short of the 1,600 points.
+				for (int i = 0; i < 5; i++)
+					run.Do("drag 75 979 271 979", "frames 45");
+				run.Do("frames 45");
+				Assert.Equal("LevelFailContinue", GameRun.Shown().Name);
+				Assert.Equal(LevelManager.GameCompletionStates.Failed, LevelManager.Instance.CompletionState);
+				Assert.Equal(4, HomePlayerProfile.Player.Lives);
+				Assert.False(HomePlayerProfile.Progression.GetLevelIsCompleted(1));
+
+				// Played again from the map: three moves of five pieces meet the goal, the moves left go to the fanfare.
+				run.Do("send LevelManager ExitLevel", "frames 200", "send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 360",
+					"drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 390");
+				Assert.IsType<LevelPassMenu>(GameRun.Shown());
+				int score = LevelManager.Instance.CurrentScore;
+				Assert.Contains("ScoreTextMesh: \"" + score.ToString("N0") + "\"", run.Do("screen"));
+				Assert.True(HomePlayerProfile.Progression.GetLevelIsCompleted(1));
+				Assert.Equal(3, HomePlayerProfile.Progression.GetLevelStarRating(1));
+				Assert.Equal(score, HomePlayerProfile.Progression.GetLevelBestScore(1));
+				Assert.Equal(4, HomePlayerProfile.Player.Lives);
+			}
+		}
+
+		[Fact]
+		public void Job09_PauseStopsTheLevelAndARestartOrAQuitFromItCostsALife()
+		{
+			using (GameRun run = InLevel1())
+			{
+				run.Do("drag 75 979 271 979", "frames 45", "send PauseButton SimulateClick", "frames 30");
+				Assert.IsType<PauseMenu>(GameRun.Shown());
+				Assert.Equal(0f, Time.timeScale);
+				run.Do("send PauseMenu(Clone) Close", "frames 30");
+				Assert.Null(GameRun.Shown());
+				Assert.Equal(1f, Time.timeScale);
+
+				run.Do("send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnRestartClicked", "frames 30");
+				Assert.IsType<LevelQuitWarning>(GameRun.Shown());
+				run.Do("send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 400");
+				Assert.Null(GameRun.Shown());
+				Assert.Empty(Object.FindObjectsOfType<PauseMenu>());
+				Assert.Equal(4, HomePlayerProfile.Player.Lives);
+				Assert.Equal(0, LevelManager.Instance.CurrentScore);
+				Assert.Equal(5, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
+				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
+
+				run.Do("send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnQuitClicked", "frames 30",
+					"send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 200");
+				Assert.Equal("MapScreen", GameRun.Shown().Name);
+				Assert.Equal(3, HomePlayerProfile.Player.Lives);
+			}
+		}
+
+		[Fact]
+		public void Job10_APowerUpClearsTheTappedPiecesRowAndColumnAndCoinsRechargeIt()
+		{
+			// A save with the cross-clear power-up unlocked (its first charge given) and 50 coins.
+			using (GameRun run = InLevel1(() => { HomePlayerProfile.Powerup.SetPowerUpUnlocked(CrossClear.Id, true); HomePlayerProfile.Player.AddVirtualCurrency(25); }))
+			{
+				LevelManager level = LevelManager.Instance;
+				run.Do("send Powerups/CrossClear OnClick", "frames 30");
+				Assert.Equal(PowerUp.PowerUpStates.Activated, GameHUD.Instance.Powerups[1].CurrentState);
+				// Piece (2, 3): its row of 6 and column of 7, 12 pieces of 50 points, and no move spent.
+				run.Do("tap 271 685", "frames 90");
+				Assert.Equal(12 * 50, level.CurrentScore);
+				Assert.Equal(0, level.MoveCounter);
+				Assert.Equal(0, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
+
+				run.Do("frames 100", "send Powerups/CrossClear OnClick", "frames 30");
+				Assert.IsType<RechargePowerUpPopup>(GameRun.Shown());
+				run.Do("send RechargePowerUpPopup(Clone) RechargeClicked", "frames 30");
+				Assert.Null(GameRun.Shown());
+				Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
+			}
+		}
+
+		[Fact]
+		public void Job11_AMoveFillsOhsMeterAndItsSpecialMoveFoompsEveryPieceOfTheBallsColour()
+		{
+			// A save with Oh's move unlocked, its tutorial seen and its meter at 90% (a piece fills 1/40).
+			using (GameRun run = InLevel1(() =>
+			{
+				HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility);
+				HomePlayerProfile.BoovMoves.SetBoovMoveFTUEDone(Character.kOhSpecialAbility);
+				HomePlayerProfile.BoovMoves.SetBoovMoveRatio(Character.kOhSpecialAbility, 0.9f);
+			}))
+			{
+				Character oh = LevelManager.Instance.CurrentCharacter;
+				run.Do("drag 75 979 271 979", "frames 60");
+				Assert.Equal(0.975f, oh.SpecialMoveRatio, 3);
+				Assert.False(oh.ButtonSpecialMove.activeSelf);
+				run.Do("drag 75 979 271 979", "frames 60");
+				Assert.Equal(1f, oh.SpecialMoveRatio);
+				Assert.True(oh.ButtonSpecialMove.activeSelf);
+
+				run.Do("send Oh OnClick", "frames 60");
+				Assert.True(oh.IsSpecialActivated);
+				int foomped = 0;
+				Boov.OnBoovFoompedHandler count = b => foomped++;
+				Boov.OnBoovFoomped += count;
+				try
+				{
+					run.Do("tap 320 700", "frames 2");
+					Assert.Equal(0f, HomePlayerProfile.BoovMoves.GetBoovMoveRatio(Character.kOhSpecialAbility));
+					run.Do("frames 30");
+				}
+				finally
+				{
+					Boov.OnBoovFoomped -= count;
+				}
+				Assert.Equal(42, foomped);
+				Assert.Equal(2, LevelManager.Instance.MoveCounter);
+				Assert.True(LevelManager.Instance.Level.Goals[0].IsAchieved());
+			}
+		}
+
+		[Fact]
+		public void Job12_ABombCountsDownEachMoveAndFailsTheLevelAtZero()
+		{
+			using (GameRun run = OnTheMapWithLevelsDone(1, 2))
+			{
+				Random.InitState(3);
+				run.Do("send Level3 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 360");
+				LevelManager level = LevelManager.Instance;
+				Assert.Equal(new[] { 10, 10 }, level.Objects.OfType<Bomb>().Select(b => b.DetonationCounter));
+				PlayChainOfThree();
+				run.Do("frames 60");
+				Assert.Equal(new[] { 9, 9 }, level.Objects.OfType<Bomb>().Select(b => b.DetonationCounter));
+				for (int i = 1; i < 10; i++)
+				{
+					PlayChainOfThree();
+					run.Do("frames 60");
+				}
+				run.Do("frames 60");
+				Assert.Equal("LevelFailContinue", GameRun.Shown().Name);
+				Assert.Equal(LevelManager.GameCompletionStates.Failed, level.CompletionState);
+				Assert.Equal(10, ((LimitedMoves)level.Level.Restriction).MovesLeft);
+				Assert.Equal(4, HomePlayerProfile.Player.Lives);
+			}
+		}
+
+		[Fact]
+		public void Job13_TheTimedLevelsTutorialShowsItsBannerAndATapEndsItForTheGoalBanner()
+		{
+			using (GameRun run = OnTheMapWithLevelsDone(1))
+			{
+				string tutorial = run.Do("send Level2 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 100", "screen");
+				LevelManager level = LevelManager.Instance;
+				Assert.True(level.InTutorial);
+				Assert.IsType<TimeBasedLevel>(level.FTUEComponent);
+				Assert.Contains("GenericFTUEBanner/TitleTextMesh: \"This level is timed!\"", tutorial);
+				Assert.Contains("TimerUI(Clone)/TimerText: \"01:00\"", tutorial);
+				Assert.False(GameHUD.Instance.PauseButton.GetComponent<Collider>().enabled);
+
+				string after = run.Do("tap 320 300", "frames 10", "screen");
+				Assert.False(level.InTutorial);
+				Assert.True(level.FTUEComponent == null);
+				Assert.DoesNotContain("GenericFTUEBanner", after);
+				Assert.DoesNotContain("TimerUI", after);
+				Assert.IsType<GoalBanner>(GameRun.Shown());
+				Assert.True(GameHUD.Instance.PauseButton.GetComponent<Collider>().enabled);
+				run.Do("frames 200");
+				Assert.Equal(LevelManager.GameLogicStates.Playing, level.CurrentState);
+			}
+		}
+
+		[Fact]
+		public void Job14_TheHUDShowsTheClockTheScoreTheGoalAndTheLives()
+		{
+			using (GameRun run = OnTheMapWithLevelsDone(1))
+			{
+				Random.InitState(3);
+				string before = run.Do("send Level2 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 350", "screen");
+				Assert.Contains("GameHUD/GameTimer/TimeLabel: \"01:00\"", before);
+				Assert.DoesNotContain("MoveCounter", before);
+				Assert.Contains("GameHUD/LivesBox/LifeAmount: \"5\"", before);
+				Assert.Contains("GameHUD/LivesBox/Chrono: \"Full\"", before);
+
+				// The clock starts at the first touch of a piece; ten seconds later three red pieces are matched.
+				Assert.Contains("GameHUD/GameTimer/TimeLabel: \"00:50\"", run.Do("tap 75 979", "frames 300", "screen"));
+				PlayChainOfThree(Boov.Colors.Red);
+				string after = run.Do("frames 90", "screen");
+				Assert.Contains("GameHUD/ScoreMeter/ScoreLabel: \"300 pts\"", after);
+				Assert.Contains("GameHUD/GoalContainer/GoalsParent/MatchGoalUI(Clone)/CompletionTextMesh: \"9\"", after);
+				Assert.Contains("GameHUD/GameTimer/TimeLabel: \"00:47\"", after);
+			}
+		}
+
+		[Fact]
+		public void Job20_TheWheelSpinsToItsTargetSlotGivesItsRewardAndCoolsDown()
+		{
+			using (GameRun run = OnTheMapWithLevelsDone())
+			{
+				run.Do("send GameFlowManager EnterWheelOfSmek", "frames 150");
+				// The profile keeps the slot the wheel will stop on: here one of its coin slots.
+				List<WheelOfSmekRewardSlot> slots = WheelOfSmekManager.Instance.Slots;
+				int target = slots.FindIndex(s => s.Icon == "SmekCoinBig");
+				HomePlayerProfile.WheelOfSmek.TargetSlot = target;
+				int coins = HomePlayerProfile.Player.VirtualCurrency + int.Parse(slots[target].QuantityText);
+
+				string spun = run.Do("send PlayButton SimulateClick", "frames 300", "screen");
+				Assert.Contains("RewardTextMesh: \"" + slots[target].QuantityText + " Coins\"", spun);
+				Assert.Contains("WheelHUD/RespinPriceText: \"20\"", spun);
+				Assert.Equal(coins, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.False(HomePlayerProfile.WheelOfSmek.IsAvailable());
+				Assert.Equal(-1, HomePlayerProfile.WheelOfSmek.RewardSelectionSeed);
+
+				run.Do("send ExitButton SimulateClick", "frames 100");
+				Assert.Equal("MapScreen", GameRun.Shown().Name);
+			}
+		}
+
+		// A move on the board: a chain of three same-coloured pieces (of the colour if given), none of them a bomb, each
+		// beside the one before (in a row or a column), dragged through as a player does.
+		static void PlayChainOfThree(Boov.Colors color = Boov.Colors.None)
+		{
+			LevelManager level = LevelManager.Instance;
+			Dictionary<(int, int), Boov> board = new Dictionary<(int, int), Boov>();
+			foreach (Boov boov in level.Objects.OfType<Boov>().Where(b => !(b is Bomb) && (color == Boov.Colors.None || b.Color == color)))
+			{
+				Vector3 point = level.GameCamera.WorldToScreenPoint(boov.CachedTransform.position);
+				board[(Mathf.RoundToInt(point.x), Mathf.RoundToInt(point.y))] = boov;
+			}
+			(int, int)[] steps = { (98, 0), (-98, 0), (0, 98), (0, -98) };
+			foreach (((int x, int y) a, Boov first) in board)
+				foreach ((int dx, int dy) in steps)
+					foreach ((int ex, int ey) in steps)
+					{
+						(int, int) b = (a.x + dx, a.y + dy), c = (a.x + dx + ex, a.y + dy + ey);
+						Boov second, third;
+						if (c != a && board.TryGetValue(b, out second) && board.TryGetValue(c, out third) && second.Color == first.Color && third.Color == first.Color)
+						{
+							Drag(a, b, c);
+							return;
+						}
+					}
+			Assert.Fail("no chain of three on the board");
+		}
+
+		// The touch pressed on the first point, moved through the others, released on the last (as the drag command).
+		static void Drag(params (int x, int y)[] points)
+		{
+			Engine.SetMouse(points[0].x, points[0].y, true);
+			Engine.Frame();
+			for (int i = 1; i < points.Length; i++)
+				for (int step = 1; step <= 10; step++)
+				{
+					Engine.SetMouse(Mathf.Lerp(points[i - 1].x, points[i].x, step / 10f), Mathf.Lerp(points[i - 1].y, points[i].y, step / 10f), true);
+					Engine.Frame();
+				}
+			Engine.SetMouse(points[points.Length - 1].x, points[points.Length - 1].y, false);
+			Engine.Frame();
+		}
+	}
+}

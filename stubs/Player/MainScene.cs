@@ -442,6 +442,9 @@ namespace Player
 			map.MapPath.GameObject = map.MapPath.gameObject;
 			map.MapPath.gameObject.SetActive(false);
 			map.CarNPC = Part(map.transform, "CarNPC", typeof(Animator)).GetComponent<Animator>();
+			// A friend's icon on the map: its picture is a quad drawn from the avatars' atlas.
+			map.FriendIconPrefab = Part(map.transform, "FriendIcon", typeof(FriendIcon)).GetComponent<FriendIcon>();
+			map.FriendIconPrefab.Picture = Part(map.FriendIconPrefab.transform, "Picture", typeof(MeshRenderer), typeof(MeshFilter));
 			Part(map.CarNPC.transform, "Bubbles", typeof(ParticleSystem), typeof(PlayOnAwake));
 			map.RisingStarsFTUEComponent = Part(map.transform, "RisingStarsFTUE", typeof(RisingStarsFTUE)).GetComponent<RisingStarsFTUE>();
 			map.RisingStarsFTUEComponent.enabled = false;

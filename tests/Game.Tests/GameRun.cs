@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
+
+// Every test drives the one engine stand-in, whose state is static: no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Game.Tests
 {
@@ -65,26 +68,6 @@ namespace Game.Tests
 		public static View Shown()
 		{
 			return ViewManager.Instance.CurrentView;
-		}
-
-		// The start as its own program on a data folder, with a command file; gives back what it printed.
-		public static string RunProgram(string data, string commandsFile)
-		{
-			ProcessStartInfo info = new ProcessStartInfo("dotnet")
-			{
-				WorkingDirectory = Repo,
-				RedirectStandardOutput = true,
-				RedirectStandardError = true,
-			};
-			foreach (string arg in new[] { typeof(Player.Program).Assembly.Location, "--data", data, commandsFile })
-				info.ArgumentList.Add(arg);
-			using (Process process = Process.Start(info))
-			{
-				process.StandardError.ReadToEndAsync();
-				string output = process.StandardOutput.ReadToEnd();
-				process.WaitForExit();
-				return output;
-			}
 		}
 
 		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field

@@ -142,11 +142,14 @@ public class GameFlowManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs once, at boot: the age gate on the first launch, else the title screen.
+	/// Runs once, at boot: the saved music and sound settings, then the age gate on the first launch, else the title
+	/// screen.
 	/// </summary>
 	private void Start()
 	{
 		UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.AppLaunch());
+		AudioController.EnableMusic(AppPersistentData.Settings.MusicOn);
+		AudioController.MuteSound(!AppPersistentData.Settings.SoundOn);
 
 		ViewManager.Instance.ShowView(AppPersistentData.General.IAPDisclaimerHasBeenSeen ? "MainMenu" : "IAPDisclaimer");
 	}

@@ -72,7 +72,8 @@ namespace Game.Tests
 
 		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field
 		// holding its own class, and UnityService's services), the destroyed objects' static event handlers, the
-		// Facebook session, the Facebook stand-in's users and requests, and the Swrve stand-in's data file.
+		// Facebook session, the Facebook stand-in's users and requests, the Swrve stand-in's data file, and the audio's
+		// music and sound switches.
 		static void NewProcess()
 		{
 			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
@@ -99,6 +100,8 @@ namespace Game.Tests
 			Facebook.Unity.FBStandIn.Requests.Clear();
 			Facebook.Unity.FBStandIn.Posts.Clear();
 			SwrveSDK.ResourcesFile = null;
+			AudioController.EnableMusic(true);
+			AudioController.MuteSound(false);
 		}
 
 		static string FindRepo()

@@ -79,7 +79,10 @@ namespace Game.Tests
 				run.Do("quit");
 				using (GameRun again = new GameRun(run.Data))
 				{
-					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 30",
+					again.Do("frames 30");
+					Assert.False(AudioController.MusicEnabled);
+					Assert.True(AudioController.SoundMuted);
+					again.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 30",
 						"send NextButton SimulateClick", "frames 300", "send PauseButton SimulateClick", "frames 30");
 					PauseMenu pause = GameRun.Find<PauseMenu>();
 					Assert.Equal(new[] { false, false, true }, new[] { pause.MusicToggleBtn.IsOn, pause.SFXToggleBtn.IsOn, pause.ColorBlindToggleBtn.IsOn });

@@ -1,5 +1,6 @@
 // Stand-in for the Helpshift support SDK (Helpshift.HelpshiftSdk): records the calls, breadcrumbs, identity and
-// metadata it is given; there is no support screen to show and no conversation, so no notification.
+// metadata it is given; there is no support screen to show and no conversation, so no notification, and a session
+// that opens ends on the next frame (its "helpshiftSessionEnded" callback sent to the scene's objects).
 using System.Collections.Generic;
 
 namespace Helpshift
@@ -38,6 +39,16 @@ namespace Helpshift
 			BreadCrumbs.Add(breadCrumb);
 		}
 
+		private void Show(string call)
+		{
+			Calls.Add(call);
+			UnityEngine.Lifecycle.sLater.Add(delegate
+			{
+				foreach (UnityEngine.GameObject root in UnityEngine.Engine.Roots())
+					root.BroadcastMessage("helpshiftSessionEnded", "", UnityEngine.SendMessageOptions.DontRequireReceiver);
+			});
+		}
+
 		public void clearBreadCrumbs()
 		{
 			BreadCrumbs.Clear();
@@ -45,22 +56,22 @@ namespace Helpshift
 
 		public void showSingleFAQ(string faqId, Dictionary<string, object> config)
 		{
-			Calls.Add("showSingleFAQ " + faqId);
+			Show("showSingleFAQ " + faqId);
 		}
 
 		public void showFAQSection(string sectionId, Dictionary<string, object> config)
 		{
-			Calls.Add("showFAQSection " + sectionId);
+			Show("showFAQSection " + sectionId);
 		}
 
 		public void showFAQs(Dictionary<string, object> config)
 		{
-			Calls.Add("showFAQs");
+			Show("showFAQs");
 		}
 
 		public void showConversation(Dictionary<string, object> config)
 		{
-			Calls.Add("showConversation");
+			Show("showConversation");
 		}
 
 		public void setUserIdentifier(string userId)

@@ -137,6 +137,8 @@ namespace Game.Tests
 				Assert.Equal("showFAQs", support.Calls.Last());
 				Assert.Contains("Settings menu UI event: HelpButton", support.BreadCrumbs);
 				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.Helpshift));
+				// The support session muted the music while it was open; its end brings the music back.
+				Assert.True(AudioController.MusicEnabled);
 			}
 		}
 

@@ -40,6 +40,8 @@ namespace Player
 			flow.AddComponent<GCMPushNotification>();
 			flow.AddComponent<ADMPushNotification>();
 			flow.AddComponent<FileLogger>();
+			// The audio toolkit's controller, which the scene holds for the sounds the game plays.
+			flow.AddComponent<AudioController>();
 			MainViews.BuildDebugMenu(flow);
 			MainViews.BuildWorldMap(flow.AddComponent<WorldMap>());
 			Placeholders.Fill(flow);

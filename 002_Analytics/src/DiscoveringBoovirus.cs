@@ -1,32 +1,13 @@
 /// <summary>
-/// Introduces the boovirus, which spreads to neighbouring pieces after each move: one guided match
-/// on the tutorial's board (pieces marked with FTUEStep), then the level goes on.
+/// Introduces the boovirus, which spreads to neighbouring pieces after each move.
 /// </summary>
-public class DiscoveringBoovirus : FTUESteppedSequenceBase
+public class DiscoveringBoovirus : DiscoveringSequenceBase
 {
-	protected override int NumberOfSteps
+	protected override string TextKey
 	{
 		get
 		{
-			return 1;
+			return "FTUE_Boovirus";
 		}
-	}
-
-	protected override void Start()
-	{
-		base.Start();
-		SetFirstStep();
-	}
-
-	protected override void ShowGenericBannerForStep(int stepIndex)
-	{
-		ShowGenericBanner("FTUE_Boovirus".Localize(), "FTUE_Boovirus_Desc".Localize());
-	}
-
-	/// <summary>
-	/// This sequence logs nothing per step; the base logs the end of the tutorial.
-	/// </summary>
-	protected override void TriggerTutorialEvent(int stepIndex)
-	{
 	}
 }

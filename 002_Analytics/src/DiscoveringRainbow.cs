@@ -1,32 +1,13 @@
 /// <summary>
-/// Introduces rainbow bubbles, which match any colour: one guided match on the tutorial's board
-/// (pieces marked with FTUEStep), then the level goes on.
+/// Introduces rainbow bubbles, which match any colour.
 /// </summary>
-public class DiscoveringRainbow : FTUESteppedSequenceBase
+public class DiscoveringRainbow : DiscoveringSequenceBase
 {
-	protected override int NumberOfSteps
+	protected override string TextKey
 	{
 		get
 		{
-			return 1;
+			return "FTUE_RainbowBubbles";
 		}
-	}
-
-	protected override void Start()
-	{
-		base.Start();
-		SetFirstStep();
-	}
-
-	protected override void ShowGenericBannerForStep(int stepIndex)
-	{
-		ShowGenericBanner("FTUE_RainbowBubbles".Localize(), "FTUE_RainbowBubbles_Desc".Localize());
-	}
-
-	/// <summary>
-	/// This sequence logs nothing per step; the base logs the end of the tutorial.
-	/// </summary>
-	protected override void TriggerTutorialEvent(int stepIndex)
-	{
 	}
 }

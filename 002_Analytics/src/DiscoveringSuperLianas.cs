@@ -1,32 +1,13 @@
 /// <summary>
-/// Introduces super lianas, which clear a whole line: one guided match on the tutorial's board
-/// (pieces marked with FTUEStep), then the level goes on.
+/// Introduces super lianas, which clear a whole line.
 /// </summary>
-public class DiscoveringSuperLianas : FTUESteppedSequenceBase
+public class DiscoveringSuperLianas : DiscoveringSequenceBase
 {
-	protected override int NumberOfSteps
+	protected override string TextKey
 	{
 		get
 		{
-			return 1;
+			return "FTUE_SuperLianas";
 		}
-	}
-
-	protected override void Start()
-	{
-		base.Start();
-		SetFirstStep();
-	}
-
-	protected override void ShowGenericBannerForStep(int stepIndex)
-	{
-		ShowGenericBanner("FTUE_SuperLianas".Localize(), "FTUE_SuperLianas_Desc".Localize());
-	}
-
-	/// <summary>
-	/// This sequence logs nothing per step; the base logs the end of the tutorial.
-	/// </summary>
-	protected override void TriggerTutorialEvent(int stepIndex)
-	{
 	}
 }

@@ -20,12 +20,8 @@ public class MagneticPowerup : PowerUp
 	protected override void Update()
 	{
 		base.Update();
-		if (_currentState == PowerUpStates.Activated && LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Ended)
-		{
-			SetState(PowerUpStates.Available);
-		}
 		// A cancelled or dropped activation stops listening for the move.
-		if (_currentState != PowerUpStates.Activated)
+		if (!WaitsForUse())
 		{
 			LevelManager.Instance.OnMovePlaying -= OnMovePlaying;
 		}

@@ -104,6 +104,19 @@ public abstract class PowerUp : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Whether the power-up is active and waiting for its use; once the level has ended, an active one goes back to
+	/// Available instead.
+	/// </summary>
+	protected bool WaitsForUse()
+	{
+		if (_currentState == PowerUpStates.Activated && LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Ended)
+		{
+			SetState(PowerUpStates.Available);
+		}
+		return _currentState == PowerUpStates.Activated;
+	}
+
 	protected void SetState(PowerUpStates state)
 	{
 		PowerUpStates oldState = _currentState;

@@ -12,14 +12,8 @@ public class Rainbowfy : PowerUp
 	protected override void Update()
 	{
 		base.Update();
-		if (_currentState != PowerUpStates.Activated)
+		if (!WaitsForUse())
 		{
-			return;
-		}
-
-		if (LevelManager.Instance.CurrentState == LevelManager.GameLogicStates.Ended)
-		{
-			SetState(PowerUpStates.Available);
 			return;
 		}
 

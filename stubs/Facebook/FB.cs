@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK's FB (Facebook.Unity): Init completes at once; log-in succeeds only for the user the
-// run names in StandInUser (the start or a test sets it), else the user cancels; Graph (API), AppRequest and
+// run names in StandInUser (a test sets it), else the user cancels; Graph (API), AppRequest and
 // GetAppLink answer at once from the local store in FBStandIn. No network.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK's result types and delegates (Facebook.Unity): IResult and the login, graph,
-// app-request and app-link results (JSON text in RawResult and ResultDictionary, Error set on failure),
+// app-request and app-link results (JSON text in RawResult, Error set on failure),
 // FacebookDelegate, InitDelegate, HideUnityDelegate, HttpMethod, OGActionType.
 using System.Collections.Generic;
 using Facebook.MiniJSON;
@@ -30,7 +30,6 @@ namespace Facebook.Unity
 		string Error { get; }
 		string RawResult { get; }
 		bool Cancelled { get; }
-		IDictionary<string, object> ResultDictionary { get; }
 	}
 
 	public interface IGraphResult : IResult
@@ -58,11 +57,6 @@ namespace Facebook.Unity
 		public bool Cancelled { get; set; }
 		public AccessToken AccessToken { get; set; }
 		public string Url { get; set; }
-
-		public IDictionary<string, object> ResultDictionary
-		{
-			get { return Json.Deserialize(RawResult) as IDictionary<string, object>; }
-		}
 
 		public static FBResult Ok(object answer)
 		{

@@ -156,22 +156,13 @@ namespace Player
 				PrintTree(child.gameObject, depth + 1, output);
 		}
 
-		static bool IsView(Type t)
-		{
-			for (; t != null; t = t.BaseType)
-				if (t.Name == "View")
-					return true;
-			return false;
-		}
-
 		static bool Shown(Component c) { return c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled); }
 
-		// The headless screen: every shown view (active GameObject with a component whose class is or derives from a
-		// class named View; a view out of focus may disable its component but stays on screen) with the texts of the
-		// active components under it that have a string `text` property (tk2dTextMesh and the like), each after its
-		// path below the view; sibling texts at the same path (lists) on one line, the first and last shown; empty
-		// single texts left out; then the view's active tk2d buttons (tk2dUIItem whose collider takes touches) by
-		// path; texts outside any view last.
+		// The headless screen: every shown view (active GameObject with a View component; a view out of focus may
+		// disable its component but stays on screen) with the texts of the active components under it that have a
+		// string `text` property (tk2dTextMesh and the like), each after its path below the view; sibling texts at the
+		// same path (lists) on one line, the first and last shown; empty single texts left out; then the view's active
+		// tk2d buttons (tk2dUIItem whose collider takes touches) by path; texts outside any view last.
 		static void PrintScreen(TextWriter output)
 		{
 			Dictionary<GameObject, List<KeyValuePair<string, string>>> texts = new Dictionary<GameObject, List<KeyValuePair<string, string>>>();
@@ -179,7 +170,7 @@ namespace Player
 			List<KeyValuePair<string, string>> loose = new List<KeyValuePair<string, string>>();
 			foreach (GameObject go in All().Where(g => g.activeInHierarchy))
 			{
-				if (go.GetComponents<Component>().Any(c => IsView(c.GetType())))
+				if (go.GetComponent<View>() != null)
 				{
 					views.Add(go);
 					texts[go] = new List<KeyValuePair<string, string>>();
@@ -190,19 +181,16 @@ namespace Player
 					if (p == null || p.PropertyType != typeof(string) || !Shown(c) || p.GetIndexParameters().Length > 0)
 						continue;
 					string text = (string)p.GetValue(c);
-					string path = go.name;
-					Transform owner = go.transform.parent;
-					for (; owner != null && !texts.ContainsKey(owner.gameObject); owner = owner.parent)
-						path = owner.name + "/" + path;
-					(owner != null ? texts[owner.gameObject] : loose).Add(new KeyValuePair<string, string>(owner != null ? path : PathOf(go.transform), text));
+					GameObject owner = Owner(go.transform.parent, texts);
+					(owner != null ? texts[owner] : loose).Add(new KeyValuePair<string, string>(owner != null ? RelativePath(go.transform, owner.transform) : PathOf(go.transform), text));
 				}
 			}
 			foreach (GameObject view in views)
 			{
-				string types = string.Join(", ", view.GetComponents<Component>().Where(c => IsView(c.GetType())).Select(c => c.GetType().Name));
+				string types = string.Join(", ", view.GetComponents<View>().Select(c => c.GetType().Name));
 				output.WriteLine("view " + PathOf(view.transform) + " [" + types + "]");
 				PrintTexts(texts[view], output);
-				List<string> buttons = view.GetComponentsInChildren<Component>().Where(c => c.GetType().Name == "tk2dUIItem" && Shown(c) && Owner(c.transform, texts) == view
+				List<string> buttons = view.GetComponentsInChildren<tk2dUIItem>().Where(c => Shown(c) && Owner(c.transform, texts) == view
 					&& (c.GetComponent<Collider>() == null || c.GetComponent<Collider>().enabled))
 					.Select(c => RelativePath(c.transform, view.transform)).ToList();
 				if (buttons.Count > 0)

@@ -5,6 +5,7 @@
 // one local unit to a pixel), in the fixed grid's columns (x -465 + 98 c) and rows (y -205 - 98 r). LevelManager is
 // the first root, so that it wakes and starts (loading the level) before the HUD that reads the level.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -13,9 +14,6 @@ namespace Player
 	public static partial class Scenes
 	{
 		const float kPixelsToUnits = 0.01f;
-		static readonly string[] sLevelViews = { "GoalBanner", "PauseMenu", "LevelQuitWarning", "LevelPassMenu", "LevelPassSlushiousMenu",
-			"LevelFailContinue", "LevelFailQuit", "FeelingBoovieBanner", "RechargePowerUpPopup", "GetCoinsMenu", "BuyLivesMenu",
-			"IAPResultPopup", "PlayerProfileSwitchPopup" };
 
 		static void BuildLevel()
 		{
@@ -39,12 +37,12 @@ namespace Player
 
 			GameHUD hud = BuildHUD(level.UICamera);
 
-			// The views the level opens, under a ViewManager of its own (Main's goes with the Main scene).
-			MainViews.Shapers[typeof(GoalBanner)] = ShapeGoalBanner;
-			MainViews.Shapers[typeof(LevelPassMenu)] = ShapeLevelPassMenu;
+			// The views the level opens (its own, and the stores and popups it shares with Main), under a ViewManager of its
+			// own (Main's goes with the Main scene).
 			GameObject views = new GameObject("LevelViews");
 			views.transform.position = new Vector3(1000f, 0f, 0f);
-			MainViews.BuildViewManager(views, sLevelViews).Camera = MainViews.NewCamera("ViewCamera", views);
+			MainViews.BuildViewManager(views, MainViews.LevelOnly.Concat(new[] { "GetCoinsMenu", "BuyLivesMenu", "IAPResultPopup", "PlayerProfileSwitchPopup" }))
+				.Camera = MainViews.NewCamera("ViewCamera", views);
 
 			level.GoalContainer = hud.GoalContainer;
 			level.LevelObjectsParent = Child(root, "LevelObjects", 0f, 0f).transform;
@@ -75,52 +73,32 @@ namespace Player
 		}
 
 		// The goal banner's own goal container (its widgets as the HUD's) and score label.
-		static void ShapeGoalBanner(View view)
+		internal static void ShapeGoalBanner(GoalBanner banner)
 		{
-			GoalBanner banner = (GoalBanner)view;
-			banner.GoalContainer = ViewPart(view.transform, "GoalContainer", typeof(GoalContainer)).GetComponent<GoalContainer>();
-			banner.GoalContainer.ScoreLabel = ViewPart(banner.GoalContainer.transform, "ScoreLabel", typeof(tk2dTextMesh));
-			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
-				banner.GoalContainer.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
+			banner.GoalContainer = MainViews.Part(banner.transform, "GoalContainer", typeof(GoalContainer)).GetComponent<GoalContainer>();
+			banner.GoalContainer.ScoreLabel = MainViews.Part(banner.GoalContainer.transform, "ScoreLabel", typeof(tk2dTextMesh));
+			AddGoalUIPrefabs(banner.GoalContainer);
 		}
 
 		// The tally: its three stars, its sliding panels, the new-score badge, the buttons (next: to the map; retry; highscores;
 		// share).
-		static void ShapeLevelPassMenu(View view)
+		internal static void ShapeLevelPassMenu(LevelPassMenu menu)
 		{
-			LevelPassMenu menu = (LevelPassMenu)view;
-			menu.StarRatingObject = ViewPart(view.transform, "StarRating", typeof(StarRatingUI)).GetComponent<StarRatingUI>();
-			for (int i = 1; i <= 3; i++)
-				menu.StarRatingObject.Stars.Add(ViewPart(menu.StarRatingObject.transform, "Star" + i, typeof(StarUI)).GetComponent<StarUI>());
-			menu.TallyScreenContainer = ViewPart(view.transform, "TallyScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
-			menu.HighscoreBanner = ViewPart(view.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
-			menu.HighscoreButton = ViewButton(view, "HighscoreButton", "OnHighscoresClicked", typeof(TransitionSlideFromSide), typeof(TransitionSlideToSide));
-			menu.NewScoreBadge = ViewPart(view.transform, "NewScoreBadge", typeof(PulseAnimator));
-			menu.FacebookShareButtonTransform = ViewButton(view, "ShareButton", "OnShareFacebookClick").transform;
-			menu.NextButton = ViewButton(view, "NextButton", "OnNextClicked");
-			menu.RetryButton = ViewButton(view, "RetryButton", "OnRetryClicked");
+			menu.StarRatingObject = MainViews.StarRating(menu.transform, "StarRating");
+			menu.TallyScreenContainer = MainViews.Part(menu.transform, "TallyScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			menu.HighscoreBanner = MainViews.Part(menu.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			menu.HighscoreButton = MainViews.Button(menu.gameObject, MainViews.Part(menu.transform, "HighscoreButton", typeof(TransitionSlideFromSide), typeof(TransitionSlideToSide)), "OnHighscoresClicked");
+			menu.NewScoreBadge = MainViews.Part(menu.transform, "NewScoreBadge", typeof(PulseAnimator));
+			menu.FacebookShareButtonTransform = MainViews.Button(menu, "ShareButton", "OnShareFacebookClick").transform;
+			menu.NextButton = MainViews.Button(menu, "NextButton", "OnNextClicked");
+			menu.RetryButton = MainViews.Button(menu, "RetryButton", "OnRetryClicked");
 		}
 
-		// A part of a view prefab under construction: itself a prefab (a Resources placeholder, one per parent and
-		// name) carrying the components.
-		static GameObject ViewPart(Transform parent, string name, params System.Type[] components)
+		// The goal widgets a goal container picks from, most specific first.
+		static void AddGoalUIPrefabs(GoalContainer container)
 		{
-			GameObject go = Resources.Load<GameObject>("Parts/" + parent.GetInstanceID() + "/" + name + "/" + name);
-			foreach (System.Type type in components)
-				go.AddComponent(type);
-			go.transform.SetParent(parent, false);
-			return go;
-		}
-
-		// A tk2d button of a view prefab that sends method to the view when tapped.
-		static GameObject ViewButton(View view, string name, string method, params System.Type[] components)
-		{
-			GameObject go = ViewPart(view.transform, name, components);
-			go.AddComponent<BoxCollider>();
-			tk2dUIItem item = go.AddComponent<tk2dUIItem>();
-			item.sendMessageTarget = view.gameObject;
-			item.SendMessageOnClickMethodName = method;
-			return go;
+			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
+				container.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
 		}
 
 		// A character's prefab (Resources/Characters/<id>, components in prefabs.txt): its special move meter fills over 40
@@ -186,8 +164,7 @@ namespace Player
 			hud.GoalContainer = Add<GoalContainer>(go, "GoalContainer", 50f, 5.2f);
 			hud.GoalContainer.IsMainGoalContainer = true;
 			hud.GoalContainer.ScoreLabel = Text(hud.GoalContainer.gameObject, "ScoreLabel", 50f, 4.8f).gameObject;
-			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
-				hud.GoalContainer.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
+			AddGoalUIPrefabs(hud.GoalContainer);
 			hud.PauseButton = Button(go, "PauseButton", go, "OnPauseClicked", 52.7f, 5.2f).GetComponent<tk2dUIItem>();
 			hud.LifeContainer = Add<NewLivesBox>(go, "LivesBox", 48f, 4.5f);
 			hud.LifeContainer.LifeAmount = Text(hud.LifeContainer.gameObject, "LifeAmount", 48f, 4.5f).gameObject;

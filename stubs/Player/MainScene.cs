@@ -3,8 +3,8 @@
 // cameras and the ViewManager with its views on the "Main" root. The views are prefabs
 // built once (MainViews.Table: one per view name the code opens, carrying its view class) with the parts their code
 // reaches: buttons wired as tk2d buttons (tk2dUIItem.SimulateClick sends the handler), lists, the age gate's wheels,
-// the map's level bubbles. MainViews.BuildViewManager(root, names) serves other scenes too (MainViews.Shapers: their own
-// shaping of their views).
+// the map's level bubbles. MainViews.BuildViewManager(root, names) serves other scenes too (the Level scene's own views
+// are shaped in LevelScene.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -117,9 +117,6 @@ namespace Player
 		// The views only a level opens; the Level scene's ViewManager has them.
 		public static readonly string[] LevelOnly = { "FeelingBoovieBanner", "GoalBanner", "LevelFailContinue", "LevelFailQuit", "LevelPassMenu",
 			"LevelPassSlushiousMenu", "LevelQuitWarning", "PauseMenu", "RechargePowerUpPopup" };
-
-		// Other scenes' shaping of their views by view class, run where Shape runs (before the placeholders).
-		public static readonly Dictionary<Type, Action<View>> Shapers = new Dictionary<Type, Action<View>>();
 
 		static readonly string[] sScreens = { "IAPDisclaimer", "MainMenu", "MapScreen" };
 		static int sLevelCount;
@@ -241,9 +238,6 @@ namespace Player
 
 		static void Shape(View view)
 		{
-			Action<View> shaper;
-			if (Shapers.TryGetValue(view.GetType(), out shaper))
-				shaper(view);
 			switch (view)
 			{
 				case IAPDisclaimer disclaimer:
@@ -374,6 +368,13 @@ namespace Player
 					Button(popup, "OkButton", "OnOkClicked");
 					Button(popup, "CancelButton", "OnCancelClicked");
 					break;
+				// The Level scene's views (LevelScene.cs).
+				case GoalBanner banner:
+					Scenes.ShapeGoalBanner(banner);
+					break;
+				case LevelPassMenu pass:
+					Scenes.ShapeLevelPassMenu(pass);
+					break;
 			}
 		}
 
@@ -468,9 +469,7 @@ namespace Player
 				LevelMapElement element = go.GetComponent<LevelMapElement>();
 				element.LevelIcon = Part(go.transform, "LevelIcon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
 				element.LevelNumberText = Part(go.transform, "LevelNumber", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
-				element.StarRatingObject = Part(go.transform, "Stars", typeof(StarRatingUI)).GetComponent<StarRatingUI>();
-				for (int s = 1; s <= 3; s++)
-					element.StarRatingObject.Stars.Add(Part(element.StarRatingObject.transform, "Star" + s, typeof(StarUI)).GetComponent<StarUI>());
+				element.StarRatingObject = StarRating(go.transform, "Stars");
 				element.Gift = Part(go.transform, "Gift", typeof(tk2dSprite));
 				map.LevelMapElements.Add(element);
 			}
@@ -525,6 +524,15 @@ namespace Player
 			}).ToArray();
 		}
 
+		// A star rating with its three stars.
+		internal static StarRatingUI StarRating(Transform parent, string name)
+		{
+			StarRatingUI rating = Part(parent, name, typeof(StarRatingUI)).GetComponent<StarRatingUI>();
+			for (int s = 1; s <= 3; s++)
+				rating.Stars.Add(Part(rating.transform, "Star" + s, typeof(StarUI)).GetComponent<StarUI>());
+			return rating;
+		}
+
 		// A part holding a text mesh child with the given text.
 		static GameObject Label(Transform parent, string name, string text, string key = null)
 		{
@@ -534,7 +542,7 @@ namespace Player
 		}
 
 		// A tk2d button on the view that sends method to the view when tapped (tk2dUIItem.SimulateClick).
-		static GameObject Button(View view, string name, string method)
+		internal static GameObject Button(View view, string name, string method)
 		{
 			return Button(view.gameObject, Part(view.transform, name, null), method);
 		}
@@ -553,7 +561,7 @@ namespace Player
 			return toggle;
 		}
 
-		static GameObject Button(GameObject target, GameObject button, string method)
+		internal static GameObject Button(GameObject target, GameObject button, string method)
 		{
 			button.AddComponent<BoxCollider>();
 			tk2dUIItem item = button.AddComponent<tk2dUIItem>();
@@ -562,7 +570,7 @@ namespace Player
 			return button;
 		}
 
-		static GameObject Part(Transform parent, string name, Type component, Type component2 = null)
+		internal static GameObject Part(Transform parent, string name, Type component, Type component2 = null)
 		{
 			return Part(parent, name, component, null, component2);
 		}

@@ -52,11 +52,7 @@ namespace Player
 		// A tk2d button (collider and tk2dUIItem) that sends method to target when tapped.
 		static GameObject Button(GameObject parent, string name, GameObject target, string method, float x = 0f, float y = 0f)
 		{
-			tk2dUIItem item = Add<tk2dUIItem>(parent, name, x, y);
-			item.gameObject.AddComponent<BoxCollider>();
-			item.sendMessageTarget = target;
-			item.SendMessageOnClickMethodName = method;
-			return item.gameObject;
+			return MainViews.Button(target, Child(parent, name, x, y), method);
 		}
 	}
 }

@@ -16,27 +16,21 @@ public class tk2dSpriteCollectionData
 
 	public int GetSpriteIdByName(string spriteName)
 	{
-		lock (spriteDefinitions)
+		int id = spriteDefinitions.FindIndex(d => d.name == spriteName);
+		if (id < 0)
 		{
-			int id = spriteDefinitions.FindIndex(d => d.name == spriteName);
-			if (id < 0)
-			{
-				spriteDefinitions.Add(new tk2dSpriteDefinition { name = spriteName });
-				id = spriteDefinitions.Count - 1;
-			}
-			return id;
+			spriteDefinitions.Add(new tk2dSpriteDefinition { name = spriteName });
+			id = spriteDefinitions.Count - 1;
 		}
+		return id;
 	}
 
 	public tk2dSpriteDefinition GetDefinition(int id)
 	{
-		lock (spriteDefinitions)
+		while (spriteDefinitions.Count <= id)
 		{
-			while (spriteDefinitions.Count <= id)
-			{
-				spriteDefinitions.Add(new tk2dSpriteDefinition());
-			}
-			return spriteDefinitions[id < 0 ? 0 : id];
+			spriteDefinitions.Add(new tk2dSpriteDefinition());
 		}
+		return spriteDefinitions[id < 0 ? 0 : id];
 	}
 }

@@ -31,8 +31,6 @@ namespace UnityEngine
 
 		public int length { get { return _keys.Count; } }
 
-		public Keyframe this[int index] { get { return _keys[index]; } }
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;

@@ -1,15 +1,14 @@
-// Stand-in for UnityEngine.Animator: keeps its parameters (by name or StringToHash hash; triggers stay set until reset,
-// as no state machine consumes them), speed, update mode and controller, and the state last played: Play sets the
-// current state ("Base Layer." when no layer is named) and GetCurrentAnimatorStateInfo reports it, with normalized time
-// advancing by speed on the animator's clock (states have no clips here, so last 1 s, as an empty Unity state).
+// Stand-in for UnityEngine.Animator: keeps its parameters (by name; triggers stay set until reset, as no state machine
+// consumes them), speed, update mode and controller, and the state last played: Play sets the current state ("Base
+// Layer." when no layer is named) and GetCurrentAnimatorStateInfo reports it, with normalized time advancing by speed on
+// the animator's clock (states have no clips here, so last 1 s, as an empty Unity state).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
-		private List<int> _paramHashes = new List<int>();
-		private List<float> _paramValues = new List<float>();
+		private Dictionary<int, float> _params = new Dictionary<int, float>();
 		private string _state = "";
 		private float _stateTime;
 		private float _since = float.NaN;
@@ -35,33 +34,10 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetBool(string name, bool value) { Set(StringToHash(name), value ? 1f : 0f); }
-		public void SetBool(int id, bool value) { Set(id, value ? 1f : 0f); }
-		public bool GetBool(string name) { return Get(StringToHash(name)) != 0f; }
-		public void SetTrigger(string name) { Set(StringToHash(name), 1f); }
-		public void SetTrigger(int id) { Set(id, 1f); }
-		public void ResetTrigger(string name) { Set(StringToHash(name), 0f); }
-		public void ResetTrigger(int id) { Set(id, 0f); }
-
-		private void Set(int id, float value)
-		{
-			int i = _paramHashes.IndexOf(id);
-			if (i < 0)
-			{
-				_paramHashes.Add(id);
-				_paramValues.Add(value);
-			}
-			else
-			{
-				_paramValues[i] = value;
-			}
-		}
-
-		private float Get(int id)
-		{
-			int i = _paramHashes.IndexOf(id);
-			return i < 0 ? 0f : _paramValues[i];
-		}
+		public void SetBool(string name, bool value) { _params[StringToHash(name)] = value ? 1f : 0f; }
+		public bool GetBool(string name) { return _params.TryGetValue(StringToHash(name), out float v) && v != 0f; }
+		public void SetTrigger(string name) { _params[StringToHash(name)] = 1f; }
+		public void ResetTrigger(string name) { _params[StringToHash(name)] = 0f; }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{

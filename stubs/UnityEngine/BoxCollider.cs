@@ -8,21 +8,6 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
-		public override Bounds bounds
-		{
-			get
-			{
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Vector3 e = size * 0.5f;
-				Bounds b = new Bounds(m.MultiplyPoint3x4(center - e), Vector3.zero);
-				for (int i = 1; i < 8; i++)
-				{
-					b.Encapsulate(m.MultiplyPoint3x4(center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
-				}
-				return b;
-			}
-		}
-
 		// Slab test in the collider's local space; the local ray keeps the world ray's parameter, so t is a world distance.
 		internal override float RayDistance(Ray ray)
 		{

@@ -1,12 +1,10 @@
 // Stand-in for UnityEngine.Camera: keeps its settings and maps between screen, viewport and world with an orthographic
-// view of orthographicSize (half height) and aspect (by default its pixel width over height) placed at its transform.
+// view of orthographicSize (half height) and aspect (its pixel width over height) placed at its transform.
 // Nothing is drawn.
 namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		private float _aspect = -1f;
-
 		public float orthographicSize = 5f;
 		public int cullingMask = -1;
 		public float nearClipPlane = 0.3f;
@@ -36,11 +34,7 @@ namespace UnityEngine
 		public int pixelWidth { get { return (int)pixelRect.width; } }
 		public int pixelHeight { get { return (int)pixelRect.height; } }
 
-		public float aspect
-		{
-			get { return _aspect > 0f ? _aspect : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; }
-			set { _aspect = value; }
-		}
+		public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 
 		public void Render()
 		{

@@ -1,9 +1,7 @@
 // Part of the Object stand-in: Instantiate. A GameObject tree is copied with its components (references that point
 // inside the tree re-pointed at the copies), then woken; ScriptableObjects and other assets are copied field by field.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -50,17 +48,7 @@ namespace UnityEngine
 			clone.mId = Object.NewId();
 			Object.sAll.AddOrUpdate(clone, null);
 			clone.mName = original.name + "(Clone)";
-			for (Type t = clone.GetType(); t != typeof(Object); t = t.BaseType)
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					object v = f.GetValue(clone);
-					if (v is Array a)
-						f.SetValue(clone, a.Clone());
-					else if (v is ICollection && v.GetType().IsGenericType)
-						f.SetValue(clone, Activator.CreateInstance(v.GetType(), v));
-				}
-			}
+			Serial.CopyFields(original, clone, null, 0);
 			return clone;
 		}
 

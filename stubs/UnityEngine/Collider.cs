@@ -1,13 +1,10 @@
-// Stand-in for UnityEngine.Collider (base of the 3D colliders): enabled flag, world bounds and the ray test that
+// Stand-in for UnityEngine.Collider (base of the 3D colliders): enabled flag and the ray test that
 // Physics queries use. Nothing collides; the shape only answers queries.
 namespace UnityEngine
 {
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
-
-		public abstract Bounds bounds { get; }
 
 		// Distance along the ray to the surface, or a negative value when the ray misses (or starts inside).
 		internal abstract float RayDistance(Ray ray);

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		public Vector2 offset = Vector2.zero;
-		public bool isTrigger;
 
 		// True when a circle (radius r, may be 0) at c touches the shape.
 		internal abstract bool Overlaps(Vector2 c, float r);

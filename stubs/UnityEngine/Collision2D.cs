@@ -4,7 +4,7 @@ namespace UnityEngine
 {
 	public class Collision2D
 	{
-		public GameObject gameObject { get; internal set; }
-		public Vector2 relativeVelocity { get; internal set; }
+		public GameObject gameObject { get; }
+		public Vector2 relativeVelocity { get; }
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Component: a part of a GameObject, with shortcuts to its GameObject's members.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -13,12 +11,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return mGameObject; } }
 		public Transform transform { get { return mGameObject.transform; } }
 
-		public string tag
-		{
-			get { return mGameObject.tag; }
-			set { mGameObject.tag = value; }
-		}
-
 		internal override string GetName() { return mGameObject != null ? mGameObject.name : base.GetName(); }
 		internal override void SetName(string value) { if (mGameObject != null) mGameObject.name = value; else base.SetName(value); }
 
@@ -27,17 +19,5 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			mGameObject.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) { mGameObject.SendMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			mGameObject.BroadcastMessage(methodName, value, options);
-		}
 	}
 }

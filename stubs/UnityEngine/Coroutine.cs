@@ -33,7 +33,7 @@ namespace UnityEngine
 				Debug.LogError("StartCoroutine: the routine is null");
 				return null;
 			}
-			if (!Object.Alive(owner) || owner.mIsAsset || !owner.gameObject.activeInHierarchy)
+			if (!Object.Alive(owner) || owner.gameObject.mIsAsset || !owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;

@@ -109,20 +109,16 @@ namespace UnityEngine
 				return found;
 			found = AppDomain.CurrentDomain.GetAssemblies()
 				.Select(a => a.GetType(name, false))
-				.FirstOrDefault(t => t != null);
-			if (found == null)
-			{
-				foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					Type[] types;
-					try { types = a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types; }
-					found = types.FirstOrDefault(t => t != null && t.Name == name);
-					if (found != null)
-						break;
-				}
-			}
+				.FirstOrDefault(t => t != null) ?? AllTypes().FirstOrDefault(t => t.Name == name);
 			sTypes[name] = found;
 			return found;
+		}
+
+		// Every type of every loaded assembly (of an assembly that loads only in part, the types that load).
+		internal static IEnumerable<Type> AllTypes()
+		{
+			return AppDomain.CurrentDomain.GetAssemblies()
+				.SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } });
 		}
 
 		internal static void Write(LogType type, object message, string stackTrace)

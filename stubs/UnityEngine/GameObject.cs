@@ -78,8 +78,6 @@ namespace UnityEngine
 			c.mGameObject = this;
 			c.mDestroyed = false;
 			mComponents.Add(c);
-			if (c is MonoBehaviour mb)
-				mb.mIsAsset = mIsAsset;
 			if (!mIsAsset && Lifecycle.sSuspend == 0 && activeInHierarchy)
 				Lifecycle.WakeComponent(c);
 			return c;
@@ -178,11 +176,6 @@ namespace UnityEngine
 		{
 			if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

@@ -31,14 +31,6 @@ namespace UnityEngine
 					e.Cancelled = true;
 		}
 
-		internal static bool Has(MonoBehaviour owner, string method)
-		{
-			foreach (Entry e in sAll)
-				if (!e.Cancelled && e.Owner == (object)owner && (method == null || e.Method == method))
-					return true;
-			return false;
-		}
-
 		internal static void Run()
 		{
 			int count = sAll.Count;

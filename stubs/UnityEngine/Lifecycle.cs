@@ -55,7 +55,7 @@ namespace UnityEngine
 			return mi != null && mi.GetParameters().Length == 0 ? mi : null;
 		}
 
-		static void Send(object target, string name)
+		internal static void Send(object target, string name)
 		{
 			MethodInfo mi = Msg(target, name);
 			if (mi != null)
@@ -76,7 +76,7 @@ namespace UnityEngine
 		internal static void WakeComponent(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb == null || mb.mDestroyed || mb.mIsAsset)
+			if (mb == null || mb.mDestroyed || mb.mGameObject.mIsAsset)
 				return;
 			if (!mb.mAwoken)
 			{

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Material: keeps its shader and the colours, floats and textures set on it by property name
-// and gives them back; color and mainTexture are "_Color" and "_MainTex". Nothing is drawn.
+// and gives them back; mainTexture is "_MainTex". Nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,12 +24,6 @@ namespace UnityEngine
 		{
 			name = source.name;
 			CopyPropertiesFromMaterial(source);
-		}
-
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
 		}
 
 		public Texture mainTexture

@@ -1,7 +1,5 @@
-// Stand-in for UnityEngine.Mesh: keeps vertices, uv, colours and triangles (arrays are copied in and out, as Unity does);
+// Stand-in for UnityEngine.Mesh: keeps vertices, uv and colours (arrays are copied in and out, as Unity does);
 // bounds follow the vertices. Nothing is drawn.
-using System;
-
 namespace UnityEngine
 {
 	public class Mesh : Object
@@ -9,7 +7,6 @@ namespace UnityEngine
 		private Vector3[] _vertices = new Vector3[0];
 		private Vector2[] _uv = new Vector2[0];
 		private Color32[] _colors32 = new Color32[0];
-		private int[] _triangles = new int[0];
 
 		public Bounds bounds;
 
@@ -35,28 +32,7 @@ namespace UnityEngine
 			set { _colors32 = (Color32[])value.Clone(); }
 		}
 
-		public Color[] colors
-		{
-			get { return Array.ConvertAll(_colors32, c => (Color)c); }
-			set { _colors32 = Array.ConvertAll(value, c => (Color32)c); }
-		}
-
-		public int[] triangles
-		{
-			get { return (int[])_triangles.Clone(); }
-			set { _triangles = (int[])value.Clone(); }
-		}
-
 		public int vertexCount { get { return _vertices.Length; } }
-
-		public void Clear()
-		{
-			_vertices = new Vector3[0];
-			_uv = new Vector2[0];
-			_colors32 = new Color32[0];
-			_triangles = new int[0];
-			bounds = new Bounds();
-		}
 
 		public void RecalculateBounds()
 		{

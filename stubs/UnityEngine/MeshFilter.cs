@@ -19,11 +19,6 @@ namespace UnityEngine
 				}
 				return sharedMesh;
 			}
-			set
-			{
-				sharedMesh = value;
-				_ownsMesh = true;
-			}
 		}
 	}
 }

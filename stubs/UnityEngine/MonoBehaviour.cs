@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool mIsAsset;
 		internal bool mAwoken;
 		internal bool mStarted;
 		internal bool mLive;
@@ -47,7 +46,5 @@ namespace UnityEngine
 		public void CancelInvoke() { Invokes.Cancel(this, null); }
 
 		public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
-
-		public bool IsInvoking(string methodName) { return Invokes.Has(this, methodName); }
 	}
 }

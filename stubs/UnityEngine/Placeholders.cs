@@ -114,8 +114,7 @@ namespace UnityEngine
 				return t;
 			if (sConcrete.TryGetValue(t, out Type found))
 				return found;
-			found = AppDomain.CurrentDomain.GetAssemblies()
-				.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
+			found = Engine.AllTypes()
 				.Where(x => !x.IsAbstract && !x.IsGenericTypeDefinition && t.IsAssignableFrom(x))
 				.OrderBy(x => x.FullName, StringComparer.Ordinal).FirstOrDefault();
 			sConcrete[t] = found;

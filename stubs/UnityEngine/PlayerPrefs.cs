@@ -26,8 +26,7 @@ namespace UnityEngine
 						foreach (var kv in raw)
 						{
 							string v = kv.Value[1];
-							sValues[kv.Key] = kv.Value[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture)
-								: kv.Value[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+							sValues[kv.Key] = kv.Value[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 						}
 					}
 				}
@@ -42,7 +41,7 @@ namespace UnityEngine
 			var raw = new Dictionary<string, string[]>();
 			foreach (var kv in Values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+				string type = kv.Value is int ? "i" : "s";
 				raw[kv.Key] = new[] { type, string.Format(CultureInfo.InvariantCulture, "{0}", kv.Value) };
 			}
 			Directory.CreateDirectory(Engine.PersistentDataPath);
@@ -55,13 +54,8 @@ namespace UnityEngine
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Values[key] = value; }
-		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 	}
 }

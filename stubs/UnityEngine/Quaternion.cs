@@ -64,7 +64,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 
 		private static float Wrap(float a)
@@ -88,11 +87,6 @@ namespace UnityEngine
 			r.Normalize();
 			Vector3 u = Vector3.Cross(f, r);
 			return FromBasis(r, u, f);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
 		}
 
 		private static Quaternion FromToRotation(Vector3 from, Vector3 to)

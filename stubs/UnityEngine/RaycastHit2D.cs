@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.RaycastHit2D (result of a 2D physics query): the collider hit, where, and how far; true when
-// something was hit, as in Unity.
+// Stand-in for UnityEngine.RaycastHit2D (result of a 2D physics query): the collider hit, where, and how far.
 namespace UnityEngine
 {
 	public struct RaycastHit2D
@@ -7,11 +6,5 @@ namespace UnityEngine
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit)
-		{
-			return hit.collider != null;
-		}
 	}
 }

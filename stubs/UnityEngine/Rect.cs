@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rect (engine 2D rectangle): position and size with the derived edges and tests.
+// Stand-in for UnityEngine.Rect (engine 2D rectangle): position and size with the derived edges and centre.
 namespace UnityEngine
 {
 	public struct Rect
@@ -21,22 +21,9 @@ namespace UnityEngine
 			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 		}
 
-		public float xMin { get { return x; } set { width += x - value; x = value; } }
-		public float yMin { get { return y; } set { height += y - value; y = value; } }
-		public float xMax { get { return x + width; } set { width = value - x; } }
-		public float yMax { get { return y + height; } set { height = value - y; } }
+		public float xMin { get { return x; } }
+		public float yMin { get { return y; } }
 		public Vector2 center { get { return new Vector2(x + width * 0.5f, y + height * 0.5f); } }
-		public Vector2 size { get { return new Vector2(width, height); } }
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
 
 		public override string ToString()
 		{

@@ -23,12 +23,8 @@ namespace UnityEngine
 
 		internal void Wake()
 		{
-			foreach (string message in new[] { "Awake", "OnEnable" })
-			{
-				var mi = Messages.FindMethod(GetType(), message, null);
-				if (mi != null && mi.GetParameters().Length == 0)
-					Messages.Call(mi, this, null);
-			}
+			Lifecycle.Send(this, "Awake");
+			Lifecycle.Send(this, "OnEnable");
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(Flags))
 				{
-					if (f.IsLiteral || f.IsNotSerialized && !IsStub(t) || typeof(Delegate).IsAssignableFrom(f.FieldType))
+					if (f.IsNotSerialized && !IsStub(t) || typeof(Delegate).IsAssignableFrom(f.FieldType))
 						continue;
 					if (IsStub(t) || IsSerialized(f))
 						list.Add(f);
@@ -66,10 +66,9 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool IsSerialized(FieldInfo f)
+		static bool IsSerialized(FieldInfo f)
 		{
-			return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
-				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType);
+			return !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType);
 		}
 
 		internal static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.TextAsset: a file's text and bytes, loaded by Resources.
+// Stand-in for UnityEngine.TextAsset: a file's text, loaded by Resources.
 using System.Text;
 
 namespace UnityEngine
@@ -16,6 +16,5 @@ namespace UnityEngine
 		}
 
 		public string text { get { return Encoding.UTF8.GetString(mBytes); } }
-		public byte[] bytes { get { return mBytes; } }
 	}
 }

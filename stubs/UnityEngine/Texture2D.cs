@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine.Texture2D: keeps its size, format and pixels (Get/SetPixels); LoadImage keeps the PNG or
-// JPEG bytes and takes the image's size from their header (an 8x8 texture and false when they are no image, as Unity);
-// EncodeToPNG gives those bytes back, or encodes the pixels; PackTextures lays textures out in rows in a power-of-two
-// atlas (scaled down to fit maximumAtlasSize) and returns their UV rects. Nothing is drawn.
+// Stand-in for UnityEngine.Texture2D: keeps its size and format; LoadImage keeps the PNG or JPEG bytes and takes the
+// image's size from their header (an 8x8 texture and false when they are no image, as Unity); EncodeToPNG gives PNG
+// bytes back, or encodes a transparent image of the texture's size (no pixels are kept); PackTextures lays textures out
+// in rows in a power-of-two atlas (scaled down to fit maximumAtlasSize) and returns their UV rects. Nothing is drawn.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -10,7 +10,6 @@ namespace UnityEngine
 {
 	public class Texture2D : Texture
 	{
-		private Color[] _pixels;
 		private byte[] _image;
 
 		public TextureFormat format;
@@ -26,30 +25,10 @@ namespace UnityEngine
 			this.format = format;
 		}
 
-		public Color[] GetPixels()
-		{
-			return _pixels != null ? (Color[])_pixels.Clone() : new Color[mWidth * mHeight];
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != mWidth * mHeight)
-			{
-				throw new ArgumentException("Array size must be at least width*height");
-			}
-			_pixels = (Color[])colors.Clone();
-			_image = null;
-		}
-
-		public void Apply()
-		{
-		}
-
 		public bool LoadImage(byte[] data)
 		{
 			int w;
 			int h;
-			_pixels = null;
 			if (!ImageSize(data, out w, out h))
 			{
 				mWidth = mHeight = 8;
@@ -68,20 +47,7 @@ namespace UnityEngine
 			{
 				return (byte[])_image.Clone();
 			}
-			Color[] pixels = GetPixels();
 			byte[] raw = new byte[mHeight * (1 + mWidth * 4)];
-			for (int row = 0; row < mHeight; row++)
-			{
-				int o = row * (1 + mWidth * 4) + 1;
-				for (int x = 0; x < mWidth; x++)
-				{
-					Color32 c = pixels[(mHeight - 1 - row) * mWidth + x];
-					raw[o++] = c.r;
-					raw[o++] = c.g;
-					raw[o++] = c.b;
-					raw[o++] = c.a;
-				}
-			}
 			MemoryStream idat = new MemoryStream();
 			using (ZLibStream z = new ZLibStream(idat, CompressionLevel.Optimal, true))
 			{
@@ -110,7 +76,6 @@ namespace UnityEngine
 					if (Shelve(textures, padding, scale, size, rects))
 					{
 						mWidth = mHeight = size;
-						_pixels = null;
 						_image = null;
 						for (int i = 0; i < rects.Length; i++)
 						{

@@ -73,7 +73,7 @@ namespace UnityEngine
 			get
 			{
 				Mesh mesh = BoundsMesh;
-				if (mesh == null || mesh.vertexCount == 0)
+				if (mesh == null)
 				{
 					return new Bounds(transform.position, Vector3.zero);
 				}

@@ -18,10 +18,6 @@ public class CancelSpecialMoveButton : MonoBehaviour
 	void Awake()
 	{
 		_sInstance = this;
-		if (Animator == null)
-		{
-			Animator = GetComponent<EaseInEaseOutAnimator>();
-		}
 	}
 
 	void OnDestroy()

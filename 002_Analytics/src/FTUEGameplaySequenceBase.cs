@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Base for the tutorials played inside a level: adds the narrative banner, the HUD power-ups and
 /// the tap detector to the hand and banner of FTUESequenceBase. LevelManager shows the power-ups

@@ -187,7 +187,7 @@ namespace Player
 			};
 			foreach (PowerUp powerUp in hud.Powerups)
 				powerUp.gameObject.AddComponent<BoxCollider>();
-			Add<CancelSpecialMoveButton>(go, "CancelSpecialMoveButton", 53f, -3f).gameObject.AddComponent<EaseInEaseOutAnimator>();
+			Add<CancelSpecialMoveButton>(go, "CancelSpecialMoveButton", 53f, -3f);
 			// The messages of an activated power-up or special move show while it is on.
 			foreach (tk2dTextMesh message in new[] { hud.PowerupText = Text(go, "PowerupText", 50f, -3.5f), hud.PowerMoveText = Text(go, "PowerMoveText", 50f, -3.5f) })
 				message.gameObject.SetActive(false);

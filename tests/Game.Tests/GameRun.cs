@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -60,6 +59,49 @@ namespace Game.Tests
 			return DoFile("main-boot.txt", "send PlayAsGuestButton");
 		}
 
+		// A later launch on the data folder that main-boot.txt leaves (age gate answered, level 1 entered from the map's
+		// first visit and left, which cost a life), up to the title screen.
+		public static GameRun LaterLaunch()
+		{
+			GameRun first = new GameRun();
+			first.DoFile("main-boot.txt");
+			first.Do("quit");
+			return new GameRun(first.Data);
+		}
+
+		// A save given something on the first launch's map (before the level 1 reveal), launched again and played as a
+		// guest: the map.
+		public static GameRun OnTheMapAfter(Action save)
+		{
+			string data;
+			using (GameRun first = new GameRun())
+			{
+				first.PastAgeGate();
+				first.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+				save();
+				first.Do("frames 1", "quit");
+				data = first.Data;
+			}
+			GameRun run = new GameRun(data);
+			run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+			return run;
+		}
+
+		// The Swrve stand-in's user resources and messages for this run: a file in the data folder, named through the
+		// stand-in's setting before the Main scene wakes.
+		public void SwrveData(string json)
+		{
+			SwrveSDK.ResourcesFile = Path.Combine(Data, "swrve.json");
+			File.WriteAllText(SwrveSDK.ResourcesFile, json);
+		}
+
+		// A file of the backend's store, which the backend stand-in keeps in the data folder.
+		public void Backend(string file, string content)
+		{
+			Directory.CreateDirectory(Path.Combine(Data, "Mirrors"));
+			File.WriteAllText(Path.Combine(Data, "Mirrors", file), content);
+		}
+
 		public static T Find<T>() where T : UnityEngine.Object
 		{
 			return UnityEngine.Object.FindObjectOfType<T>();
@@ -72,8 +114,8 @@ namespace Game.Tests
 
 		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field
 		// holding its own class, and UnityService's services), the destroyed objects' static event handlers, the
-		// Facebook session, the Facebook stand-in's users and requests, the Swrve stand-in's data file, and the audio's
-		// music and sound switches.
+		// Facebook session and the backend's login status, the Facebook stand-in's users and requests, the files named
+		// for the Swrve stand-in's data and the backend's settings, and the audio's music and sound switches.
 		static void NewProcess()
 		{
 			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
@@ -94,12 +136,14 @@ namespace Game.Tests
 			foreach (Type service in new[] { typeof(UnityService<AnalyticsService>), typeof(UnityService<MirrorsManager>) })
 				service.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			Facebook.Unity.FB.LogOut();
+			FacebookLogin.LoginStatus = FacebookLogin.LoginStatusEnum.None;
 			Facebook.Unity.FB.StandInUser = null;
 			Facebook.Unity.FBStandIn.Names.Clear();
 			Facebook.Unity.FBStandIn.Friends.Clear();
 			Facebook.Unity.FBStandIn.Requests.Clear();
 			Facebook.Unity.FBStandIn.Posts.Clear();
 			SwrveSDK.ResourcesFile = null;
+			MirrorsServer.SettingsFile = null;
 			AudioController.EnableMusic(true);
 			AudioController.MuteSound(false);
 		}

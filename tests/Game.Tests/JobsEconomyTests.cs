@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -8,27 +7,12 @@ namespace Game.Tests
 	// Jobs 15-22: coins, the store, lives, rewards, offers, gates and video ads, run from the start as a player does.
 	public class JobsEconomyTests
 	{
-		// The first launch: the age gate answered, Play, and the map's first-time reveal takes the player into level 1
-		// (main-boot.txt), where the app is left. Gives the data folder.
-		static string FirstLaunchLeftInLevel1()
-		{
-			using (GameRun first = new GameRun())
-			{
-				first.PastAgeGate();
-				first.Do("send PlayAsGuestButton SimulateClick", "frames 400", "quit");
-				return first.Data;
-			}
-		}
-
-		// The next launch on that data folder, with Swrve's remote config (its user resources) if given.
+		// A later launch (GameRun.LaterLaunch), with Swrve's remote config (its user resources) if given.
 		static GameRun NextLaunch(params string[] swrveResources)
 		{
-			GameRun run = new GameRun(FirstLaunchLeftInLevel1());
+			GameRun run = GameRun.LaterLaunch();
 			if (swrveResources.Length > 0)
-			{
-				SwrveSDK.ResourcesFile = Path.Combine(run.Data, "swrve.json");
-				File.WriteAllText(SwrveSDK.ResourcesFile, "{\"resources\": [" + string.Join(",", swrveResources) + "]}");
-			}
+				run.SwrveData("{\"resources\": [" + string.Join(",", swrveResources) + "]}");
 			return run;
 		}
 
@@ -87,6 +71,7 @@ namespace Game.Tests
 			{
 				string map = run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90", "screen");
 				Assert.Equal(4, HomePlayerProfile.Player.Lives);
+				Assert.False(HomePlayerProfile.Game.ShouldLoseLifeAtLaunch);
 				Assert.Contains("TopBar/LivesBox/LifeAmount/Text: \"4\"", map);
 				Assert.Matches("TopBar/LivesBox/Chrono: \"19:5\\d\"", map);
 			}

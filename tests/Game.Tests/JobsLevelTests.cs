@@ -25,22 +25,14 @@ namespace Game.Tests
 			return run;
 		}
 
-		// A save with these levels done (set on the first launch's map), launched again and played as a guest: the map.
+		// A save with these levels done (GameRun.OnTheMapAfter): the map.
 		static GameRun OnTheMapWithLevelsDone(params int[] levels)
 		{
-			string data;
-			using (GameRun first = new GameRun())
+			return GameRun.OnTheMapAfter(() =>
 			{
-				first.PastAgeGate();
-				first.Do("send PlayAsGuestButton SimulateClick", "frames 90");
 				foreach (int level in levels)
 					HomePlayerProfile.Progression.SetLevelIsCompleted(level);
-				first.Do("frames 1", "quit");
-				data = first.Data;
-			}
-			GameRun run = new GameRun(data);
-			run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
-			return run;
+			});
 		}
 
 		[Fact]

@@ -21,14 +21,14 @@ namespace Game.Tests
 				first.Do("send LoginButton SimulateClick", "frames 150", "quit");
 				using (GameRun second = new GameRun())
 				{
-					Server(first.Data, second.Data);
+					Server(first, second);
 					second.PastAgeGate();
 					FB.StandInUser = "alice";
 					second.Do("send LoginButton SimulateClick", "frames 150", "send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick",
 						"frames 300", "send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnQuitClicked", "frames 30",
 						"send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 200", "send LivesBox/AddButton SimulateClick", "frames 30",
 						"send RefillButton SimulateClick", "frames 30", "quit");
-					Server(second.Data, first.Data);
+					Server(second, first);
 				}
 				using (GameRun again = new GameRun(first.Data))
 				{
@@ -94,11 +94,10 @@ namespace Game.Tests
 		}
 
 		// The devices share the backend, whose store is kept in the data folder: it goes from one device's folder to the other's.
-		static void Server(string from, string to)
+		static void Server(GameRun from, GameRun to)
 		{
-			Directory.CreateDirectory(Path.Combine(to, "Mirrors"));
-			foreach (string file in Directory.GetFiles(Path.Combine(from, "Mirrors")))
-				File.Copy(file, Path.Combine(to, "Mirrors", Path.GetFileName(file)), true);
+			foreach (string file in Directory.GetFiles(Path.Combine(from.Data, "Mirrors")))
+				to.Backend(Path.GetFileName(file), File.ReadAllText(file));
 		}
 	}
 }

@@ -12,24 +12,6 @@ namespace Game.Tests
 	// debug tools, run from the start as a player does.
 	public class JobsServicesTests
 	{
-		// The Swrve stand-in's user resources and messages for this run: a file of the test's own, named through the
-		// stand-in's setting before the Main scene wakes.
-		static void SwrveData(GameRun run, string json)
-		{
-			SwrveSDK.ResourcesFile = Path.Combine(run.Data, "swrve.json");
-			File.WriteAllText(SwrveSDK.ResourcesFile, json);
-		}
-
-		// A later launch on the data folder that main-boot.txt leaves (age gate answered, level 1 entered from the map's
-		// first visit and left, which cost a life), up to the title screen.
-		internal static GameRun LaterLaunch()
-		{
-			GameRun first = new GameRun();
-			first.DoFile("main-boot.txt");
-			first.Do("quit");
-			return new GameRun(first.Data);
-		}
-
 		// What a tap on the debug menu's button for that field does (the menu shown first).
 		static void Cheat(GameRun run, string field)
 		{
@@ -43,7 +25,7 @@ namespace Game.Tests
 		{
 			using (GameRun run = new GameRun())
 			{
-				SwrveData(run, "{\"resources\": [{\"uid\": \"RefillLife\", \"item_class\": \"virtual_purchasable\", \"price\": \"25\"}]}");
+				run.SwrveData("{\"resources\": [{\"uid\": \"RefillLife\", \"item_class\": \"virtual_purchasable\", \"price\": \"25\"}]}");
 				run.PastAgeGate();
 				Assert.Equal(25, ((PurchasablesData.VirtualCurrencyPurchasable)Database.Instance.PurchasablesData.GetPurchasableById("RefillLife")).Price);
 			}
@@ -65,7 +47,7 @@ namespace Game.Tests
 		{
 			using (GameRun run = new GameRun())
 			{
-				SwrveData(run, "{\"messages\": [{\"trigger\": \"triggers.MapShown\", \"buttons\": [{\"action\": \"open_life_store;message_center;shortText=Lives on sale\"}, {}]}]}");
+				run.SwrveData("{\"messages\": [{\"trigger\": \"triggers.MapShown\", \"buttons\": [{\"action\": \"open_life_store;message_center;shortText=Lives on sale\"}, {}]}]}");
 				run.PastAgeGate();
 				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
 				SwrveSDK sdk = SwrveService.Instance.SDK;
@@ -109,7 +91,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job33_TheFirstLevelWonQueuesItsAchievementForTheGamePlatform()
 		{
-			using (GameRun run = LaterLaunch())
+			using (GameRun run = GameRun.LaterLaunch())
 			{
 				// The achievements' ids, as the navigation menu hands them over when it shows the platform's achievements.
 				GamePlatformServicesManager.Instance.SetGamePlatformServicesData(Resources.Load<GamePlatformServicesData>("GamePlatformServicesData"));
@@ -127,7 +109,6 @@ namespace Game.Tests
 		{
 			using (GameRun run = new GameRun())
 			{
-				SwrveData(run, "{\"resources\": [{\"uid\": \"features\", \"item_class\": \"features\", \"Helpshift\": \"1\"}]}");
 				run.PastAgeGate();
 				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
 					"send NavigationMenu/OptionsButton SimulateClick", "frames 30", "send HelpButton SimulateClick", "frames 30");
@@ -145,7 +126,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job35_OutOfLivesThePlayerAllowsRefillNotificationsAndLeavingTheAppSchedulesOne()
 		{
-			using (GameRun run = LaterLaunch())
+			using (GameRun run = GameRun.LaterLaunch())
 			{
 				run.Do("frames 30");
 				HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
@@ -8,34 +7,16 @@ using Xunit;
 namespace Game.Tests
 {
 	// Jobs 30-32: Facebook sign-in, friends and leaderboards, run from the start as a player does. The Facebook
-	// stand-in signs in only the user a test names; its token and store outlive a run, so each test starts and ends
-	// signed out with an empty store.
-	public class JobsSocialTests : System.IDisposable
+	// stand-in signs in only the user a test names.
+	public class JobsSocialTests
 	{
-		public JobsSocialTests()
-		{
-			Dispose();
-		}
-
-		public void Dispose()
-		{
-			FB.LogOut();
-			FacebookLogin.LoginStatus = FacebookLogin.LoginStatusEnum.None;
-			FBStandIn.Names.Clear();
-			FBStandIn.Friends.Clear();
-			FBStandIn.Requests.Clear();
-		}
-
-		// A later launch (JobsServicesTests.LaterLaunch) with the backend's files (name, content pairs), up to the title
-		// screen; Ann (fb id "ann") is the Facebook user of the device, Bob her friend.
+		// A later launch (GameRun.LaterLaunch) with the backend's files (name, content pairs), up to the title screen;
+		// Ann (fb id "ann") is the Facebook user of the device, Bob her friend.
 		static GameRun LaterLaunch(params string[] backendFiles)
 		{
-			GameRun run = JobsServicesTests.LaterLaunch();
+			GameRun run = GameRun.LaterLaunch();
 			for (int i = 0; i < backendFiles.Length; i += 2)
-			{
-				Directory.CreateDirectory(Path.Combine(run.Data, "Mirrors"));
-				File.WriteAllText(Path.Combine(run.Data, "Mirrors", backendFiles[i]), backendFiles[i + 1]);
-			}
+				run.Backend(backendFiles[i], backendFiles[i + 1]);
 			FB.StandInUser = "ann";
 			FBStandIn.AddUser("ann", "Ann Example", "bob");
 			FBStandIn.AddUser("bob", "Bob Example");

@@ -29,34 +29,26 @@ namespace Game.Tests
 		[Fact]
 		public void Job02_TitleScreenOffersPlayOnlyToASupportedVersionAndPlayOpensTheMap()
 		{
-			string server = Path.Combine(Path.GetTempPath(), "mirrors-" + Path.GetRandomFileName() + ".json");
-			File.WriteAllText(server, "{\"MinimumRevision\": \"2.4.0\"}");
-			MirrorsServer.SettingsFile = server;
-			try
+			using (GameRun run = new GameRun())
 			{
-				using (GameRun run = new GameRun())
+				MirrorsServer.SettingsFile = Path.Combine(run.Data, "server.json");
+				File.WriteAllText(MirrorsServer.SettingsFile, "{\"MinimumRevision\": \"2.4.0\"}");
+				run.PastAgeGate();
+				Assert.Equal("NewVersion", GameRun.Shown().Name);
+				string screen = run.Do("screen");
+				Assert.DoesNotContain("PlayAsGuestButton", screen);
+				Assert.DoesNotContain("CloseButton", screen);
+				run.Do("send NewVersion(Clone)/NextButton SimulateClick");
+				Assert.Equal(new[] { BundleVersion.DownloadLink }, Engine.OpenedUrls);
+				run.Do("quit");
+				// The next launch meets a server that no longer asks for a newer version (GameRun drops the setting).
+				using (GameRun again = new GameRun(run.Data))
 				{
-					run.PastAgeGate();
-					Assert.Equal("NewVersion", GameRun.Shown().Name);
-					string screen = run.Do("screen");
-					Assert.DoesNotContain("PlayAsGuestButton", screen);
-					Assert.DoesNotContain("CloseButton", screen);
-					run.Do("send NewVersion(Clone)/NextButton SimulateClick");
-					Assert.Equal(new[] { BundleVersion.DownloadLink }, Engine.OpenedUrls);
-					run.Do("quit");
-					MirrorsServer.SettingsFile = null;
-					using (GameRun again = new GameRun(run.Data))
-					{
-						again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
-						Assert.Equal("MapScreen", GameRun.Shown().Name);
-						Assert.True(GameFlowManager.Instance.IsGameSessionStarted);
-						Assert.Equal(HomePlayerProfile.kLocalUserId, HomePlayerProfile.Instance.CurrentProfile.Id);
-					}
+					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+					Assert.Equal("MapScreen", GameRun.Shown().Name);
+					Assert.True(GameFlowManager.Instance.IsGameSessionStarted);
+					Assert.Equal(HomePlayerProfile.kLocalUserId, HomePlayerProfile.Instance.CurrentProfile.Id);
 				}
-			}
-			finally
-			{
-				MirrorsServer.SettingsFile = null;
 			}
 		}
 
@@ -90,44 +82,34 @@ namespace Game.Tests
 		[Fact]
 		public void Job04_TheMapShowsTheProgressAndItsBubblePlaysTheLevel()
 		{
-			using (GameRun run = new GameRun())
+			using (GameRun run = GameRun.OnTheMapAfter(() =>
 			{
-				run.PastAgeGate();
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
 				HomePlayerProfile.Progression.SetLevelIsCompleted(1);
 				HomePlayerProfile.Progression.SetLevelStarRating(1, 2);
-				run.Do("frames 1", "quit");
-				using (GameRun again = new GameRun(run.Data))
-				{
-					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
-					List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
-					Assert.Equal(new[] { 2, 0 }, new[] { bubbles[0].StarRatingObject.StarRating, bubbles[1].StarRatingObject.StarRating });
-					Assert.Equal(new[] { true, true, false }, bubbles.GetRange(0, 3).ConvertAll(b => b.GetComponent<BoxCollider>().enabled));
-					string picker = again.Do("send Level2 SimulateClick", "frames 30", "screen");
-					Assert.Contains("[SelectCharacter]", picker);
-					again.Do("send NextButton SimulateClick", "frames 90");
-					Assert.Equal(2, (LevelManager.Instance.Level as Level).LevelNumber);
-					Assert.Equal("Oh", GameFlowManager.Instance.SelectedCharacter);
-				}
+			}))
+			{
+				List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
+				Assert.Equal(new[] { 2, 0 }, new[] { bubbles[0].StarRatingObject.StarRating, bubbles[1].StarRatingObject.StarRating });
+				Assert.Equal(new[] { true, true, false }, bubbles.GetRange(0, 3).ConvertAll(b => b.GetComponent<BoxCollider>().enabled));
+				string picker = run.Do("send Level2 SimulateClick", "frames 30", "screen");
+				Assert.Contains("[SelectCharacter]", picker);
+				run.Do("send NextButton SimulateClick", "frames 90");
+				Assert.Equal(2, (LevelManager.Instance.Level as Level).LevelNumber);
+				Assert.Equal("Oh", GameFlowManager.Instance.SelectedCharacter);
 			}
 		}
 
 		[Fact]
 		public void Job05_AWonLevelRevealsTheNextOnTheMapWhichOffersIt()
 		{
-			using (GameRun run = new GameRun())
+			using (GameRun run = GameRun.LaterLaunch())
 			{
-				run.DoFile("main-boot.txt");
-				run.Do("quit");
-				using (GameRun again = new GameRun(run.Data))
-				{
-					again.DoFile("level-win.txt");
-					List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
-					Assert.True(bubbles[0].StarRatingObject.StarRating > 0);
-					Assert.True(bubbles[1].GetComponent<BoxCollider>().enabled);
-					Assert.IsType<SelectCharacter>(GameRun.Shown());
-					Assert.Equal(2, (GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
-				}
+				run.DoFile("level-win.txt");
+				List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
+				Assert.True(bubbles[0].StarRatingObject.StarRating > 0);
+				Assert.True(bubbles[1].GetComponent<BoxCollider>().enabled);
+				Assert.IsType<SelectCharacter>(GameRun.Shown());
+				Assert.Equal(2, (GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
 			}
 		}
 	}

@@ -2,7 +2,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesConversionTests : RulesTest
 	{
 		[Fact]

@@ -3,7 +3,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesEconomyTests : RulesTest
 	{
 		PurchasesManager Shop(int coins)

@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesGateTests : RulesTest
 	{
 		// Two worlds of two levels, the first closed by "Gate1"; the session starts once the gate manager listens.

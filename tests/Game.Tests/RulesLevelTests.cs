@@ -3,7 +3,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesLevelTests : RulesTest
 	{
 		static Level Placed(int number, bool miniMap = false)

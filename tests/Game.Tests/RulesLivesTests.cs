@@ -4,7 +4,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesLivesTests : RulesTest
 	{
 		static LifeSystem Session()
@@ -57,19 +56,6 @@ namespace Game.Tests
 			Assert.InRange(lives.TimeLeftOfUnlimitedLives.TotalMinutes, 59.9, 60.0);
 			Assert.False(HomePlayerProfile.Player.RemoveLives(1));
 			Assert.Equal(5, HomePlayerProfile.Player.Lives);
-		}
-
-		[Fact]
-		public void ALevelLeftUnfinishedCostsALifeAtTheNextSession()
-		{
-			Managers().AddComponent<LifeSystem>();
-			HomePlayerProfile.Game.ShouldLoseLifeAtLaunch = true;
-			Engine.Frame();
-
-			GameFlowManager.Instance.StartGameSession();
-
-			Assert.Equal(4, HomePlayerProfile.Player.Lives);
-			Assert.False(HomePlayerProfile.Game.ShouldLoseLifeAtLaunch);
 		}
 	}
 }

@@ -5,7 +5,6 @@ using Xunit;
 namespace Game.Tests
 {
 	// Profile pages go to PlayerPrefs as JSON and come back on the next launch.
-	[Collection("Engine")]
 	public class RulesProfileTests : RulesTest
 	{
 		static void Relaunch()

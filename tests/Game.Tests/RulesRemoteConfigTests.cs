@@ -1,22 +1,14 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	// The Swrve user resources reach the Database pages through SwrveService and every A/B data handler.
-	[Collection("Engine")]
 	public class RulesRemoteConfigTests : RulesTest
 	{
-		void SwrveData(string json)
-		{
-			SwrveSDK.ResourcesFile = Path.Combine(Folder, "swrve.json");
-			File.WriteAllText(SwrveSDK.ResourcesFile, "{\"resources\": [" + json + "]}");
-		}
-
 		void Remote(string json)
 		{
-			SwrveData(json);
+			Run.SwrveData("{\"resources\": [" + json + "]}");
 			Managers().AddComponent<SwrveService>();
 			Engine.Frame();
 		}
@@ -60,7 +52,7 @@ namespace Game.Tests
 			Level level = Level7();
 			Assert.NotSame(level, level.GetABTestingInstance());
 
-			SwrveData("");
+			Run.SwrveData("{\"resources\": []}");
 			Engine.Pause(false);
 
 			Assert.Same(level, level.GetABTestingInstance());

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesSaveTests : RulesTest
 	{
 		const string kOldProgression = "{\"lv\": {\"Level 1\": {\"c\": 1, \"s\": 3, \"sc\": 1500}, \"Level 2\": {\"c\": 1, \"s\": 1, \"sc\": 300}," +

@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesSpecialOfferTests : RulesTest
 	{
 		SpecialOffersManager Offers(string offers)

@@ -1,44 +1,30 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
-using Xunit;
 
 namespace Game.Tests
 {
-	// Every Rules test starts from a fresh world and an empty data folder, with no Resources data: each test builds
-	// the data its rule needs; the log stays off the console (analytics services that are not set up log their
-	// failures). The Resources root, the Swrve data file and the echo are put back afterwards.
+	// Every Rules test starts as a new program would (GameRun, without the boot scene) on an empty data folder that is
+	// also its Resources folder: each test builds the data its rule needs. The folder goes afterwards.
 	public abstract class RulesTest : IDisposable
 	{
-		readonly string mResourcesRoot = Engine.ResourcesRoot;
-		readonly bool mEcho = Engine.Echo;
-		protected readonly string Folder = Path.Combine(Path.GetTempPath(), "rules-" + Path.GetRandomFileName());
+		protected readonly GameRun Run = new GameRun(null, false);
 
 		protected RulesTest()
 		{
-			Directory.CreateDirectory(Folder);
-			Engine.ResourcesRoot = Folder;
-			Engine.PersistentDataPath = Folder;
-			Engine.Echo = false;
-			Engine.Reset();
+			Engine.ResourcesRoot = Run.Data;
 		}
 
 		public void Dispose()
 		{
-			Engine.Reset();
-			Engine.ResourcesRoot = mResourcesRoot;
-			Engine.Echo = mEcho;
-			SwrveSDK.ResourcesFile = null;
-			// The billing stand-in outlives the world; a fresh one drops the destroyed PurchasesManagers' handlers.
-			typeof(InAppPurchasesManager).GetField("sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			Directory.Delete(Folder, true);
+			Run.Dispose();
+			Directory.Delete(Run.Data, true);
 		}
 
 		// A data asset in this test's Resources folder, as the program reads it (fields by name).
 		protected void Asset(string name, string json)
 		{
-			File.WriteAllText(Path.Combine(Folder, name + ".json"), json);
+			File.WriteAllText(Path.Combine(Run.Data, name + ".json"), json);
 		}
 
 		// A page of the local player's save as the profile finds it in PlayerPrefs (before Managers()).

@@ -7,7 +7,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
 	public class RulesWheelTests : RulesTest
 	{
 		void Data(string rewards)

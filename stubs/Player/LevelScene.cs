@@ -33,7 +33,14 @@ namespace Player
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = effect });
 			BannerManager banners = fx.AddComponent<BannerManager>();
 			banners.Banners.Add(new BannerManager.Banner { Id = "ReshuffleBanner", BannerPrefab = Child(fx, "ReshuffleBanner", 50f, 0f) });
-			banners.Banners.Add(new BannerManager.Banner { Id = "GenericFTUEBanner", BannerPrefab = Add<GenericFTUEBanner>(fx, "GenericFTUEBanner", 50f, 0f).gameObject });
+			// The tutorials' banners in play tint the HUD's background while shown.
+			foreach (string id in new[] { "GenericFTUEBanner", "NarrativeFTUEBanner" })
+				banners.Banners.Add(new BannerManager.Banner { Id = id, BannerPrefab = Add<GenericGameplayFTUEBanner>(fx, id, 50f, 0f).gameObject });
+
+			// The tutorials' screen-wide tap catcher (tap: OnClick; the prefab outlives a scene load: wired once).
+			GameObject detector = Resources.Load<InputDetector>("InputDetector").gameObject;
+			if (detector.GetComponent<tk2dUIItem>() == null)
+				MainViews.Button(detector, detector, "OnClick");
 
 			GameHUD hud = BuildHUD(level.UICamera);
 
@@ -72,18 +79,38 @@ namespace Player
 				Placeholders.Fill(go);
 		}
 
-		// The goal banner's own goal container (its widgets as the HUD's) and score label.
+		// The goal banner's own goal container (its widgets as the HUD's) and score label; its play button (tap: the level
+		// starts) and, under Boosters, the pre-level booster offer: three slots (time or moves, rainbows, power; tap:
+		// BuyBoosterOne, Two, Three) with the parts Booster.Awake looks up.
 		internal static void ShapeGoalBanner(GoalBanner banner)
 		{
 			banner.GoalContainer = MainViews.Part(banner.transform, "GoalContainer", typeof(GoalContainer)).GetComponent<GoalContainer>();
 			banner.GoalContainer.ScoreLabel = MainViews.Part(banner.GoalContainer.transform, "ScoreLabel", typeof(tk2dTextMesh));
 			AddGoalUIPrefabs(banner.GoalContainer);
+			MainViews.Button(banner, "PlayButton", "OnClick");
+			banner.BoostersRoot = MainViews.Part(banner.transform, "Boosters", null);
+			foreach (string buy in new[] { "BuyBoosterOne", "BuyBoosterTwo", "BuyBoosterThree" })
+			{
+				GameObject slot = MainViews.Button(banner.gameObject, MainViews.Part(banner.BoostersRoot.transform, buy.Substring(3), typeof(tk2dSprite)), buy);
+				Transform bottom = MainViews.Part(slot.transform, "BottomPart", null).transform;
+				Transform normal = MainViews.Part(bottom, "Normal", null).transform;
+				MainViews.Part(normal, "PriceText", typeof(tk2dTextMesh));
+				MainViews.Part(normal, "Coin", null);
+				MainViews.Part(bottom, "SmallYellowButton", null);
+				MainViews.Part(bottom, "Bought", null);
+				MainViews.Part(MainViews.Part(slot.transform, "TopPart", null).transform, "QuantityText", typeof(tk2dTextMesh));
+				banner.BoosterGO.Add(slot);
+			}
+			banner.Booster1Collider = banner.BoosterGO[0].GetComponent<BoxCollider>();
+			banner.BoosterTwoIcon = banner.BoosterGO[1];
+			banner.Booster3Collider = banner.BoosterGO[2].GetComponent<BoxCollider>();
 		}
 
-		// The tally: its three stars, its sliding panels, the new-score badge, the buttons (next: to the map; retry; highscores;
-		// share).
+		// The tally, built anew each time it shows (its score counter starts over only in Init): its three stars, its sliding
+		// panels, the new-score badge, the buttons (next: to the map; retry; highscores; share).
 		internal static void ShapeLevelPassMenu(LevelPassMenu menu)
 		{
+			menu.Cached = false;
 			menu.StarRatingObject = MainViews.StarRating(menu.transform, "StarRating");
 			menu.TallyScreenContainer = MainViews.Part(menu.transform, "TallyScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
 			menu.HighscoreBanner = MainViews.Part(menu.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
@@ -108,7 +135,11 @@ namespace Player
 		static void CharacterPrefab(string id)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Characters/" + id);
-			prefab.GetComponent<Character>().SpecialMoveBoovCount = 40;
+			Character character = prefab.GetComponent<Character>();
+			character.SpecialMoveBoovCount = 40;
+			// Its special move button (shown when the meter is full): a tap arms the move.
+			if (character.ButtonSpecialMove.GetComponent<tk2dUIItem>() == null)
+				MainViews.Button(prefab, character.ButtonSpecialMove, "OnClick");
 			Oh oh = prefab.GetComponent<Oh>();
 			if (oh != null && oh.TileBall.GetComponent<Animator>() == null)
 				oh.TileBall.gameObject.AddComponent<Animator>();
@@ -161,6 +192,13 @@ namespace Player
 			GameHUD hud = go.AddComponent<GameHUD>();
 			go.AddComponent<GameHUDPersp>();
 			hud.ScoreMeter = Add<ScoreMeter>(go, "ScoreMeter", 47.5f, 5.2f);
+			// The score meter's three stars, filled as the score passes the level's star thresholds.
+			hud.ScoreMeter.Stars = new[] { "Sml", "Med", "Lrg" }.Select((size, i) =>
+			{
+				InGameStarUI star = Add<InGameStarUI>(hud.ScoreMeter.gameObject, "Star" + (i + 1), 47.1f + 0.4f * i, 5.5f);
+				star.FilledStarVFXName = "LevelStars_" + size;
+				return star;
+			}).ToList();
 			hud.GoalContainer = Add<GoalContainer>(go, "GoalContainer", 50f, 5.2f);
 			hud.GoalContainer.IsMainGoalContainer = true;
 			hud.GoalContainer.ScoreLabel = Text(hud.GoalContainer.gameObject, "ScoreLabel", 50f, 4.8f).gameObject;
@@ -175,7 +213,7 @@ namespace Player
 			foreach (Component part in new Component[] { hud.ScoreMeter, hud.GoalContainer, hud.PauseButton, hud.LifeContainer, hud.VirtualCurrencyContainer })
 				part.gameObject.AddComponent<EaseInEaseOutAnimator>();
 			hud.Background = Child(go, "Background", 50f, 0f);
-			hud.Background.AddComponent<MeshRenderer>();
+			hud.Background.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "Background" };
 			hud.SpecialMoveMeter = Add<SpecialMoveMeter>(go, "SpecialMoveMeter", 53f, -4f);
 			hud.PowerupsContainer = Child(go, "Powerups", 50f, -5f);
 			hud.PowerupsAnimator = hud.PowerupsContainer.AddComponent<EaseInEaseOutAnimator>();
@@ -186,8 +224,9 @@ namespace Player
 				Add<MagneticPowerup>(hud.PowerupsContainer, "MagneticPowerup", 52f, -5f),
 			};
 			foreach (PowerUp powerUp in hud.Powerups)
-				powerUp.gameObject.AddComponent<BoxCollider>();
-			Add<CancelSpecialMoveButton>(go, "CancelSpecialMoveButton", 53f, -3f);
+				MainViews.Button(powerUp.gameObject, powerUp.gameObject, "OnClick");
+			GameObject cancel = Add<CancelSpecialMoveButton>(go, "CancelSpecialMoveButton", 53f, -3f).gameObject;
+			MainViews.Button(cancel, cancel, "OnClick");
 			// The messages of an activated power-up or special move show while it is on.
 			foreach (tk2dTextMesh message in new[] { hud.PowerupText = Text(go, "PowerupText", 50f, -3.5f), hud.PowerMoveText = Text(go, "PowerMoveText", 50f, -3.5f) })
 				message.gameObject.SetActive(false);

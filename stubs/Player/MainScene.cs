@@ -85,8 +85,8 @@ namespace Player
 			{ "IAPResultPopup", typeof(IAPResultPopup) },
 			{ "IncentiveFacebookConnectPopup", typeof(GenericPopup) },
 			{ "IncentiveFacebookInviteFriendsPopup", typeof(GenericPopup) },
-			{ "LevelFailContinue", typeof(View) },
-			{ "LevelFailQuit", typeof(View) },
+			{ "LevelFailContinue", typeof(LevelFailContinue) },
+			{ "LevelFailQuit", typeof(LevelFailContinue) },
 			{ "LevelPassMenu", typeof(LevelPassMenu) },
 			{ "LevelPassSlushiousMenu", typeof(LevelPassSlushiousMenu) },
 			{ "LevelQuitWarning", typeof(LevelQuitWarning) },
@@ -309,6 +309,9 @@ namespace Player
 					pause.MusicToggleBtn = Toggle(pause, "MusicToggle", "OnMusicToggle");
 					pause.SFXToggleBtn = Toggle(pause, "SoundToggle", "OnSoundToggle");
 					pause.ColorBlindToggleBtn = Toggle(pause, "ColorBlindToggle", "OnColorBlindToggle");
+					Button(pause, "ResumeButton", "Close");
+					Button(pause, "RestartButton", "OnRestartClicked");
+					Button(pause, "QuitButton", "OnQuitClicked");
 					break;
 				case MessageCenterMenu messages:
 					messages.EmbeddedMessageButtonPrefab = Resources.Load<GameObject>("Menus/EmbeddedMessageButton");
@@ -369,6 +372,21 @@ namespace Player
 					Button(popup, "CancelButton", "OnCancelClicked");
 					break;
 				// The Level scene's views (LevelScene.cs).
+				case LevelQuitWarning warning:
+					// One confirm button for both modes (restart or quit a level, a life each).
+					Button(warning, "ConfirmButton", "OnLifeRemoveConfirmed");
+					Button(warning, "CancelButton", "CloseX");
+					break;
+				case LevelFailContinue fail:
+					// The no-move-left popup (LevelFailQuit) offers no continue.
+					if (fail.Name == "LevelFailContinue")
+						Button(fail, "ContinueButton", "OnContinueClicked");
+					Button(fail, "QuitButton", "OnQuitClicked");
+					break;
+				case RechargePowerUpPopup recharge:
+					recharge.BuyButtonCollider = Button(recharge, "BuyButton", "RechargeClicked").GetComponent<BoxCollider>();
+					Button(recharge, "CloseButton", "Close");
+					break;
 				case GoalBanner banner:
 					Scenes.ShapeGoalBanner(banner);
 					break;

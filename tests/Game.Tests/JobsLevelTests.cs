@@ -99,6 +99,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Job08_TheFailPopupsContinueBuysFiveMovesAndTheLevelGoesOn()
+		{
+			// A save with 50 coins (and those the foomped pieces carry); the five moves cost 30.
+			using (GameRun run = InLevel1(() => HomePlayerProfile.Player.AddVirtualCurrency(25)))
+			{
+				for (int i = 0; i < 5; i++)
+					run.Do("drag 75 979 271 979", "frames 45");
+				run.Do("frames 45");
+				Assert.Contains("buttons: ContinueButton, QuitButton", run.Do("screen"));
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
+				run.Do("send ContinueButton SimulateClick", "frames 30");
+				Assert.Null(GameRun.Shown());
+				Assert.Equal(coins - 30, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Equal(5, HomePlayerProfile.Player.Lives);
+				Assert.Equal(5, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
+				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
+			}
+		}
+
+		[Fact]
+		public void Job08_ATallyAfterARetryCountsUpTheNewScore()
+		{
+			using (GameRun run = InLevel1())
+			{
+				Random.InitState(3);
+				run.Do("drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 390");
+				int first = LevelManager.Instance.CurrentScore;
+				// Played again with four moves of four pieces: fewer moves left for the fanfare, a lower score.
+				run.Do("send RetryButton SimulateClick", "frames 400", "drag 75 979 369 979", "frames 60", "drag 75 979 369 979", "frames 60",
+					"drag 75 979 369 979", "frames 60", "drag 75 979 369 979", "frames 390");
+				int second = LevelManager.Instance.CurrentScore;
+				Assert.True(second < first);
+				Assert.Contains("ScoreTextMesh: \"" + second.ToString("N0") + "\"", run.Do("screen"));
+			}
+		}
+
+		[Fact]
 		public void Job09_PauseStopsTheLevelAndARestartOrAQuitFromItCostsALife()
 		{
 			using (GameRun run = InLevel1())
@@ -106,13 +143,19 @@ namespace Game.Tests
 				run.Do("drag 75 979 271 979", "frames 45", "send PauseButton SimulateClick", "frames 30");
 				Assert.IsType<PauseMenu>(GameRun.Shown());
 				Assert.Equal(0f, Time.timeScale);
-				run.Do("send PauseMenu(Clone) Close", "frames 30");
+				run.Do("send ResumeButton SimulateClick", "frames 30");
 				Assert.Null(GameRun.Shown());
 				Assert.Equal(1f, Time.timeScale);
 
-				run.Do("send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnRestartClicked", "frames 30");
+				// The restart warning's cancel goes back to the level.
+				run.Do("send PauseButton SimulateClick", "frames 30", "send RestartButton SimulateClick", "frames 30");
 				Assert.IsType<LevelQuitWarning>(GameRun.Shown());
-				run.Do("send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 400");
+				run.Do("send CancelButton SimulateClick", "frames 30");
+				Assert.Null(GameRun.Shown());
+				Assert.Equal(5, HomePlayerProfile.Player.Lives);
+
+				run.Do("send PauseButton SimulateClick", "frames 30", "send RestartButton SimulateClick", "frames 30",
+					"send ConfirmButton SimulateClick", "frames 400");
 				Assert.Null(GameRun.Shown());
 				Assert.Empty(Object.FindObjectsOfType<PauseMenu>());
 				Assert.Equal(4, HomePlayerProfile.Player.Lives);
@@ -120,8 +163,8 @@ namespace Game.Tests
 				Assert.Equal(5, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
 				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
 
-				run.Do("send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnQuitClicked", "frames 30",
-					"send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 200");
+				run.Do("send PauseButton SimulateClick", "frames 30", "send QuitButton SimulateClick", "frames 30",
+					"send ConfirmButton SimulateClick", "frames 200");
 				Assert.Equal("MapScreen", GameRun.Shown().Name);
 				Assert.Equal(3, HomePlayerProfile.Player.Lives);
 			}
@@ -134,7 +177,7 @@ namespace Game.Tests
 			using (GameRun run = InLevel1(() => { HomePlayerProfile.Powerup.SetPowerUpUnlocked(CrossClear.Id, true); HomePlayerProfile.Player.AddVirtualCurrency(25); }))
 			{
 				LevelManager level = LevelManager.Instance;
-				run.Do("send Powerups/CrossClear OnClick", "frames 30");
+				run.Do("send Powerups/CrossClear SimulateClick", "frames 30");
 				Assert.Equal(PowerUp.PowerUpStates.Activated, GameHUD.Instance.Powerups[1].CurrentState);
 				// Piece (2, 3): its row of 6 and column of 7, 12 pieces of 50 points, and no move spent.
 				run.Do("tap 271 685", "frames 90");
@@ -142,12 +185,36 @@ namespace Game.Tests
 				Assert.Equal(0, level.MoveCounter);
 				Assert.Equal(0, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
 
-				run.Do("frames 100", "send Powerups/CrossClear OnClick", "frames 30");
+				run.Do("frames 100", "send Powerups/CrossClear SimulateClick", "frames 30");
 				Assert.IsType<RechargePowerUpPopup>(GameRun.Shown());
-				run.Do("send RechargePowerUpPopup(Clone) RechargeClicked", "frames 30");
+				run.Do("send RechargePowerUpPopup(Clone)/BuyButton SimulateClick", "frames 30");
 				Assert.Null(GameRun.Shown());
 				Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
+			}
+		}
+
+		[Fact]
+		public void Job10_ThePreLevelBoosterOfferSellsFiveMoreMoves()
+		{
+			// A save with level 1 done, the extra moves booster unlocked (as level 3's reward does) and 50 coins.
+			using (GameRun run = GameRun.OnTheMapAfter(() =>
+			{
+				HomePlayerProfile.Progression.SetLevelIsCompleted(1);
+				HomePlayerProfile.Boosters.SetBoosterUnlocked("ExtraMovesBooster");
+				HomePlayerProfile.Boosters.SetBoosterMenuUnlocked(true);
+				HomePlayerProfile.Player.AddVirtualCurrency(25);
+			}))
+			{
+				string offer = run.Do("send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 360", "screen");
+				Assert.Contains("Boosters/BoosterOne/BottomPart/Normal/PriceText: \"30\"", offer);
+				Assert.Contains("buttons: PlayButton, Boosters/BoosterOne\n", offer);
+				run.Do("send BoosterOne SimulateClick", "frames 30");
+				Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Equal(10, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
+				run.Do("send PlayButton SimulateClick", "frames 60");
+				Assert.Null(GameRun.Shown());
+				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
 			}
 		}
 
@@ -170,7 +237,7 @@ namespace Game.Tests
 				Assert.Equal(1f, oh.SpecialMoveRatio);
 				Assert.True(oh.ButtonSpecialMove.activeSelf);
 
-				run.Do("send Oh OnClick", "frames 60");
+				run.Do("send ButtonSpecialMove SimulateClick", "frames 60");
 				Assert.True(oh.IsSpecialActivated);
 				int foomped = 0;
 				Boov.OnBoovFoompedHandler count = b => foomped++;
@@ -188,6 +255,26 @@ namespace Game.Tests
 				Assert.Equal(42, foomped);
 				Assert.Equal(2, LevelManager.Instance.MoveCounter);
 				Assert.True(LevelManager.Instance.Level.Goals[0].IsAchieved());
+			}
+		}
+
+		[Fact]
+		public void Job11_OhsMoveTutorialArmsTheMoveFromItsButtonAndEndsOnATap()
+		{
+			// A save with Oh's move unlocked, its tutorial not seen: the tutorial fills the meter.
+			using (GameRun run = InLevel1(() => HomePlayerProfile.BoovMoves.SetBoovMoveUnlocked(Character.kOhSpecialAbility)))
+			{
+				Character oh = LevelManager.Instance.CurrentCharacter;
+				Assert.IsType<UsingOhSpecialAbility>(LevelManager.Instance.FTUEComponent);
+				run.Do("send ButtonSpecialMove SimulateClick", "frames 60");
+				Assert.True(oh.IsSpecialActivated);
+				run.Do("tap 320 700", "frames 90");
+				Assert.False(oh.IsSpecialActivated);
+				// The meter's refill shown, a tap anywhere ends the tutorial for the goal banner.
+				run.Do("send InputDetector(Clone) SimulateClick", "frames 90");
+				Assert.False(LevelManager.Instance.InTutorial);
+				Assert.True(HomePlayerProfile.BoovMoves.IsBoovMoveFTUEDone(Character.kOhSpecialAbility));
+				Assert.IsType<GoalBanner>(GameRun.Shown());
 			}
 		}
 
@@ -260,6 +347,8 @@ namespace Game.Tests
 				Assert.Contains("GameHUD/ScoreMeter/ScoreLabel: \"300 pts\"", after);
 				Assert.Contains("GameHUD/GoalContainer/GoalsParent/MatchGoalUI(Clone)/CompletionTextMesh: \"9\"", after);
 				Assert.Contains("GameHUD/GameTimer/TimeLabel: \"00:47\"", after);
+				// The first star fills up to 4,000 points.
+				Assert.Equal(new[] { 300f / 4000f, 0f, 0f }, GameHUD.Instance.ScoreMeter.Stars.Select(s => s.Icon.clipTopRight.y));
 			}
 		}
 

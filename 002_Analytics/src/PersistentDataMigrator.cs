@@ -196,7 +196,7 @@ public class PersistentDataMigrator
 				PlayerPrefs.SetString( string.Format( "PlayerProfile.{0}.{1}", playerProfileId, pageName ), jsonString );
 				PlayerPrefs.SetInt( string.Format( "PlayerProfile.{0}.{1}.SchemaVersion.Local", playerProfileId, pageName ), schemaVersion );
 		
-				Log( string.Format( "\t<b>{0}</b> <size=10><color=#008C8CFF>[Schema {1}]</color></size> <size=8>{2}</size>", pageName, schemaVersion, jsonString ) );
+				Log( string.Format( "\t<b>{0}</b> <size=10><color=#008C8CFF>[Schema {1}]</color></size> <size=8>{2}</size>", pageName, schemaVersion, imJSONLib.JSON.Parse( jsonString ).ToString( 1 ) ) );
 			}
 		}
 

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Receives every analytics event of the game and hands it to the adapters of the analytics services (Swrve,
@@ -27,15 +25,7 @@ public class AnalyticsService : UnityService<AnalyticsService>
 				continue;
 			}
 
-			// A failing service must not break the game code that logged the event.
-			try
-			{
-				_adapters[i].HandleEvent(analyticsEvent);
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-			}
+			_adapters[i].HandleEvent(analyticsEvent);
 		}
 	}
 

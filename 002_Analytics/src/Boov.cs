@@ -1513,14 +1513,14 @@ public class Boov : LevelObject
 
                     //Linked Boovs amplification
                     float numberOfboovsLinked = 0;
-                    float areaRadius = 0f;
+                    float areaRadius = FXHelper.Instance.BombRadius;
                     var boovs = LevelManager.Instance.Objects;
                     for (int i = 0; i < boovs.Count; ++i)
                     {
                         Boov boov = boovs[i] as Boov;
                         // Each neighbouring Bomb-power boov multiplies the effect radius once
                         // more. Example: BombRadius 1 and BombMultiply 1.5 with 2 such neighbours
-                        // gives 2.25. With no neighbours the radius stays 0. This sizes the effect
+                        // gives 2.25. With no neighbours the radius is BombRadius. This sizes the effect
                         // only, not TriggerAreaDamage.
                         if (boov != null && boov != this && LevelManager.Instance.IsNeighbour(boov, this) && boov.Power == Powers.Bomb)
                         {

@@ -324,16 +324,12 @@ public class Carousel : MonoBehaviour
 
 	private void AddFrameDeltaInfo(float deltaX)
 	{
+		// Once full, the oldest delta makes room for the newest.
 		if (this._touchLastDeltas.Count == 5)
 		{
-			// Once full, the newest delta always overwrites slot 0; the other four slots keep
-			// their earlier values.
-			this._touchLastDeltas[0] = new Carousel.FrameDeltaInfo(deltaX, Time.deltaTime);
+			this._touchLastDeltas.RemoveAt(0);
 		}
-		else
-		{
-			this._touchLastDeltas.Add(new Carousel.FrameDeltaInfo(deltaX, Time.deltaTime));
-		}
+		this._touchLastDeltas.Add(new Carousel.FrameDeltaInfo(deltaX, Time.deltaTime));
 	}
 
 	/// <summary>

@@ -154,15 +154,6 @@ public class GameFlowManager : MonoBehaviour
 		ViewManager.Instance.ShowView(AppPersistentData.General.IAPDisclaimerHasBeenSeen ? "MainMenu" : "IAPDisclaimer");
 	}
 
-	private void OnApplicationPause(bool paused)
-	{
-		// Coming back to the app ends a video the game sent the player to.
-		if (!paused)
-		{
-			YouTubeVideoPlaying = false;
-		}
-	}
-
 	//---------------Session---------------------------------
 	public void StartGameSession()
 	{

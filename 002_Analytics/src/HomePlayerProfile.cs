@@ -324,6 +324,13 @@ public class HomePlayerProfile : MonoBehaviour
         // This profile is now the latest loaded one
         AppPersistentData.General.LatestProfile = _currentProfile.Id;
 
+        // The old app-wide colour-blind setting moves into the first profile activated after it.
+        if (AppPersistentData.Settings.DeprecatedColorBlindOn)
+        {
+            Settings.ColorBlindOn = true;
+            AppPersistentData.Settings.SetDeprecatedColorBlindOnMigrated();
+        }
+
         IsProfileReady = true;
         IsProfileOnlineSaving = false;
         IsProfileOnlineSyncing = false;

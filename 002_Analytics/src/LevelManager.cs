@@ -368,7 +368,7 @@ public class LevelManager : MonoBehaviour {
 	
 	void Start()
 	{
-		LoadLevel(GameFlowManager.Instance.SelectedLevel);
+		LoadLevel(GameFlowManager.Instance.SelectedLevel.GetABTestingInstance());
 
 		Boov.OnBoovFoomping += OnBoovFoomping;
 		Boov.OnBoovFoomped += OnBoovFoomped;
@@ -1206,19 +1206,17 @@ public class LevelManager : MonoBehaviour {
 		
 		for (int i = 0; i < param.RainbowCount; i++)
 		{
-			// Random.Range with int bounds excludes the upper bound, so the last color key and the
-			// last piece of a color are never picked; the loop retries until it finds a
-			// non-rainbow, on-screen piece.
-			int randomKey = UnityEngine.Random.Range(0, _boovsByColor.Keys.Count - 1);
+			// The loop retries until it finds a non-rainbow, on-screen piece.
+			int randomKey = UnityEngine.Random.Range(0, _boovsByColor.Keys.Count);
 			Boov.Colors randomColor = _boovsByColor.Keys.ElementAt(randomKey);
-			int randomIndex = UnityEngine.Random.Range(0, _boovsByColor[randomColor].Count - 1);
+			int randomIndex = UnityEngine.Random.Range(0, _boovsByColor[randomColor].Count);
 
 			// Never terminates if no non-rainbow piece is on screen.
 			while (randomColor == Boov.Colors.Rainbow || _boovsByColor[randomColor].Count == 0 || !IsOnScreen(_boovsByColor[randomColor].ElementAt(randomIndex)))
 			{
-				randomKey = UnityEngine.Random.Range(0, _boovsByColor.Keys.Count - 1);
+				randomKey = UnityEngine.Random.Range(0, _boovsByColor.Keys.Count);
 				randomColor = _boovsByColor.Keys.ElementAt(randomKey);
-				randomIndex = UnityEngine.Random.Range(0, _boovsByColor[randomColor].Count - 1);
+				randomIndex = UnityEngine.Random.Range(0, _boovsByColor[randomColor].Count);
 			}
 
 			Boov boov  = _boovsByColor[randomColor].ElementAt(randomIndex);
@@ -2533,7 +2531,7 @@ public class LevelManager : MonoBehaviour {
 		GameHUD.Instance.DeactivateAllPowerup();
 		GameHUD.Instance.HidePowerUps();
 		StopRainBowBoosterSpawning();
-		LoadLevel(GameFlowManager.Instance.SelectedLevel);
+		LoadLevel(GameFlowManager.Instance.SelectedLevel.GetABTestingInstance());
 		StartCoroutine(LogTriggerEvent(inAppMessageTrigger));
 	}
 	

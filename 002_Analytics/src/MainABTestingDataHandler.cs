@@ -286,8 +286,7 @@ public class MainABTestingDataHandler : BaseABTestingDataHandler
 		{
 			parts = ExtractParts(',', strValue);
 			
-			// The format is "moves,N" or "time,N". The type name is case-sensitive and an unknown
-			// type is ignored.
+			// The format is "moves,N" or "time,N" in any case; an unknown type is ignored.
 			if (parts.Count == 2)
 			{
 				BaseLevel.RestrictionType? restrictionType = GetRestrictionType(parts[0]);

@@ -26,7 +26,7 @@ public class PauseMenu : View {
         
         // Mini-map levels never show a level number; otherwise the number shows only when this is
         // not a challenge level.
-        if ((LevelManager.Instance.Level as Level).isMiniMapLevel) {
+        if (LevelManager.Instance.Level.isMiniMapLevel) {
             LevelNumber.gameObject.SetActive(false);
         }
         else {

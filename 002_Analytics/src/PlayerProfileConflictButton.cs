@@ -31,8 +31,6 @@ public class PlayerProfileConflictButton : MonoBehaviour
 			if (!this.Body.activeSelf)
 			{
 				this.Body.SetActive(true);
-				// Called both when showing and when hiding; the MapScreen call is the same either
-				// way.
 				MapScreen.Instance.ActivateSpecialButton(MapScreen.SpecialButtonsIndex.ProfileConflict);
 			}
 			// The curve is sampled at absolute time, so it should loop for a steady pulse; Z is
@@ -42,7 +40,7 @@ public class PlayerProfileConflictButton : MonoBehaviour
 		else if (this.Body.activeSelf)
 		{
 			this.Body.SetActive(false);
-			MapScreen.Instance.ActivateSpecialButton(MapScreen.SpecialButtonsIndex.ProfileConflict);
+			MapScreen.Instance.DeactivateSpecialButton(MapScreen.SpecialButtonsIndex.ProfileConflict);
 		}
 		this._cachedCollider.enabled = this.Body.activeSelf;
 	}

@@ -835,9 +835,7 @@ public class ServerCommandManager : MonoBehaviour
 								break;
 							}
 							string name = string.Empty;
-							// The sender name is read from the top-level response, not from this
-							// request item.
-							if (dictionary.TryGetValue("from", out obj) && (obj as Dictionary<string, object>).TryGetValue("name", out obj))
+							if ((dictionary7 as Dictionary<string, object>).TryGetValue("name", out obj))
 							{
 								name = (string)obj;
 							}

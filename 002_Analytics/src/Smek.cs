@@ -312,9 +312,7 @@ public class Smek : BoovCharacter
 		// tier asks for, every piece is taken.
 		while( boovInRange.Count > 0 && boovInRange.Count > count - numberofPowers )
 		{
-			// Next's upper bound is exclusive, so the last piece in the list is never chosen while
-			// more than one remains.
-			int index = r.Next( 0, boovInRange.Count - 1 );
+			int index = r.Next( 0, boovInRange.Count );
 			boovChosen.Add( boovInRange[ index ] );
 			boovInRange.RemoveAt( index );
 		}

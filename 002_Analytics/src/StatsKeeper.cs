@@ -39,7 +39,7 @@ public class StatsKeeper : MonoBehaviour
         }
 
         System.DateTime currentSessionDate = System.DateTime.UtcNow;
-        System.DateTime lastSessionDate = new System.DateTime(HomePlayerProfile.Stats.LastSessionStartedTicks);
+        System.DateTime lastSessionDate = new System.DateTime(HomePlayerProfile.Stats.ThisSessionStartedTicks);
         // Shows the give-life popup only when the previous session started more than one day and
         // less than three days ago.
         if (currentSessionDate > lastSessionDate.AddDays(1) && currentSessionDate < lastSessionDate.AddDays(3))
@@ -47,8 +47,7 @@ public class StatsKeeper : MonoBehaviour
             GameFlowManager.Instance.ShowGiveLifePopup = true;
         }
 
-        // The two values shift along: the start of the session before this one becomes the "last"
-        // start, so the check above compares against the previous session's start.
+        // The two values shift along: the previous session's start becomes the "last" start.
         HomePlayerProfile.Stats.LastSessionStartedTicks = HomePlayerProfile.Stats.ThisSessionStartedTicks;
         HomePlayerProfile.Stats.ThisSessionStartedTicks = currentSessionDate.Ticks;
 

@@ -67,9 +67,9 @@ public class StoreItemUI : MonoBehaviour
                 _percentOff = value;
                 if (PercentOffText != null)
                 {
-                    // Replaces the whole text, dropping any "-" prefix added by
-                    // UpdateDiscountOffLocalization.
+                    // Replaces the whole text, so the "-" prefix is added again.
                     PercentOffText.text = value.ToString() + "%";
+                    UpdateDiscountOffLocalization();
                 }
                 // Runs only when the value changes, so assigning 0 to a fresh item skips it; Awake
                 // covers the initial state.

@@ -962,10 +962,9 @@ public class tk2dUISnappableScrollableArea : MonoBehaviour
         float newSnappedItemDestMinDeltaPos = 0;
 
 		bool isFoundMinDeltaPos = false;
-		// The loop stops at ItemCount - 1, so the last item is never a candidate. It also stops
-		// early once the distance starts growing, which assumes the item positions increase in
-		// order.
-		for (int i = 0; !isFoundMinDeltaPos && i < ContentLayoutContainer.ItemCount - 1; i++)
+		// The loop stops early once the distance starts growing, which assumes the item positions
+		// increase in order.
+		for (int i = 0; !isFoundMinDeltaPos && i < ContentLayoutContainer.ItemCount; i++)
         {
             tk2dUILayoutItem currUILayoutItem = ContentLayoutContainer.layoutItems[i];
             float currPosition = GetUILayoutItemDestPosition(currUILayoutItem);

@@ -15,6 +15,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGiveLivesPopupIsDueWhenThePreviousSessionStartedOneToThreeDaysAgo()
+		{
+			using (GameRun run = GameRun.OnTheMapAfter(() =>
+			{
+				HomePlayerProfile.Stats.LastSessionStartedTicks = DateTime.UtcNow.AddDays(-10).Ticks;
+				HomePlayerProfile.Stats.ThisSessionStartedTicks = DateTime.UtcNow.AddDays(-2).Ticks;
+			}))
+			{
+				Assert.True(GameFlowManager.Instance.ShowGiveLifePopup);
+			}
+		}
+
+		[Fact]
 		public void RefillAddsALifePerIntervalAndCarriesTheRestOver()
 		{
 			LifeSystem lives = Session();

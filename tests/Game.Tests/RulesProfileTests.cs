@@ -42,6 +42,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheAgeGateWheelsReachTheirLastEntries()
+		{
+			Boot();
+			string gate = Run.Do("frames 5", "tap 320 500", "send Days BackgroundButtonDown", "drag 320 500 320 2000", "send Days BackgroundButtonRelease",
+				"send Months BackgroundButtonDown", "drag 320 2000 320 3500", "send Months BackgroundButtonRelease",
+				"send Years BackgroundButtonDown", "drag 320 3500 320 9000", "send Years BackgroundButtonRelease", "frames 30", "screen");
+
+			Assert.Contains("DayButton/Text: \"31\"", gate);
+			Assert.Contains("MonthButton/Text: \"December\"", gate);
+			Assert.Contains("YearButton/Text: \"" + DateTime.Now.Year + "\"", gate);
+		}
+
+		[Fact]
 		public void AKeyThePageDoesNotKnowIsKeptWhenItIsSavedAgain()
 		{
 			Saved("Progression", "{\"lr\": 5, \"later\": \"kept\"}");

@@ -46,6 +46,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALevelOverrideAppliesToTheLevelPlayed()
+		{
+			Run.SwrveData("{\"resources\": [{\"uid\": \"Level1\", \"item_class\": \"level\", \"restriction\": \"moves, 3\"}]}");
+			Boot();
+			Run.PastAgeGate();
+
+			Assert.Contains("GameHUD/MoveCounter/CountLabel: \"3\"", Run.Do("send PlayAsGuestButton SimulateClick", "frames 500", "screen"));
+		}
+
+		[Fact]
 		public void RefreshedResourcesWithoutTheOverrideGiveTheLevelBack()
 		{
 			Remote("{\"uid\": \"Level 7\", \"item_class\": \"level\", \"stars\": \"1, 2, 3\"}");

@@ -39,6 +39,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheOldAppWideColourBlindSettingMovesIntoTheProfilePlayed()
+		{
+			PlayerPrefs.SetString("PlayerProfile.App.Settings", "{\"c\": true}");
+			Boot();
+			Run.PastAgeGate();
+			Run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+
+			Assert.True(HomePlayerProfile.Settings.ColorBlindOn);
+			Assert.False(AppPersistentData.Settings.DeprecatedColorBlindOn);
+		}
+
+		[Fact]
 		public void ASaveAtSchemaOneTakesOnlyTheSecondStep()
 		{
 			PlayerPrefs.SetInt("PlayerProfile.LocalUser.SaveInfo.SchemaVersion.Local", 1);

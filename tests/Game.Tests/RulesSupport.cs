@@ -21,6 +21,13 @@ namespace Game.Tests
 			Directory.Delete(Run.Data, true);
 		}
 
+		// The boot scene on the data that ships with the game (Resources/), as the start runs it on this test's folder.
+		protected static void Boot()
+		{
+			Engine.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+			Engine.LoadScene("Boot");
+		}
+
 		// A data asset in this test's Resources folder, as the program reads it (fields by name).
 		protected void Asset(string name, string json)
 		{
@@ -34,14 +41,16 @@ namespace Game.Tests
 		}
 
 		// The Main scene's managers that the rules rest on, in their waking order: app settings, data pages, the
-		// player profile (read from PlayerPrefs), and the flow manager, kept from its boot (the first view) so
-		// that a test starts the session itself.
+		// player profile (read from PlayerPrefs), the services that the analytics adapters ask, and the flow
+		// manager, kept from its boot (the first view) so that a test starts the session itself.
 		protected static GameObject Managers()
 		{
 			GameObject main = new GameObject("Main");
 			main.AddComponent<AppPersistentData>();
 			main.AddComponent<Database>();
 			main.AddComponent<HomePlayerProfile>();
+			main.AddComponent<ServerCommandManager>();
+			main.AddComponent<HelpshiftManager>().CallbackGameObject = main.AddComponent<HomeHelpshiftGameObject>();
 			main.AddComponent<GameFlowManager>().enabled = false;
 			return main;
 		}

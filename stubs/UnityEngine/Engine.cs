@@ -1,5 +1,5 @@
 // Driver of the engine stand-in for the start (stubs/Player) and the tests: a fresh world, the scene table, frames,
-// folders, screen size, input, quit, and the log. See /work/tools/ENGINE_API.md.
+// folders, screen size, input, quit, and the log.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -45,8 +45,19 @@ namespace Player
 			MainViews.BuildDebugMenu(flow);
 			MainViews.BuildWorldMap(flow.AddComponent<WorldMap>());
 			Placeholders.Fill(flow);
-			// The characters ship with the game; the other bundles come from the CDN.
-			Resources.Load<BundleManager>("BundleManager").MasterBundleListAlwaysInGame = Character.kAvailableCharacters.ToList();
+			// The characters ship with the game; the wheel's bundle and the worlds past the first come from the CDN shipped
+			// with the data (Resources/CDN: its dictionary and blank bundle files): the wheel's from the start, each world's
+			// once the last level of the world before is done (its levels stay hidden until the bundle is there).
+			BundleManager bundles = Resources.Load<BundleManager>("BundleManager");
+			bundles.MasterBundleListAlwaysInGame = Character.kAvailableCharacters.ToList();
+			bundles.BundleServerPath = Engine.ResourcesRoot + "/CDN";
+			bundles.DictionaryName = "dictionary.xml";
+			bundles.BundleExtention = "bundle";
+			bundles.MasterBundleList = new List<string> { "World2", "World3", "World4", "WheelOfSmek" };
+			bundles.SubBundleList = bundles.MasterBundleList.Select(b => new BundleManager.aString { Value = new[] { b } }).ToArray();
+			bundles.CustomBundleData = new[] { new BundleData.CustomSingleBundleData { LevelMinLimit = 1, LevelMaxLimit = 1 },
+				new BundleData.CustomSingleBundleData { LevelMinLimit = 3, LevelMaxLimit = 3 },
+				new BundleData.CustomSingleBundleData { LevelMinLimit = 4, LevelMaxLimit = 4 }, new BundleData.CustomSingleBundleData() };
 
 			GameObject main = new GameObject("Main");
 			// The menus' effects: coins and gift opening in the reward popup, a character's reveal in the picker.

@@ -147,29 +147,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job36_BootDownloadsTheBundlesDueFromTheBundleServerAndKeepsTheOthersForLater()
+		public void Job36_TheBootFetchesTheBundlesDueFromTheShippedCDNAndAWorldsLevelsWaitForItsBundleWhichTheMapFetches()
 		{
-			using (GameRun run = new GameRun())
+			using (GameRun run = GameRun.LaterLaunch())
 			{
-				string server = Path.Combine(run.Data, "cdn");
-				Directory.CreateDirectory(server);
-				File.WriteAllText(Path.Combine(server, "dictionary.xml"), "<Dictionary><Resource Name=\"World2Map\"><Bundle Name=\"world2\" Size=\"5\"/></Resource>" +
-					"<Resource Name=\"World3Map\"><Bundle Name=\"world3\" Size=\"5\"/></Resource></Dictionary>");
-				File.WriteAllText(Path.Combine(server, "world2.bundle"), "world");
-				File.WriteAllText(Path.Combine(server, "world3.bundle"), "world");
-				// The bundle manager prefab's settings: the server, and two world packs, the second due once level 1 is done.
-				BundleManager settings = Resources.Load<BundleManager>("BundleManager");
-				settings.BundleServerPath = server;
-				settings.DictionaryName = "dictionary.xml";
-				settings.BundleExtention = "bundle";
-				settings.MasterBundleList = new List<string> { "World2", "World3" };
-				settings.SubBundleList = new[] { new BundleManager.aString { Value = new[] { "World2Map" } }, new BundleManager.aString { Value = new[] { "World3Map" } } };
-				settings.CustomBundleData = new[] { new BundleData.CustomSingleBundleData(), new BundleData.CustomSingleBundleData { LevelMinLimit = 1 } };
+				// The first launch's boot check fetched the one bundle due from the start: the wheel's.
+				string files = Path.Combine(run.Data, "Bundles", "Files");
+				Assert.Equal(new[] { "wheelofsmek.bundle" }, Directory.GetFiles(files).Select(Path.GetFileName));
 
-				run.PastAgeGate();
-				Assert.Equal(new[] { "world2.bundle" }, Directory.GetFiles(Path.Combine(run.Data, "Bundles", "Files")).Select(Path.GetFileName));
+				// Level 1 won: world 2's bundle is due, and level 2 stays hidden until it is fetched.
+				string map = run.DoFile("level-win.txt", "send MapScreen");
+				Assert.DoesNotContain("Offset/NormalMap/Level2", map.Substring(map.LastIndexOf("[MapScreen]")));
+				Assert.False(BundleManager.IsMasterBundleDownloaded("World2"));
+
+				string success = run.Do("send MapScreen(Clone) DownloadNow", "frames 30", "send CDN_MoreLevel(Clone) OnYesButton", "frames 30", "screen");
+				Assert.Contains("[CDN_Success]", success);
+				Assert.Equal(new[] { "wheelofsmek.bundle", "world2.bundle" }, Directory.GetFiles(files).Select(Path.GetFileName).OrderBy(f => f));
 				Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
 				Assert.False(BundleManager.IsMasterBundleDownloaded("World3"));
+				Assert.Contains("Offset/NormalMap/Level2", run.Do("send CDN_Success(Clone) OnYesButton", "frames 200", "screen"));
 			}
 		}
 

@@ -104,10 +104,12 @@ namespace Game.Tests
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
+				// Level 2 is world 2's: the file ends once its bundle is fetched, on the map reloaded.
 				run.DoFile("level-win.txt");
 				List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
 				Assert.True(bubbles[0].StarRatingObject.StarRating > 0);
 				Assert.True(bubbles[1].GetComponent<BoxCollider>().enabled);
+				run.Do("send Level2 SimulateClick", "frames 30");
 				Assert.IsType<SelectCharacter>(GameRun.Shown());
 				Assert.Equal(2, (GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
 			}

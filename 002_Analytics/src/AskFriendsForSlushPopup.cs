@@ -38,11 +38,11 @@ public class AskFriendsForSlushPopup : FriendsSelectorPopup
         ScrollableArea.ContentLength = 100f * _buttons.Count;
 	}
 
-	// Gather checked ids, then ask those friends for lives.
+	// Gather checked ids, then ask those friends for slush.
     private void AskFriendsForLives()
     {
-        // Collects the checked ids and sends them to the same life request, skipping the call when
-        // the list is empty.
+        // Collects the checked ids and sends them the slush request, skipping the call when the
+        // list is empty.
         var idsToAskLife = new List<string>();
 
         foreach (FriendButton button in _buttons)
@@ -55,7 +55,7 @@ public class AskFriendsForSlushPopup : FriendsSelectorPopup
 
         if (idsToAskLife.Count > 0)
         {
-            ServerCommandManager.Instance.AskFriendsForLife(idsToAskLife);
+            ServerCommandManager.Instance.AskFriendsForSlush(idsToAskLife);
         }
 
         Close();

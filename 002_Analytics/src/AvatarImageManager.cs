@@ -223,12 +223,16 @@ public class AvatarImageManager : MonoBehaviour
         _playerRepository.MirrorsPlayerId = MirrorsCache.Instance.ActivePlayerId;
         _playerRepository.Version = lastVersion + 1;
 
+        // Only the players with a picture have one in the atlas, in the same order.
+        int picture = 0;
         for (int i = 0; i < playerCount; ++i)
         {
             MirrorsPlayer.Friend player = players[i];
+            if (String.IsNullOrEmpty(player.AvatarImageUrl))
+                continue;
 
             PlayerEntry entry = new PlayerEntry();
-            entry.AltasUVs = textUVs[i];
+            entry.AltasUVs = textUVs[picture++];
             // Dictionary.Add throws if the same player id appears twice.
             _playerRepository.Players.Add(player.Id, entry);
         }

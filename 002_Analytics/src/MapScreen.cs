@@ -2169,4 +2169,18 @@ public class MapScreen : View
         ViewManager.Instance.ShowView("CDN_MoreLevel");
     }
 
+    private void OnWheelOfSmekClick()
+    {
+        if (HomePlayerProfile.WheelOfSmek.IsWheelUnlocked)
+        {
+            BundleData.CurrentDownloadMode = BundleData.DownloadMode.WheelOfSmek;
+            ViewManager.Instance.ShowView("CDN_MoreLevel");
+        }
+    }
+
+    private void OnMessageCenterClick()
+    {
+        ViewManager.Instance.ShowView("MessageCenterPopup");
+    }
+
 }

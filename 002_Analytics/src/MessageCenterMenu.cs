@@ -35,6 +35,12 @@ public class MessageCenterMenu : View
         MessageButton.OnMessageDeletion -= RefreshMessages;
     }
 
+    // Back from a message read through MessagePopup (a deletion it did not hear while hidden).
+    protected override void OnRecoverFocus()
+    {
+        RefreshMessages();
+    }
+
     void RefreshMessages(View view)
     {
         // Remove first so the one-shot subscription added in OnEnable does not fire again on later

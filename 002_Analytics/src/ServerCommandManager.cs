@@ -441,6 +441,7 @@ public class ServerCommandManager : MonoBehaviour
 		Instance = this;
 		UnityService<MirrorsManager>.Instance.LoginKillSwitchDisable(false);
 		FB.Init(delegate { SetFacebookInit(FB.IsInitialized); });
+		GameFlowManager.Instance.OnGameSessionStarted += OnGameSessionStarted;
 	}
 
 	private void OnDestroy()
@@ -584,20 +585,34 @@ public class ServerCommandManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The links that came before the session are handled now.
+	/// </summary>
 	public void OnGameSessionStarted()
 	{
+		while (_fbDelayedDeeplink.Count > 0)
+		{
+			ProceedFBDeepLink(_fbDelayedDeeplink.Dequeue());
+		}
 	}
 
 	private void ProceedFBDeepLink(string url)
 	{
-		if (!string.IsNullOrEmpty(url) && FB.IsLoggedIn)
+		if (!string.IsNullOrEmpty(url) && url.Contains("request_ids") && FB.IsLoggedIn)
 		{
-			ProceedRequests();
+			ProceedRequests(url);
 		}
 	}
 
-	private void ProceedRequests()
+	/// <summary>
+	/// Each request the link names is fetched and handled as the pending requests are.
+	/// </summary>
+	private void ProceedRequests(string url)
 	{
+		foreach (string requestId in GetRequestIds(url))
+		{
+			FB.API(requestId + "?fields=action_type,from,to,object", HttpMethod.GET, GetRequestInfoCallback);
+		}
 	}
 
 	/// <summary>
@@ -707,6 +722,11 @@ public class ServerCommandManager : MonoBehaviour
 		if (dictionary2.Contains("error"))
 		{
 			return;
+		}
+		// A single request (fetched by its id from a deep link) is handled as a list of one.
+		if (dictionary2.Contains("action_type"))
+		{
+			dictionary2 = new Dictionary<string, object> { { "apprequests", new Dictionary<string, object> { { "data", new List<object> { dictionary } } } } };
 		}
 		if (dictionary2.Contains("apprequests"))
 		{

@@ -1,8 +1,12 @@
-// Stands in for the in-app purchase plugin (a billing service): the products are the items the game hands in;
-// every purchase answers unpaid (the user cancels) and a restore restores nothing. Only a test's own call to
-// TestSetNextPurchasePaid makes the next purchase paid.
+// Stands in for the in-app purchase plugin (a billing service): the products are the items the game hands in, priced
+// in US dollars from Resources/InAppProducts.json (product id: price); every purchase answers unpaid (the user
+// cancels) and a restore restores nothing. Only a test's own call to TestSetNextPurchasePaid makes the next purchase
+// paid.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using SellariaMiniJSON;
+using UnityEngine;
 
 public class InAppPurchasesManager
 {
@@ -48,9 +52,14 @@ public class InAppPurchasesManager
 	public void SetInAppPurchasesData(List<Item> items)
 	{
 		_items = new Dictionary<string, StoreItem>();
+		TextAsset products = Resources.Load<TextAsset>("InAppProducts");
+		Dictionary<string, object> prices = (products != null ? Json.Deserialize(products.text) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
 		foreach (Item item in items)
 		{
-			_items[item.ItemId] = new StoreItem { ItemId = item.ItemId, Title = item.ItemId, FormattedPrice = string.Empty, FormattedRegularPrice = string.Empty, CurrencyCode = string.Empty };
+			object price;
+			float value = prices.TryGetValue(item.ItemId, out price) ? Convert.ToSingle(price, CultureInfo.InvariantCulture) : 0f;
+			string formatted = price != null ? "$" + value.ToString("0.00", CultureInfo.InvariantCulture) : string.Empty;
+			_items[item.ItemId] = new StoreItem { ItemId = item.ItemId, Title = item.ItemId, Price = value, FormattedPrice = formatted, FormattedRegularPrice = string.Empty, CurrencyCode = "USD" };
 		}
 		OnGetItemsSucceeded?.Invoke(new Dictionary<string, StoreItem>(_items));
 	}

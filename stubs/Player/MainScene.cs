@@ -23,14 +23,15 @@ namespace Player
 			flow.AddComponent<AppPersistentData>();
 			flow.AddComponent<Database>();
 			flow.AddComponent<HomePlayerProfile>();
-			flow.AddComponent<ServerCommandManager>();
+			// The Facebook objects a request carries: a life and a progression gate's key.
+			flow.AddComponent<ServerCommandManager>().LifeFacebookIdDefault = "life";
 			flow.AddComponent<PurchasesManager>();
 			flow.AddComponent<LifeSystem>();
 			flow.AddComponent<SupersonicAdsManager>().VideoProviders = new VideoAdProvider[] { flow.AddComponent<SupersonicAdsProvider>() };
 			flow.AddComponent<StatsKeeper>();
 			flow.AddComponent<AchievementManager>();
 			flow.AddComponent<RewardFeedBackManager>();
-			flow.AddComponent<ProgressionGateManager>();
+			flow.AddComponent<ProgressionGateManager>().ProgressionGateKeyFacebookIdDefault = "progression_gate_key";
 			flow.AddComponent<SwrveService>();
 			flow.AddComponent<HelpshiftManager>().CallbackGameObject = flow.AddComponent<HomeHelpshiftGameObject>();
 			flow.AddComponent<AvatarImageManager>();
@@ -77,6 +78,7 @@ namespace Player
 			{ "CDN_Failed", typeof(CDN_Failed) },
 			{ "CDN_MoreLevel", typeof(CDN_Morelevel) },
 			{ "CDN_Success", typeof(CDN_Success) },
+			{ "CoinPackSuggestionPopup", typeof(CoinPackSuggestionPopup) },
 			{ "FeelingBoovieBanner", typeof(FeelingBoovieBanner) },
 			{ "GetCoinsMenu", typeof(CoinStoreInList) },
 			{ "GiveLivesPopup", typeof(GiveLivesMenu) },
@@ -111,7 +113,7 @@ namespace Player
 			{ "SlushiousChallengePopup", typeof(View) },
 			{ "SpecialOfferMenu", typeof(SpecialOfferMenu) },
 			{ "StarsMenu", typeof(StarsMenu) },
-			{ "TheaterPopup", typeof(GenericPopup) },
+			{ "TheaterPopup", typeof(TheaterPopup) },
 		};
 
 		// The views only a level opens; the Level scene's ViewManager has them.
@@ -284,6 +286,11 @@ namespace Player
 					}
 					Button(store, "CloseButton", "Close");
 					break;
+				case CoinPackSuggestionPopup suggestion:
+					Button(suggestion, "BuyButton", "BuyNow");
+					Button(suggestion, "MorePacksButton", "MorePacks");
+					Button(suggestion, "CloseButton", "Close");
+					break;
 				case IAPResultPopup result:
 					result.CloseButton = Button(result, "CloseButton", "Close");
 					break;
@@ -330,7 +337,10 @@ namespace Player
 					stars.XButtonCollider = Button(stars, "XButton", "Close").GetComponent<BoxCollider>();
 					break;
 				case FriendsSelectorPopup friends:
+					// Built anew at each opening: Init, which waits for the friends, runs once per instance.
+					friends.Cached = false;
 					friends.FriendButtonPrefab = Resources.Load<GameObject>("Menus/FriendButton");
+					friends.NextButton = Button(friends, "NextButton", "AskFriendsForLives");
 					break;
 				case ProgressionGatePopup gate:
 					gate.PlayNextChallengeButton = Button(gate, "PlayNextChallengeButton", "SlushiousChallenges");
@@ -445,6 +455,10 @@ namespace Player
 			map.MapPath.GameObject = map.MapPath.gameObject;
 			map.MapPath.gameObject.SetActive(false);
 			map.CarNPC = Part(map.transform, "CarNPC", typeof(Animator)).GetComponent<Animator>();
+			// The rewarded video (shown while one is to be had), the inbox and the Wheel of Smek.
+			map.TheaterButton = Button(map, "TheaterButton", "OnTheaterButtonClick");
+			map.MessageCenter = Button(map, "MessageCenter", "OnMessageCenterClick");
+			Button(map, "WheelOfSmekButton", "OnWheelOfSmekClick");
 			// A friend's icon on the map: its picture is a quad drawn from the avatars' atlas.
 			map.FriendIconPrefab = Part(map.transform, "FriendIcon", typeof(FriendIcon)).GetComponent<FriendIcon>();
 			map.FriendIconPrefab.Picture = Part(map.FriendIconPrefab.transform, "Picture", typeof(MeshRenderer), typeof(MeshFilter));
@@ -458,7 +472,8 @@ namespace Player
 			NavigationMenu navigation = Part(map.transform, "NavigationMenu", typeof(NavigationMenu)).GetComponent<NavigationMenu>();
 			navigation.GameData = Resources.Load<GamePlatformServicesData>("GamePlatformServicesData");
 			navigation.MenuButton = Button(navigation.gameObject, Part(navigation.transform, "MenuButton", null), "OnMenuButtonClick");
-			string[] options = { "OnHomeClick", "OnOptionsClick", "OnHowToPlayClick", "OnLeaderboardClick" };
+			// The achievements (leaderboard) button first: the menu hides the first one for minors.
+			string[] options = { "OnLeaderboardClick", "OnHomeClick", "OnOptionsClick", "OnHowToPlayClick" };
 			navigation.ButtonTransforms = options.Select(m => Button(navigation.gameObject, Part(navigation.transform, m.Substring(2, m.Length - 7) + "Button", null), m).transform).ToArray();
 			navigation.IconTransforms = navigation.ButtonTransforms.Select(b => Part(b, "Icon", null).transform).ToArray();
 			for (int n = 1; n <= sLevelCount; n++)

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -25,7 +26,7 @@ namespace Game.Tests
 		}
 
 		// Sets one value of a page of the local player's save as the game keeps it in PlayerPrefs (before Play).
-		static void Saved(string page, string key, long value)
+		internal static void Saved(string page, string key, long value)
 		{
 			string pref = "PlayerProfile.LocalUser." + page;
 			JsonObject data = JsonNode.Parse(PlayerPrefs.GetString(pref, "{}")).AsObject();
@@ -51,16 +52,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job16_ACoinPackBoughtFromTheStoreGoesToBillingWhichAnswersUnpaidSoNoCoinsCome()
+		public void Job16_TheStoreShowsThePacksPricesAndOneBoughtGoesToBillingWhichAnswersUnpaidSoNoCoinsCome()
 		{
 			using (GameRun run = OnTheMap())
 			{
-				run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "send Pack2/BuyButton SimulateClick");
+				Assert.Contains("ItemsPanel/Pack2/PriceText: \"$1.99\"", run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "screen"));
+				run.Do("send Pack2/BuyButton SimulateClick");
 				Assert.Equal("IAPResultPopup", GameRun.Shown().Name);
 				run.Do("frames 30");
 				Assert.Equal("GetCoinsMenu", GameRun.Shown().Name);
 				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Contains("IAP purchase cancelled : coins_250. User canceled", Helpshift.HelpshiftSdk.getInstance().BreadCrumbs);
+			}
+		}
+
+		[Fact]
+		public void Job16_RemoteConfigCanSwapTheStoreForTheSuggestedPackWithItsPrice()
+		{
+			using (GameRun run = OnTheMap("{\"uid\": \"ui\", \"item_class\": \"ui\", \"GetCoinsMenu\": \"CoinPackSuggestionPopup\"}"))
+			{
+				string offer = run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "screen");
+				Assert.Contains("[CoinPackSuggestionPopup]", offer);
+				Assert.Contains("QuantityText: \"+250\"", offer);
+				Assert.Contains("PriceText: \"$1.99\"", offer);
+				run.Do("send CoinPackSuggestionPopup(Clone)/BuyButton SimulateClick", "frames 40");
+				Assert.Equal("MapScreen", GameRun.Shown().Name);
+				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
 			}
 		}
 
@@ -142,6 +159,33 @@ namespace Game.Tests
 				Assert.True(Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.ABTestedFeatures.MapScreenTheater));
 				Assert.False(SupersonicAdsManager.Instance.MapScreenVideosAreAvailable);
 				Assert.False(MapScreen.Instance.TheaterButton.activeSelf);
+				Assert.Equal("MapScreen", GameRun.Shown().Name);
+			}
+		}
+
+		// An ad network with a video to show (the ad stand-in never has one).
+		sealed class VideoReady : VideoAdProvider
+		{
+			public override bool AreAdsAvailable { get { return true; } }
+
+			public override void Init()
+			{
+			}
+		}
+
+		[Fact]
+		public void Job22_WithAVideoToShowTheMapOffersItAndOKPlaysIt()
+		{
+			using (GameRun run = NextLaunch("{\"uid\": \"features\", \"item_class\": \"features\", \"MapScreenTheater\": \"1\"}"))
+			{
+				run.Do("frames 30");
+				SupersonicAdsManager ads = SupersonicAdsManager.Instance;
+				ads.VideoProviders = ads.VideoProviders.Append(ads.gameObject.AddComponent<VideoReady>()).ToArray();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send TheaterPopup(Clone)/CancelButton SimulateClick", "frames 30");
+				Assert.True(MapScreen.Instance.TheaterButton.activeSelf);
+				run.Do("send TheaterButton SimulateClick", "frames 30", "send TheaterPopup(Clone)/OkButton SimulateClick", "frames 30");
+				// The game is muted while the video plays.
+				Assert.False(AudioController.MusicEnabled);
 				Assert.Equal("MapScreen", GameRun.Shown().Name);
 			}
 		}

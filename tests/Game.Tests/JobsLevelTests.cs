@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -264,11 +265,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job20_TheWheelSpinsToItsTargetSlotGivesItsRewardAndCoolsDown()
+		public void Job20_TheUnlockedWheelEnteredFromTheMapSpinsToItsTargetSlotGivesItsRewardAndCoolsDown()
 		{
-			using (GameRun run = OnTheMapWithLevelsDone())
+			using (GameRun run = GameRun.LaterLaunch())
 			{
-				run.Do("send GameFlowManager EnterWheelOfSmek", "frames 150");
+				// The wheel's bundle on a bundle server in the data folder, due once the wheel is unlocked.
+				string server = Path.Combine(run.Data, "cdn");
+				Directory.CreateDirectory(server);
+				File.WriteAllText(Path.Combine(server, "dictionary.xml"), "<Dictionary><Resource Name=\"WheelOfSmekScene\"><Bundle Name=\"wheel\" Size=\"5\"/></Resource></Dictionary>");
+				File.WriteAllText(Path.Combine(server, "wheel.bundle"), "wheel");
+				BundleManager settings = Resources.Load<BundleManager>("BundleManager");
+				settings.BundleServerPath = server;
+				settings.DictionaryName = "dictionary.xml";
+				settings.BundleExtention = "bundle";
+				settings.MasterBundleList = new List<string> { "WheelOfSmek" };
+				settings.SubBundleList = new[] { new BundleManager.aString { Value = new[] { "WheelOfSmekScene" } } };
+				settings.CustomBundleData = new[] { new BundleData.CustomSingleBundleData { MinimumStarLevel = 1 } };
+				run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+				// Unlocked, as level 5's reward unlocks it.
+				HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
+				run.Do("send WheelOfSmekButton SimulateClick", "frames 30", "send CDN_MoreLevel(Clone) OnYesButton", "frames 60");
+				Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
+				run.Do("send CDN_Success(Clone) OnYesButton", "frames 150");
 				// The profile keeps the slot the wheel will stop on: here one of its coin slots.
 				List<WheelOfSmekRewardSlot> slots = WheelOfSmekManager.Instance.Slots;
 				int target = slots.FindIndex(s => s.Icon == "SmekCoinBig");

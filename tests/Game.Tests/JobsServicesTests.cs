@@ -66,7 +66,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job29_TheInboxDropsAnExpiredPushShowsTheOtherAndReadingItUsesItUp()
+		public void Job29_TheMapsInboxDropsAnExpiredPushShowsTheOtherAndReadingItTakesItOffTheList()
 		{
 			using (GameRun run = new GameRun())
 			{
@@ -75,7 +75,7 @@ namespace Game.Tests
 				Swrve.ISwrvePushNotificationListener pushes = SwrveService.Instance.SDK.PushNotificationListener;
 				pushes.OnNotificationReceived(new Dictionary<string, object> { { "text", "Old news" }, { "message_center", "true" }, { "shortText", "Old" }, { "endDate", "2001-01-01" } });
 				pushes.OnNotificationReceived(new Dictionary<string, object> { { "text", "Twice the coins this weekend" }, { "message_center", "true" }, { "shortText", "Coin weekend" } });
-				Cheat(run, "ShowMessageCenter");
+				run.Do("send MessageCenter SimulateClick", "frames 30");
 				Assert.Equal("MessageCenterPopup", GameRun.Shown().Name);
 				SwrveInAppMessageButton item = Assert.Single(Object.FindObjectsOfType<SwrveInAppMessageButton>());
 				Assert.Equal("Coin weekend", item.ShortText.text);
@@ -85,6 +85,9 @@ namespace Game.Tests
 				MessagePopup popup = Assert.IsType<MessagePopup>(GameRun.Shown());
 				Assert.Equal("Twice the coins this weekend", popup.Message.text);
 				Assert.Empty(HomePlayerProfile.Messages.GetMessages());
+				run.Do("tap 20 20", "frames 30");
+				Assert.Equal("MessageCenterPopup", GameRun.Shown().Name);
+				Assert.Empty(Object.FindObjectsOfType<SwrveInAppMessageButton>());
 			}
 		}
 
@@ -185,6 +188,20 @@ namespace Game.Tests
 				Assert.Contains(Object.FindObjectsOfType<DebugFieldSlider>(), s => s.FieldInfo.Name == "UnlockStars" && s.LabelValue.text == "0");
 				Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Contains("AmountText: \"75\"", run.Do("screen"));
+			}
+		}
+
+		[Fact]
+		public void Job38_AMinorsNavigationMenuHidesTheAchievementsButKeepsHome()
+		{
+			using (GameRun run = new GameRun())
+			{
+				string menu = run.DoFile("main-minor.txt", "send NavigationMenu/HomeButton");
+				Assert.True(AppPersistentData.General.IsAgeMinor);
+				Assert.Contains("NavigationMenu/HomeButton", menu);
+				Assert.DoesNotContain("LeaderboardButton", menu);
+				run.Do("send NavigationMenu/HomeButton SimulateClick", "frames 90");
+				Assert.Equal("MainMenu", GameRun.Shown().Name);
 			}
 		}
 

@@ -59,6 +59,39 @@ namespace Game.Tests
 				Assert.Equal("bob", ((Dictionary<string, object>)request["to"])["id"]);
 				Assert.Equal("askfor", request["action_type"]);
 				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
+
+				// Asked already: opened again, the popup lists nobody.
+				run.Do("send AskFriendsButton SimulateClick", "frames 120");
+				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
+				Assert.Empty(Object.FindObjectsOfType<FriendButton>());
+			}
+		}
+
+		[Fact]
+		public void Job31_AtAGateALifeFromAFriendComesInAsALifeAndTheGateAsksFriendsForItsKey()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				// Ann's friends: Bob, and Carl, who has a picture.
+				run.Backend("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}, \"carl\": {\"Name\": \"Carl Example\", \"AvatarImageUrl\": \"carl.png\"}}");
+				FB.StandInUser = "ann";
+				FBStandIn.AddUser("ann", "Ann Example", "bob", "carl");
+				// A save that has reached the first gate (level 4).
+				JobsEconomyTests.Saved("Progression", "lr", 4);
+				run.Do("frames 30", "send LoginButton SimulateClick", "frames 240");
+				Assert.NotNull(AvatarImageManager.Instance.GetPlayerEntry("carl"));
+
+				// Bob sends Ann a life; she comes back to the app.
+				FBStandIn.Requests.Add(new Dictionary<string, object> { { "id", "1_ann" }, { "from", new Dictionary<string, object> { { "id", "bob" } } },
+					{ "to", new Dictionary<string, object> { { "id", "ann" } } }, { "action_type", "send" }, { "object", new Dictionary<string, object> { { "id", ServerCommandManager.Instance.LifeFacebookId } } } });
+				Engine.Pause(true);
+				Engine.Pause(false);
+				Assert.Equal(5, HomePlayerProfile.Player.Lives);
+				Assert.Empty(FBStandIn.Requests);
+
+				run.Do("send Gate1 SimulateClick", "frames 30", "send AskFriendButton SimulateClick", "frames 60", "send AskFriendsForSlushPopup(Clone)/NextButton SimulateClick", "frames 30");
+				Assert.Equal(new[] { "bob", "carl" }, FBStandIn.Requests.Select(r => ((Dictionary<string, object>)r["to"])["id"]));
+				Assert.All(FBStandIn.Requests, r => Assert.Equal(ProgressionGateManager.Instance.ProgressionGateKeyFacebookId, ((Dictionary<string, object>)r["object"])["id"]));
 			}
 		}
 

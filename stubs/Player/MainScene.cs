@@ -387,6 +387,21 @@ namespace Player
 					Button(notifications, "NoButton", "OnPermissionDenied");
 					Button(notifications, "LaterButton", "OnPermissionPostponed");
 					break;
+				// The bundle download's popups: their answers, and the text of the two that ask.
+				case CDN_Morelevel more:
+					more.TextField = Part(more.transform, "TextField", typeof(tk2dTextMesh), typeof(SellariaLocalize)).GetComponent<SellariaLocalize>();
+					CdnAnswers(view, "Yes", "No", "Later");
+					break;
+				case CDN_Success success:
+					success.TextField = Part(success.transform, "TextField", typeof(tk2dTextMesh), typeof(SellariaLocalize)).GetComponent<SellariaLocalize>();
+					CdnAnswers(view, "Yes", "No", "Later");
+					break;
+				case CDN_Failed _:
+					CdnAnswers(view, "Yes", "No", "Later");
+					break;
+				case CDN_Downloading _:
+					CdnAnswers(view, "Yes", "No");
+					break;
 				case GenericPopup popup:
 					popup.LabelText = Part(popup.transform, "LabelText", typeof(tk2dTextMesh), typeof(AutoTextResizer)).GetComponent<tk2dTextMesh>();
 					Button(popup, "OkButton", "OnOkClicked");
@@ -415,6 +430,13 @@ namespace Player
 					Scenes.ShapeLevelPassMenu(pass);
 					break;
 			}
+		}
+
+		// A button per answer (tap: On<answer>Button).
+		static void CdnAnswers(View view, params string[] answers)
+		{
+			foreach (string answer in answers)
+				Button(view, answer + "Button", "On" + answer + "Button");
 		}
 
 		static PlayerProfileConflictPopup.PlayerProfileInfoUI ProfileInfo(GameObject button)
@@ -478,6 +500,8 @@ namespace Player
 			map.NormalMap = Part(map.Offset, "NormalMap", null);
 			map.PlayerIcon = Parallax(map, Part(map.NormalMap.transform, "PlayerIcon", null), 0f).gameObject;
 			map.CloudParallax = Parallax(map, Part(map.NormalMap.transform, "Clouds", typeof(MapEndCloud)), 0f);
+			// The clouds at the map's end: while the next world waits for its download, their text is a button (tap: DownloadNow).
+			map.CloudParallax.GetComponent<MapEndCloud>().TextGroupDownloadLevel = Button(map.gameObject, Label(map.CloudParallax.transform, "DownloadLevel", "", "DownloadLevel"), "DownloadNow");
 			map.MapPath = Parallax(map, Part(map.NormalMap.transform, "MapPath", typeof(MapPath)), 0f).GetComponent<MapPath>();
 			map.MapPath.MapParallax = map.MapPath.GetComponent<MapParallax>();
 			map.MapPath.Transform = map.MapPath.transform;

@@ -373,9 +373,9 @@ namespace Game.Tests
 				run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
 				// Unlocked, as level 5's reward unlocks it.
 				HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
-				run.Do("send WheelOfSmekButton SimulateClick", "frames 30", "send CDN_MoreLevel(Clone) OnYesButton", "frames 60");
+				run.Do("send WheelOfSmekButton SimulateClick", "frames 30", "send CDN_MoreLevel(Clone)/YesButton SimulateClick", "frames 60");
 				Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
-				run.Do("send CDN_Success(Clone) OnYesButton", "frames 150");
+				run.Do("send CDN_Success(Clone)/YesButton SimulateClick", "frames 150");
 				// The profile keeps the slot the wheel will stop on: here one of its coin slots.
 				List<WheelOfSmekRewardSlot> slots = WheelOfSmekManager.Instance.Slots;
 				int target = slots.FindIndex(s => s.Icon == "SmekCoinBig");

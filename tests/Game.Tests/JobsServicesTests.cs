@@ -159,16 +159,16 @@ namespace Game.Tests
 				Assert.Equal(new[] { "wheelofsmek.bundle" }, Directory.GetFiles(files).Select(Path.GetFileName));
 
 				// Level 1 won: world 2's bundle is due, and level 2 stays hidden until it is fetched.
-				string map = run.DoFile("level-win.txt", "send MapScreen");
+				string map = run.DoFile("level-win.txt", "send DownloadLevel");
 				Assert.DoesNotContain("Offset/NormalMap/Level2", map.Substring(map.LastIndexOf("[MapScreen]")));
 				Assert.False(BundleManager.IsMasterBundleDownloaded("World2"));
 
-				string success = run.Do("send MapScreen(Clone) DownloadNow", "frames 30", "send CDN_MoreLevel(Clone) OnYesButton", "frames 30", "screen");
+				string success = run.Do("send DownloadLevel SimulateClick", "frames 30", "send CDN_MoreLevel(Clone)/YesButton SimulateClick", "frames 30", "screen");
 				Assert.Contains("[CDN_Success]", success);
 				Assert.Equal(new[] { "wheelofsmek.bundle", "world2.bundle" }, Directory.GetFiles(files).Select(Path.GetFileName).OrderBy(f => f));
 				Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
 				Assert.False(BundleManager.IsMasterBundleDownloaded("World3"));
-				Assert.Contains("Offset/NormalMap/Level2", run.Do("send CDN_Success(Clone) OnYesButton", "frames 200", "screen"));
+				Assert.Contains("Offset/NormalMap/Level2", run.Do("send CDN_Success(Clone)/YesButton SimulateClick", "frames 200", "screen"));
 			}
 		}
 

@@ -1,5 +1,9 @@
-// Stand-in for the AppsFlyer attribution SDK (static AppsFlyer): records the currency code and the tracked events.
+// Stand-in for the AppsFlyer attribution SDK (static AppsFlyer): records the currency code and the tracked events,
+// each call also a line of analytics.log in the data folder.
+using System;
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 
 public static class AppsFlyer
 {
@@ -10,10 +14,17 @@ public static class AppsFlyer
 	public static void setCurrencyCode(string currencyCode)
 	{
 		CurrencyCode = currencyCode;
+		Log("setCurrencyCode " + currencyCode);
 	}
 
 	public static void trackEvent(string eventName, string eventValue)
 	{
 		TrackedEvents.Add(new KeyValuePair<string, string>(eventName, eventValue));
+		Log("trackEvent " + eventName + " " + eventValue);
+	}
+
+	private static void Log(string call)
+	{
+		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "appsflyer " + call + Environment.NewLine);
 	}
 }

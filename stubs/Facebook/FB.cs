@@ -1,15 +1,14 @@
 // Stand-in for the Facebook SDK's FB (Facebook.Unity): Init completes at once; log-in succeeds only for the user the
-// run names in StandInUser (a test sets it), else the user cancels; Graph (API), AppRequest and
-// GetAppLink answer at once from the local store in FBStandIn. No network.
+// run's accounts file names (FBStandIn), else the user cancels; Graph (API), AppRequest and GetAppLink are carried
+// out on the local store in FBStandIn when called and answer on the next frame, as the SDK's replies do. No network.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Facebook.Unity
 {
 	public static class FB
 	{
-		public static string StandInUser;
-
 		public static bool IsInitialized { get; private set; }
 
 		public static bool IsLoggedIn
@@ -43,52 +42,48 @@ namespace Facebook.Unity
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData = null)
 		{
-			FBResult result = FBStandIn.Graph(query, method, formData);
-			if (callback != null)
-			{
-				callback(result);
-			}
+			Later(callback, FBStandIn.Current.Graph(query, method, formData));
 		}
 
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
-			FBResult result = FBStandIn.AppRequest(message, actionType.ToString().ToLowerInvariant(), objectId, to, data, title);
-			if (callback != null)
-			{
-				callback(result);
-			}
+			Later(callback, FBStandIn.Current.AppRequest(message, actionType.ToString().ToLowerInvariant(), objectId, to, data, title));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
-			FBResult result = FBStandIn.AppRequest(message, null, null, to, data, title);
-			if (callback != null)
-			{
-				callback(result);
-			}
+			Later(callback, FBStandIn.Current.AppRequest(message, null, null, to, data, title));
 		}
 
 		public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
 		{
-			FBResult result = FBResult.Ok(new Dictionary<string, object>());
-			result.Url = string.Empty;
-			callback(result);
+			FBResult result = FBResult.Ok(new Dictionary<string, object> { { "url", FBStandIn.Current.AppLink } });
+			result.Url = FBStandIn.Current.AppLink;
+			Later(callback, result);
+		}
+
+		private static void Later<T>(FacebookDelegate<T> callback, T result) where T : IResult
+		{
+			if (callback != null)
+			{
+				Lifecycle.sLater.Add(() => callback(result));
+			}
 		}
 
 		private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			FBResult result;
-			if (string.IsNullOrEmpty(StandInUser))
+			string user = FBStandIn.Current.Me;
+			if (string.IsNullOrEmpty(user))
 			{
 				result = FBResult.Cancel();
 			}
 			else
 			{
-				FBStandIn.AddUser(StandInUser, null);
 				AccessToken token = AccessToken.CurrentAccessToken;
-				if (token == null || token.UserId != StandInUser)
+				if (token == null || token.UserId != user)
 				{
-					token = new AccessToken(Guid.NewGuid().ToString("N"), StandInUser, permissions);
+					token = new AccessToken(Guid.NewGuid().ToString("N"), user, permissions);
 					AccessToken.CurrentAccessToken = token;
 				}
 				else

@@ -1,34 +1,90 @@
-// The Facebook stand-in's local store (Facebook.Unity): users and their friends (set by the start or a test) and the
-// app requests made in the run, and the Graph answers built from them ("me", "<id>", "me/friends", "me/permissions",
-// "me/apprequests", "?fields=..." with apprequests, "<request id>?method=delete", POSTs of actions).
+// The Facebook stand-in's local store (Facebook.Unity): the user who signs in, their friends, the users' names and
+// pictures, the app requests waiting for them and the app link, as the run names them in the accounts file of the data
+// folder (read when the store is first used; without it no one signs in), and the app requests made in the run; and
+// the Graph answers built from them ("me", "<id>", "me/friends", "me/permissions", "me/apprequests", "?fields=..."
+// with name, picture and apprequests, "<request id>?method=delete", POSTs of actions).
+// Accounts file (accounts.json), its "facebook" part:
+//   {"facebook": {"id": "...", "name": "...", "picture": "url",
+//                 "friends": [{"id": "...", "name": "...", "picture": "url"}],
+//                 "requests": [{"from": "friend id", "action_type": "send" or "askfor", "object": "object id"}],
+//                 "app_link": "url"}}
 using System.Collections.Generic;
+using System.IO;
+using Facebook.MiniJSON;
 
 namespace Facebook.Unity
 {
-	public static class FBStandIn
+	public class FBStandIn
 	{
-		public static readonly Dictionary<string, string> Names = new Dictionary<string, string>();
-		public static readonly Dictionary<string, List<string>> Friends = new Dictionary<string, List<string>>();
-		public static readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
-		public static readonly List<Dictionary<string, object>> Posts = new List<Dictionary<string, object>>();
+		public const string AccountsFile = "accounts.json";
 
+		private static FBStandIn sCurrent;
 		private static long sNextId = 1000;
 
-		public static void AddUser(string id, string name, params string[] friendIds)
+		public readonly Dictionary<string, string> Names = new Dictionary<string, string>();
+		public readonly Dictionary<string, string> Pictures = new Dictionary<string, string>();
+		public readonly Dictionary<string, List<string>> Friends = new Dictionary<string, List<string>>();
+		public readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
+		public readonly List<Dictionary<string, object>> Posts = new List<Dictionary<string, object>>();
+		public string Me;
+		public string AppLink = string.Empty;
+
+		public static FBStandIn Current
 		{
-			if (!Names.ContainsKey(id) || name != null)
-			{
-				Names[id] = name ?? id;
-			}
-			foreach (string friend in friendIds)
-			{
-				AddUser(friend, null);
-				FriendsOf(id).Add(friend);
-				FriendsOf(friend).Add(id);
-			}
+			get { return sCurrent ?? (sCurrent = Load(Path.Combine(UnityEngine.Application.persistentDataPath, AccountsFile))); }
 		}
 
-		internal static FBResult AppRequest(string message, string actionType, string objectId, IEnumerable<string> to, string data, string title)
+		private static FBStandIn Load(string file)
+		{
+			FBStandIn store = new FBStandIn();
+			Dictionary<string, object> accounts = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
+			Dictionary<string, object> me = accounts != null ? accounts.GetValueOrDefault("facebook") as Dictionary<string, object> : null;
+			if (me == null)
+			{
+				return store;
+			}
+			store.Me = store.AddUser(me);
+			store.AppLink = me.GetValueOrDefault("app_link") as string ?? string.Empty;
+			foreach (object friend in me.GetValueOrDefault("friends") as List<object> ?? new List<object>())
+			{
+				string id = store.AddUser((Dictionary<string, object>)friend);
+				store.FriendsOf(store.Me).Add(id);
+				store.FriendsOf(id).Add(store.Me);
+			}
+			foreach (object item in me.GetValueOrDefault("requests") as List<object> ?? new List<object>())
+			{
+				Dictionary<string, object> request = (Dictionary<string, object>)item;
+				store.AddRequest((string)request["from"], store.Me, request.GetValueOrDefault("action_type") as string, request.GetValueOrDefault("object") as string,
+					request.GetValueOrDefault("message") as string, null, null);
+			}
+			return store;
+		}
+
+		private string AddUser(Dictionary<string, object> user)
+		{
+			string id = (string)user["id"];
+			Names[id] = user.GetValueOrDefault("name") as string ?? id;
+			if (user.GetValueOrDefault("picture") is string picture)
+			{
+				Pictures[id] = picture;
+			}
+			return id;
+		}
+
+		private string AddRequest(string from, string to, string actionType, string objectId, string message, string data, string title)
+		{
+			string requestId = (sNextId++).ToString();
+			Dictionary<string, object> request = new Dictionary<string, object> { { "id", requestId + "_" + to }, { "from", User(from, "id,name") }, { "to", User(to, "id,name") }, { "message", message }, { "data", data }, { "title", title } };
+			if (actionType != null)
+			{
+				request["action_type"] = actionType;
+				request["object"] = new Dictionary<string, object> { { "id", objectId } };
+			}
+			Requests.Add(request);
+			return requestId;
+		}
+
+		internal FBResult AppRequest(string message, string actionType, string objectId, IEnumerable<string> to, string data, string title)
 		{
 			if (!FB.IsLoggedIn)
 			{
@@ -40,21 +96,16 @@ namespace Facebook.Unity
 				return FBResult.Cancel();
 			}
 			string me = AccessToken.CurrentAccessToken.UserId;
-			string requestId = (sNextId++).ToString();
+			string requestId = null;
 			foreach (string recipient in recipients)
 			{
-				Dictionary<string, object> request = new Dictionary<string, object> { { "id", requestId + "_" + recipient }, { "from", User(me, "id,name") }, { "to", User(recipient, "id,name") }, { "message", message }, { "data", data }, { "title", title } };
-				if (actionType != null)
-				{
-					request["action_type"] = actionType;
-					request["object"] = new Dictionary<string, object> { { "id", objectId } };
-				}
-				Requests.Add(request);
+				requestId = AddRequest(me, recipient, actionType, objectId, message, data, title);
 			}
+			UnityEngine.Debug.Log("Facebook: app request (" + (actionType ?? "invite") + " " + objectId + ") from " + me + " to " + string.Join(",", recipients));
 			return FBResult.Ok(new Dictionary<string, object> { { "request", requestId }, { "to", string.Join(",", recipients) } });
 		}
 
-		internal static FBResult Graph(string query, HttpMethod method, IDictionary<string, string> formData)
+		internal FBResult Graph(string query, HttpMethod method, IDictionary<string, string> formData)
 		{
 			if (!FB.IsLoggedIn)
 			{
@@ -111,7 +162,7 @@ namespace Facebook.Unity
 			return FBResult.Fail("Unsupported get request.");
 		}
 
-		private static List<string> FriendsOf(string id)
+		private List<string> FriendsOf(string id)
 		{
 			List<string> friends;
 			if (!Friends.TryGetValue(id, out friends))
@@ -122,7 +173,7 @@ namespace Facebook.Unity
 			return friends;
 		}
 
-		private static Dictionary<string, object> User(string id, string fields)
+		private Dictionary<string, object> User(string id, string fields)
 		{
 			Dictionary<string, object> user = new Dictionary<string, object> { { "id", id } };
 			int depth = 0;
@@ -140,10 +191,15 @@ namespace Facebook.Unity
 				}
 				string field = fields.Substring(start, i - start).Trim();
 				start = i + 1;
+				string picture;
 				if (field == "name")
 				{
 					string name;
 					user["name"] = Names.TryGetValue(id, out name) ? name : id;
+				}
+				else if (field.StartsWith("picture") && Pictures.TryGetValue(id, out picture))
+				{
+					user["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", picture }, { "is_silhouette", false } } } };
 				}
 				else if (field.StartsWith("apprequests"))
 				{
@@ -153,7 +209,7 @@ namespace Facebook.Unity
 			return user;
 		}
 
-		private static Dictionary<string, object> RequestsTo(string id)
+		private Dictionary<string, object> RequestsTo(string id)
 		{
 			return Data(Requests.FindAll(r => (string)((Dictionary<string, object>)r["to"])["id"] == id).ConvertAll(r => (object)r));
 		}

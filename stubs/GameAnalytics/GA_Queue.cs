@@ -1,7 +1,10 @@
 // Stand-in for the GameAnalytics SDK's event queue (GA_Queue): keeps the queued events; a forced submit moves them to
-// Submitted (there is no server to send them to).
+// Submitted (there is no server to send them to). Each call is also a line of analytics.log in the data folder.
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 
 public static class GA_Queue
 {
@@ -11,11 +14,18 @@ public static class GA_Queue
 	public static void AddItem(Hashtable item)
 	{
 		Queued.Add(item);
+		Log("event " + SellariaMiniJSON.Json.Serialize(item));
 	}
 
 	public static void ForceSubmit()
 	{
+		Log("submit " + Queued.Count);
 		Submitted.AddRange(Queued);
 		Queued.Clear();
+	}
+
+	private static void Log(string call)
+	{
+		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "gameanalytics " + call + Environment.NewLine);
 	}
 }

@@ -1,6 +1,12 @@
-// Stand-in for the Google Play Games wrapper (GooglePlayManager): sign-in always fails (never signed in), so there is
-// no player and achievements are not reported.
+// Stand-in for the Google Play Games wrapper (GooglePlayManager): a sign-in answers on the next frame; it succeeds for
+// the Google Play player that the run's accounts file names (accounts.json in the data folder:
+// {"google_play": {"id": "...", "name": "...", "picture": "url"}}), whose platform (PlayGamesPlatform) then becomes
+// Social's active one, else it fails and no one is signed in. Achievements are reported to that platform while a
+// player is signed in.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using GooglePlayGames;
 using UnityEngine;
 
 public class GooglePlayManager : MonoBehaviour
@@ -9,36 +15,69 @@ public class GooglePlayManager : MonoBehaviour
 	public static event Action OnSignInFailed;
 	public static event Action OnSignedOut;
 
+	private static PlayGamesPlatform Platform
+	{
+		get { return Social.Active as PlayGamesPlatform; }
+	}
+
 	public void GoogleAuthenticate()
 	{
-		if (OnSignInFailed != null)
+		string file = Path.Combine(Application.persistentDataPath, Facebook.Unity.FBStandIn.AccountsFile);
+		Dictionary<string, object> accounts = File.Exists(file) ? SellariaMiniJSON.Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
+		Dictionary<string, object> player = accounts != null ? accounts.GetValueOrDefault("google_play") as Dictionary<string, object> : null;
+		Lifecycle.sLater.Add(delegate
 		{
-			OnSignInFailed();
-		}
+			if (player == null)
+			{
+				if (OnSignInFailed != null)
+				{
+					OnSignInFailed();
+				}
+				return;
+			}
+			if (Platform == null || Platform.localUser.id != (string)player["id"])
+			{
+				Social.Active = new PlayGamesPlatform((string)player["id"], player.GetValueOrDefault("name") as string, player.GetValueOrDefault("picture") as string);
+			}
+			if (OnSignInSucceeded != null)
+			{
+				OnSignInSucceeded();
+			}
+		});
 	}
 
 	public string GetCurrentPlayerId()
 	{
-		return string.Empty;
+		return Platform != null ? Platform.localUser.id : string.Empty;
 	}
 
 	public string GetCurrentPlayerDisplayName()
 	{
-		return string.Empty;
+		return Platform != null ? Platform.localUser.userName : string.Empty;
 	}
 
 	public string GetCurrentPlayerImagePath()
 	{
-		return string.Empty;
+		return Platform != null ? Platform.PictureUrl : string.Empty;
 	}
 
 	public bool IncrementAchievement(string achievementId, float ratio)
 	{
-		return false;
+		return Report(achievementId, ratio * 100.0);
 	}
 
 	public bool UnlockAchievement(string achievementId, float ratio)
 	{
-		return false;
+		return Report(achievementId, 100.0);
+	}
+
+	private static bool Report(string achievementId, double percent)
+	{
+		if (Platform == null)
+		{
+			return false;
+		}
+		Platform.ReportProgress(achievementId, percent);
+		return true;
 	}
 }

@@ -1,7 +1,11 @@
 // Stand-in for the Helpshift support SDK (Helpshift.HelpshiftSdk): records the calls, breadcrumbs, identity and
-// metadata it is given; there is no support screen to show and no conversation, so no notification, and a session
-// that opens ends on the next frame (its "helpshiftSessionEnded" callback sent to the scene's objects).
+// metadata it is given (the calls, breadcrumbs and metadata also as lines of analytics.log in the data folder); there
+// is no support screen to show and no conversation, so no notification; a session that opens asks the game for its
+// metadata (the "updateMetaData" callback) and ends on the next frame (the "helpshiftSessionEnded" callback), each
+// callback sent to the scene's objects.
+using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Helpshift
 {
@@ -26,22 +30,36 @@ namespace Helpshift
 
 		public void install()
 		{
-			Calls.Add("install");
+			Call("install");
 		}
 
 		public void registerSessionDelegates()
 		{
-			Calls.Add("registerSessionDelegates");
+			Call("registerSessionDelegates");
 		}
 
 		public void leaveBreadCrumb(string breadCrumb)
 		{
 			BreadCrumbs.Add(breadCrumb);
+			Log("breadcrumb " + breadCrumb.Replace("\n", " "));
+		}
+
+		private void Call(string call)
+		{
+			Calls.Add(call);
+			Log(call);
+		}
+
+		private static void Log(string line)
+		{
+			File.AppendAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "analytics.log"), "helpshift " + line + Environment.NewLine);
 		}
 
 		private void Show(string call)
 		{
-			Calls.Add(call);
+			Call(call);
+			foreach (UnityEngine.GameObject root in UnityEngine.Engine.Roots())
+				root.BroadcastMessage("updateMetaData", null, UnityEngine.SendMessageOptions.DontRequireReceiver);
 			UnityEngine.Lifecycle.sLater.Add(delegate
 			{
 				foreach (UnityEngine.GameObject root in UnityEngine.Engine.Roots())
@@ -52,6 +70,7 @@ namespace Helpshift
 		public void clearBreadCrumbs()
 		{
 			BreadCrumbs.Clear();
+			Log("clearBreadCrumbs");
 		}
 
 		public void showSingleFAQ(string faqId, Dictionary<string, object> config)
@@ -81,7 +100,7 @@ namespace Helpshift
 
 		public void setNameAndEmail(string name, string email)
 		{
-			Calls.Add("setNameAndEmail " + name + " " + email);
+			Call("setNameAndEmail " + name + " " + email);
 		}
 
 		public void registerDeviceToken(string deviceToken)
@@ -91,7 +110,7 @@ namespace Helpshift
 
 		public void handlePushNotification(string issueId)
 		{
-			Calls.Add("handlePushNotification " + issueId);
+			Call("handlePushNotification " + issueId);
 		}
 
 		public int getNotificationCount(bool isAsync)
@@ -102,6 +121,7 @@ namespace Helpshift
 		public void updateMetaData(Dictionary<string, object> metaData)
 		{
 			MetaData = metaData;
+			Log("metadata " + SellariaMiniJSON.Json.Serialize(metaData));
 		}
 	}
 }

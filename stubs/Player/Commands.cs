@@ -1,5 +1,10 @@
 // The start's commands, one per line: frames N, send OBJECT METHOD [ARG], tap X Y, drag X1 Y1 X2 Y2, screen, tree,
-// quit. Lines starting with # are comments.
+// quit; and the phone's part: pause (the app is left: OnApplicationFocus(false), OnApplicationPause(true)), resume
+// (it comes back: OnApplicationPause(false), OnApplicationFocus(true)), push FIELD=VALUE ... (a push notification
+// arrives with those fields, handed to the game by the Swrve SDK; a word without = goes on the value before it),
+// message N (the N-th button of the Swrve in-app message on show, as `screen` lists them, is pressed). OBJECT is a
+// name or a path; where siblings share a name, NAME[I] is the I-th of them, as `screen` prints it. Lines starting
+// with # are comments.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,6 +49,20 @@ namespace Player
 						foreach (GameObject root in Engine.Roots())
 							PrintTree(root, 0, output);
 						break;
+					case "pause":
+						Engine.Focus(false);
+						Engine.Pause(true);
+						break;
+					case "resume":
+						Engine.Pause(false);
+						Engine.Focus(true);
+						break;
+					case "push":
+						Push(words.Skip(1), output);
+						break;
+					case "message":
+						PressMessageButton(int.Parse(words[1], CultureInfo.InvariantCulture), output);
+						break;
 					case "quit":
 						Engine.Quit();
 						return false;
@@ -83,13 +102,56 @@ namespace Player
 
 		static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
+		// The name with, where siblings share it, the place among them: NAME[I], I from 1.
+		static string IndexedName(Transform t)
+		{
+			List<Transform> twins = (t.parent == null ? Engine.Roots().Select(r => r.transform) : t.parent.Cast<Transform>()).Where(s => s.name == t.name).ToList();
+			return twins.Count > 1 ? t.name + "[" + (twins.IndexOf(t) + 1) + "]" : t.name;
+		}
+
+		// The path below root (the whole path when root is null), each name indexed where siblings share it.
+		static string IndexedPath(Transform t, Transform root)
+		{
+			return t == root ? t.name : t.parent == root || t.parent == null ? IndexedName(t) : IndexedPath(t.parent, root) + "/" + IndexedName(t);
+		}
+
 		public static GameObject Find(string nameOrPath)
 		{
+			string path = nameOrPath.TrimStart('/');
+			bool indexed = path.Contains("[");
+			Func<string, bool> matches = p => p == path || p.EndsWith("/" + path);
 			Func<GameObject, bool> match = nameOrPath.Contains("/")
-				? (Func<GameObject, bool>)(go => PathOf(go.transform) == nameOrPath.TrimStart('/') || PathOf(go.transform).EndsWith("/" + nameOrPath))
-				: go => go.name == nameOrPath;
+				? (Func<GameObject, bool>)(go => matches(PathOf(go.transform)) || indexed && matches(IndexedPath(go.transform, null)))
+				: go => go.name == nameOrPath || indexed && IndexedName(go.transform) == nameOrPath;
 			List<GameObject> found = All().Where(match).ToList();
 			return found.FirstOrDefault(go => go.activeInHierarchy) ?? found.FirstOrDefault();
+		}
+
+		static void Push(IEnumerable<string> words, TextWriter output)
+		{
+			Dictionary<string, object> fields = new Dictionary<string, object>();
+			string field = null;
+			foreach (string word in words)
+			{
+				int split = word.IndexOf('=');
+				if (split > 0)
+					fields[field = word.Substring(0, split)] = word.Substring(split + 1);
+				else if (field != null)
+					fields[field] += " " + word;
+			}
+			if (SwrveService.Instance == null)
+				output.WriteLine("no push receiver");
+			else
+				SwrveService.Instance.SDK.NotificationReceived(fields);
+		}
+
+		static void PressMessageButton(int number, TextWriter output)
+		{
+			SwrveSDK sdk = SwrveService.Instance != null ? SwrveService.Instance.SDK : null;
+			if (sdk == null || sdk.CurrentFormat == null || number < 1 || number > sdk.CurrentFormat.Buttons.Count)
+				output.WriteLine("no message button " + number);
+			else
+				sdk.PressButton(sdk.CurrentFormat.Buttons[number - 1]);
 		}
 
 		static void Send(string target, string method, string arg, TextWriter output)
@@ -162,7 +224,9 @@ namespace Player
 		// disable its component but stays on screen) with the texts of the active components under it that have a
 		// string `text` property (tk2dTextMesh and the like), each after its path below the view; sibling texts at the
 		// same path (lists) on one line, the first and last shown; empty single texts left out; then the view's active
-		// tk2d buttons (tk2dUIItem whose collider takes touches) by path; texts outside any view last.
+		// tk2d buttons (tk2dUIItem whose collider takes touches) by path, names indexed where siblings share them (such
+		// a button's first text after it); texts and buttons outside any view next (by whole path); the Swrve in-app
+		// message on show and its buttons (for `message N`) last.
 		static void PrintScreen(TextWriter output)
 		{
 			Dictionary<GameObject, List<KeyValuePair<string, string>>> texts = new Dictionary<GameObject, List<KeyValuePair<string, string>>>();
@@ -190,17 +254,39 @@ namespace Player
 				string types = string.Join(", ", view.GetComponents<View>().Select(c => c.GetType().Name));
 				output.WriteLine("view " + PathOf(view.transform) + " [" + types + "]");
 				PrintTexts(texts[view], output);
-				List<string> buttons = view.GetComponentsInChildren<tk2dUIItem>().Where(c => Shown(c) && Owner(c.transform, texts) == view
-					&& (c.GetComponent<Collider>() == null || c.GetComponent<Collider>().enabled))
-					.Select(c => RelativePath(c.transform, view.transform)).ToList();
-				if (buttons.Count > 0)
-					output.WriteLine("  buttons: " + string.Join(", ", buttons));
+				PrintButtons(view.GetComponentsInChildren<tk2dUIItem>(), view.transform, texts, output);
 			}
 			if (loose.Count > 0)
 			{
 				output.WriteLine("texts outside views:");
 				PrintTexts(loose, output);
 			}
+			PrintButtons(Engine.Roots().SelectMany(r => r.GetComponentsInChildren<tk2dUIItem>()), null, texts, output);
+			SwrveSDK sdk = SwrveService.Instance != null ? SwrveService.Instance.SDK : null;
+			if (sdk != null && sdk.CurrentFormat != null)
+			{
+				output.WriteLine("swrve message (trigger " + sdk.CurrentFormat.Message.Trigger + ")");
+				output.WriteLine("  buttons: " + string.Join(", ", sdk.CurrentFormat.Buttons.Select((b, i) => (i + 1) + " "
+					+ (b.ActionType == Swrve.Messaging.SwrveActionType.Dismiss ? "dismiss" : "\"" + b.Action + "\""))));
+			}
+		}
+
+		// The shown buttons (tk2dUIItem whose collider takes touches) of the view (root null: outside any view).
+		static void PrintButtons(IEnumerable<tk2dUIItem> items, Transform root, Dictionary<GameObject, List<KeyValuePair<string, string>>> views, TextWriter output)
+		{
+			List<string> buttons = items.Where(c => Shown(c) && Owner(c.transform, views) == (root != null ? root.gameObject : null)
+				&& (c.GetComponent<Collider>() == null || c.GetComponent<Collider>().enabled))
+				.Select(c => Label(IndexedPath(c.transform, root), c)).ToList();
+			if (buttons.Count > 0)
+				output.WriteLine((root != null ? "  buttons: " : "buttons outside views: ") + string.Join(", ", buttons));
+		}
+
+		static string Label(string path, Component button)
+		{
+			if (!path.Contains("["))
+				return path;
+			Component text = button.GetComponentsInChildren<Component>().FirstOrDefault(c => Shown(c) && c.GetType().GetProperty("text", BindingFlags.Instance | BindingFlags.Public)?.PropertyType == typeof(string));
+			return text == null ? path : path + " \"" + text.GetType().GetProperty("text").GetValue(text) + "\"";
 		}
 
 		static GameObject Owner(Transform t, Dictionary<GameObject, List<KeyValuePair<string, string>>> views)

@@ -31,6 +31,9 @@ namespace Player
 			flow.AddComponent<AchievementManager>();
 			flow.AddComponent<RewardFeedBackManager>();
 			flow.AddComponent<ProgressionGateManager>();
+			// The game's objects on Facebook, which its app requests carry: a life and a gate key.
+			flow.GetComponent<ServerCommandManager>().LifeFacebookIdDefault = "life";
+			flow.GetComponent<ProgressionGateManager>().ProgressionGateKeyFacebookIdDefault = "gate_key";
 			flow.AddComponent<SwrveService>();
 			flow.AddComponent<HelpshiftManager>().CallbackGameObject = flow.AddComponent<HomeHelpshiftGameObject>();
 			flow.AddComponent<AvatarImageManager>();

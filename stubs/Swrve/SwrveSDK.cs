@@ -1,6 +1,7 @@
-// Stand-in for the Swrve SDK object (SwrveSDK): keeps the events and user properties logged in the run, takes its
-// user resources and in-app messages from Resources/swrve_resources.json (or the file ResourcesFile names) and shows
-// a message when an event that triggers it is logged. No network.
+// Stand-in for the Swrve SDK object (SwrveSDK): keeps the events and user properties logged in the run (each also a
+// line of analytics.log in the data folder), takes its user resources and in-app messages from swrve.json in the data
+// folder (the run's campaigns), else from Resources/swrve_resources.json, and shows a message when an event that
+// triggers it is logged. A push notification that reaches the device goes to its push listener. No network.
 // File format: {"resources": [{"uid": "...", "item_class": "...", "attr": "value", ...}],
 //               "messages": [{"trigger": "triggers.X", "buttons": [{"action": "custom action"}, {}]}]}
 // (a button without "action" dismisses).
@@ -17,7 +18,7 @@ using UnityEngine;
 
 public class SwrveSDK
 {
-	public static string ResourcesFile;
+	public const string DataFile = "swrve.json";
 
 	public readonly List<KeyValuePair<string, Dictionary<string, string>>> Events = new List<KeyValuePair<string, Dictionary<string, string>>>();
 	public readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
@@ -59,7 +60,7 @@ public class SwrveSDK
 
 	public void NamedEvent(string name, Dictionary<string, string> payload)
 	{
-		Events.Add(new KeyValuePair<string, Dictionary<string, string>>(name, payload));
+		Log(name, payload);
 		SwrveMessage message = GetMessageForEvent(name, payload);
 		if (message == null || CurrentFormat != null)
 		{
@@ -87,6 +88,16 @@ public class SwrveSDK
 		foreach (KeyValuePair<string, string> item in attributes)
 		{
 			UserProperties[item.Key] = item.Value;
+		}
+		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "swrve user " + SellariaMiniJSON.Json.Serialize(attributes) + Environment.NewLine);
+	}
+
+	// A push notification that the device received, with its fields, as the SDK hands it to the game.
+	public void NotificationReceived(Dictionary<string, object> notification)
+	{
+		if (PushNotificationListener != null)
+		{
+			PushNotificationListener.OnNotificationReceived(notification);
 		}
 	}
 
@@ -152,15 +163,22 @@ public class SwrveSDK
 		{
 			payload[pairs[i]] = pairs[i + 1];
 		}
+		Log(name, payload);
+	}
+
+	private void Log(string name, Dictionary<string, string> payload)
+	{
 		Events.Add(new KeyValuePair<string, Dictionary<string, string>>(name, payload));
+		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "swrve event " + name + " " + SellariaMiniJSON.Json.Serialize(payload) + Environment.NewLine);
 	}
 
 	private void LoadData()
 	{
 		string json = null;
-		if (!string.IsNullOrEmpty(ResourcesFile))
+		string file = Path.Combine(Application.persistentDataPath, DataFile);
+		if (File.Exists(file))
 		{
-			json = File.Exists(ResourcesFile) ? File.ReadAllText(ResourcesFile) : null;
+			json = File.ReadAllText(file);
 		}
 		else
 		{

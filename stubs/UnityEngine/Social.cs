@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Social on a desktop player: no one is signed in, so reports fail and loads return nothing.
+// Stand-in for UnityEngine.Social: hands each call to the active social platform (Active), which a platform's plugin
+// sets (the Google Play stand-in, once its player signs in); on a desktop player the default one (Local) has no one
+// signed in, so reports fail and loads return nothing.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -6,50 +8,44 @@ namespace UnityEngine
 {
 	public static class Social
 	{
-		private static readonly ILocalUser sLocalUser = new LocalUser();
+		private static ISocialPlatform sActive;
 
-		public static ILocalUser localUser { get { return sLocalUser; } }
+		public static ISocialPlatform Active
+		{
+			get { return sActive ?? (sActive = new Local()); }
+			set { sActive = value; }
+		}
+
+		public static ILocalUser localUser { get { return Active.localUser; } }
 
 		public static ILeaderboard CreateLeaderboard()
 		{
-			return new Leaderboard();
+			return Active.CreateLeaderboard();
 		}
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
-			if (callback != null)
-			{
-				callback(false);
-			}
+			Active.ReportScore(score, board, callback);
 		}
 
 		public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
 		{
-			if (callback != null)
-			{
-				callback(new IUserProfile[0]);
-			}
+			Active.LoadUsers(userIDs, callback);
 		}
 
 		public static void LoadAchievements(Action<IAchievement[]> callback)
 		{
-			if (callback != null)
-			{
-				callback(new IAchievement[0]);
-			}
+			Active.LoadAchievements(callback);
 		}
 
 		public static void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback)
 		{
-			if (callback != null)
-			{
-				callback(new IAchievementDescription[0]);
-			}
+			Active.LoadAchievementDescriptions(callback);
 		}
 
 		public static void ShowAchievementsUI()
 		{
-			Debug.Log("Social: ShowAchievementsUI (not signed in)");
+			Active.ShowAchievementsUI();
 		}
 	}
 }

@@ -87,12 +87,24 @@ namespace Game.Tests
 			return run;
 		}
 
-		// The Swrve stand-in's user resources and messages for this run: a file in the data folder, named through the
-		// stand-in's setting before the Main scene wakes.
+		// The Swrve stand-in's user resources and messages for this run: its file in the data folder, written before
+		// the Main scene wakes.
 		public void SwrveData(string json)
 		{
-			SwrveSDK.ResourcesFile = Path.Combine(Data, "swrve.json");
-			File.WriteAllText(SwrveSDK.ResourcesFile, json);
+			File.WriteAllText(Path.Combine(Data, SwrveSDK.DataFile), json);
+		}
+
+		// The outside accounts that this run names (Facebook, Google Play): the accounts file in the data folder, as
+		// tests/commands/accounts.json, written before the game first reaches them.
+		public void Accounts(string json)
+		{
+			File.WriteAllText(Path.Combine(Data, Facebook.Unity.FBStandIn.AccountsFile), json);
+		}
+
+		// A sample file of tests/commands copied to the data folder, as a command file's header asks.
+		public void Copy(string name)
+		{
+			File.Copy(Path.Combine(Repo, "tests", "commands", name), Path.Combine(Data, name));
 		}
 
 		// A file of the backend's store, which the backend stand-in keeps in the data folder.
@@ -113,9 +125,9 @@ namespace Game.Tests
 		}
 
 		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field
-		// holding its own class, and UnityService's services), the destroyed objects' static event handlers, the
-		// Facebook session and the backend's login status, the Facebook stand-in's users and requests, the files named
-		// for the Swrve stand-in's data and the backend's settings, and the audio's music and sound switches.
+		// holding its own class, and UnityService's services; among them the Facebook session and the Facebook
+		// stand-in's store), the destroyed objects' static event handlers, the backend's login status, the active
+		// social platform, the file named for the backend's settings, and the audio's music and sound switches.
 		static void NewProcess()
 		{
 			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
@@ -135,14 +147,8 @@ namespace Game.Tests
 			}
 			foreach (Type service in new[] { typeof(UnityService<AnalyticsService>), typeof(UnityService<MirrorsManager>) })
 				service.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			Facebook.Unity.FB.LogOut();
 			FacebookLogin.LoginStatus = FacebookLogin.LoginStatusEnum.None;
-			Facebook.Unity.FB.StandInUser = null;
-			Facebook.Unity.FBStandIn.Names.Clear();
-			Facebook.Unity.FBStandIn.Friends.Clear();
-			Facebook.Unity.FBStandIn.Requests.Clear();
-			Facebook.Unity.FBStandIn.Posts.Clear();
-			SwrveSDK.ResourcesFile = null;
+			Social.Active = null;
 			MirrorsServer.SettingsFile = null;
 			AudioController.EnableMusic(true);
 			AudioController.MuteSound(false);

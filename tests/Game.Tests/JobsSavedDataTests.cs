@@ -1,6 +1,5 @@
 using System.IO;
 using AppPersistentDataPages;
-using Facebook.Unity;
 using Helpshift;
 using UnityEngine;
 using Xunit;
@@ -13,17 +12,19 @@ namespace Game.Tests
 		[Fact]
 		public void Job23_AProfileChangedOnTwoDevicesAsksWhichToKeepAndTakesTheOnlineOne()
 		{
+			// Both devices' accounts name Alice as the Facebook user.
+			string alice = "{\"facebook\": {\"id\": \"alice\"}}";
 			using (GameRun first = new GameRun())
 			{
+				first.Accounts(alice);
 				first.PastAgeGate();
 				first.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/HomeButton SimulateClick", "frames 90");
-				FB.StandInUser = "alice";
 				first.Do("send LoginButton SimulateClick", "frames 150", "quit");
 				using (GameRun second = new GameRun())
 				{
 					Server(first, second);
+					second.Accounts(alice);
 					second.PastAgeGate();
-					FB.StandInUser = "alice";
 					second.Do("send LoginButton SimulateClick", "frames 150", "send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick",
 						"frames 300", "send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnQuitClicked", "frames 30",
 						"send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 200", "send LivesBox/AddButton SimulateClick", "frames 30",
@@ -32,7 +33,6 @@ namespace Game.Tests
 				}
 				using (GameRun again = new GameRun(first.Data))
 				{
-					FB.StandInUser = "alice";
 					string conflict = again.Do("frames 60", "send PlayButton SimulateClick", "frames 150", "screen");
 					Assert.Contains("LocalProfileButton/Coins: \"25\"", conflict);
 					Assert.Contains("OnlineProfileButton/Coins: \"15\"", conflict);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Text.RegularExpressions;
 using AppPersistentDataPages;
 using UnityEngine;
 using Xunit;
@@ -12,12 +12,12 @@ namespace Game.Tests
 	// debug tools, run from the start as a player does.
 	public class JobsServicesTests
 	{
-		// What a tap on the debug menu's button for that field does (the menu shown first).
+		// What a tap on the debug menu's button for that field does (the menu shown first): the button that `screen`
+		// lists with that label, sent to by the path it prints.
 		static void Cheat(GameRun run, string field)
 		{
-			run.Do("send DebugMenu SimulateClick", "frames 2");
-			Object.FindObjectsOfType<DebugFieldButton>().Single(b => b.FieldInfo.Name == field).GetComponent<tk2dUIItem>().SimulateClick();
-			run.Do("frames 30");
+			string screen = run.Do("send DebugMenu SimulateClick", "frames 2", "screen");
+			run.Do("send " + Regex.Match(screen, "(\\S+) \"" + field + "\"").Groups[1].Value + " SimulateClick", "frames 30");
 		}
 
 		[Fact]
@@ -47,16 +47,13 @@ namespace Game.Tests
 		{
 			using (GameRun run = new GameRun())
 			{
-				run.SwrveData("{\"messages\": [{\"trigger\": \"triggers.MapShown\", \"buttons\": [{\"action\": \"open_life_store;message_center;shortText=Lives on sale\"}, {}]}]}");
-				run.PastAgeGate();
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
-				SwrveSDK sdk = SwrveService.Instance.SDK;
-				Assert.NotNull(sdk.CurrentFormat);
+				run.Copy("swrve.json");
+				string map = run.DoFile("phone-messages.txt", "message 1");
+				Assert.Contains("buttons: 1 \"open_life_store;message_center;shortText=Lives on sale\", 2 dismiss", map);
 				Assert.False(ViewManager.Instance.enabled);
 
-				sdk.PressButton(sdk.CurrentFormat.Buttons[0]);
-				run.Do("frames 60");
-				Assert.Null(sdk.CurrentFormat);
+				run.Do("message 1", "frames 60");
+				Assert.Null(SwrveService.Instance.SDK.CurrentFormat);
 				Assert.True(ViewManager.Instance.enabled);
 				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
 				MessageData message = Assert.Single(HomePlayerProfile.Messages.GetMessages());
@@ -72,9 +69,8 @@ namespace Game.Tests
 			{
 				run.PastAgeGate();
 				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
-				Swrve.ISwrvePushNotificationListener pushes = SwrveService.Instance.SDK.PushNotificationListener;
-				pushes.OnNotificationReceived(new Dictionary<string, object> { { "text", "Old news" }, { "message_center", "true" }, { "shortText", "Old" }, { "endDate", "2001-01-01" } });
-				pushes.OnNotificationReceived(new Dictionary<string, object> { { "text", "Twice the coins this weekend" }, { "message_center", "true" }, { "shortText", "Coin weekend" } });
+				run.Do("push text=Old news message_center=true shortText=Old endDate=2001-01-01",
+					"push text=Twice the coins this weekend message_center=true shortText=Coin weekend");
 				Cheat(run, "ShowMessageCenter");
 				Assert.Equal("MessageCenterPopup", GameRun.Shown().Name);
 				SwrveInAppMessageButton item = Assert.Single(Object.FindObjectsOfType<SwrveInAppMessageButton>());
@@ -89,18 +85,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job33_TheFirstLevelWonQueuesItsAchievementForTheGamePlatform()
+		public void Job33_TheFirstLevelWonReachesTheGooglePlayPlayerThatTheAccountsName()
 		{
-			using (GameRun run = GameRun.LaterLaunch())
+			using (GameRun run = new GameRun())
 			{
-				// The achievements' ids, as the navigation menu hands them over when it shows the platform's achievements.
-				GamePlatformServicesManager.Instance.SetGamePlatformServicesData(Resources.Load<GamePlatformServicesData>("GamePlatformServicesData"));
-				run.DoFile("level-win.txt");
-				// The platform stand-in never signs in, so the report waits in the manager for the next sign-in.
-				var queued = (Dictionary<string, float>)typeof(GamePlatformServicesManager).GetField("_achievementsToPost", BindingFlags.Instance | BindingFlags.NonPublic)
-					.GetValue(GamePlatformServicesManager.Instance);
-				Assert.Equal(1f, queued["first_level"]);
-				Assert.Contains(SwrveService.Instance.SDK.Events, e => e.Key == "gameplay.tutorial.11_complete_level1");
+				run.Copy("accounts.json");
+				run.DoFile("accounts-googleplay.txt");
+				GooglePlayGames.PlayGamesPlatform platform = Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active);
+				Assert.Equal("g_ann", platform.localUser.id);
+				Assert.Equal(100.0, platform.Achievements["first_level"]);
 			}
 		}
 
@@ -126,11 +119,9 @@ namespace Game.Tests
 		[Fact]
 		public void Job35_OutOfLivesThePlayerAllowsRefillNotificationsAndLeavingTheAppSchedulesOne()
 		{
-			using (GameRun run = GameRun.LaterLaunch())
+			using (GameRun run = new GameRun())
 			{
-				run.Do("frames 30");
-				HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send IncentiveFacebookConnectPopup(Clone)/CancelButton SimulateClick", "frames 30");
+				run.DoFile("phone-pause.txt", "send YesButton");
 				Assert.Equal("NotificationConfirmationPopup", GameRun.Shown().Name);
 				run.Do("send YesButton SimulateClick", "frames 30");
 				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.LifeRefill));
@@ -140,7 +131,7 @@ namespace Game.Tests
 				int bridgeCalls = 0;
 				System.Action<LogType, string> count = (type, text) => bridgeCalls += text.Contains("Android Java bridge") ? 1 : 0;
 				Engine.Logged += count;
-				Engine.Pause(true);
+				run.Do("pause");
 				Engine.Logged -= count;
 				Assert.Equal(2, bridgeCalls);
 			}

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Jobs 30-32: Facebook sign-in, friends and leaderboards, run from the start as a player does. The Facebook
-	// stand-in signs in only the user a test names.
+	// stand-in signs in only the user that the run's accounts file names.
 	public class JobsSocialTests
 	{
 		// A later launch (GameRun.LaterLaunch) with the backend's files (name, content pairs), up to the title screen;
@@ -17,9 +17,7 @@ namespace Game.Tests
 			GameRun run = GameRun.LaterLaunch();
 			for (int i = 0; i < backendFiles.Length; i += 2)
 				run.Backend(backendFiles[i], backendFiles[i + 1]);
-			FB.StandInUser = "ann";
-			FBStandIn.AddUser("ann", "Ann Example", "bob");
-			FBStandIn.AddUser("bob", "Bob Example");
+			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}]}}");
 			run.Do("frames 30");
 			return run;
 		}
@@ -55,10 +53,27 @@ namespace Game.Tests
 				Assert.Equal(new[] { "bob" }, Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId));
 
 				run.Do("send AskFriendsForLivesPopup(Clone) AskFriendsForLives", "frames 30");
-				Dictionary<string, object> request = Assert.Single(FBStandIn.Requests);
+				Dictionary<string, object> request = Assert.Single(FBStandIn.Current.Requests);
 				Assert.Equal("bob", ((Dictionary<string, object>)request["to"])["id"]);
 				Assert.Equal("askfor", request["action_type"]);
 				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
+			}
+		}
+
+		// The requests waiting for the user at sign-in (accounts-facebook.txt): a life from Bob waits in the inbox (the
+		// lives are full) with his name and picture, and Cid's ask for a life is answered with one, then cleared.
+		[Fact]
+		public void Job31_TheRequestsWaitingAtSignInFileAFriendsLifeAndAnswerAnAskForALife()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("accounts.json");
+				run.DoFile("accounts-facebook.txt");
+				MessageData life = Assert.Single(HomePlayerProfile.Messages.GetMessages());
+				Assert.Equal(new[] { "Bob Example", "https://example.com/bob.jpg" }, new[] { life.ShortText, life.ImageUrl });
+				Dictionary<string, object> answer = Assert.Single(FBStandIn.Current.Requests);
+				Assert.Equal(new object[] { "cid", "send", "life" }, new[] { ((Dictionary<string, object>)answer["to"])["id"], answer["action_type"],
+					((Dictionary<string, object>)answer["object"])["id"] });
 			}
 		}
 

@@ -31,7 +31,7 @@ namespace Player
 			flow.AddComponent<StatsKeeper>();
 			flow.AddComponent<AchievementManager>();
 			flow.AddComponent<RewardFeedBackManager>();
-			flow.AddComponent<ProgressionGateManager>().ProgressionGateKeyFacebookIdDefault = "progression_gate_key";
+			flow.AddComponent<ProgressionGateManager>().ProgressionGateKeyFacebookIdDefault = "gate_key";
 			flow.AddComponent<SwrveService>();
 			flow.AddComponent<HelpshiftManager>().CallbackGameObject = flow.AddComponent<HomeHelpshiftGameObject>();
 			flow.AddComponent<AvatarImageManager>();

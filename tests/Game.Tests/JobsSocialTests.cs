@@ -70,26 +70,23 @@ namespace Game.Tests
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
-				// Ann's friends: Bob, and Carl, who has a picture.
+				// Ann's friends: Bob, who sent her a life, and Carl, who has a picture (on the backend).
 				run.Backend("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}, \"carl\": {\"Name\": \"Carl Example\", \"AvatarImageUrl\": \"carl.png\"}}");
-				FB.StandInUser = "ann";
-				FBStandIn.AddUser("ann", "Ann Example", "bob", "carl");
-				// A save that has reached the first gate (level 4).
+				run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}," +
+					"{\"id\": \"carl\", \"name\": \"Carl Example\"}], \"requests\": [{\"from\": \"bob\", \"action_type\": \"send\", \"object\": \"life\"}]}}");
+				// A save that has reached the first gate (level 4), one life short.
 				JobsEconomyTests.Saved("Progression", "lr", 4);
 				run.Do("frames 30", "send LoginButton SimulateClick", "frames 240");
 				Assert.NotNull(AvatarImageManager.Instance.GetPlayerEntry("carl"));
-
-				// Bob sends Ann a life; she comes back to the app.
-				FBStandIn.Requests.Add(new Dictionary<string, object> { { "id", "1_ann" }, { "from", new Dictionary<string, object> { { "id", "bob" } } },
-					{ "to", new Dictionary<string, object> { { "id", "ann" } } }, { "action_type", "send" }, { "object", new Dictionary<string, object> { { "id", ServerCommandManager.Instance.LifeFacebookId } } } });
-				Engine.Pause(true);
-				Engine.Pause(false);
+				// She leaves the app and comes back: Bob's life is read.
+				run.Do("pause", "resume", "frames 30");
 				Assert.Equal(5, HomePlayerProfile.Player.Lives);
-				Assert.Empty(FBStandIn.Requests);
+				Assert.Empty(HomePlayerProfile.Messages.GetMessages());
+				Assert.Empty(FBStandIn.Current.Requests);
 
 				run.Do("send Gate1 SimulateClick", "frames 30", "send AskFriendButton SimulateClick", "frames 60", "send AskFriendsForSlushPopup(Clone)/NextButton SimulateClick", "frames 30");
-				Assert.Equal(new[] { "bob", "carl" }, FBStandIn.Requests.Select(r => ((Dictionary<string, object>)r["to"])["id"]));
-				Assert.All(FBStandIn.Requests, r => Assert.Equal(ProgressionGateManager.Instance.ProgressionGateKeyFacebookId, ((Dictionary<string, object>)r["object"])["id"]));
+				Assert.Equal(new[] { "bob", "carl" }, FBStandIn.Current.Requests.Select(r => ((Dictionary<string, object>)r["to"])["id"]));
+				Assert.All(FBStandIn.Current.Requests, r => Assert.Equal("gate_key", ((Dictionary<string, object>)r["object"])["id"]));
 			}
 		}
 

@@ -358,24 +358,9 @@ namespace Game.Tests
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
-				// The wheel's bundle on a bundle server in the data folder, due once the wheel is unlocked.
-				string server = Path.Combine(run.Data, "cdn");
-				Directory.CreateDirectory(server);
-				File.WriteAllText(Path.Combine(server, "dictionary.xml"), "<Dictionary><Resource Name=\"WheelOfSmekScene\"><Bundle Name=\"wheel\" Size=\"5\"/></Resource></Dictionary>");
-				File.WriteAllText(Path.Combine(server, "wheel.bundle"), "wheel");
-				BundleManager settings = Resources.Load<BundleManager>("BundleManager");
-				settings.BundleServerPath = server;
-				settings.DictionaryName = "dictionary.xml";
-				settings.BundleExtention = "bundle";
-				settings.MasterBundleList = new List<string> { "WheelOfSmek" };
-				settings.SubBundleList = new[] { new BundleManager.aString { Value = new[] { "WheelOfSmekScene" } } };
-				settings.CustomBundleData = new[] { new BundleData.CustomSingleBundleData { MinimumStarLevel = 1 } };
-				run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
-				// Unlocked, as level 5's reward unlocks it.
-				HomePlayerProfile.WheelOfSmek.SetAsUnlocked();
-				run.Do("send WheelOfSmekButton SimulateClick", "frames 30", "send CDN_MoreLevel(Clone)/YesButton SimulateClick", "frames 60");
+				// Unlocked by the debug menu (as level 5's reward unlocks it), entered from the map's button through the bundle popups.
+				run.DoFile("level-wheel.txt", "send PlayButton");
 				Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
-				run.Do("send CDN_Success(Clone)/YesButton SimulateClick", "frames 150");
 				// The profile keeps the slot the wheel will stop on: here one of its coin slots.
 				List<WheelOfSmekRewardSlot> slots = WheelOfSmekManager.Instance.Slots;
 				int target = slots.FindIndex(s => s.Icon == "SmekCoinBig");

@@ -1,3 +1,4 @@
+using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -124,6 +125,7 @@ namespace Game.Tests
 				Saved("Player", "c", 150);
 				run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
 				Assert.True(HomePlayerProfile.Progression.ProgressionGate);
+				Assert.InRange((HomePlayerProfile.Progression.ProgressionGateAutoUnlockTime - DateTime.UtcNow).TotalDays, 5.99, 6.0);
 				Assert.False(WorldMap.Instance.GetLevelByNumber(4).AreRequirementsMet());
 
 				Assert.Contains("[ProgressionGatePopupWithFriends]", run.Do("send Gate1 SimulateClick", "frames 30", "screen"));

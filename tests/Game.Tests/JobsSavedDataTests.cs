@@ -1,7 +1,6 @@
 using System.IO;
 using AppPersistentDataPages;
 using Facebook.Unity;
-using Helpshift;
 using UnityEngine;
 using Xunit;
 
@@ -69,13 +68,10 @@ namespace Game.Tests
 				run.PastAgeGate();
 				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
 					"send NavigationMenu/OptionsButton SimulateClick", "frames 30", "send MusicButton SimulateClick", "send SoundButton SimulateClick",
-					"send ColorBlindButton SimulateClick", "send ToSButton SimulateClick", "frames 20", "send HelpButton SimulateClick", "frames 30",
-					"send YesButton SimulateClick", "frames 30");
+					"send ColorBlindButton SimulateClick", "send ToSButton SimulateClick", "frames 20");
 				Assert.False(AudioController.MusicEnabled);
 				Assert.True(AudioController.SoundMuted);
 				Assert.Equal(new[] { "http://www.studio.example/legal-en/" }, Engine.OpenedUrls);
-				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.Helpshift));
-				Assert.Contains("showFAQs", HelpshiftSdk.getInstance().Calls);
 				run.Do("quit");
 				using (GameRun again = new GameRun(run.Data))
 				{

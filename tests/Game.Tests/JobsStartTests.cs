@@ -33,13 +33,14 @@ namespace Game.Tests
 			{
 				MirrorsServer.SettingsFile = Path.Combine(run.Data, "server.json");
 				File.WriteAllText(MirrorsServer.SettingsFile, "{\"MinimumRevision\": \"2.4.0\"}");
+				run.SwrveData("{\"resources\": [{\"uid\": \"config\", \"item_class\": \"configuration\", \"download_link\": \"https://store.example/game\"}]}");
 				run.PastAgeGate();
 				Assert.Equal("NewVersion", GameRun.Shown().Name);
 				string screen = run.Do("screen");
 				Assert.DoesNotContain("PlayAsGuestButton", screen);
 				Assert.DoesNotContain("CloseButton", screen);
 				run.Do("send NewVersion(Clone)/NextButton SimulateClick");
-				Assert.Equal(new[] { BundleVersion.DownloadLink }, Engine.OpenedUrls);
+				Assert.Equal(new[] { "https://store.example/game" }, Engine.OpenedUrls);
 				run.Do("quit");
 				// The next launch meets a server that no longer asks for a newer version (GameRun drops the setting).
 				using (GameRun again = new GameRun(run.Data))

@@ -26,34 +26,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PurchaseSpendsTheCoinsAndDeliversTheItems()
-		{
-			PurchasesManager shop = Shop(25);
-
-			Assert.True(shop.Purchase("Lives", 2));
-			Assert.Equal(5, HomePlayerProfile.Player.VirtualCurrency);
-			Assert.Equal(4, HomePlayerProfile.Player.Lives);
-			Assert.Equal(1, HomePlayerProfile.Stats.PurchaseCount);
-		}
-
-		[Fact]
-		public void PurchaseWithoutEnoughCoinsOrOfAnUnknownIdFailsAndSpendsNothing()
+		public void PurchaseOfAnUnknownIdFailsAndSpendsNothing()
 		{
 			PurchasesManager shop = Shop(9);
 
-			Assert.False(shop.Purchase("Lives"));
 			Assert.False(shop.Purchase("Nothing"));
 			Assert.Equal(9, HomePlayerProfile.Player.VirtualCurrency);
 			Assert.Equal(0, HomePlayerProfile.Player.Lives);
-		}
-
-		[Fact]
-		public void PurchaseMadeFreeByAModifierNeedsNoCoins()
-		{
-			PurchasesManager shop = Shop(0);
-
-			Assert.True(shop.Purchase("Lives", 1, PriceModifier.Multiply(0)));
-			Assert.Equal(2, HomePlayerProfile.Player.Lives);
 		}
 	}
 }

@@ -33,17 +33,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReachingANewWorldClosesTheGateForSixDays()
-		{
-			Saved("Progression", "{\"lr\": 3}");
-			Session();
-
-			Assert.True(HomePlayerProfile.Progression.ProgressionGate);
-			Assert.Equal("Gate1", HomePlayerProfile.Progression.ProgressionGateId);
-			Assert.InRange((HomePlayerProfile.Progression.ProgressionGateAutoUnlockTime - DateTime.UtcNow).TotalDays, 5.99, 6.0);
-		}
-
-		[Fact]
 		public void ARemoteOverrideSetsTheAutoUnlockWait()
 		{
 			Saved("Progression", "{\"lr\": 2}");

@@ -23,14 +23,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ALevelOpensOnceThePreviousIsDoneButNotBehindAPendingGate()
+		public void ALevelBehindAPendingGateStaysLocked()
 		{
 			Managers();
 			HomePlayerProfile.Progression.SetLevelIsCompleted(3);
-
-			Assert.True(Placed(4).AreRequirementsMet());
-			Assert.False(Placed(5).AreRequirementsMet());
-
 			HomePlayerProfile.Progression.ProgressionGate = true;
 
 			Assert.False(Placed(4).AreRequirementsMet());

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,25 +17,12 @@ namespace Game.Tests
 			Managers();
 		}
 
-		// The wheel screen as far as its Awake reaches: slots, play button, one dot.
+		// The wheel scene as the start builds it, once its rewards are revealed: each shown slot's icon and amount.
 		static string[] Wheel()
 		{
-			GameObject root = new GameObject("WheelOfSmek");
-			root.SetActive(false);
-			WheelOfSmekManager wheel = root.AddComponent<WheelOfSmekManager>();
-			for (int i = 0; i < 6; i++)
-			{
-				GameObject slot = new GameObject("Slot" + i);
-				slot.transform.parent = root.transform;
-				wheel.Slots.Add(slot.AddComponent<WheelOfSmekRewardSlot>());
-			}
-			Placeholders.Fill(root);
-			wheel.MainSlotPlayButton.AddComponent<tk2dSprite>();
-			wheel.MainSlotPlayButton.AddComponent<BoxCollider>();
-			new GameObject("Dot").AddComponent<tk2dSprite>().transform.parent = wheel.DotsParent.transform;
-			root.SetActive(true);
-			var selection = (List<WheelOfSmekData.Reward>)typeof(WheelOfSmekManager).GetField("_rewardSelection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wheel);
-			return selection.Select(r => r.LinkedGivableId).ToArray();
+			Engine.LoadScene("WheelOfSmek");
+			Engine.Frames(90);
+			return WheelOfSmekManager.Instance.Slots.Where(slot => slot.gameObject.activeSelf).Select(slot => slot.Icon + " " + slot.QuantityText).ToArray();
 		}
 
 		[Fact]
@@ -62,21 +48,21 @@ namespace Game.Tests
 
 			string[] slots = Wheel();
 
-			Assert.Equal(6, slots.Length);
-			Assert.Contains("Lives", slots);
-			Assert.All(slots, id => Assert.True(id == "Coins" || id == "Lives"));
+			Assert.Equal(8, slots.Length);
+			Assert.Contains("LivesBig 1", slots);
+			Assert.All(slots, slot => Assert.True(slot == "SmekCoinBig 50" || slot == "LivesBig 1"));
 		}
 
 		[Fact]
 		public void TheFirstRespinEverDrawsWithItsOwnWeights()
 		{
 			Data("{\"LinkedGivableId\": \"Coins\", \"FirstRespinEverWeight\": 0}, {\"LinkedGivableId\": \"Lives\", \"Weight\": 0}");
-			Assert.All(Wheel(), id => Assert.Equal("Coins", id));
+			Assert.All(Wheel(), slot => Assert.Equal("SmekCoinBig 50", slot));
 
 			HomePlayerProfile.WheelOfSmek.InvalidateRewardSelection();
 			HomePlayerProfile.WheelOfSmek.SetAsAvailable(true);
 
-			Assert.All(Wheel(), id => Assert.Equal("Lives", id));
+			Assert.All(Wheel(), slot => Assert.Equal("LivesBig 1", slot));
 		}
 
 		[Fact]

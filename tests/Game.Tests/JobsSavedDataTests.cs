@@ -1,5 +1,4 @@
 using System.IO;
-using AppPersistentDataPages;
 using Facebook.Unity;
 using UnityEngine;
 using Xunit;

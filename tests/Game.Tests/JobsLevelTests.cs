@@ -315,7 +315,7 @@ namespace Game.Tests
 		}
 
 		// The touch pressed on the first point, moved through the others, released on the last (as the drag command).
-		static void Drag(params (int x, int y)[] points)
+		internal static void Drag(params (int x, int y)[] points)
 		{
 			Engine.SetMouse(points[0].x, points[0].y, true);
 			Engine.Frame();

@@ -1,0 +1,35 @@
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RulesRewardTests
+	{
+		// What level 1 won with three stars (level-win.txt) unlocks, once the remote config puts rewards on it: the items
+		// of that level, except the wheel while its feature is off, and a character whose stars are reached.
+		[Fact]
+		public void AWonLevelUnlocksItsItemsAndTheCharactersItsStarsReachButNotAWheelThatIsOff()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				run.SwrveData("{\"resources\": [" +
+					"{\"uid\": \"unlockable_Rainbowfy\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\"}," +
+					"{\"uid\": \"unlockable_WheelOfSmek\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\"}," +
+					"{\"uid\": \"unlockable_Lucy\", \"item_class\": \"rewardables_unlockables\", \"collected_stars\": \"3\"}," +
+					"{\"uid\": \"unlockable_Gift\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\", \"type\": \"coins\", \"amount\": \"30\"}]}");
+				run.DoFile("level-win.txt", "frames 300");
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
+				run.Do("frames 300");
+				Assert.IsType<LevelPassMenu>(GameRun.Shown());
+
+				Assert.True(HomePlayerProfile.Powerup.IsPowerUpUnlocked("Rainbowfy"));
+				Assert.False(HomePlayerProfile.Powerup.IsPowerUpUnlocked("CrossClear"));
+				Assert.False(HomePlayerProfile.WheelOfSmek.IsWheelUnlocked);
+				Assert.True(HomePlayerProfile.Characters.IsCharacterUnlocked("Lucy"));
+				Assert.Equal("Lucy", HomePlayerProfile.Progression.CharacterToForce);
+				// The gift's coins are given (beside those of coin pieces the fanfare pops) and wait for the map's feedback.
+				Assert.Equal(30, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
+				Assert.True(HomePlayerProfile.Player.VirtualCurrency >= coins + 30);
+			}
+		}
+	}
+}

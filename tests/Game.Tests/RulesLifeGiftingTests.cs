@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.Unity;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RulesLifeGiftingTests
+	{
+		// A Facebook request in the stand-in's store, as a friend's app would have sent it.
+		static void Request(string from, string action)
+		{
+			FBStandIn.Requests.Add(new Dictionary<string, object> { { "id", "r_" + from }, { "from", new Dictionary<string, object> { { "id", from }, { "name", FBStandIn.Names[from] } } },
+				{ "to", new Dictionary<string, object> { { "id", "ann" } } }, { "action_type", action }, { "object", new Dictionary<string, object> { { "id", "life" } } } });
+		}
+
+		static List<string> SentLives(string from)
+		{
+			return FBStandIn.Requests.Where(r => ((Dictionary<string, object>)r["from"])["id"] as string == from && r["action_type"] as string == "send")
+				.Select(r => ((Dictionary<string, object>)r["to"])["id"] as string).ToList();
+		}
+
+		// Ann (4 lives, her last level left cleanly, her last sessions two days ago, the give-lives popup shown twice in a week that began eight days
+		// ago, a life sent to Bob an hour ago and to Cid two days ago) signs in with Facebook: her friends' lives come in up
+		// to the cap, Dan's ask is answered, and the map offers to give lives to the friends who had none from her today.
+		[Fact]
+		public void IncomingLivesStopAtTheCapAndTheGiveLivesPopupComesInItsWindowForFriendsNotGivenOneToday()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				// The Facebook objects that stand for a life and a gate key, from the remote config.
+				run.SwrveData("{\"resources\": [{\"uid\": \"config\", \"item_class\": \"configuration\", \"life_facebook_id\": \"life\", \"progression_gate_key_facebook_id\": \"key\"}]}");
+				FB.StandInUser = "ann";
+				FBStandIn.AddUser("ann", "Ann Example", "bob", "cid", "dan");
+				FBStandIn.AddUser("bob", "Bob Example");
+				FBStandIn.AddUser("cid", "Cid Example");
+				FBStandIn.AddUser("dan", "Dan Example");
+				Request("bob", "send");
+				Request("cid", "send");
+				Request("dan", "askfor");
+				run.Do("frames 30");
+				DateTime now = DateTime.UtcNow;
+				HomePlayerProfile.Player.RemoveLives(1);
+				HomePlayerProfile.Game.ShouldLoseLifeAtLaunch = false;
+				HomePlayerProfile.Stats.LastSessionStartedTicks = HomePlayerProfile.Stats.ThisSessionStartedTicks = now.AddDays(-2).Ticks;
+				HomePlayerProfile.Stats.ThisWeekStartedTicks = now.AddDays(-8).Ticks;
+				HomePlayerProfile.Progression.FirstTimeLoggingToFacebook = false;
+				HomePlayerProfile.LifeGifting.IncrementGiveLivesPopupShownThisWeekCounter();
+				HomePlayerProfile.LifeGifting.IncrementGiveLivesPopupShownThisWeekCounter();
+				HomePlayerProfile.LifeGifting.SetLifeSent("bob", now.AddHours(-1));
+				HomePlayerProfile.LifeGifting.SetLifeSent("cid", now.AddDays(-2));
+
+				// Requests are fetched at most once in seven seconds (the first time at boot, before the sign-in).
+				run.Do("frames 210", "send LoginButton SimulateClick", "frames 150");
+				Assert.Equal(5, HomePlayerProfile.Player.Lives);
+				MessageData message = Assert.Single(HomePlayerProfile.Messages.GetMessages());
+				Assert.Equal((int)MessageData.MessageType.FacebookLifeReceived, message.Type);
+				Assert.Equal("cid", message.FBFriendId);
+				Assert.Equal(new[] { "dan" }, SentLives("ann"));
+				Assert.DoesNotContain(FBStandIn.Requests, r => ((Dictionary<string, object>)r["to"])["id"] as string == "ann");
+
+				Assert.Equal("GiveLivesPopup", GameRun.Shown().Name);
+				Assert.Equal(1, HomePlayerProfile.LifeGifting.GiveLivesPopupShownThisWeekCounter);
+				Assert.Equal(new[] { "cid", "dan" }, UnityEngine.Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId).OrderBy(id => id));
+				run.Do("send GiveLivesPopup(Clone) SendLives", "frames 30");
+				Assert.Equal(new[] { "dan", "cid", "dan" }, SentLives("ann"));
+				Assert.True(HomePlayerProfile.LifeGifting.IsAlreadySendToId("cid", 1));
+			}
+		}
+	}
+}

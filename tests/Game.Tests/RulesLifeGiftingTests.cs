@@ -21,9 +21,10 @@ namespace Game.Tests
 				.Select(r => ((Dictionary<string, object>)r["to"])["id"] as string).ToList();
 		}
 
-		// Ann (4 lives, her last level left cleanly, her last sessions two days ago, the give-lives popup shown twice in a week that began eight days
-		// ago, a life sent to Bob an hour ago and to Cid two days ago) signs in with Facebook: her friends' lives come in up
-		// to the cap, Dan's ask is answered, and the map offers to give lives to the friends who had none from her today.
+		// Ann (4 lives, her last level left cleanly, her last sessions two days ago, the give-lives popup shown twice in a
+		// week that began eight days ago, a life sent to Bob an hour ago and to Cid two days ago) signs in with Facebook: her
+		// friends' lives come in up to the cap, Dan's ask is answered, and the map offers to give lives to the friends who
+		// had none from her today.
 		[Fact]
 		public void IncomingLivesStopAtTheCapAndTheGiveLivesPopupComesInItsWindowForFriendsNotGivenOneToday()
 		{

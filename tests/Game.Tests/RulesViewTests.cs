@@ -21,6 +21,7 @@ namespace Game.Tests
 				Assert.Equal("RateThisAppPopup", top.Name);
 				Assert.Empty(Object.FindObjectsOfType<AboutMenu>());
 
+				// A screen (the age gate's) over the map and its two popups, then closed.
 				View screen = ViewManager.Instance.ShowView("IAPDisclaimer");
 				run.Do("frames 30");
 				Assert.Same(screen, ViewManager.Instance.CurrentScreen);

@@ -40,18 +40,18 @@ namespace Game.Tests
 			PlayerPrefs.SetString("PlayerProfile.LocalUser." + page, json);
 		}
 
-		// The Main scene's managers that the rules rest on, in their waking order: app settings, data pages, the
-		// player profile (read from PlayerPrefs), the services that the analytics adapters ask, and the flow
-		// manager, kept from its boot (the first view) so that a test starts the session itself.
+		// The Main scene's managers that the rules rest on, in their waking order: the flow manager, kept from its boot
+		// (the first view) so that a test starts the session itself, app settings, data pages, the player profile
+		// (read from PlayerPrefs), and the services that the analytics adapters ask.
 		protected static GameObject Managers()
 		{
 			GameObject main = new GameObject("Main");
+			main.AddComponent<GameFlowManager>().enabled = false;
 			main.AddComponent<AppPersistentData>();
 			main.AddComponent<Database>();
 			main.AddComponent<HomePlayerProfile>();
 			main.AddComponent<ServerCommandManager>();
 			main.AddComponent<HelpshiftManager>().CallbackGameObject = main.AddComponent<HomeHelpshiftGameObject>();
-			main.AddComponent<GameFlowManager>().enabled = false;
 			return main;
 		}
 	}

@@ -709,12 +709,16 @@ public class GameHUD : MonoBehaviour {
 
     public void SlidePowerupsToTheLeft() {
         // _powerUpsHidden is shared with ShowPowerUps and HidePowerUps, so a slide is skipped if
-        // the power-ups are already marked hidden by either path.
+        // the power-ups are already marked hidden by either path; the background still fades in,
+        // as the special move waits for it.
         if(!_powerUpsHidden) {
             _powerUpsHidden = true;
             // The coroutine is started by name so that the opposite slide can stop it by name with
             // StopCoroutine.
             StartCoroutine("SlidePowerupsToTheLeftCoroutine");   
+        }
+        else {
+            StartCoroutine(LerpBackgroundIn());
         }
     }
 

@@ -31,6 +31,9 @@ namespace Player
 			ParticleSystem effect = Resources.Load<ParticleSystem>("Levels/FX/Effect");
 			foreach (string name in EffectNames())
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = effect });
+			// A virus source's effects carry the virus effect's idle and activation parts (VirusSource).
+			foreach (string name in new[] { "FX_VirusOnSourceActivated", "FX_VirusSourceGorg" })
+				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = Resources.Load<ParticleSystem>("Levels/FX/Virus") });
 			BannerManager banners = fx.AddComponent<BannerManager>();
 			banners.Banners.Add(new BannerManager.Banner { Id = "ReshuffleBanner", BannerPrefab = Child(fx, "ReshuffleBanner", 50f, 0f) });
 			banners.Banners.Add(new BannerManager.Banner { Id = "GenericFTUEBanner", BannerPrefab = Add<GenericFTUEBanner>(fx, "GenericFTUEBanner", 50f, 0f).gameObject });
@@ -62,8 +65,12 @@ namespace Player
 			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 8, Power = Boov.Powers.Bomb });
 			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 10, Power = Boov.Powers.Rainbow });
 			level.PowersInMatch.Add(new LevelManager.PowerInMatch { BoovCount = 12, Power = Boov.Powers.Omni });
-			foreach (string name in new[] { "Boov", "ScorePop", "Bomb", "MysteryBox" })
+			// The pieces the level code creates by name, and the obstacle packs the selected level (and its tutorial) place.
+			foreach (string name in new[] { "Boov", "ScorePop", "Bomb", "MysteryBox", "Switch", "BoovBaby", "Frozen", "Bubble", "FreeMysteryBox", "SmekStick" })
 				level.LevelObjectPrefabs.Add(LevelObjectPrefab(name));
+			foreach (BaseLevel placed in new[] { GameFlowManager.Instance.SelectedLevel, GameFlowManager.Instance.SelectedLevel.TutorialAttached }.Where(l => l != null))
+				foreach (InspectorVar.Resource pack in placed.ObstaclePacks)
+					ShapePieces(Resources.Load<GameObject>(pack.Path));
 
 			foreach (string id in Character.kAvailableCharacters)
 				CharacterPrefab(id);
@@ -200,31 +207,37 @@ namespace Player
 			return hud;
 		}
 
-		// A board piece's prefab (Resources/Levels/Objects/<name>, components in prefabs.txt) with what its
-		// children carried: the sprites the piece draws, a bomb's counter text, and the damage table.
+		// A board piece's prefab (Resources/Levels/Objects/<name>, components in prefabs.txt).
 		static GameObject LevelObjectPrefab(string name)
 		{
 			GameObject prefab = Resources.Load<GameObject>("Levels/Objects/" + name);
-			Boov boov = prefab.GetComponent<Boov>();
-			if (boov != null && boov.Sprite.GetComponent<tk2dSprite>() == null)
+			ShapePieces(prefab);
+			return prefab;
+		}
+
+		// What the pieces of a prefab (a board piece, or an obstacle pack's children) carried in their children: the sprites a
+		// piece draws, a bomb's counter text, and the damage table (unless prefabs.txt names one).
+		static void ShapePieces(GameObject prefab)
+		{
+			foreach (Boov boov in prefab.GetComponentsInChildren<Boov>(true).Where(b => b.Sprite.GetComponent<tk2dSprite>() == null))
 			{
 				foreach (GameObject sprite in new[] { boov.Sprite, boov.PowerSpriteObject, boov.ItemSpriteObject, boov.RainbowBoovObject })
 					sprite.AddComponent<tk2dSprite>();
-				prefab.GetComponent<CircleCollider2D>().radius = 49f;
+				boov.GetComponent<CircleCollider2D>().radius = 49f;
 				if (boov is Bomb bomb)
 					bomb.Counter.AddComponent<tk2dTextMesh>();
 			}
-			Damageable damageable = prefab.GetComponent<Damageable>();
-			if (damageable != null)
+			foreach (Damageable damageable in prefab.GetComponentsInChildren<Damageable>(true).Where(d => d.DamageTable == null))
 				damageable.DamageTable = Resources.Load<DamageTable>("Levels/DamageTable");
-			return prefab;
 		}
 
 		static IEnumerable<string> EffectNames()
 		{
 			foreach (string name in ("Foomp Coin Bomb BoovTile_SpecialCreation BoovPower_White BoovRainbow RainbowSplatter BoovLineExplode_Rainbow " +
 				"BabyBoovRelease FX_ClusterPop GorgMove_Boov FrozenHit FrozenDeath ColorSwitchTile CounterExtraMoves CounterExtraTime PowerUpBar " +
-				"LevelStars_Sml LevelStars_Med LevelStars_Lrg FX_Level_NewHighScore FX_CoinUI MysteryBoxLoop GiftOpening").Split(' '))
+				"LevelStars_Sml LevelStars_Med LevelStars_Lrg FX_Level_NewHighScore FX_CoinUI MysteryBoxLoop GiftOpening FX_VirusOnBoov FX_GorgHit_Green " +
+				"GorgDefeated FX_GorgHP_GreenOrbs FX_GorgAbsorption01 FX_GorgAbsorption02 FX_GorgAbsorption03 FX_GorgAbsorption04 " +
+				"FX_GorgAbsorptionFinalState FX_LineDestroyer FX_LineDestroyerDisparition FX_ObjectAppearInBubble").Split(' '))
 				yield return name;
 			foreach (string color in new[] { "Purple", "Red", "Green", "Yellow", "Blue", "Orange", "Pink", "Rainbow", "White" })
 			{

@@ -2,10 +2,16 @@
 // ScriptableObject from <path>.json (fields set by name; an optional "$type" names a subclass), a prefab (GameObject
 // or Component type) as a blank placeholder GameObject carrying the requested component or the components
 // Resources/prefabs.txt lists for the path ("path: Type1, Type2" lines); else null. Loaded assets are cached.
+// A prefab's children are the lines under its path ("path/child: Type @ x y Field=value", "path/child/grandchild:
+// ..."): each a child GameObject with those components at that local position. Field=value sets a field of the line's
+// components (JSON; a bare word is a string: an enum name, or the path of a prefab or asset - a child's path loads that
+// child of the prefab), tag=value the object's tag.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -72,8 +78,8 @@ namespace UnityEngine
 					int colon = line.IndexOf(':');
 					if (line.Length == 0 || line.StartsWith("#") || colon < 0)
 						continue;
-					sPrefabs[line.Substring(0, colon).Trim()] = line.Substring(colon + 1)
-						.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					sPrefabs[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Replace(", ", " ")
+						.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				}
 			}
 			return sPrefabs;
@@ -84,7 +90,10 @@ namespace UnityEngine
 			string key = "prefab:" + path;
 			GameObject go;
 			bool fresh = false;
-			if (sCache.TryGetValue(key, out Object cached) && Object.Alive(cached))
+			string root = Prefabs().ContainsKey(path) ? Prefabs().Keys.Where(k => path.StartsWith(k + "/")).OrderBy(k => k.Length).FirstOrDefault() : null;
+			if (root != null)
+				go = ((GameObject)Prefab(root, typeof(GameObject))).transform.Find(path.Substring(root.Length + 1)).gameObject;
+			else if (sCache.TryGetValue(key, out Object cached) && Object.Alive(cached))
 				go = (GameObject)cached;
 			else
 			{
@@ -93,23 +102,24 @@ namespace UnityEngine
 				try
 				{
 					go = new GameObject(Name(path));
-					if (Prefabs().TryGetValue(path, out string[] names))
+					List<string> parts = Prefabs().Keys.Where(k => k.StartsWith(path + "/")).OrderBy(k => k.Length).ToList();
+					foreach (string part in parts)
 					{
-						foreach (string n in names)
-						{
-							Type t = Engine.FindType(n);
-							if (t == null)
-								Debug.LogError("prefabs.txt: unknown component type " + n + " for " + path);
-							else if (go.GetComponent(t) == null)
-								go.AddComponent(Placeholders.Concrete(t));
-						}
+						string rel = part.Substring(path.Length + 1);
+						GameObject child = new GameObject(Name(part));
+						child.transform.SetParent(rel.Contains('/') ? go.transform.Find(rel.Substring(0, rel.LastIndexOf('/'))) : go.transform, false);
+						AddComponents(child, part);
 					}
+					AddComponents(go, path);
+					sCache[key] = go;
+					SetFields(go, path);
+					foreach (string part in parts)
+						SetFields(go.transform.Find(part.Substring(path.Length + 1)).gameObject, part);
 				}
 				finally
 				{
 					Lifecycle.sAssetMode--;
 				}
-				sCache[key] = go;
 			}
 			Component c = type == typeof(GameObject) ? null : go.GetComponent(type);
 			if (c == null && type != typeof(GameObject))
@@ -123,6 +133,61 @@ namespace UnityEngine
 			if (fresh)
 				Placeholders.Fill(go);
 			return type == typeof(GameObject) ? go : c;
+		}
+
+		// The components a prefabs.txt line lists, and its local position ("@ x y").
+		static void AddComponents(GameObject go, string path)
+		{
+			if (!Prefabs().TryGetValue(path, out string[] words))
+				return;
+			for (int i = 0; i < words.Length; i++)
+			{
+				if (words[i] == "@")
+				{
+					go.transform.localPosition = new Vector3(float.Parse(words[i + 1], CultureInfo.InvariantCulture), float.Parse(words[i + 2], CultureInfo.InvariantCulture), 0f);
+					i += 2;
+					continue;
+				}
+				if (words[i].Contains('='))
+					continue;
+				Type t = Engine.FindType(words[i]);
+				if (t == null)
+					Debug.LogError("prefabs.txt: unknown component type " + words[i] + " for " + path);
+				else if (go.GetComponent(t) == null)
+					go.AddComponent(Placeholders.Concrete(t));
+			}
+		}
+
+		// The line's Field=value words: its tag, or a field of its components.
+		static void SetFields(GameObject go, string path)
+		{
+			if (!Prefabs().TryGetValue(path, out string[] words))
+				return;
+			foreach (string word in words.Where(w => w.Contains('=')))
+			{
+				string name = word.Substring(0, word.IndexOf('=')), value = word.Substring(name.Length + 1);
+				if (name == "tag")
+				{
+					go.tag = value;
+					continue;
+				}
+				JsonDocument doc;
+				try
+				{
+					doc = JsonDocument.Parse(value);
+				}
+				catch (JsonException)
+				{
+					doc = JsonDocument.Parse(JsonSerializer.Serialize(value));
+				}
+				foreach (Component c in go.GetComponents<Component>())
+				{
+					FieldInfo f = Serial.FindField(c.GetType(), name);
+					if (f != null)
+						f.SetValue(c, Serial.FromJson(doc.RootElement, f.FieldType));
+				}
+				doc.Dispose();
+			}
 		}
 
 		static Object Asset(string path, Type type)

@@ -144,9 +144,10 @@ namespace Game.Tests
 
 				run.Do("frames 100", "send Powerups/CrossClear OnClick", "frames 30");
 				Assert.IsType<RechargePowerUpPopup>(GameRun.Shown());
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
 				run.Do("send RechargePowerUpPopup(Clone) RechargeClicked", "frames 30");
 				Assert.Null(GameRun.Shown());
-				Assert.Equal(0, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Equal(coins - 50, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
 			}
 		}
@@ -192,17 +193,68 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job12_ABombCountsDownEachMoveAndFailsTheLevelAtZero()
+		public void Job12_TheMovesBesideTheObstaclesClearThemAndTheObstaclesActAfterEachMove()
+		{
+			// The command files from the start: level 1 won, then level 2's and level 3's obstacles played, each file on a
+			// new launch on the data folder the one before left. The goals left show on the screen after each move (level
+			// 2: babies, cluster pieces, the Gorg ship; level 3: bombs, the switch), the obstacles in the tree.
+			string data;
+			using (GameRun first = GameRun.LaterLaunch())
+			{
+				first.DoFile("level-win.txt");
+				first.Do("quit");
+				data = first.Data;
+			}
+			string[] level2, level3;
+			using (GameRun run = new GameRun(data))
+			{
+				level2 = run.DoFile("level-obstacles.txt").Split("> drag");
+				run.Do("quit");
+			}
+			using (GameRun run = new GameRun(data))
+				level3 = run.DoFile("level-switch.txt").Split("> drag");
+
+			// A baby freed, the ice spread, the mystery box gone to the HUD's gift spot.
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"2\" \"1\"", level2[1]);
+			Assert.Contains("    Frozen [Damageable, Frozen]", level2[1]);
+			Assert.Contains("MysteryGiftPosition\n    FreeMysteryBox [FreeObject]", level2[1]);
+			// The Gorg ship destroyed; the second baby freed, a piece infected; the infected piece a bubble.
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"2\" \"0\"", level2[2]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"0\" \"2\" \"0\"", level2[3]);
+			Assert.Contains("Infected]\n", level2[3]);
+			Assert.Contains("    Bubble [Damageable, Bubble]", level2[4]);
+			// The activator ended at its second hit, where its platform had carried it; the cluster cleared beside the
+			// unfoompable piece, which stays; the level won.
+			Assert.Contains("        Activator [Damageable, UnfoompableBoov, CircleCollider2D, Rigidbody2D] (inactive)", level2[6]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"0\" \"0\" \"0\"", level2[7]);
+			Assert.Contains("    Unfoompable [", level2[7]);
+			Assert.DoesNotContain("    Cluster [BoovCluster]", level2[7]);
+			Assert.Contains("view LevelViews/ViewManager/LevelPassMenu(Clone) [LevelPassMenu]", level2[7]);
+
+			// Level 3: the bomb tutorial and Oh's move tutorial, then the bomb cleared and the sizing obstacle grown; the
+			// switch, purple since that move, cleared with the purple pieces.
+			Assert.Contains("GenericFTUEBanner/TitleTextMesh: \"FTUE_Bomb\"", level3[0]);
+			Assert.Contains("GenericFTUEBanner/DescriptionTextMesh: \"FTUE_RefillCharacterAbility\"", level3[0]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x2: \"2\" \"1\"", level3[1]);
+			Assert.Contains("      Small [CircleCollider2D] (inactive)\n      Large [CircleCollider2D]\n", level3[1]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x2: \"2\" \"0\"", level3[2]);
+			Assert.Contains("      Small [CircleCollider2D]\n      Large [CircleCollider2D] (inactive)\n", level3[2]);
+		}
+
+		// Level 3's bomb (its bomb tutorial ended by a tap) counts down at each move; at zero the level fails.
+		[Fact]
+		public void ABombCountsDownEachMoveAndFailsTheLevelAtZero()
 		{
 			using (GameRun run = OnTheMapWithLevelsDone(1, 2))
 			{
 				Random.InitState(3);
-				run.Do("send Level3 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 360");
+				run.Do("send Level3 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 100", "tap 320 300", "frames 300");
 				LevelManager level = LevelManager.Instance;
-				Assert.Equal(new[] { 10, 10 }, level.Objects.OfType<Bomb>().Select(b => b.DetonationCounter));
+				Bomb bomb = Assert.Single(level.Objects.OfType<Bomb>(), b => b.IsBomb());
+				Assert.Equal(10, bomb.DetonationCounter);
 				PlayChainOfThree();
 				run.Do("frames 60");
-				Assert.Equal(new[] { 9, 9 }, level.Objects.OfType<Bomb>().Select(b => b.DetonationCounter));
+				Assert.Equal(9, bomb.DetonationCounter);
 				for (int i = 1; i < 10; i++)
 				{
 					PlayChainOfThree();
@@ -253,10 +305,10 @@ namespace Game.Tests
 				Assert.Contains("GameHUD/LivesBox/LifeAmount: \"5\"", before);
 				Assert.Contains("GameHUD/LivesBox/Chrono: \"Full\"", before);
 
-				// The clock starts at the first touch of a piece; ten seconds later three red pieces are matched.
+				// The clock starts at the first touch of a piece; ten seconds later three red pieces (the level's one colour)
+				// are matched.
 				Assert.Contains("GameHUD/GameTimer/TimeLabel: \"00:50\"", run.Do("tap 75 979", "frames 300", "screen"));
-				PlayChainOfThree(Boov.Colors.Red);
-				string after = run.Do("frames 90", "screen");
+				string after = run.Do("drag 271 685 467 685", "frames 90", "screen");
 				Assert.Contains("GameHUD/ScoreMeter/ScoreLabel: \"300 pts\"", after);
 				Assert.Contains("GameHUD/GoalContainer/GoalsParent/MatchGoalUI(Clone)/CompletionTextMesh: \"9\"", after);
 				Assert.Contains("GameHUD/GameTimer/TimeLabel: \"00:47\"", after);
@@ -287,13 +339,13 @@ namespace Game.Tests
 			}
 		}
 
-		// A move on the board: a chain of three same-coloured pieces (of the colour if given), none of them a bomb, each
-		// beside the one before (in a row or a column), dragged through as a player does.
-		static void PlayChainOfThree(Boov.Colors color = Boov.Colors.None)
+		// A move on the board: a chain of three same-coloured plain pieces, each beside the one before (in a row or a
+		// column), dragged through as a player does.
+		static void PlayChainOfThree()
 		{
 			LevelManager level = LevelManager.Instance;
 			Dictionary<(int, int), Boov> board = new Dictionary<(int, int), Boov>();
-			foreach (Boov boov in level.Objects.OfType<Boov>().Where(b => !(b is Bomb) && (color == Boov.Colors.None || b.Color == color)))
+			foreach (Boov boov in level.Objects.OfType<Boov>().Where(b => b.GetType() == typeof(Boov) && b.IsSelectable))
 			{
 				Vector3 point = level.GameCamera.WorldToScreenPoint(boov.CachedTransform.position);
 				board[(Mathf.RoundToInt(point.x), Mathf.RoundToInt(point.y))] = boov;

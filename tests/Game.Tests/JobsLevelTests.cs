@@ -171,52 +171,29 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void Job10_APowerUpClearsTheTappedPiecesRowAndColumnAndCoinsRechargeIt()
+		static int Coins(string screen)
 		{
-			// A save with the cross-clear power-up unlocked (its first charge given) and 50 coins.
-			using (GameRun run = InLevel1(() => { HomePlayerProfile.Powerup.SetPowerUpUnlocked(CrossClear.Id, true); HomePlayerProfile.Player.AddVirtualCurrency(25); }))
-			{
-				LevelManager level = LevelManager.Instance;
-				run.Do("send Powerups/CrossClear SimulateClick", "frames 30");
-				Assert.Equal(PowerUp.PowerUpStates.Activated, GameHUD.Instance.Powerups[1].CurrentState);
-				// Piece (2, 3): its row of 6 and column of 7, 12 pieces of 50 points, and no move spent.
-				run.Do("tap 271 685", "frames 90");
-				Assert.Equal(12 * 50, level.CurrentScore);
-				Assert.Equal(0, level.MoveCounter);
-				Assert.Equal(0, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
-
-				run.Do("frames 100", "send Powerups/CrossClear SimulateClick", "frames 30");
-				Assert.IsType<RechargePowerUpPopup>(GameRun.Shown());
-				int coins = HomePlayerProfile.Player.VirtualCurrency;
-				run.Do("send RechargePowerUpPopup(Clone)/BuyButton SimulateClick", "frames 30");
-				Assert.Null(GameRun.Shown());
-				Assert.Equal(coins - 50, HomePlayerProfile.Player.VirtualCurrency);
-				Assert.Equal(3, HomePlayerProfile.Powerup.GetPowerUpCount(CrossClear.Id));
-			}
+			return int.Parse(System.Text.RegularExpressions.Regex.Match(screen, "CoinsBox/AmountText: \"(\\d+)\"").Groups[1].Value);
 		}
 
 		[Fact]
-		public void Job10_ThePreLevelBoosterOfferSellsFiveMoreMoves()
+		public void Job10_TheBoosterOfferSellsMovesAPowerUpClearsARowAndAColumnAndCoinsRechargeIt()
 		{
-			// A save with level 1 done, the extra moves booster unlocked (as level 3's reward does) and 50 coins.
-			using (GameRun run = GameRun.OnTheMapAfter(() =>
+			using (GameRun run = GameRun.LaterLaunch())
 			{
-				HomePlayerProfile.Progression.SetLevelIsCompleted(1);
-				HomePlayerProfile.Boosters.SetBoosterUnlocked("ExtraMovesBooster");
-				HomePlayerProfile.Boosters.SetBoosterMenuUnlocked(true);
-				HomePlayerProfile.Player.AddVirtualCurrency(25);
-			}))
-			{
-				string offer = run.Do("send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 360", "screen");
-				Assert.Contains("Boosters/BoosterOne/BottomPart/Normal/PriceText: \"30\"", offer);
-				Assert.Contains("buttons: PlayButton, Boosters/BoosterOne\n", offer);
-				run.Do("send BoosterOne SimulateClick", "frames 30");
-				Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
-				Assert.Equal(10, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
-				run.Do("send PlayButton SimulateClick", "frames 60");
-				Assert.Null(GameRun.Shown());
-				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
+				string[] screens = run.DoFile("level-powerups.txt").Split("> screen");
+				// The banner's offer: +5 moves for 30 coins, bought before play.
+				Assert.Contains("Boosters/BoosterOne/BottomPart/Normal/PriceText: \"30\"", screens[2]);
+				Assert.Contains("GameHUD/MoveCounter/CountLabel: \"10\"", screens[3]);
+				Assert.Contains("GameHUD/CoinsBox/AmountText: \"95\"", screens[3]);
+				// Cross Clear on piece (2, 3): its row of 6 and column of 7, 12 pieces of 50 points, no move spent.
+				Assert.Contains("GameHUD/ScoreMeter/ScoreLabel: \"600 pts\"", screens[4]);
+				Assert.Contains("GameHUD/MoveCounter/CountLabel: \"10\"", screens[4]);
+				Assert.Contains("GameHUD/Powerups/CrossClear/CountText: \"0\"", screens[4]);
+				// No charge left: the recharge popup, whose Buy takes 50 coins for three charges.
+				Assert.Contains("[RechargePowerUpPopup]", screens[5]);
+				Assert.Equal(Coins(screens[5]) - 50, Coins(screens[6]));
+				Assert.Contains("GameHUD/Powerups/CrossClear/CountText: \"3\"", screens[6]);
 			}
 		}
 

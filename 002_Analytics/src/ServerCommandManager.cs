@@ -628,7 +628,8 @@ public class ServerCommandManager : MonoBehaviour
 			uri = uri.Substring(startIndex, uri.Length - startIndex);
 		}
 		Uri uri2 = new Uri(Uri.UnescapeDataString(uri));
-		string text = uri2.Query;
+		// A stop after the query, so that ids at its end end the scan as a following parameter does.
+		string text = uri2.Query + "&";
 		int num = text.IndexOf("request_ids");
 		string text2 = string.Empty;
 		char c = text[num];

@@ -2,7 +2,8 @@
 // pictures, the app requests waiting for them and the app link, as the run names them in the accounts file of the data
 // folder (read when the store is first used; without it no one signs in), and the app requests made in the run; and
 // the Graph answers built from them ("me", "<id>", "me/friends", "me/permissions", "me/apprequests", "?fields=..."
-// with name, picture and apprequests, "<request id>?method=delete", POSTs of actions).
+// with name, picture and apprequests, "<request id>" (a bare id, as an app link names it, finds that request for the
+// signed-in user), "<request id>?method=delete", POSTs of actions). Ids count from 1000 in each run.
 // Accounts file (accounts.json), its "facebook" part:
 //   {"facebook": {"id": "...", "name": "...", "picture": "url",
 //                 "friends": [{"id": "...", "name": "...", "picture": "url"}],
@@ -19,7 +20,6 @@ namespace Facebook.Unity
 		public const string AccountsFile = "accounts.json";
 
 		private static FBStandIn sCurrent;
-		private static long sNextId = 1000;
 
 		public readonly Dictionary<string, string> Names = new Dictionary<string, string>();
 		public readonly Dictionary<string, string> Pictures = new Dictionary<string, string>();
@@ -28,6 +28,7 @@ namespace Facebook.Unity
 		public readonly List<Dictionary<string, object>> Posts = new List<Dictionary<string, object>>();
 		public string Me;
 		public string AppLink = string.Empty;
+		private long _nextId = 1000;
 
 		public static FBStandIn Current
 		{
@@ -73,7 +74,7 @@ namespace Facebook.Unity
 
 		private string AddRequest(string from, string to, string actionType, string objectId, string message, string data, string title)
 		{
-			string requestId = (sNextId++).ToString();
+			string requestId = (_nextId++).ToString();
 			Dictionary<string, object> request = new Dictionary<string, object> { { "id", requestId + "_" + to }, { "from", User(from, "id,name") }, { "to", User(to, "id,name") }, { "message", message }, { "data", data }, { "title", title } };
 			if (actionType != null)
 			{
@@ -139,7 +140,7 @@ namespace Facebook.Unity
 			}
 			if (edge != null && method == HttpMethod.POST)
 			{
-				Dictionary<string, object> post = new Dictionary<string, object> { { "id", (sNextId++).ToString() }, { "from", node }, { "action", edge } };
+				Dictionary<string, object> post = new Dictionary<string, object> { { "id", (_nextId++).ToString() }, { "from", node }, { "action", edge } };
 				if (formData != null)
 				{
 					foreach (KeyValuePair<string, string> item in formData)
@@ -154,7 +155,7 @@ namespace Facebook.Unity
 			{
 				return FBResult.Ok(User(node, fields));
 			}
-			Dictionary<string, object> found = Requests.Find(r => (string)r["id"] == node);
+			Dictionary<string, object> found = Requests.Find(r => (string)r["id"] == node || (string)r["id"] == node + "_" + me);
 			if (edge == null && found != null)
 			{
 				return FBResult.Ok(found);

@@ -101,10 +101,11 @@ namespace Game.Tests
 			File.WriteAllText(Path.Combine(Data, Facebook.Unity.FBStandIn.AccountsFile), json);
 		}
 
-		// A sample file of tests/commands copied to the data folder, as a command file's header asks.
-		public void Copy(string name)
+		// A sample file of tests/commands copied to the data folder (under the name `to`, if given), as a command file's
+		// header asks.
+		public void Copy(string name, string to = null)
 		{
-			File.Copy(Path.Combine(Repo, "tests", "commands", name), Path.Combine(Data, name));
+			File.Copy(Path.Combine(Repo, "tests", "commands", name), Path.Combine(Data, to ?? name));
 		}
 
 		// A file of the backend's store, which the backend stand-in keeps in the data folder.

@@ -107,6 +107,21 @@ namespace Game.Tests
 			}
 		}
 
+		// An app link's request (accounts-deeplink.txt): signed in within the title's 7-second wait, Ann's sign-in reads
+		// no waiting requests; the link, queued before she signed in, delivers Bob's life once the session starts, and
+		// Cid's ask, which the link does not name, still waits.
+		[Fact]
+		public void Job31_AnAppLinksRequestIsFetchedAndAppliedOnceTheSessionStarts()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("accounts-deeplink.json", FBStandIn.AccountsFile);
+				run.DoFile("accounts-deeplink.txt");
+				Assert.Equal("Bob Example", Assert.Single(HomePlayerProfile.Messages.GetMessages()).ShortText);
+				Assert.Equal("cid", ((Dictionary<string, object>)Assert.Single(FBStandIn.Current.Requests)["from"])["id"]);
+			}
+		}
+
 		[Fact]
 		public void Job32_TheLevelPickerRanksTheFriendsHighScoresFromTheBackend()
 		{

@@ -2,7 +2,7 @@
 // interstitial is ever available.
 public class Supersonic
 {
-	private static Supersonic sAgent = new Supersonic();
+	private static readonly Supersonic sAgent = new Supersonic();
 
 	public static Supersonic Agent
 	{

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.AndroidJavaClass (a Java class through the Android bridge): unavailable on the desktop
-// player, so making one throws (see AndroidJavaObject).
+// Stand-in for UnityEngine.AndroidJavaClass (a Java class through the Android bridge): only the classes that the
+// bridge answers can be made on the desktop player; any other throws (see AndroidJavaObject).
 namespace UnityEngine
 {
 	public class AndroidJavaClass : AndroidJavaObject

@@ -53,17 +53,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job16_TheStoreShowsThePacksPricesAndOneBoughtGoesToBillingWhichAnswersUnpaidSoNoCoinsCome()
+		public void Job16_TheStoreShowsThePacksPricesAndAPackLeftUnpaidByBillingClosesItsResultAndGivesNoCoins()
 		{
 			using (GameRun run = OnTheMap())
 			{
 				Assert.Contains("ItemsPanel/Pack2/PriceText: \"$1.99\"", run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "screen"));
-				run.Do("send Pack2/BuyButton SimulateClick");
-				Assert.Equal("IAPResultPopup", GameRun.Shown().Name);
-				run.Do("frames 30");
-				Assert.Equal("GetCoinsMenu", GameRun.Shown().Name);
+				// Twice: the first answer leaves the store free for the next purchase.
+				for (int purchase = 0; purchase < 2; purchase++)
+				{
+					run.Do("send Pack2/BuyButton SimulateClick");
+					IAPResultPopup result = Assert.IsType<IAPResultPopup>(GameRun.Shown());
+					run.Do("frames 30");
+					Assert.Equal(PurchasesManager.IAPPurchaseResult.Cancellation, result.Result);
+					Assert.Equal("GetCoinsMenu", GameRun.Shown().Name);
+				}
 				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
-				Assert.Contains("IAP purchase cancelled : coins_250. User canceled", Helpshift.HelpshiftSdk.getInstance().BreadCrumbs);
+				Assert.Equal(0, HomePlayerProfile.Stats.PurchaseCount);
 			}
 		}
 
@@ -153,42 +158,53 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void Job22_WithTheMapVideoFeatureOnButNoAdTheMapOffersNoVideo()
-		{
-			using (GameRun run = OnTheMap("{\"uid\": \"features\", \"item_class\": \"features\", \"MapScreenTheater\": \"1\"}"))
-			{
-				Assert.True(Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.ABTestedFeatures.MapScreenTheater));
-				Assert.False(SupersonicAdsManager.Instance.MapScreenVideosAreAvailable);
-				Assert.False(MapScreen.Instance.TheaterButton.activeSelf);
-				Assert.Equal("MapScreen", GameRun.Shown().Name);
-			}
-		}
-
-		// An ad network with a video to show (the ad stand-in never has one).
-		sealed class VideoReady : VideoAdProvider
+		// An ad network with a video to show (the ad stand-in never has one). The test plays its part: the player watches the
+		// video to the end and closes it, and the network pays what the game asks of it, as the Supersonic network does.
+		internal sealed class VideoReady : VideoAdProvider
 		{
 			public override bool AreAdsAvailable { get { return true; } }
 
 			public override void Init()
 			{
 			}
+
+			public void WatchedAndClosed()
+			{
+				OnPlayerWatchedTheVideo(SupersonicAdsManager.Instance.RewardQuantityPerVideo);
+				OnWindowHasBeenClosed();
+			}
 		}
 
 		[Fact]
-		public void Job22_WithAVideoToShowTheMapOffersItAndOKPlaysIt()
+		public void Job22_WithTheShippedConfigTheMapOffersAVideoWhoseRewardIsPaidUpToTheDailyCap()
 		{
-			using (GameRun run = NextLaunch("{\"uid\": \"features\", \"item_class\": \"features\", \"MapScreenTheater\": \"1\"}"))
+			using (GameRun run = NextLaunch())
 			{
-				run.Do("frames 30");
+				// The ad network joins the Main scene's ad manager once it is built, before it starts.
+				run.Do("frames 1");
 				SupersonicAdsManager ads = SupersonicAdsManager.Instance;
-				ads.VideoProviders = ads.VideoProviders.Append(ads.gameObject.AddComponent<VideoReady>()).ToArray();
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send TheaterPopup(Clone)/CancelButton SimulateClick", "frames 30");
-				Assert.True(MapScreen.Instance.TheaterButton.activeSelf);
-				run.Do("send TheaterButton SimulateClick", "frames 30", "send TheaterPopup(Clone)/OkButton SimulateClick", "frames 30");
-				// The game is muted while the video plays.
-				Assert.False(AudioController.MusicEnabled);
+				VideoReady network = ads.gameObject.AddComponent<VideoReady>();
+				ads.VideoProviders = ads.VideoProviders.Append(network).ToArray();
+				run.Do("frames 29", "send PlayAsGuestButton SimulateClick", "frames 90");
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
+
+				// The map offers the first video by itself, then from its theater button; the game is muted while one plays.
+				for (int view = 1; view <= 3; view++)
+				{
+					if (view > 1)
+						run.Do("send TheaterButton SimulateClick", "frames 30");
+					Assert.Equal("TheaterPopup", GameRun.Shown().Name);
+					run.Do("send TheaterPopup(Clone)/OkButton SimulateClick", "frames 30");
+					Assert.False(AudioController.MusicEnabled);
+					network.WatchedAndClosed();
+					Assert.Contains("CoinPlusQuantity: \"+3\"", run.Do("frames 30", "screen"));
+					Assert.True(AudioController.MusicEnabled);
+					Assert.Equal(coins + 3 * view, HomePlayerProfile.Player.VirtualCurrency);
+					run.Do("send RewardItemPopup(Clone)/NextButton SimulateClick", "frames 30");
+				}
+				// The third video of the day reached the cap: the theater button is gone.
 				Assert.Equal("MapScreen", GameRun.Shown().Name);
+				Assert.False(MapScreen.Instance.TheaterButton.activeSelf);
 			}
 		}
 	}

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -120,23 +119,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job35_OutOfLivesThePlayerAllowsRefillNotificationsAndLeavingTheAppSchedulesOne()
+		public void Job35_OutOfLivesLeavingTheAppSchedulesTheRefillNotificationForFullLivesOnceThePlayerAllowsIt()
 		{
 			using (GameRun run = new GameRun())
 			{
 				run.DoFile("phone-pause.txt", "send YesButton");
 				Assert.Equal("NotificationConfirmationPopup", GameRun.Shown().Name);
-				run.Do("send YesButton SimulateClick", "frames 30");
-				Assert.True(AppPersistentData.Permissions.IsNotificationAllowed(PagePermissions.NotificationPermission.LifeRefill));
-
-				// The device's part is the Android bridge, which this player lacks: the game cancels the pending refill
-				// notification and schedules the new one through it, and logs each failed call.
-				int bridgeCalls = 0;
-				System.Action<LogType, string> count = (type, text) => bridgeCalls += text.Contains("Android Java bridge") ? 1 : 0;
-				Engine.Logged += count;
+				Assert.Equal(0, HomePlayerProfile.Player.Lives);
+				var device = LocalNotificationsController.Device.Pending;
 				run.Do("pause");
-				Engine.Logged -= count;
-				Assert.Equal(2, bridgeCalls);
+				Assert.Empty(device);
+
+				run.Do("resume", "frames 30", "send YesButton SimulateClick", "frames 30", "pause");
+				// A notification's id is its name's hash code; the five lives come back 20 minutes apart.
+				var refill = Assert.Single(device);
+				Assert.Equal("LifeRefill".GetHashCode(), refill.Key);
+				Assert.InRange(refill.Value.FireTimeUtc - HomePlayerProfile.Player.NewLifeTimerStart.AddMinutes(5 * 20), System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1));
+				run.Do("resume");
+				Assert.Empty(device);
 			}
 		}
 

@@ -34,5 +34,28 @@ namespace Game.Tests
 			Assert.Equal(9, HomePlayerProfile.Player.VirtualCurrency);
 			Assert.Equal(0, HomePlayerProfile.Player.Lives);
 		}
+
+		// The map's video needs its feature on and an adult player; a daily limit of -1 lets every view through.
+		[Fact]
+		public void TheMapVideoNeedsItsFeatureAndAnAdultAndALimitOfMinusOneHasNoCap()
+		{
+			string uncapped = "{\"uid\": \"videos\", \"item_class\": \"video_ad_common_config\", \"max_views_per_day_in_map_screen\": \"-1\"}";
+			Run.SwrveData("{\"resources\": [" + uncapped + "]}");
+			GameObject main = Managers();
+			main.AddComponent<SwrveService>();
+			SupersonicAdsManager ads = main.AddComponent<SupersonicAdsManager>();
+			ads.VideoProviders = new VideoAdProvider[] { main.AddComponent<JobsEconomyTests.VideoReady>() };
+			Engine.Frame();
+			for (int view = 0; view < 5; view++)
+				HomePlayerProfile.VideoAd.IncrementVideoCount();
+			Assert.False(ads.MapScreenVideosAreAvailable);
+
+			Run.SwrveData("{\"resources\": [" + uncapped + ", {\"uid\": \"features\", \"item_class\": \"features\", \"MapScreenTheater\": \"1\"}]}");
+			Engine.Pause(false);
+			Assert.True(ads.MapScreenVideosAreAvailable);
+
+			AppPersistentData.General.IsAgeMinor = true;
+			Assert.False(ads.MapScreenVideosAreAvailable);
+		}
 	}
 }

@@ -1,0 +1,64 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RulesServicesTests : RulesTest
+	{
+		// The counters that a level's end reports while no one is signed in wait for the sign-in; each then reaches Google
+		// Play as its share of the achievement's target: whole once reached, at least 1% once begun, nothing before.
+		[Fact]
+		public void AchievementCountersReachGooglePlayAsTheirShareOfTheTargetOnceThePlayerSignsIn()
+		{
+			Asset("GamePlatformServicesData", "{\"Achievements\": [" +
+				"{\"Type\": \"Match 1000 Blue tiles\", \"GPGSReleaseID\": \"blue1\", \"ProgressCounters\": 100}," +
+				"{\"Type\": \"Match 10 000 Blue tiles\", \"GPGSReleaseID\": \"blue2\", \"ProgressCounters\": 1000}," +
+				"{\"Type\": \"Match 100 000 Blue tiles\", \"GPGSReleaseID\": \"blue3\", \"ProgressCounters\": 100000}," +
+				"{\"Type\": \"Rescue 50 Baby Boovs\", \"GPGSReleaseID\": \"babies\", \"ProgressCounters\": 50}]}");
+			Saved("Achievements", "{\"bm\": 5009}");
+			Run.Accounts("{\"google_play\": {\"id\": \"g_ann\"}}");
+			Managers().AddComponent<AchievementManager>();
+			GamePlatformServicesManager services = GamePlatformServicesManager.Instance;
+			services.SetGamePlatformServicesData(Resources.Load<GamePlatformServicesData>("GamePlatformServicesData"));
+			Engine.Frame();
+
+			AchievementManager.Instance.UpdateEndLevelRelatedAchievements(ScriptableObject.CreateInstance<SlushiousChallengeLevel>(), true);
+			services.Login();
+			Engine.Frames(2);
+
+			var reported = Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active).Achievements;
+			Assert.Equal(100.0, reported["blue1"], 3);
+			Assert.Equal(50.0, reported["blue2"], 3);
+			Assert.Equal(1.0, reported["blue3"], 3);
+			Assert.Equal(0.0, reported["babies"]);
+		}
+
+		// A device that an older dictionary of the CDN left: the wheel's bundle under its old file, world 2's as it still
+		// is, and a bundle that the CDN has since dropped. The boot's check against the shipped CDN fetches the changed
+		// file, deletes the old and the dropped ones, keeps the unchanged one without fetching it again, and stores the
+		// new dictionary.
+		[Fact]
+		public void TheBootsBundleCheckFetchesWhatTheCDNsDictionaryChangedAndDeletesWhatItDropped()
+		{
+			string bundles = Path.Combine(Run.Data, "Bundles");
+			Directory.CreateDirectory(Path.Combine(bundles, "Files"));
+			File.WriteAllText(Path.Combine(bundles, "dictionary"), "<Dictionary><Resource Name=\"World2\"><Bundle Name=\"world2\" Size=\"0\"/></Resource>" +
+				"<Resource Name=\"WheelOfSmek\"><Bundle Name=\"wheelofsmek_old\" Size=\"0\"/></Resource><Resource Name=\"Retired\"><Bundle Name=\"retired\" Size=\"0\"/></Resource></Dictionary>");
+			File.WriteAllText(Path.Combine(bundles, "masterbundles"), "World2\nWheelOfSmek");
+			File.WriteAllText(Path.Combine(bundles, "schema"), "dictionary.xml");
+			foreach (string file in new[] { "world2", "wheelofsmek_old", "retired" })
+				File.WriteAllText(Path.Combine(bundles, "Files", file + ".bundle"), "kept");
+
+			Boot();
+			Run.PastAgeGate();
+
+			Assert.Equal(new[] { "wheelofsmek.bundle", "world2.bundle" }, Directory.GetFiles(Path.Combine(bundles, "Files")).Select(Path.GetFileName).OrderBy(f => f));
+			Assert.Equal("kept", File.ReadAllText(Path.Combine(bundles, "Files", "world2.bundle")));
+			Assert.Equal(File.ReadAllText(Path.Combine(GameRun.Repo, "Resources", "CDN", "dictionary.xml")), File.ReadAllText(Path.Combine(bundles, "dictionary")));
+			Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
+			Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
+		}
+	}
+}

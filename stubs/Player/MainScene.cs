@@ -339,6 +339,11 @@ namespace Player
 					messages.ExtraLifeMessageButtonPrefab = Resources.Load<GameObject>("Menus/ExtraLifeMessageButton");
 					messages.ExtraAbilityRefillMessageButtonPrefab = Resources.Load<GameObject>("Menus/ExtraAbilityRefillMessageButton");
 					messages.ExtraWheelSpinMessageButtonPrefab = Resources.Load<GameObject>("Menus/ExtraWheelSpinMessageButton");
+					// A message is tapped (OnClick) to read or claim it (the prefabs outlive a scene load: wired once).
+					foreach (GameObject message in new[] { messages.EmbeddedMessageButtonPrefab, messages.LifeReceivedMessageButtonPrefab, messages.SwrveInAppMessageButtonPrefab,
+						messages.SlushReceivedMessageButtonPrefab, messages.ExtraLifeMessageButtonPrefab, messages.ExtraAbilityRefillMessageButtonPrefab, messages.ExtraWheelSpinMessageButtonPrefab })
+						if (message.GetComponent<tk2dUIItem>() == null)
+							Button(message, message, "OnClick");
 					Button(messages, "CloseButton", "Close");
 					break;
 				case StarsMenu stars:
@@ -354,7 +359,7 @@ namespace Player
 					// Built anew at each opening: Init, which waits for the friends, runs once per instance.
 					friends.Cached = false;
 					friends.FriendButtonPrefab = Resources.Load<GameObject>("Menus/FriendButton");
-					friends.NextButton = Button(friends, "NextButton", "AskFriendsForLives");
+					friends.NextButton = Button(friends, "NextButton", friends is GiveLivesMenu ? "SendLives" : "AskFriendsForLives");
 					break;
 				case ProgressionGatePopup gate:
 					gate.PlayNextChallengeButton = Button(gate, "PlayNextChallengeButton", "SlushiousChallenges");

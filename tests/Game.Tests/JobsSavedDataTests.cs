@@ -24,8 +24,8 @@ namespace Game.Tests
 					second.Accounts(alice);
 					second.PastAgeGate();
 					second.Do("send LoginButton SimulateClick", "frames 150", "send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick",
-						"frames 300", "send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone) OnQuitClicked", "frames 30",
-						"send LevelQuitWarning(Clone) OnLifeRemoveConfirmed", "frames 200", "send LivesBox/AddButton SimulateClick", "frames 30",
+						"frames 300", "send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone)/QuitButton SimulateClick", "frames 30",
+						"send LevelQuitWarning(Clone)/ConfirmButton SimulateClick", "frames 200", "send LivesBox/AddButton SimulateClick", "frames 30",
 						"send RefillButton SimulateClick", "frames 30", "quit");
 					Server(second, first);
 				}

@@ -76,7 +76,7 @@ namespace Game.Tests
 				Assert.Equal("Coin weekend", item.ShortText.text);
 				Assert.Single(HomePlayerProfile.Messages.GetMessages());
 
-				run.Do("send SwrveInAppMessageButton(Clone) OnClick", "frames 30");
+				run.Do("send SwrveInAppMessageButton(Clone) SimulateClick", "frames 30");
 				MessagePopup popup = Assert.IsType<MessagePopup>(GameRun.Shown());
 				Assert.Equal("Twice the coins this weekend", popup.Message.text);
 				Assert.Empty(HomePlayerProfile.Messages.GetMessages());

@@ -52,7 +52,7 @@ namespace Game.Tests
 				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
 				Assert.Equal(new[] { "bob" }, Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId));
 
-				run.Do("send AskFriendsForLivesPopup(Clone) AskFriendsForLives", "frames 30");
+				run.Do("send AskFriendsForLivesPopup(Clone)/NextButton SimulateClick", "frames 30");
 				Dictionary<string, object> request = Assert.Single(FBStandIn.Current.Requests);
 				Assert.Equal("bob", ((Dictionary<string, object>)request["to"])["id"]);
 				Assert.Equal("askfor", request["action_type"]);

@@ -52,7 +52,7 @@ namespace Game.Tests
 				Assert.Equal("GiveLivesPopup", GameRun.Shown().Name);
 				Assert.Equal(1, HomePlayerProfile.LifeGifting.GiveLivesPopupShownThisWeekCounter);
 				Assert.Equal(new[] { "cid", "dan" }, UnityEngine.Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId).OrderBy(id => id));
-				run.Do("send GiveLivesPopup(Clone) SendLives", "frames 30");
+				run.Do("send GiveLivesPopup(Clone)/NextButton SimulateClick", "frames 30");
 				Assert.Equal(new[] { "dan", "cid", "dan" }, SentLives("ann"));
 				Assert.True(HomePlayerProfile.LifeGifting.IsAlreadySendToId("cid", 1));
 			}

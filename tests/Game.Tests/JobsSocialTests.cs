@@ -10,13 +10,11 @@ namespace Game.Tests
 	// stand-in signs in only the user that the run's accounts file names.
 	public class JobsSocialTests
 	{
-		// A later launch (GameRun.LaterLaunch) with the backend's files (name, content pairs), up to the title screen;
+		// A later launch (GameRun.LaterLaunch), up to the title screen;
 		// Ann (fb id "ann") is the Facebook user of the device, Bob her friend.
-		static GameRun LaterLaunch(params string[] backendFiles)
+		static GameRun LaterLaunch()
 		{
 			GameRun run = GameRun.LaterLaunch();
-			for (int i = 0; i < backendFiles.Length; i += 2)
-				run.Backend(backendFiles[i], backendFiles[i + 1]);
 			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}]}}");
 			run.Do("frames 30");
 			return run;
@@ -122,15 +120,26 @@ namespace Game.Tests
 			}
 		}
 
+		// Ann signs in and picks level 1: the level picker's strip ranks her with her friends' scores from the backend (Bob
+		// and Cid 5,000, Ann and Dan 3,000, eight others 100 to 800): ties share a rank, she comes first among equals,
+		// and only the top ten show.
 		[Fact]
-		public void Job32_TheLevelPickerRanksTheFriendsHighScoresFromTheBackend()
+		public void Job32_TheLevelPickerRanksTheFriendsHighScoresFromTheBackendTiesSharingARankInTheTopTen()
 		{
-			using (GameRun run = LaterLaunch("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}}", "scores.json", "{\"level1\": {\"bob\": 5000}}"))
+			using (GameRun run = GameRun.LaterLaunch())
 			{
-				run.Do("send LoginButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 60");
-				List<UILeaderboardEntry> strip = Object.FindObjectsOfType<UILeaderboardEntry>().OrderBy(e => e.LabelPosition.text).ToList();
-				Assert.Equal(new[] { "BOB", "ANN" }, strip.Select(e => e.LabelName.text));
-				Assert.Equal("5,000", strip[0].LabelScore.text);
+				string[] crowd = Enumerable.Range(1, 8).Select(i => "f" + i).ToArray();
+				run.Backend("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}, \"cid\": {\"Name\": \"Cid Example\"}, \"dan\": {\"Name\": \"Dan Example\"}" +
+					string.Concat(crowd.Select(f => ", \"" + f + "\": {\"Name\": \"" + f + "\"}")) + "}");
+				run.Backend("scores.json", "{\"level1\": {\"bob\": 5000, \"cid\": 5000, \"dan\": 3000, \"ann\": 3000" +
+					string.Concat(crowd.Select((f, i) => ", \"" + f + "\": " + (i + 1) * 100)) + "}}");
+				run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [" +
+					string.Join(", ", new[] { "bob", "cid", "dan" }.Concat(crowd).Select(f => "{\"id\": \"" + f + "\", \"name\": \"" + f + "\"}")) + "]}}");
+				run.Do("frames 30", "send LoginButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 60");
+				UILeaderboardEntry[] strip = Object.FindObjectsOfType<UILeaderboardEntry>().OrderBy(e => int.Parse(e.LabelPosition.text)).ToArray();
+				Assert.Equal(new[] { "BOB", "CID", "ANN", "DAN", "F8", "F7", "F6", "F5", "F4", "F3" }, strip.Select(e => e.LabelName.text));
+				Assert.Equal(new[] { "5,000", "3,000", "300" }, new[] { 1, 3, 9 }.Select(i => strip[i].LabelScore.text));
+				Assert.Equal("3", GameRun.Find<Highscore>().SelfPosition.text);
 			}
 		}
 	}

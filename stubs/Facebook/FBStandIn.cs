@@ -1,6 +1,7 @@
 // The Facebook stand-in's local store (Facebook.Unity): the user who signs in, their friends, the users' names and
 // pictures, the app requests waiting for them and the app link, as the run names them in the accounts file of the data
-// folder (read when the store is first used; without it no one signs in), and the app requests made in the run; and
+// folder (read when the store is first used; without it no one signs in), and the app requests made in the run (a
+// request dialog opened without recipients, such as an invite, is kept by its message and closed: no one picked); and
 // the Graph answers built from them ("me", "<id>", "me/friends", "me/permissions", "me/apprequests", "?fields=..."
 // with name, picture and apprequests, "<request id>" (a bare id, as an app link names it, finds that request for the
 // signed-in user), "<request id>?method=delete", POSTs of actions). Ids count from 1000 in each run.
@@ -26,6 +27,7 @@ namespace Facebook.Unity
 		public readonly Dictionary<string, List<string>> Friends = new Dictionary<string, List<string>>();
 		public readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
 		public readonly List<Dictionary<string, object>> Posts = new List<Dictionary<string, object>>();
+		public readonly List<string> Dialogs = new List<string>();
 		public string Me;
 		public string AppLink = string.Empty;
 		private long _nextId = 1000;
@@ -94,6 +96,8 @@ namespace Facebook.Unity
 			List<string> recipients = to != null ? new List<string>(to) : new List<string>();
 			if (recipients.Count == 0)
 			{
+				Dialogs.Add(message);
+				UnityEngine.Debug.Log("Facebook: request dialog (" + message + ") closed, no one picked");
 				return FBResult.Cancel();
 			}
 			string me = AccessToken.CurrentAccessToken.UserId;

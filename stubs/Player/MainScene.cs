@@ -96,8 +96,8 @@ namespace Player
 			{ "GoalBanner", typeof(GoalBanner) },
 			{ "IAPDisclaimer", typeof(IAPDisclaimer) },
 			{ "IAPResultPopup", typeof(IAPResultPopup) },
-			{ "IncentiveFacebookConnectPopup", typeof(GenericPopup) },
-			{ "IncentiveFacebookInviteFriendsPopup", typeof(GenericPopup) },
+			{ "IncentiveFacebookConnectPopup", typeof(IncentiveFacebookConnectPopup) },
+			{ "IncentiveFacebookInviteFriendsPopup", typeof(IncentiveFacebookInviteFriendsPopup) },
 			{ "LevelFailContinue", typeof(LevelFailContinue) },
 			{ "LevelFailQuit", typeof(LevelFailContinue) },
 			{ "LevelPassMenu", typeof(LevelPassMenu) },
@@ -115,7 +115,7 @@ namespace Player
 			{ "PlayerProfileSwitchPopup", typeof(PlayerProfileSwitchPopup) },
 			{ "ProgressionGatePopup", typeof(ProgressionGatePopupWithFriends) },
 			{ "ProgressionGatePopupNoFBRequest", typeof(ProgressionGatePopup) },
-			{ "RateThisAppPopup", typeof(GenericPopup) },
+			{ "RateThisAppPopup", typeof(RateThisAppPopup) },
 			{ "RechargePowerUpPopup", typeof(RechargePowerUpPopup) },
 			{ "RewardItemPopup", typeof(RewardItemPopup) },
 			{ "SelectCharacterPopup", typeof(SelectCharacter) },
@@ -391,6 +391,11 @@ namespace Player
 					Button(notifications, "YesButton", "OnPermissionGiven");
 					Button(notifications, "NoButton", "OnPermissionDenied");
 					Button(notifications, "LaterButton", "OnPermissionPostponed");
+					break;
+				case RateThisAppPopup rate:
+					Button(rate, "YesButton", "OnYesButtonClick");
+					Button(rate, "NoButton", "OnNoButtonClick");
+					Button(rate, "LaterButton", "OnLaterButtonClick");
 					break;
 				// The bundle download's popups: their answers, and the text of the two that ask.
 				case CDN_Morelevel more:

@@ -100,8 +100,10 @@ namespace Game.Tests
 			}
 		}
 
+		// Then the map's automatic popups: the rating asked after the tenth game (main-rateapp.txt), and the Facebook
+		// incentives (main-incentives.txt): connect when out of lives, invite friends once signed in.
 		[Fact]
-		public void Job05_AWonLevelRevealsTheNextOnTheMapWhichOffersIt()
+		public void Job05_AWonLevelRevealsTheNextOnTheMapWhichOffersItAndTheMapsPopupsComeWhenDue()
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
@@ -113,6 +115,34 @@ namespace Game.Tests
 				run.Do("send Level2 SimulateClick", "frames 30");
 				Assert.IsType<SelectCharacter>(GameRun.Shown());
 				Assert.Equal(2, (GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
+				run.Do("quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					Assert.Contains("[RateThisAppPopup]", again.DoFile("main-rateapp.txt", "send RateThisAppPopup"));
+					again.Do("send RateThisAppPopup(Clone)/YesButton SimulateClick", "frames 30");
+					Assert.Equal(new[] { BundleVersion.DownloadLink }, Engine.OpenedUrls);
+					Assert.True(HomePlayerProfile.RateThisApp.RateThisAppDone);
+					Assert.Equal(10, HomePlayerProfile.RateThisApp.LastRateThisApp);
+					Assert.Contains(SwrveService.Instance.SDK.Events, e => e.Key == "social.app_rating.first_time_yes");
+				}
+			}
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("accounts.json");
+				run.Copy("swrve-incentives.json", SwrveSDK.DataFile);
+				run.DoFile("main-boot.txt");
+				run.Do("quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					again.DoFile("main-incentives.txt", "send IncentiveFacebookConnectPopup");
+					Assert.Equal(0, HomePlayerProfile.Player.Lives);
+					again.Do("send IncentiveFacebookConnectPopup(Clone)/OkButton SimulateClick", "frames 150");
+					Assert.Equal("fb_ann", HomePlayerProfile.Instance.CurrentProfile.Id);
+					Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
+					Assert.Equal("IncentiveFacebookInviteFriendsPopup", GameRun.Shown().Name);
+					again.Do("send IncentiveFacebookInviteFriendsPopup(Clone)/OkButton SimulateClick", "frames 30");
+					Assert.Equal(new[] { "Come and play with me!" }, Facebook.Unity.FBStandIn.Current.Dialogs);
+				}
 			}
 		}
 	}

@@ -18,7 +18,8 @@ public class CharacterMoveBuyPrompt : MonoBehaviour
 	{
 		get
 		{
-			return Database.Instance.PurchasablesData.VirtualCurrencyPurchasables.Find(p => p.Item != null && p.Item.Type == PurchasablesData.PurchasableItemType.CharacterMoveRefill);
+			// The refill the character in play names.
+			return Database.Instance.PurchasablesData.GetPurchasableById(LevelManager.Instance.CurrentCharacter.SpecialMovePurchasableId) as PurchasablesData.VirtualCurrencyPurchasable;
 		}
 	}
 

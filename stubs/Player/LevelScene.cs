@@ -114,13 +114,15 @@ namespace Player
 		}
 
 		// The tally, built anew each time it shows (its score counter starts over only in Init): its three stars, its sliding
-		// panels, the new-score badge, the buttons (next: to the map; retry; highscores; share).
+		// panels (the high-score banner with the friends' strip), the new-score badge, the buttons (next: to the map; retry;
+		// highscores; share).
 		internal static void ShapeLevelPassMenu(LevelPassMenu menu)
 		{
 			menu.Cached = false;
 			menu.StarRatingObject = MainViews.StarRating(menu.transform, "StarRating");
 			menu.TallyScreenContainer = MainViews.Part(menu.transform, "TallyScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
 			menu.HighscoreBanner = MainViews.Part(menu.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			MainViews.HighscoreStrip(menu.HighscoreBanner);
 			menu.HighscoreButton = MainViews.Button(menu.gameObject, MainViews.Part(menu.transform, "HighscoreButton", typeof(TransitionSlideFromSide), typeof(TransitionSlideToSide)), "OnHighscoresClicked");
 			menu.NewScoreBadge = MainViews.Part(menu.transform, "NewScoreBadge", typeof(PulseAnimator));
 			menu.FacebookShareButtonTransform = MainViews.Button(menu, "ShareButton", "OnShareFacebookClick").transform;
@@ -147,6 +149,12 @@ namespace Player
 			// Its special move button (shown when the meter is full): a tap arms the move.
 			if (character.ButtonSpecialMove.GetComponent<tk2dUIItem>() == null)
 				MainViews.Button(prefab, character.ButtonSpecialMove, "OnClick");
+			// Its head and belly (shown while the meter is not full): a tap pokes it.
+			if (character.ButtonIdleHead.GetComponent<tk2dUIItem>() == null)
+			{
+				MainViews.Button(prefab, character.ButtonIdleHead, "PokeHead");
+				MainViews.Button(prefab, character.ButtonIdleBody, "PokeBelly");
+			}
 			Oh oh = prefab.GetComponent<Oh>();
 			if (oh != null && oh.TileBall.GetComponent<Animator>() == null)
 				oh.TileBall.gameObject.AddComponent<Animator>();
@@ -222,6 +230,13 @@ namespace Player
 			hud.Background = Child(go, "Background", 50f, 0f);
 			hud.Background.AddComponent<MeshRenderer>().sharedMaterial.mainTexture = new Texture2D(1, 1) { name = "Background" };
 			hud.SpecialMoveMeter = Add<SpecialMoveMeter>(go, "SpecialMoveMeter", 53f, -4f);
+			// In the meter's place, the special move's refill offer (a poke on the character shows it, another hides it): its
+			// price and its buy button (tap: OnBuyClicked).
+			hud.CharacterMoveBuyPrompt = Add<CharacterMoveBuyPrompt>(go, "CharacterMoveBuyPrompt", 53f, -4f);
+			hud.CharacterMoveBuyPrompt.Animator = hud.CharacterMoveBuyPrompt.gameObject.AddComponent<EaseInEaseOutAnimator>();
+			hud.CharacterMoveBuyPrompt.Animator.AlwaysStay = true;
+			hud.CharacterMoveBuyPrompt.PriceText = Text(hud.CharacterMoveBuyPrompt.gameObject, "PriceText", 53f, -4f);
+			Button(hud.CharacterMoveBuyPrompt.gameObject, "BuyButton", hud.CharacterMoveBuyPrompt.gameObject, "OnBuyClicked", 53f, -4.3f);
 			hud.PowerupsContainer = Child(go, "Powerups", 50f, -5f);
 			hud.PowerupsAnimator = hud.PowerupsContainer.AddComponent<EaseInEaseOutAnimator>();
 			hud.Powerups = new PowerUp[]

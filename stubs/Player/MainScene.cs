@@ -304,6 +304,11 @@ namespace Player
 					break;
 				case IAPResultPopup result:
 					result.CloseButton = Button(result, "CloseButton", "Close");
+					// A failed or undelivered purchase offers to write to support (ContactUs).
+					result.FailurePanel = Part(result.transform, "FailurePanel", null);
+					result.CouldNotDeliverPanel = Part(result.transform, "CouldNotDeliverPanel", null);
+					foreach (GameObject panel in new[] { result.FailurePanel, result.CouldNotDeliverPanel })
+						Button(result.gameObject, Part(panel.transform, "ContactButton", null), "ContactUs");
 					break;
 				case OptionsMenu options:
 					options.MusicBtn = Item(options, "MusicButton", "OnMusicToggle");
@@ -359,6 +364,11 @@ namespace Player
 					// Built anew at each opening: Init, which waits for the friends, runs once per instance.
 					friends.Cached = false;
 					friends.FriendButtonPrefab = Resources.Load<GameObject>("Menus/FriendButton");
+					// A friend's button is tapped to leave the friend out or take them back (the prefab outlives a scene
+					// load: wired once); the select-all toggle, with its check mark, does so for all.
+					if (friends.FriendButtonPrefab.GetComponent<tk2dUIItem>() == null)
+						Button(friends.FriendButtonPrefab, friends.FriendButtonPrefab, "SetSelected");
+					friends.CheckAllCheckmark = Part(Button(friends, "CheckAllButton", "CheckAll").transform, "Checkmark", null);
 					friends.NextButton = Button(friends, "NextButton", friends is GiveLivesMenu ? "SendLives" : "AskFriendsForLives");
 					break;
 				case ProgressionGatePopup gate:
@@ -506,6 +516,14 @@ namespace Player
 			map.SpecialButtonLayout = Part(map.transform, "SpecialButtons", typeof(tk2dUILayoutContainerSizer)).GetComponent<tk2dUILayoutContainerSizer>();
 			map.SpecialButtons = Enum.GetNames(typeof(MapScreen.SpecialButtonsIndex))
 				.Select(n => Part(map.SpecialButtonLayout.transform, n, typeof(tk2dUILayout)).GetComponent<tk2dUILayout>()).ToArray();
+			// Among them the mini map's button (tap: MiniButtonCLick), the promotion's (shown while the remote config and Swrve
+			// have one; tap: OnClick) and the profile conflict's (its pulsing body, and its collider, on while the profile has
+			// conflicts; tap: OnClick).
+			Button(map.gameObject, map.SpecialButtons[(int)MapScreen.SpecialButtonsIndex.MiniMap].gameObject, "MiniButtonCLick");
+			GameObject promotion = map.SpecialButtons[(int)MapScreen.SpecialButtonsIndex.Promotion].gameObject;
+			Button(promotion, promotion, "OnClick").AddComponent<ExternalPromotionButton>();
+			GameObject conflict = map.SpecialButtons[(int)MapScreen.SpecialButtonsIndex.ProfileConflict].gameObject;
+			Button(conflict, conflict, "OnClick").AddComponent<PlayerProfileConflictButton>().Body = Part(conflict.transform, "Body", null);
 			map.Offset = Part(map.transform, "Offset", null).transform;
 			map.NormalMap = Part(map.Offset, "NormalMap", null);
 			map.PlayerIcon = Parallax(map, Part(map.NormalMap.transform, "PlayerIcon", null), 0f).gameObject;
@@ -582,10 +600,7 @@ namespace Player
 			select.HighscoreButton.AddComponent<TransitionSlideFromSide>();
 			select.HighscoreButton.AddComponent<TransitionSlideToSide>();
 			select.HighscoreBanner = Part(select.transform, "HighscoreBanner", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
-			// The banner's strip of friends' high scores; an entry's avatar is a quad with a renderer.
-			Highscore strip = Part(select.HighscoreBanner.transform, "Highscore", typeof(Highscore)).GetComponent<Highscore>();
-			strip.LeaderboardEntryPrefab = Resources.Load<UILeaderboardEntry>("Menus/LeaderboardEntry");
-			strip.LeaderboardEntryPrefab.Image = Part(strip.LeaderboardEntryPrefab.transform, "Image", typeof(MeshRenderer), typeof(MeshFilter));
+			HighscoreStrip(select.HighscoreBanner);
 			select.CharactersScreen = Part(select.transform, "CharactersScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
 			select.Carousel = Part(select.CharactersScreen.transform, "Carousel", typeof(Carousel)).GetComponent<Carousel>();
 			select.Carousel.ItemContainer = Part(select.Carousel.transform, "Items", null);
@@ -600,6 +615,26 @@ namespace Player
 				item.Name.text = id;
 				return (CarouselItem)item;
 			}).ToArray();
+		}
+
+		// A high-score banner's strip of friends' high scores: an entry's avatar is a quad with a renderer and its send-life
+		// circle a button (tap: SendLife; the entry prefab outlives a scene load: wired once); the strip's give-to-all
+		// button (GiveLifeToAll), its invite (AddFriendsClicked) and the pin with the player's rank (OnPinClick: the strip
+		// scrolls to the player).
+		internal static void HighscoreStrip(GameObject banner)
+		{
+			Highscore strip = Part(banner.transform, "Highscore", typeof(Highscore)).GetComponent<Highscore>();
+			UILeaderboardEntry entry = strip.LeaderboardEntryPrefab = Resources.Load<UILeaderboardEntry>("Menus/LeaderboardEntry");
+			if (entry.GetComponentInChildren<tk2dUIItem>(true) == null)
+			{
+				entry.Image = Part(entry.transform, "Image", typeof(MeshRenderer), typeof(MeshFilter));
+				entry.GiveLifeIcon = Button(entry.gameObject, entry.GiveLifeCircle, "SendLife").AddComponent<tk2dSprite>();
+				entry.GiveLifeCollider = entry.GiveLifeCircle.GetComponent<BoxCollider>();
+			}
+			strip.GiveToAllButton = Button(strip.gameObject, Part(strip.transform, "GiveToAllButton", null), "GiveLifeToAll");
+			strip.TransformButtonAddFriend = Button(strip.gameObject, Part(strip.transform, "AddFriendButton", null), "AddFriendsClicked").transform;
+			strip.PositionCircle = Button(strip.gameObject, Part(strip.transform, "PositionCircle", null), "OnPinClick");
+			strip.SelfPosition = Part(strip.PositionCircle.transform, "SelfPosition", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
 		}
 
 		// A star rating with its three stars.

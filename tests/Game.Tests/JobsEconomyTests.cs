@@ -53,7 +53,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job16_TheStoreShowsThePacksPricesAndAPackLeftUnpaidByBillingClosesItsResultAndGivesNoCoins()
+		public void Job16_TheStoreShowsThePacksPricesAPackLeftUnpaidByBillingClosesItsResultAndAFailedOneOffersSupport()
 		{
 			using (GameRun run = OnTheMap())
 			{
@@ -69,6 +69,17 @@ namespace Game.Tests
 				}
 				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(0, HomePlayerProfile.Stats.PurchaseCount);
+			}
+			// A campaign's button buys a pack the game does not sell (phone-purchase.txt): the result popup's failure offers
+			// to write to support, a mail with the player's id.
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("swrve-purchase.json", SwrveSDK.DataFile);
+				run.DoFile("phone-purchase.txt", "send IAPResultPopup");
+				Assert.Equal(PurchasesManager.IAPPurchaseResult.Failure, Assert.IsType<IAPResultPopup>(GameRun.Shown()).Result);
+				run.Do("send IAPResultPopup(Clone)/FailurePanel/ContactButton SimulateClick");
+				Assert.StartsWith("mailto:support@example.com?", Assert.Single(Engine.OpenedUrls));
+				Assert.Contains("Player%3A%20" + HomePlayerProfile.kLocalUserId, Engine.OpenedUrls[0]);
 			}
 		}
 

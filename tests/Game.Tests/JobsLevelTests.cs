@@ -197,8 +197,10 @@ namespace Game.Tests
 			}
 		}
 
+		// The meter not full, a poke on Oh (his head or belly, level-poke.txt) offers the rest for coins, and a poke takes
+		// the offer back.
 		[Fact]
-		public void Job11_AMoveFillsOhsMeterAndItsSpecialMoveFoompsEveryPieceOfTheBallsColour()
+		public void Job11_AMoveFillsOhsMeterAPokeOffersTheRestForCoinsAndItsSpecialMoveFoompsEveryPieceOfTheBallsColour()
 		{
 			// A save with Oh's move unlocked, its tutorial seen and its meter at 90% (a piece fills 1/40).
 			using (GameRun run = InLevel1(() =>
@@ -209,12 +211,21 @@ namespace Game.Tests
 			}))
 			{
 				Character oh = LevelManager.Instance.CurrentCharacter;
+				CharacterMoveBuyPrompt offer = GameHUD.Instance.CharacterMoveBuyPrompt;
 				run.Do("drag 75 979 271 979", "frames 60");
 				Assert.Equal(0.975f, oh.SpecialMoveRatio, 3);
 				Assert.False(oh.ButtonSpecialMove.activeSelf);
-				run.Do("drag 75 979 271 979", "frames 60");
+				run.Do("send ButtonIdleHead SimulateClick", "frames 30");
+				Assert.Equal(EaseInEaseOutAnimator.States.Shown, offer.AnimatorState);
+				Assert.Equal("20", offer.PriceText.text);
+				run.Do("send ButtonIdleHead SimulateClick", "frames 30");
+				Assert.Equal(EaseInEaseOutAnimator.States.Hidden, offer.AnimatorState);
+				run.Do("send ButtonIdleBody SimulateClick", "frames 30", "send CharacterMoveBuyPrompt/BuyButton SimulateClick", "frames 30");
+				Assert.Equal(1, HomePlayerProfile.Achievements.TapCharacterBelly);
+				Assert.Equal(25 - 20, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(1f, oh.SpecialMoveRatio);
 				Assert.True(oh.ButtonSpecialMove.activeSelf);
+				Assert.Equal(EaseInEaseOutAnimator.States.Hidden, offer.AnimatorState);
 
 				run.Do("send ButtonSpecialMove SimulateClick", "frames 60");
 				Assert.True(oh.IsSpecialActivated);
@@ -232,7 +243,7 @@ namespace Game.Tests
 					Boov.OnBoovFoomped -= count;
 				}
 				Assert.Equal(42, foomped);
-				Assert.Equal(2, LevelManager.Instance.MoveCounter);
+				Assert.Equal(1, LevelManager.Instance.MoveCounter);
 				Assert.True(LevelManager.Instance.Level.Goals[0].IsAchieved());
 			}
 		}

@@ -7,37 +7,38 @@ namespace Game.Tests
 	// Jobs 23-25: the saved data (player profile, save migration, settings), run from the start as a player does.
 	public class JobsSavedDataTests
 	{
+		// The command files profile-device1.txt, profile-device2.txt and profile-conflict.txt, on two devices' data folders
+		// that share the backend's store: the conflict's popup closed unanswered, the map's conflict button opens it again.
 		[Fact]
-		public void Job23_AProfileChangedOnTwoDevicesAsksWhichToKeepAndTakesTheOnlineOne()
+		public void Job23_AProfileChangedOnTwoDevicesAsksWhichToKeepAgainFromTheMapsButtonAndTakesTheOnlineOne()
 		{
-			// Both devices' accounts name Alice as the Facebook user.
-			string alice = "{\"facebook\": {\"id\": \"alice\"}}";
 			using (GameRun first = new GameRun())
 			{
-				first.Accounts(alice);
-				first.PastAgeGate();
-				first.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/HomeButton SimulateClick", "frames 90");
-				first.Do("send LoginButton SimulateClick", "frames 150", "quit");
+				first.Copy("accounts.json");
+				first.DoFile("profile-device1.txt");
+				first.Do("quit");
 				using (GameRun second = new GameRun())
 				{
+					second.Copy("accounts.json");
 					Server(first, second);
-					second.Accounts(alice);
-					second.PastAgeGate();
-					second.Do("send LoginButton SimulateClick", "frames 150", "send Level1 SimulateClick", "frames 30", "send NextButton SimulateClick",
-						"frames 300", "send PauseButton SimulateClick", "frames 30", "send PauseMenu(Clone)/QuitButton SimulateClick", "frames 30",
-						"send LevelQuitWarning(Clone)/ConfirmButton SimulateClick", "frames 200", "send LivesBox/AddButton SimulateClick", "frames 30",
-						"send RefillButton SimulateClick", "frames 30", "quit");
+					second.DoFile("profile-device2.txt");
+					second.Do("quit");
 					Server(second, first);
 				}
 				using (GameRun again = new GameRun(first.Data))
 				{
-					string conflict = again.Do("frames 60", "send PlayButton SimulateClick", "frames 150", "screen");
+					string conflict = again.DoFile("profile-conflict.txt", "tap");
 					Assert.Contains("LocalProfileButton/Coins: \"25\"", conflict);
 					Assert.Contains("OnlineProfileButton/Coins: \"15\"", conflict);
+					again.Do("tap 20 20", "frames 30");
+					Assert.Equal("MapScreen", GameRun.Shown().Name);
+					again.Do("send SpecialButtons/ProfileConflict SimulateClick", "frames 30");
+					Assert.Equal("PlayerProfileConflictPopup", GameRun.Shown().Name);
 					again.Do("send OnlineProfileButton SimulateClick", "frames 150");
-					Assert.Equal("fb_alice", HomePlayerProfile.Instance.CurrentProfile.Id);
+					Assert.Equal("fb_ann", HomePlayerProfile.Instance.CurrentProfile.Id);
 					Assert.Equal(15, HomePlayerProfile.Player.VirtualCurrency);
 					Assert.False(HomePlayerProfile.Instance.CurrentProfileHasConflicts);
+					Assert.False(GameRun.Find<PlayerProfileConflictButton>().Body.activeSelf);
 				}
 			}
 		}

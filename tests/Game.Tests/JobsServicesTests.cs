@@ -42,7 +42,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job28_ASwrveMessageOnTheMapPausesTheGameAndItsButtonOpensTheLifeStoreAndFilesAnInboxMessage()
+		public void Job28_ASwrveMessageOnTheMapPausesTheGameItsButtonOpensTheLifeStoreAndFilesAnInboxMessageAndAPromotionsMessageComesBackFromItsButton()
 		{
 			using (GameRun run = new GameRun())
 			{
@@ -58,6 +58,18 @@ namespace Game.Tests
 				MessageData message = Assert.Single(HomePlayerProfile.Messages.GetMessages());
 				Assert.Equal("Lives on sale", message.ShortText);
 				Assert.Equal("open_life_store", message.ActionType);
+			}
+			// A promotion's message (main-specialbuttons.txt): shown by the map once, then again from the map's promotion
+			// button; its button opens the promoted game's page.
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				run.Copy("swrve-promotion.json", SwrveSDK.DataFile);
+				Assert.Contains("swrve message (trigger triggers.ShowPromotion)", run.DoFile("main-specialbuttons.txt", "message 2"));
+				Assert.True(HomePlayerProfile.ExternalPromotions.PromotionWasShown("sequel"));
+				run.Do("message 2", "frames 30");
+				Assert.Null(SwrveService.Instance.SDK.CurrentFormat);
+				run.Do("send SpecialButtons/Promotion SimulateClick", "frames 30", "message 1");
+				Assert.Equal(new[] { "https://store.example/sequel" }, Engine.OpenedUrls);
 			}
 		}
 

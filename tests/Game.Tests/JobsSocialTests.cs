@@ -11,11 +11,12 @@ namespace Game.Tests
 	public class JobsSocialTests
 	{
 		// A later launch (GameRun.LaterLaunch), up to the title screen;
-		// Ann (fb id "ann") is the Facebook user of the device, Bob her friend.
+		// Ann (fb id "ann") is the Facebook user of the device, Bob and Cid her friends.
 		static GameRun LaterLaunch()
 		{
 			GameRun run = GameRun.LaterLaunch();
-			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}]}}");
+			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}, " +
+				"{\"id\": \"cid\", \"name\": \"Cid Example\"}]}}");
 			run.Do("frames 30");
 			return run;
 		}
@@ -40,26 +41,33 @@ namespace Game.Tests
 			}
 		}
 
+		// The friends picked as in accounts-friends.txt: the select-all toggle, a tap on a friend.
 		[Fact]
-		public void Job31_AskingFriendsForALifeSignsInListsTheFriendsAndSendsTheRequest()
+		public void Job31_AskingFriendsForALifeSignsInListsTheFriendsAndSendsTheRequestToThosePicked()
 		{
 			using (GameRun run = LaterLaunch())
 			{
 				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send LivesBox/AddButton SimulateClick", "frames 30",
 					"send AskFriendsButton SimulateClick", "frames 120");
 				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
-				Assert.Equal(new[] { "bob" }, Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId));
+				Assert.Equal(new[] { "bob", "cid" }, Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId));
+				GameObject next = GameRun.Find<AskFriendsForLivesPopup>().NextButton;
+				run.Do("send CheckAllButton SimulateClick", "frames 2");
+				Assert.False(next.activeSelf);
+				Assert.All(Object.FindObjectsOfType<FriendButton>(), b => Assert.False(b.Selected));
+				run.Do("send CheckAllButton SimulateClick", "send FriendButton(Clone)[1] SimulateClick", "frames 2");
+				Assert.True(next.activeSelf);
 
 				run.Do("send AskFriendsForLivesPopup(Clone)/NextButton SimulateClick", "frames 30");
 				Dictionary<string, object> request = Assert.Single(FBStandIn.Current.Requests);
-				Assert.Equal("bob", ((Dictionary<string, object>)request["to"])["id"]);
+				Assert.Equal("cid", ((Dictionary<string, object>)request["to"])["id"]);
 				Assert.Equal("askfor", request["action_type"]);
 				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
 
-				// Asked already: opened again, the popup lists nobody.
+				// Cid asked already: opened again, the popup lists Bob alone.
 				run.Do("send AskFriendsButton SimulateClick", "frames 120");
 				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
-				Assert.Empty(Object.FindObjectsOfType<FriendButton>());
+				Assert.Equal("bob", Assert.Single(Object.FindObjectsOfType<FriendButton>()).FBId);
 			}
 		}
 
@@ -124,12 +132,12 @@ namespace Game.Tests
 		// and Cid 5,000, Ann and Dan 3,000, eight others 100 to 800): ties share a rank, she comes first among equals,
 		// and only the top ten show.
 		[Fact]
-		public void Job32_TheLevelPickerRanksTheFriendsHighScoresFromTheBackendTiesSharingARankInTheTopTen()
+		public void Job32_TheLevelPickersStripRanksTheFriendsScoresInATopTenAndGivesThemLivesInvitesAndFindsThePlayer()
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
 				string[] crowd = Enumerable.Range(1, 8).Select(i => "f" + i).ToArray();
-				run.Backend("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}, \"cid\": {\"Name\": \"Cid Example\"}, \"dan\": {\"Name\": \"Dan Example\"}" +
+				run.Backend("players.json", "{\"bob\": {\"Name\": \"bob\"}, \"cid\": {\"Name\": \"cid\"}, \"dan\": {\"Name\": \"dan\"}" +
 					string.Concat(crowd.Select(f => ", \"" + f + "\": {\"Name\": \"" + f + "\"}")) + "}");
 				run.Backend("scores.json", "{\"level1\": {\"bob\": 5000, \"cid\": 5000, \"dan\": 3000, \"ann\": 3000" +
 					string.Concat(crowd.Select((f, i) => ", \"" + f + "\": " + (i + 1) * 100)) + "}}");
@@ -140,6 +148,16 @@ namespace Game.Tests
 				Assert.Equal(new[] { "BOB", "CID", "ANN", "DAN", "F8", "F7", "F6", "F5", "F4", "F3" }, strip.Select(e => e.LabelName.text));
 				Assert.Equal(new[] { "5,000", "3,000", "300" }, new[] { 1, 3, 9 }.Select(i => strip[i].LabelScore.text));
 				Assert.Equal("3", GameRun.Find<Highscore>().SelfPosition.text);
+				// The strip's buttons (as accounts-highscores.txt taps them on the tally's): a life to Bob from his circle, then
+				// to the other friends shown from give-to-all, each circle then off; the invite; the pin scrolls to Ann.
+				run.Do("send LeaderboardEntry(Clone)[1]/GiveLifeCircle SimulateClick", "frames 30");
+				Assert.Equal("bob", ((Dictionary<string, object>)Assert.Single(FBStandIn.Current.Requests)["to"])["id"]);
+				run.Do("send GiveToAllButton SimulateClick", "frames 30", "send AddFriendButton SimulateClick", "send PositionCircle SimulateClick", "frames 60");
+				Assert.Equal(new[] { "bob", "cid", "dan", "f8", "f7", "f6", "f5", "f4", "f3" }, FBStandIn.Current.Requests.Select(r => ((Dictionary<string, object>)r["to"])["id"]));
+				Assert.All(FBStandIn.Current.Requests, r => Assert.Equal("send", r["action_type"]));
+				Assert.DoesNotContain(Object.FindObjectsOfType<UILeaderboardEntry>(), e => e.GiveLifeCircle.activeSelf && e.GiveLifeCollider.enabled);
+				Assert.Equal(new[] { "Come and play with me!" }, FBStandIn.Current.Dialogs);
+				Assert.Equal(0.281f, GameRun.Find<Highscore>().ScrollableArea.Value, 3);
 			}
 		}
 	}

@@ -7,19 +7,18 @@ namespace Game.Tests
 	{
 		PurchasesManager Shop(int coins)
 		{
-			Asset("PurchasablesData", "{\"VirtualCurrencyPurchasables\": [{\"Id\": \"Lives\", \"Currency\": \"Coin\", \"Price\": 10, \"Items\": [{\"Type\": \"Life\", \"Quantity\": 2}]}]}");
-			GameObject main = Managers();
+			Boot();
 			HomePlayerProfile.Player.RemoveLives(HomePlayerProfile.Player.Lives);
 			HomePlayerProfile.Player.UseVirtualCurrency(HomePlayerProfile.Player.VirtualCurrency);
 			HomePlayerProfile.Player.AddVirtualCurrency(coins);
-			return main.AddComponent<PurchasesManager>();
+			return PurchasesManager.Instance;
 		}
 
 		[Fact]
 		public void TotalPriceAppliesTheModifiersInTurnThenTheAmount()
 		{
 			PurchasesManager shop = Shop(0);
-			var lives = (PurchasablesData.VirtualCurrencyPurchasable)Database.Instance.PurchasablesData.GetPurchasableById("Lives");
+			var lives = (PurchasablesData.VirtualCurrencyPurchasable)Database.Instance.PurchasablesData.GetPurchasableById("RefillLife");
 
 			Assert.Equal(24, shop.GetTotalPrice(lives, 3, PriceModifier.Add(5), PriceModifier.Multiply(0.5f)));
 			Assert.Equal(0, shop.GetTotalPrice(lives, 3, PriceModifier.Add(-25), PriceModifier.Clamp(0, 100)));
@@ -41,10 +40,9 @@ namespace Game.Tests
 		{
 			string uncapped = "{\"uid\": \"videos\", \"item_class\": \"video_ad_common_config\", \"max_views_per_day_in_map_screen\": \"-1\"}";
 			Run.SwrveData("{\"resources\": [" + uncapped + "]}");
-			GameObject main = Managers();
-			main.AddComponent<SwrveService>();
-			SupersonicAdsManager ads = main.AddComponent<SupersonicAdsManager>();
-			ads.VideoProviders = new VideoAdProvider[] { main.AddComponent<JobsEconomyTests.VideoReady>() };
+			Boot();
+			SupersonicAdsManager ads = SupersonicAdsManager.Instance;
+			ads.VideoProviders = new VideoAdProvider[] { ads.gameObject.AddComponent<JobsEconomyTests.VideoReady>() };
 			Engine.Frame();
 			for (int view = 0; view < 5; view++)
 				HomePlayerProfile.VideoAd.IncrementVideoCount();

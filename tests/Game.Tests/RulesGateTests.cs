@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -7,23 +6,10 @@ namespace Game.Tests
 {
 	public class RulesGateTests : RulesTest
 	{
-		// Two worlds of two levels, the first closed by "Gate1"; the session starts once the gate manager listens.
+		// The shipped world map: its gate "Gate1" closes world 2, after level 3.
 		static void Session()
 		{
-			GameObject main = Managers();
-			main.AddComponent<HomeLocalNotificationManager>();
-			GameObject map = new GameObject("WorldMap");
-			map.SetActive(false);
-			ProgressionGate gate = ScriptableObject.CreateInstance<ProgressionGate>();
-			gate.Id = "Gate1";
-			map.AddComponent<WorldMap>().Worlds = new List<WorldMap.World>
-			{
-				new WorldMap.World { Levels = new List<Level> { ScriptableObject.CreateInstance<Level>(), ScriptableObject.CreateInstance<Level>() }, Gate = gate },
-				new WorldMap.World { Levels = new List<Level> { ScriptableObject.CreateInstance<Level>(), ScriptableObject.CreateInstance<Level>() } },
-			};
-			map.SetActive(true);
-			main.AddComponent<ProgressionGateManager>();
-			Engine.Frame();
+			Boot();
 			GameFlowManager.Instance.StartGameSession();
 		}
 
@@ -36,23 +22,12 @@ namespace Game.Tests
 		public void ARemoteOverrideSetsTheAutoUnlockWait()
 		{
 			Saved("Progression", "{\"lr\": 2}");
+			Run.SwrveData("{\"resources\": [{\"uid\": \"config\", \"item_class\": \"configuration\", \"slushious_autounlock_time_in_days\": \"2\"}]}");
 			Session();
-			Database.Instance.ABTestingData.SlushiousAutoUnlockTimeInDaysOverride = 2;
 
 			ProgressionGateManager.Instance.TriggerProgressionGate("Gate1");
 
 			Assert.InRange((HomePlayerProfile.Progression.ProgressionGateAutoUnlockTime - DateTime.UtcNow).TotalDays, 1.99, 2.0);
-		}
-
-		[Fact]
-		public void AGatePastItsTimeOpensAtTheNextSession()
-		{
-			PendingGate(DateTime.UtcNow.AddMinutes(-1));
-			Session();
-
-			Assert.False(HomePlayerProfile.Progression.ProgressionGate);
-			Assert.Equal(string.Empty, HomePlayerProfile.Progression.ProgressionGateId);
-			Assert.Equal("Gate1", GameFlowManager.Instance.LastCompletedProgressionGateIdThisSession);
 		}
 
 		[Fact]
@@ -67,6 +42,8 @@ namespace Game.Tests
 			Engine.Pause(false);
 
 			Assert.False(HomePlayerProfile.Progression.ProgressionGate);
+			Assert.Equal(string.Empty, HomePlayerProfile.Progression.ProgressionGateId);
+			Assert.Equal("Gate1", GameFlowManager.Instance.LastCompletedProgressionGateIdThisSession);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnUnplacedLevelIsLockedAndTheFirstIsOpen()
 		{
-			Managers();
+			Boot();
 
 			Assert.False(ScriptableObject.CreateInstance<Level>().AreRequirementsMet());
 			Assert.True(Placed(1).AreRequirementsMet());
@@ -25,7 +25,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALevelBehindAPendingGateStaysLocked()
 		{
-			Managers();
+			Boot();
 			HomePlayerProfile.Progression.SetLevelIsCompleted(3);
 			HomePlayerProfile.Progression.ProgressionGate = true;
 
@@ -36,7 +36,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMiniMapLevelFollowsTheMiniMapProgressNotTheMainOne()
 		{
-			Managers();
+			Boot();
 			HomePlayerProfile.Progression.SetLevelIsCompleted(5);
 			HomePlayerProfile.Progression.SetMiniLevelIsCompleted(1);
 			HomePlayerProfile.Progression.ProgressionGate = true;

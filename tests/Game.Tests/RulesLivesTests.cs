@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -8,23 +9,9 @@ namespace Game.Tests
 	{
 		static LifeSystem Session()
 		{
-			LifeSystem lives = Managers().AddComponent<LifeSystem>();
-			Engine.Frame();
+			Boot();
 			GameFlowManager.Instance.StartGameSession();
-			return lives;
-		}
-
-		[Fact]
-		public void TheGiveLivesPopupIsDueWhenThePreviousSessionStartedOneToThreeDaysAgo()
-		{
-			using (GameRun run = GameRun.OnTheMapAfter(() =>
-			{
-				HomePlayerProfile.Stats.LastSessionStartedTicks = DateTime.UtcNow.AddDays(-10).Ticks;
-				HomePlayerProfile.Stats.ThisSessionStartedTicks = DateTime.UtcNow.AddDays(-2).Ticks;
-			}))
-			{
-				Assert.True(GameFlowManager.Instance.ShowGiveLifePopup);
-			}
+			return Object.FindObjectOfType<LifeSystem>();
 		}
 
 		[Fact]

@@ -7,19 +7,11 @@ namespace Game.Tests
 	// Profile pages go to PlayerPrefs as JSON and come back on the next launch.
 	public class RulesProfileTests : RulesTest
 	{
-		static void Relaunch()
-		{
-			HomePlayerProfile.Instance.SaveAllLocally();
-			Engine.Quit();
-			Engine.Reset();
-			Managers();
-		}
-
 		[Fact]
 		public void EveryKindOfValueComesBackAfterARelaunch()
 		{
 			DateTime unlock = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-			Managers();
+			Boot();
 			HomePlayerProfile.Player.AddVirtualCurrency(52);
 			HomePlayerProfile.Player.RemoveLives(2);
 			HomePlayerProfile.Progression.SetLevelIsCompleted(4);
@@ -29,6 +21,7 @@ namespace Game.Tests
 			HomePlayerProfile.Progression.FirstTimeEver = false;
 			HomePlayerProfile.SpecialOffers.IncrementSpecialOfferPurchaseCount("Starter");
 
+			HomePlayerProfile.Instance.SaveAllLocally();
 			Relaunch();
 
 			Assert.Equal(77, HomePlayerProfile.Player.VirtualCurrency);
@@ -58,9 +51,10 @@ namespace Game.Tests
 		public void AKeyThePageDoesNotKnowIsKeptWhenItIsSavedAgain()
 		{
 			Saved("Progression", "{\"lr\": 5, \"later\": \"kept\"}");
-			Managers();
+			Boot();
 			HomePlayerProfile.Progression.SetLevelIsCompleted(5);
 
+			HomePlayerProfile.Instance.SaveAllLocally();
 			Relaunch();
 
 			Assert.Equal(6, HomePlayerProfile.Progression.LevelReached);

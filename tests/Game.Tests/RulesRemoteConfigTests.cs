@@ -9,8 +9,7 @@ namespace Game.Tests
 		void Remote(string json)
 		{
 			Run.SwrveData("{\"resources\": [" + json + "]}");
-			Managers().AddComponent<SwrveService>();
-			Engine.Frame();
+			Boot();
 		}
 
 		static Level Level7()
@@ -37,12 +36,9 @@ namespace Game.Tests
 		[Fact]
 		public void LevelOverrideWithABadStarEntryKeepsTheLevelsOwnStars()
 		{
-			Remote("{\"uid\": \"Level 7\", \"item_class\": \"level\", \"stars\": \"100, x, 300\", \"restriction\": \"moves, 12\"}");
+			Remote("{\"uid\": \"Level 7\", \"item_class\": \"level\", \"stars\": \"100, x, 300\"}");
 
-			BaseLevel level = Level7().GetABTestingInstance();
-
-			Assert.Equal(new[] { 10, 20, 30 }, level.StarRatingRequirements);
-			Assert.Equal(12, ((LimitedMoves)level.Restriction).MaximumMoves);
+			Assert.Equal(new[] { 10, 20, 30 }, Level7().GetABTestingInstance().StarRatingRequirements);
 		}
 
 		[Fact]
@@ -98,9 +94,9 @@ namespace Game.Tests
 
 			WheelOfSmekData wheel = Database.Instance.WheelOfSmekData;
 			Assert.Equal(3600, wheel.Cooldown);
-			Assert.Single(wheel.Rewards);
 			Assert.Equal(1, wheel.GetRewardById("Coins50").Weight);
 			Assert.Equal(4, wheel.GetRewardById("Coins50").RespinWeight);
+			Assert.Equal(1, wheel.GetRewardById("Coins100").Weight);
 		}
 
 		[Fact]

@@ -19,7 +19,7 @@ namespace Game.Tests
 			Saved("Boosters", "{\"b\": {\"ExtraMovesBooster\": {}}}");
 			Saved("BoovMoves", "{\"b\": {\"ShushStick\": {\"r\": 0}}}");
 
-			Managers();
+			Boot();
 
 			Assert.Equal(3, HomePlayerProfile.Progression.LevelReached);
 			Assert.True(HomePlayerProfile.Progression.GetLevelAlreadyEntered(false, 3));
@@ -57,7 +57,7 @@ namespace Game.Tests
 			Saved("Progression", kOldProgression);
 			Saved("Powerup", kOldPowerups);
 
-			Managers();
+			Boot();
 
 			Assert.Equal(1, HomePlayerProfile.Progression.LevelReached);
 			Assert.Equal(4, HomePlayerProfile.Powerup.GetPowerUpCount("CrossClear"));

@@ -7,10 +7,11 @@ namespace Game.Tests
 {
 	public class RulesServicesTests : RulesTest
 	{
-		// The counters that a level's end reports while no one is signed in wait for the sign-in; each then reaches Google
-		// Play as its share of the achievement's target: whole once reached, at least 1% once begun, nothing before.
+		// Once the player has signed in to Google Play from the navigation menu's achievements button (which hands the
+		// game's achievements to the services), the counters that a level's end reports reach Google Play as their share
+		// of the achievement's target: whole once reached, at least 1% once begun, nothing before.
 		[Fact]
-		public void AchievementCountersReachGooglePlayAsTheirShareOfTheTargetOnceThePlayerSignsIn()
+		public void AchievementCountersReachGooglePlayAsTheirShareOfTheTarget()
 		{
 			Asset("GamePlatformServicesData", "{\"Achievements\": [" +
 				"{\"Type\": \"Match 1000 Blue tiles\", \"GPGSReleaseID\": \"blue1\", \"ProgressCounters\": 100}," +
@@ -19,13 +20,12 @@ namespace Game.Tests
 				"{\"Type\": \"Rescue 50 Baby Boovs\", \"GPGSReleaseID\": \"babies\", \"ProgressCounters\": 50}]}");
 			Saved("Achievements", "{\"bm\": 5009}");
 			Run.Accounts("{\"google_play\": {\"id\": \"g_ann\"}}");
-			Managers().AddComponent<AchievementManager>();
-			GamePlatformServicesManager services = GamePlatformServicesManager.Instance;
-			services.SetGamePlatformServicesData(Resources.Load<GamePlatformServicesData>("GamePlatformServicesData"));
-			Engine.Frame();
+			Boot();
+			Run.PastAgeGate();
+			Run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+			Run.Do("send MenuButton SimulateClick", "frames 30", "send LeaderboardButton SimulateClick", "frames 2");
 
 			AchievementManager.Instance.UpdateEndLevelRelatedAchievements(ScriptableObject.CreateInstance<SlushiousChallengeLevel>(), true);
-			services.Login();
 			Engine.Frames(2);
 
 			var reported = Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active).Achievements;

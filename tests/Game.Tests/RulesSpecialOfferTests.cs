@@ -1,20 +1,21 @@
 using System;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class RulesSpecialOfferTests : RulesTest
 	{
-		SpecialOffersManager Offers(string offers)
+		// The map's offers (its own SpecialOffersManager) with the feature on and these offers in the remote config
+		// ("RefillLife" sells a life), for a guest who has just reached the map.
+		SpecialOffersManager Offers(params string[] offers)
 		{
-			Asset("PurchasablesData", "{\"VirtualCurrencyPurchasables\": [{\"Id\": \"Pack\", \"Items\": [{\"Type\": \"Coin\", \"Quantity\": 100}]}," +
-				"{\"Id\": \"Extension\", \"Items\": [{\"Type\": \"LifeExtension\", \"Quantity\": 1}]}]}");
-			Asset("SpecialOffersData", "{\"SpecialOffers\": [" + offers + "]}");
-			GameObject main = Managers();
-			Database.Instance.ABTestingData.AddEnabledABTestedFeature(ABTestingData.ABTestedFeatures.SpecialOffers);
-			return main.AddComponent<SpecialOffersManager>();
+			Run.SwrveData("{\"resources\": [{\"uid\": \"features\", \"item_class\": \"features\", \"SpecialOffers\": \"1\"}, " +
+				string.Join(", ", offers.Select(o => "{\"item_class\": \"special_offer\", " + o + "}")) + "]}");
+			Boot();
+			Run.PastAgeGate();
+			Run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
+			return SpecialOffersManager.Instance;
 		}
 
 		static string[] Ids(SpecialOffersManager manager)
@@ -26,10 +27,10 @@ namespace Game.Tests
 		public void OffersInTheirDateWindowShowByWeightAndStartTheirCountdown()
 		{
 			SpecialOffersManager manager = Offers(
-				"{\"Id\": \"Timed\", \"PurchasableId\": \"Pack\", \"TimeLimit\": 3600}," +
-				"{\"Id\": \"Later\", \"PurchasableId\": \"Pack\", \"StartDateString\": \"" + DateTime.Now.AddDays(1).ToString("s") + "\"}," +
-				"{\"Id\": \"Over\", \"PurchasableId\": \"Pack\", \"EndDateString\": \"" + DateTime.Now.AddDays(-1).ToString("s") + "\"}," +
-				"{\"Id\": \"Big\", \"PurchasableId\": \"Pack\", \"Weight\": 5}");
+				"\"uid\": \"offer_Timed\", \"purchasable\": \"RefillLife\", \"time_limit\": \"3600\"",
+				"\"uid\": \"offer_Later\", \"purchasable\": \"RefillLife\", \"start_date\": \"" + DateTime.Now.AddDays(1).ToString("s") + "\"",
+				"\"uid\": \"offer_Over\", \"purchasable\": \"RefillLife\", \"end_date\": \"" + DateTime.Now.AddDays(-1).ToString("s") + "\"",
+				"\"uid\": \"offer_Big\", \"purchasable\": \"RefillLife\", \"weight\": \"5\"");
 
 			Assert.Equal(new[] { "Big", "Timed" }, Ids(manager));
 			SpecialOffersData.SpecialOffer timed = manager.AvailableOffers[1];
@@ -41,7 +42,7 @@ namespace Game.Tests
 		public void ATimedOfferExpiresForThePlayerFromWhenItWasAdded()
 		{
 			Saved("SpecialOffers", "{\"s\": {\"Timed\": {\"t\": " + DateTime.UtcNow.AddHours(-2).Ticks + "}}}");
-			SpecialOffersManager manager = Offers("{\"Id\": \"Timed\", \"PurchasableId\": \"Pack\", \"TimeLimit\": 3600}");
+			SpecialOffersManager manager = Offers("\"uid\": \"offer_Timed\", \"purchasable\": \"RefillLife\", \"time_limit\": \"3600\"");
 
 			Assert.Empty(manager.AvailableOffers);
 			Assert.Equal(TimeSpan.Zero, SpecialOffersHelper.GetOfferRemainingTime(Database.Instance.SpecialOffersData.GetSpecialOfferById("Timed")));
@@ -52,9 +53,9 @@ namespace Game.Tests
 		{
 			Saved("SpecialOffers", "{\"s\": {\"Once\": {\"c\": 1}}}");
 			SpecialOffersManager manager = Offers(
-				"{\"Id\": \"Once\", \"PurchasableId\": \"Pack\", \"PurchaseLimit\": 1}," +
-				"{\"Id\": \"Twice\", \"PurchasableId\": \"Pack\", \"PurchaseLimit\": 2}," +
-				"{\"Id\": \"Expert\", \"PurchasableId\": \"Pack\", \"MinimumLevel\": 10}");
+				"\"uid\": \"offer_Once\", \"purchasable\": \"RefillLife\", \"purchase_limit\": \"1\"",
+				"\"uid\": \"offer_Twice\", \"purchasable\": \"RefillLife\", \"purchase_limit\": \"2\"",
+				"\"uid\": \"offer_Expert\", \"purchasable\": \"RefillLife\", \"minimum_level\": \"10\"");
 
 			Assert.Equal(new[] { "Twice" }, Ids(manager));
 		}
@@ -63,14 +64,15 @@ namespace Game.Tests
 		public void OffersThatCannotBeDeliveredAreHidden()
 		{
 			SpecialOffersManager manager = Offers(
-				"{\"Id\": \"Blank\", \"PurchasableId\": \"\"}," +
-				"{\"Id\": \"Missing\", \"PurchasableId\": \"Nothing\"}," +
-				"{\"Id\": \"Extension\", \"PurchasableId\": \"Extension\"}");
+				"\"uid\": \"offer_Blank\", \"purchasable\": \"\"",
+				"\"uid\": \"offer_Missing\", \"purchasable\": \"Nothing\"",
+				"\"uid\": \"offer_Extension\", \"purchasable\": \"LifeExtension\"");
 			Assert.Equal(new[] { "Extension" }, Ids(manager));
 
 			HomePlayerProfile.Player.ExtendMaxLives();
 
-			Assert.Empty(manager.gameObject.AddComponent<SpecialOffersManager>().AvailableOffers);
+			manager.UpdateSpecialOffers();
+			Assert.Empty(manager.AvailableOffers);
 		}
 	}
 }

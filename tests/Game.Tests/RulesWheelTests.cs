@@ -14,7 +14,7 @@ namespace Game.Tests
 				"{\"Id\": \"Lives\", \"ItemType\": \"Life\", \"Amount\": 1}, {\"Id\": \"Rainbow\", \"ItemType\": \"RainbowfyPowerUp\", \"Amount\": 1}," +
 				"{\"Id\": \"Gold\", \"ItemType\": \"Coin\", \"Amount\": 500}]}");
 			Asset("WheelOfSmekData", "{\"Cooldown\": 3600, \"Rewards\": [" + rewards + "]}");
-			Managers();
+			Boot();
 		}
 
 		// The wheel scene as the start builds it, once its rewards are revealed: each shown slot's icon and amount.

@@ -4,7 +4,7 @@ namespace Game.Tests
 {
 	public class RulesRewardTests
 	{
-		// What level 1 won with three stars (level-win.txt) unlocks, once the remote config puts rewards on it: the items
+		// What level 1 won with three stars (level-win.txt) unlocks, once the remote config puts rewards on it (and no coins on its pieces): the items
 		// of that level, except the wheel while its feature is off, and a character whose stars are reached.
 		[Fact]
 		public void AWonLevelUnlocksItsItemsAndTheCharactersItsStarsReachButNotAWheelThatIsOff()
@@ -15,7 +15,8 @@ namespace Game.Tests
 					"{\"uid\": \"unlockable_Rainbowfy\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\"}," +
 					"{\"uid\": \"unlockable_WheelOfSmek\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\"}," +
 					"{\"uid\": \"unlockable_Lucy\", \"item_class\": \"rewardables_unlockables\", \"collected_stars\": \"3\"}," +
-					"{\"uid\": \"unlockable_Gift\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\", \"type\": \"coins\", \"amount\": \"30\"}]}");
+					"{\"uid\": \"unlockable_Gift\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\", \"type\": \"coins\", \"amount\": \"30\"}," +
+					"{\"uid\": \"pieces\", \"item_class\": \"level_manager\", \"coin_odd\": \"0\", \"spawn_coins_at_boov_number\": \"99\"}]}");
 				run.DoFile("level-win.txt", "frames 300");
 				int coins = HomePlayerProfile.Player.VirtualCurrency;
 				run.Do("frames 300");
@@ -26,9 +27,9 @@ namespace Game.Tests
 				Assert.False(HomePlayerProfile.WheelOfSmek.IsWheelUnlocked);
 				Assert.True(HomePlayerProfile.Characters.IsCharacterUnlocked("Lucy"));
 				Assert.Equal("Lucy", HomePlayerProfile.Progression.CharacterToForce);
-				// The gift's coins are given (beside those of coin pieces the fanfare pops) and wait for the map's feedback.
+				// The gift's coins are given (no piece carries a coin: the remote config's odds) and wait for the map's feedback.
 				Assert.Equal(30, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
-				Assert.True(HomePlayerProfile.Player.VirtualCurrency >= coins + 30);
+				Assert.Equal(coins + 30, HomePlayerProfile.Player.VirtualCurrency);
 			}
 		}
 	}

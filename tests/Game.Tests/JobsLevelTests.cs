@@ -383,23 +383,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job20_TheUnlockedWheelEnteredFromTheMapSpinsToItsTargetSlotGivesItsRewardAndCoolsDown()
+		public void Job20_TheUnlockedWheelEnteredFromTheMapSpinsToTheSlotItRollsGivesItsRewardAndCoolsDown()
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
+				// The shipped remote config's features, and its wheel rewards all coins (the others weighted out).
+				string weightless = string.Join(", ", new[] { "Lives1", "Lives3", "Rainbowfy1", "CrossClear1", "Magnetic1", "AllPowerUps1", "UnlimitedLife1" }
+					.Select(id => "{\"uid\": \"wosreward_" + id + "\", \"item_class\": \"wheel_of_smek_reward\", \"weight\": \"0\"}"));
+				run.SwrveData("{\"resources\": [{\"uid\": \"features\", \"item_class\": \"features\", \"WheelOfSmek\": \"1\"}, " + weightless + "]}");
 				// Unlocked by the debug menu (as level 5's reward unlocks it), entered from the map's button through the bundle popups.
 				run.DoFile("level-wheel.txt", "send PlayButton");
 				Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
-				// The profile keeps the slot the wheel will stop on: here one of its coin slots.
-				List<WheelOfSmekRewardSlot> slots = WheelOfSmekManager.Instance.Slots;
-				int target = slots.FindIndex(s => s.Icon == "SmekCoinBig");
-				HomePlayerProfile.WheelOfSmek.TargetSlot = target;
-				int coins = HomePlayerProfile.Player.VirtualCurrency + int.Parse(slots[target].QuantityText);
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
 
-				string spun = run.Do("send PlayButton SimulateClick", "frames 300", "screen");
-				Assert.Contains("RewardTextMesh: \"" + slots[target].QuantityText + " Coins\"", spun);
+				// The spin rolls the slot it will stop on (kept in the profile until the reward is given), one of the coin slots.
+				run.Do("send PlayButton SimulateClick", "frames 1");
+				WheelOfSmekRewardSlot slot = WheelOfSmekManager.Instance.Slots[HomePlayerProfile.WheelOfSmek.TargetSlot];
+				Assert.Equal("SmekCoinBig", slot.Icon);
+
+				string spun = run.Do("frames 300", "screen");
+				Assert.Contains("RewardTextMesh: \"" + slot.QuantityText + " Coins\"", spun);
+				Assert.Equal(coins + int.Parse(slot.QuantityText), HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Contains("WheelHUD/RespinPriceText: \"20\"", spun);
-				Assert.Equal(coins, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.False(HomePlayerProfile.WheelOfSmek.IsAvailable());
 				Assert.Equal(-1, HomePlayerProfile.WheelOfSmek.RewardSelectionSeed);
 

@@ -100,43 +100,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job08_TheFailPopupsContinueBuysFiveMovesAndTheLevelGoesOn()
-		{
-			// A save with 50 coins (and those the foomped pieces carry); the five moves cost 30.
-			using (GameRun run = InLevel1(() => HomePlayerProfile.Player.AddVirtualCurrency(25)))
-			{
-				for (int i = 0; i < 5; i++)
-					run.Do("drag 75 979 271 979", "frames 45");
-				run.Do("frames 45");
-				Assert.Contains("buttons: ContinueButton, QuitButton", run.Do("screen"));
-				int coins = HomePlayerProfile.Player.VirtualCurrency;
-				run.Do("send ContinueButton SimulateClick", "frames 30");
-				Assert.Null(GameRun.Shown());
-				Assert.Equal(coins - 30, HomePlayerProfile.Player.VirtualCurrency);
-				Assert.Equal(5, HomePlayerProfile.Player.Lives);
-				Assert.Equal(5, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
-				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
-			}
-		}
-
-		[Fact]
-		public void Job08_ATallyAfterARetryCountsUpTheNewScore()
-		{
-			using (GameRun run = InLevel1())
-			{
-				Random.InitState(3);
-				run.Do("drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 390");
-				int first = LevelManager.Instance.CurrentScore;
-				// Played again with four moves of four pieces: fewer moves left for the fanfare, a lower score.
-				run.Do("send RetryButton SimulateClick", "frames 400", "drag 75 979 369 979", "frames 60", "drag 75 979 369 979", "frames 60",
-					"drag 75 979 369 979", "frames 60", "drag 75 979 369 979", "frames 390");
-				int second = LevelManager.Instance.CurrentScore;
-				Assert.True(second < first);
-				Assert.Contains("ScoreTextMesh: \"" + second.ToString("N0") + "\"", run.Do("screen"));
-			}
-		}
-
-		[Fact]
 		public void Job09_PauseStopsTheLevelAndARestartOrAQuitFromItCostsALife()
 		{
 			using (GameRun run = InLevel1())

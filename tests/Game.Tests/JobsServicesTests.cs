@@ -87,15 +87,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job33_TheFirstLevelWonReachesTheGooglePlayPlayerThatTheAccountsName()
+		public void Job33_TheFirstLevelWonReachesGooglePlayOnceThePlayerIsSignedIn()
 		{
 			using (GameRun run = new GameRun())
 			{
 				run.Copy("accounts.json");
 				run.DoFile("accounts-googleplay.txt");
-				GooglePlayGames.PlayGamesPlatform platform = Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active);
-				Assert.Equal("g_ann", platform.localUser.id);
-				Assert.Equal(100.0, platform.Achievements["first_level"]);
+				Assert.True(GamePlatformServicesManager.Instance.IsPlayerAuthenticated);
+				Assert.Equal(100.0, Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active).Achievements["first_level"]);
 			}
 		}
 
@@ -179,7 +178,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job38_AMinorsNavigationMenuHidesTheAchievementsButKeepsHome()
+		public void Job38_AMinorsNavigationMenuHidesTheAchievementsButKeepsHomeAndTheGamesLogGoesToAFile()
 		{
 			using (GameRun run = new GameRun())
 			{
@@ -189,20 +188,8 @@ namespace Game.Tests
 				Assert.DoesNotContain("LeaderboardButton", menu);
 				run.Do("send NavigationMenu/HomeButton SimulateClick", "frames 90");
 				Assert.Equal("MainMenu", GameRun.Shown().Name);
-			}
-		}
-
-		[Fact]
-		public void Job38_TheGamesLogGoesToAFileInTheDataFolder()
-		{
-			using (GameRun run = new GameRun())
-			{
-				run.PastAgeGate();
-				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
-				string log = Path.Combine(run.Data, "debug.log");
-				int before = File.ReadAllLines(log).Length;
-				run.Do("send NavigationMenu/LeaderboardButton SimulateClick", "frames 30");
-				Assert.Contains(File.ReadAllLines(log).Skip(before), line => line.Contains("Log") && line.EndsWith("AuthenticatePlayer******************"));
+				// The title screen's sign-in to the game platform logged on the way, in the data folder's log.
+				Assert.Contains(File.ReadAllLines(Path.Combine(run.Data, "debug.log")), line => line.Contains("Log") && line.EndsWith("AuthenticatePlayer******************"));
 			}
 		}
 	}

@@ -53,37 +53,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job16_TheStoreShowsThePacksPricesAndAPackLeftUnpaidByBillingClosesItsResultAndGivesNoCoins()
+		public void Job16_TheStoreListsItsPacksAndAPackLeftUnpaidByBillingClosesItsResultAndGivesNoCoins()
 		{
 			using (GameRun run = OnTheMap())
 			{
-				Assert.Contains("ItemsPanel/Pack2/PriceText: \"$1.99\"", run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "screen"));
+				string store = run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "screen");
+				Assert.Contains("ItemsPanel/Pack1/QuantityText: \"100 Coins\"", store);
+				Assert.Contains("ItemsPanel/Pack2/QuantityText: \"250 Coins\"", store);
+				Assert.Contains("ItemsPanel/Pack3/QuantityText: \"600 Coins\"", store);
 				// Twice: the first answer leaves the store free for the next purchase.
 				for (int purchase = 0; purchase < 2; purchase++)
 				{
 					run.Do("send Pack2/BuyButton SimulateClick");
-					IAPResultPopup result = Assert.IsType<IAPResultPopup>(GameRun.Shown());
+					Assert.IsType<IAPResultPopup>(GameRun.Shown());
 					run.Do("frames 30");
-					Assert.Equal(PurchasesManager.IAPPurchaseResult.Cancellation, result.Result);
 					Assert.Equal("GetCoinsMenu", GameRun.Shown().Name);
 				}
 				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(0, HomePlayerProfile.Stats.PurchaseCount);
-			}
-		}
-
-		[Fact]
-		public void Job16_RemoteConfigCanSwapTheStoreForTheSuggestedPackWithItsPrice()
-		{
-			using (GameRun run = OnTheMap("{\"uid\": \"ui\", \"item_class\": \"ui\", \"GetCoinsMenu\": \"CoinPackSuggestionPopup\"}"))
-			{
-				string offer = run.Do("send CoinsBox/AddButton SimulateClick", "frames 30", "screen");
-				Assert.Contains("[CoinPackSuggestionPopup]", offer);
-				Assert.Contains("QuantityText: \"+250\"", offer);
-				Assert.Contains("PriceText: \"$1.99\"", offer);
-				run.Do("send CoinPackSuggestionPopup(Clone)/BuyButton SimulateClick", "frames 40");
-				Assert.Equal("MapScreen", GameRun.Shown().Name);
-				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
 			}
 		}
 

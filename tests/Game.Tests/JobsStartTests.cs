@@ -108,7 +108,7 @@ namespace Game.Tests
 				// Level 2 is world 2's: the file ends once its bundle is fetched, on the map reloaded.
 				run.DoFile("level-win.txt");
 				List<LevelMapElement> bubbles = MapScreen.Instance.LevelMapElements;
-				Assert.True(bubbles[0].StarRatingObject.StarRating > 0);
+				Assert.Equal(3, bubbles[0].StarRatingObject.StarRating);
 				Assert.True(bubbles[1].GetComponent<BoxCollider>().enabled);
 				run.Do("send Level2 SimulateClick", "frames 30");
 				Assert.IsType<SelectCharacter>(GameRun.Shown());

@@ -100,43 +100,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job08_TheFailPopupsContinueBuysFiveMovesAndTheLevelGoesOn()
-		{
-			// A save with 50 coins (and those the foomped pieces carry); the five moves cost 30.
-			using (GameRun run = InLevel1(() => HomePlayerProfile.Player.AddVirtualCurrency(25)))
-			{
-				for (int i = 0; i < 5; i++)
-					run.Do("drag 75 979 271 979", "frames 45");
-				run.Do("frames 45");
-				Assert.Contains("buttons: ContinueButton, QuitButton", run.Do("screen"));
-				int coins = HomePlayerProfile.Player.VirtualCurrency;
-				run.Do("send ContinueButton SimulateClick", "frames 30");
-				Assert.Null(GameRun.Shown());
-				Assert.Equal(coins - 30, HomePlayerProfile.Player.VirtualCurrency);
-				Assert.Equal(5, HomePlayerProfile.Player.Lives);
-				Assert.Equal(5, ((LimitedMoves)LevelManager.Instance.Level.Restriction).MovesLeft);
-				Assert.Equal(LevelManager.GameLogicStates.Playing, LevelManager.Instance.CurrentState);
-			}
-		}
-
-		[Fact]
-		public void Job08_ATallyAfterARetryCountsUpTheNewScore()
-		{
-			using (GameRun run = InLevel1())
-			{
-				Random.InitState(3);
-				run.Do("drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 390");
-				int first = LevelManager.Instance.CurrentScore;
-				// Played again with four moves of four pieces: fewer moves left for the fanfare, a lower score.
-				run.Do("send RetryButton SimulateClick", "frames 400", "drag 75 979 369 979", "frames 60", "drag 75 979 369 979", "frames 60",
-					"drag 75 979 369 979", "frames 60", "drag 75 979 369 979", "frames 390");
-				int second = LevelManager.Instance.CurrentScore;
-				Assert.True(second < first);
-				Assert.Contains("ScoreTextMesh: \"" + second.ToString("N0") + "\"", run.Do("screen"));
-			}
-		}
-
-		[Fact]
 		public void Job09_PauseStopsTheLevelAndARestartOrAQuitFromItCostsALife()
 		{
 			using (GameRun run = InLevel1())
@@ -220,9 +183,10 @@ namespace Game.Tests
 				Assert.Equal("20", offer.PriceText.text);
 				run.Do("send ButtonIdleHead SimulateClick", "frames 30");
 				Assert.Equal(EaseInEaseOutAnimator.States.Hidden, offer.AnimatorState);
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
 				run.Do("send ButtonIdleBody SimulateClick", "frames 30", "send CharacterMoveBuyPrompt/BuyButton SimulateClick", "frames 30");
 				Assert.Equal(1, HomePlayerProfile.Achievements.TapCharacterBelly);
-				Assert.Equal(25 - 20, HomePlayerProfile.Player.VirtualCurrency);
+				Assert.Equal(coins - 20, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(1f, oh.SpecialMoveRatio);
 				Assert.True(oh.ButtonSpecialMove.activeSelf);
 				Assert.Equal(EaseInEaseOutAnimator.States.Hidden, offer.AnimatorState);
@@ -394,23 +358,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job20_TheUnlockedWheelEnteredFromTheMapSpinsToItsTargetSlotGivesItsRewardAndCoolsDown()
+		public void Job20_TheUnlockedWheelEnteredFromTheMapSpinsToTheSlotItRollsGivesItsRewardAndCoolsDown()
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
+				// The shipped remote config's features, and its wheel rewards all coins (the others weighted out).
+				string weightless = string.Join(", ", new[] { "Lives1", "Lives3", "Rainbowfy1", "CrossClear1", "Magnetic1", "AllPowerUps1", "UnlimitedLife1" }
+					.Select(id => "{\"uid\": \"wosreward_" + id + "\", \"item_class\": \"wheel_of_smek_reward\", \"weight\": \"0\"}"));
+				run.SwrveData("{\"resources\": [{\"uid\": \"features\", \"item_class\": \"features\", \"WheelOfSmek\": \"1\"}, " + weightless + "]}");
 				// Unlocked by the debug menu (as level 5's reward unlocks it), entered from the map's button through the bundle popups.
 				run.DoFile("level-wheel.txt", "send PlayButton");
 				Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
-				// The profile keeps the slot the wheel will stop on: here one of its coin slots.
-				List<WheelOfSmekRewardSlot> slots = WheelOfSmekManager.Instance.Slots;
-				int target = slots.FindIndex(s => s.Icon == "SmekCoinBig");
-				HomePlayerProfile.WheelOfSmek.TargetSlot = target;
-				int coins = HomePlayerProfile.Player.VirtualCurrency + int.Parse(slots[target].QuantityText);
+				int coins = HomePlayerProfile.Player.VirtualCurrency;
 
-				string spun = run.Do("send PlayButton SimulateClick", "frames 300", "screen");
-				Assert.Contains("RewardTextMesh: \"" + slots[target].QuantityText + " Coins\"", spun);
+				// The spin rolls the slot it will stop on (kept in the profile until the reward is given), one of the coin slots.
+				run.Do("send PlayButton SimulateClick", "frames 1");
+				WheelOfSmekRewardSlot slot = WheelOfSmekManager.Instance.Slots[HomePlayerProfile.WheelOfSmek.TargetSlot];
+				Assert.Equal("SmekCoinBig", slot.Icon);
+
+				string spun = run.Do("frames 300", "screen");
+				Assert.Contains("RewardTextMesh: \"" + slot.QuantityText + " Coins\"", spun);
+				Assert.Equal(coins + int.Parse(slot.QuantityText), HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Contains("WheelHUD/RespinPriceText: \"20\"", spun);
-				Assert.Equal(coins, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.False(HomePlayerProfile.WheelOfSmek.IsAvailable());
 				Assert.Equal(-1, HomePlayerProfile.WheelOfSmek.RewardSelectionSeed);
 

@@ -419,9 +419,12 @@ namespace Player
 					Button(warning, "CancelButton", "CloseX");
 					break;
 				case LevelFailContinue fail:
-					// The no-move-left popup (LevelFailQuit) offers no continue.
+					// The no-move-left popup (LevelFailQuit) offers no continue and no video.
 					if (fail.Name == "LevelFailContinue")
+					{
 						Button(fail, "ContinueButton", "OnContinueClicked");
+						fail.VideoButton = Button(fail, "VideoButton", "OnVideoClicked");
+					}
 					Button(fail, "QuitButton", "OnQuitClicked");
 					break;
 				case RechargePowerUpPopup recharge:

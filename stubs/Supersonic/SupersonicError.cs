@@ -1,4 +1,4 @@
-// Stand-in for the Supersonic ads SDK's SupersonicError and SupersonicPlacement (the rewarded placement, never given).
+// Stand-in for the Supersonic ads SDK's SupersonicError and SupersonicPlacement (the rewarded placement).
 public class SupersonicError
 {
 	public int Code;

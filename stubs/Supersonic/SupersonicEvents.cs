@@ -1,5 +1,5 @@
-// Stand-in for the Supersonic ads SDK's events (SupersonicEvents), so the game can subscribe; only the "no video
-// available" and "interstitial failed" events are ever raised.
+// Stand-in for the Supersonic ads SDK's events (SupersonicEvents), so the game can subscribe; the agent stand-in
+// raises a rewarded video's availability and playing, and the "interstitial failed" event.
 using System;
 
 public static class SupersonicEvents
@@ -20,6 +20,38 @@ public static class SupersonicEvents
 		if (onVideoAvailabilityChangedEvent != null)
 		{
 			onVideoAvailabilityChangedEvent(available);
+		}
+	}
+
+	internal static void RaiseVideoStart()
+	{
+		if (onVideoStartEvent != null)
+		{
+			onVideoStartEvent();
+		}
+	}
+
+	internal static void RaiseVideoEnd()
+	{
+		if (onVideoEndEvent != null)
+		{
+			onVideoEndEvent();
+		}
+	}
+
+	internal static void RaiseRewarded(SupersonicPlacement placement)
+	{
+		if (onRewardedVideoAdRewardedEvent != null)
+		{
+			onRewardedVideoAdRewardedEvent(placement);
+		}
+	}
+
+	internal static void RaiseClosed()
+	{
+		if (onRewardedVideoAdClosedEvent != null)
+		{
+			onRewardedVideoAdClosedEvent();
 		}
 	}
 

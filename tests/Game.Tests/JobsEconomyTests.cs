@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -158,51 +157,36 @@ namespace Game.Tests
 			}
 		}
 
-		// An ad network with a video to show (the ad stand-in never has one). The test plays its part: the player watches the
-		// video to the end and closes it, and the network pays what the game asks of it, as the Supersonic network does.
-		internal sealed class VideoReady : VideoAdProvider
-		{
-			public override bool AreAdsAvailable { get { return true; } }
-
-			public override void Init()
-			{
-			}
-
-			public void WatchedAndClosed()
-			{
-				OnPlayerWatchedTheVideo(SupersonicAdsManager.Instance.RewardQuantityPerVideo);
-				OnWindowHasBeenClosed();
-			}
-		}
-
 		[Fact]
 		public void Job22_WithTheShippedConfigTheMapOffersAVideoWhoseRewardIsPaidUpToTheDailyCap()
 		{
 			using (GameRun run = NextLaunch())
 			{
-				// The ad network joins the Main scene's ad manager once it is built, before it starts.
-				run.Do("frames 1");
-				SupersonicAdsManager ads = SupersonicAdsManager.Instance;
-				VideoReady network = ads.gameObject.AddComponent<VideoReady>();
-				ads.VideoProviders = ads.VideoProviders.Append(network).ToArray();
-				run.Do("frames 29", "send PlayAsGuestButton SimulateClick", "frames 90");
+				// The ad network has a video for each view (the ad stand-in, on the test's call, once the game has started it).
+				run.Do("frames 30");
+				Supersonic.TestSetNextVideoWatched();
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
 				int coins = HomePlayerProfile.Player.VirtualCurrency;
 
 				// The map offers the first video by itself, then from its theater button; the game is muted while one plays.
 				for (int view = 1; view <= 3; view++)
 				{
 					if (view > 1)
-						run.Do("send TheaterButton SimulateClick", "frames 30");
+					{
+						Supersonic.TestSetNextVideoWatched();
+						run.Do("frames 1", "send TheaterButton SimulateClick", "frames 30");
+					}
 					Assert.Equal("TheaterPopup", GameRun.Shown().Name);
 					run.Do("send TheaterPopup(Clone)/OkButton SimulateClick", "frames 30");
 					Assert.False(AudioController.MusicEnabled);
-					network.WatchedAndClosed();
-					Assert.Contains("CoinPlusQuantity: \"+3\"", run.Do("frames 30", "screen"));
+					Assert.Contains("CoinPlusQuantity: \"+3\"", run.Do("frames 60", "screen"));
 					Assert.True(AudioController.MusicEnabled);
 					Assert.Equal(coins + 3 * view, HomePlayerProfile.Player.VirtualCurrency);
 					run.Do("send RewardItemPopup(Clone)/NextButton SimulateClick", "frames 30");
 				}
-				// The third video of the day reached the cap: the theater button is gone.
+				// The third video of the day reached the cap: a fourth from the network is not offered.
+				Supersonic.TestSetNextVideoWatched();
+				run.Do("frames 30");
 				Assert.Equal("MapScreen", GameRun.Shown().Name);
 				Assert.False(MapScreen.Instance.TheaterButton.activeSelf);
 			}

@@ -44,7 +44,9 @@ namespace Game.Tests
 			GameObject main = Managers();
 			main.AddComponent<SwrveService>();
 			SupersonicAdsManager ads = main.AddComponent<SupersonicAdsManager>();
-			ads.VideoProviders = new VideoAdProvider[] { main.AddComponent<JobsEconomyTests.VideoReady>() };
+			ads.VideoProviders = new VideoAdProvider[] { main.AddComponent<SupersonicAdsProvider>() };
+			Engine.Frame();
+			Supersonic.TestSetNextVideoWatched();
 			Engine.Frame();
 			for (int view = 0; view < 5; view++)
 				HomePlayerProfile.VideoAd.IncrementVideoCount();

@@ -1,9 +1,11 @@
 // The Facebook stand-in's local store (Facebook.Unity): the user who signs in, their friends, the users' names and
 // pictures, the app requests waiting for them and the app link, as the run names them in the accounts file of the data
-// folder (read when the store is first used; without it no one signs in), and the app requests made in the run; and
+// folder (read when the store is first used; without it no one signs in), and the app requests made since; and
 // the Graph answers built from them ("me", "<id>", "me/friends", "me/permissions", "me/apprequests", "?fields=..."
 // with name, picture and apprequests, "<request id>" (a bare id, as an app link names it, finds that request for the
-// signed-in user), "<request id>?method=delete", POSTs of actions). Ids count from 1000 in each run.
+// signed-in user), "<request id>?method=delete", POSTs of actions). Ids count from 1000. The store is kept in the data
+// folder (facebook.json) from its first use with an accounts file: a request deleted stays deleted, one sent stays
+// sent, and the accounts file only seeds it.
 // Accounts file (accounts.json), its "facebook" part:
 //   {"facebook": {"id": "...", "name": "...", "picture": "url",
 //                 "friends": [{"id": "...", "name": "...", "picture": "url"}],
@@ -18,6 +20,8 @@ namespace Facebook.Unity
 	public class FBStandIn
 	{
 		public const string AccountsFile = "accounts.json";
+
+		public const string StoreFile = "facebook.json";
 
 		private static FBStandIn sCurrent;
 
@@ -36,6 +40,21 @@ namespace Facebook.Unity
 		}
 
 		private static FBStandIn Load(string file)
+		{
+			string kept = Path.Combine(Path.GetDirectoryName(file), StoreFile);
+			if (File.Exists(kept))
+			{
+				return Restore((Dictionary<string, object>)Json.Deserialize(File.ReadAllText(kept)));
+			}
+			FBStandIn store = Seed(file);
+			if (store.Me != null)
+			{
+				store.Save();
+			}
+			return store;
+		}
+
+		private static FBStandIn Seed(string file)
 		{
 			FBStandIn store = new FBStandIn();
 			Dictionary<string, object> accounts = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
@@ -59,6 +78,39 @@ namespace Facebook.Unity
 					request.GetValueOrDefault("message") as string, null, null);
 			}
 			return store;
+		}
+
+		private static FBStandIn Restore(Dictionary<string, object> kept)
+		{
+			FBStandIn store = new FBStandIn();
+			store.Me = (string)kept["me"];
+			store.AppLink = (string)kept["app_link"];
+			store._nextId = (long)kept["next_id"];
+			foreach (KeyValuePair<string, object> name in (Dictionary<string, object>)kept["names"])
+			{
+				store.Names[name.Key] = (string)name.Value;
+			}
+			foreach (KeyValuePair<string, object> picture in (Dictionary<string, object>)kept["pictures"])
+			{
+				store.Pictures[picture.Key] = (string)picture.Value;
+			}
+			foreach (KeyValuePair<string, object> friends in (Dictionary<string, object>)kept["friends"])
+			{
+				store.Friends[friends.Key] = ((List<object>)friends.Value).ConvertAll(f => (string)f);
+			}
+			store.Requests.AddRange(((List<object>)kept["requests"]).ConvertAll(r => (Dictionary<string, object>)r));
+			store.Posts.AddRange(((List<object>)kept["posts"]).ConvertAll(p => (Dictionary<string, object>)p));
+			return store;
+		}
+
+		private void Save()
+		{
+			Dictionary<string, object> kept = new Dictionary<string, object>
+			{
+				{ "me", Me }, { "app_link", AppLink }, { "next_id", _nextId }, { "names", Names }, { "pictures", Pictures }, { "friends", Friends },
+				{ "requests", Requests }, { "posts", Posts }
+			};
+			File.WriteAllText(Path.Combine(UnityEngine.Application.persistentDataPath, StoreFile), Json.Serialize(kept));
 		}
 
 		private string AddUser(Dictionary<string, object> user)
@@ -102,6 +154,7 @@ namespace Facebook.Unity
 			{
 				requestId = AddRequest(me, recipient, actionType, objectId, message, data, title);
 			}
+			Save();
 			UnityEngine.Debug.Log("Facebook: app request (" + (actionType ?? "invite") + " " + objectId + ") from " + me + " to " + string.Join(",", recipients));
 			return FBResult.Ok(new Dictionary<string, object> { { "request", requestId }, { "to", string.Join(",", recipients) } });
 		}
@@ -124,6 +177,7 @@ namespace Facebook.Unity
 				{
 					return FBResult.Fail("Unsupported delete request.");
 				}
+				Save();
 				return FBResult.Ok(new Dictionary<string, object> { { "success", true } });
 			}
 			if (edge == "friends")
@@ -149,6 +203,7 @@ namespace Facebook.Unity
 					}
 				}
 				Posts.Add(post);
+				Save();
 				return FBResult.Ok(new Dictionary<string, object> { { "id", post["id"] } });
 			}
 			if (edge == null && Names.ContainsKey(node))

@@ -1,11 +1,21 @@
-// Stand-in for the GCM push plugin (static GCM): there is no push service, so registration fails at once through
-// the error callback and no registration id is ever given, and no message comes.
+// Stand-in for the GCM push plugin (static GCM): Register registers the device on the next frame, as the service
+// answers: the registration id made for the device the first time and kept in the data folder (gcm.txt), handed to
+// the registered callback (a line of the log); IsRegistered and GetRegistrationId report it. No message comes.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 
 public static class GCM
 {
-	private static Action<string> sOnError;
+	public const string RegistrationFile = "gcm.txt";
+
+	private static Action<string> sOnRegistered;
+
+	private static string FilePath
+	{
+		get { return Path.Combine(Application.persistentDataPath, RegistrationFile); }
+	}
 
 	public static void Initialize()
 	{
@@ -13,7 +23,6 @@ public static class GCM
 
 	public static void SetErrorCallback(Action<string> callback)
 	{
-		sOnError = callback;
 	}
 
 	public static void SetMessageCallback(Action<Dictionary<string, object>> callback)
@@ -22,6 +31,7 @@ public static class GCM
 
 	public static void SetRegisteredCallback(Action<string> callback)
 	{
+		sOnRegistered = callback;
 	}
 
 	public static void SetUnregisteredCallback(Action<string> callback)
@@ -34,10 +44,18 @@ public static class GCM
 
 	public static void Register(params string[] senderIds)
 	{
-		if (sOnError != null)
+		Lifecycle.sLater.Add(() =>
 		{
-			sOnError("SERVICE_NOT_AVAILABLE");
-		}
+			if (!IsRegistered())
+			{
+				File.WriteAllText(FilePath, Guid.NewGuid().ToString("N"));
+			}
+			Debug.Log("GCM: device registered, id " + GetRegistrationId());
+			if (sOnRegistered != null)
+			{
+				sOnRegistered(GetRegistrationId());
+			}
+		});
 	}
 
 	public static void Unregister()
@@ -46,12 +64,12 @@ public static class GCM
 
 	public static bool IsRegistered()
 	{
-		return false;
+		return File.Exists(FilePath);
 	}
 
 	public static string GetRegistrationId()
 	{
-		return string.Empty;
+		return IsRegistered() ? File.ReadAllText(FilePath) : string.Empty;
 	}
 
 	public static bool IsRegisteredOnServer()

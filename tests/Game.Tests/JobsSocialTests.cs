@@ -89,10 +89,12 @@ namespace Game.Tests
 		}
 
 		// The requests waiting for the user at sign-in (accounts-facebook.txt): a life from Bob waits in the inbox (the
-		// lives are full) with his name and picture, and Cid's ask for a life is answered with one, then cleared.
+		// lives are full) with his name and picture, and Cid's ask for a life is answered with one, then cleared. At the
+		// next launch (accounts-push.txt) nothing comes again: Bob's life is still filed once.
 		[Fact]
 		public void Job31_TheRequestsWaitingAtSignInFileAFriendsLifeAndAnswerAnAskForALife()
 		{
+			string data;
 			using (GameRun run = new GameRun())
 			{
 				run.Copy("accounts.json");
@@ -102,6 +104,13 @@ namespace Game.Tests
 				Dictionary<string, object> answer = Assert.Single(FBStandIn.Current.Requests);
 				Assert.Equal(new object[] { "cid", "send", "life" }, new[] { ((Dictionary<string, object>)answer["to"])["id"], answer["action_type"],
 					((Dictionary<string, object>)answer["object"])["id"] });
+				run.Do("quit");
+				data = run.Data;
+			}
+			using (GameRun run = new GameRun(data))
+			{
+				run.DoFile("accounts-push.txt", "send MessageCenterPopup");
+				Assert.Equal("Bob Example", Assert.Single(HomePlayerProfile.Messages.GetMessages()).ShortText);
 			}
 		}
 

@@ -1,7 +1,7 @@
 // Stands in for the studio's backend server (Mirrors), kept on this machine: its data are JSON files under
 // Application.persistentDataPath/Mirrors (players.json: names, friends and saved states; scores.json: leaderboards;
-// subscribers.json; pushes.json: the notifications each player was sent); its settings are Resources/MirrorsServer.json
-// (or the file SettingsFile names).
+// subscribers.json; pushes.json: the notifications each player was sent); its settings are the data folder's
+// MirrorsServer.json when the run gives one, else Resources/MirrorsServer.json.
 using System.Collections.Generic;
 using System.IO;
 using SellariaMiniJSON;
@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class MirrorsServer
 {
-	public static string SettingsFile;
+	public const string SettingsFile = "MirrorsServer.json";
 
 	private static string sFolder;
 
@@ -19,8 +19,9 @@ public static class MirrorsServer
 	{
 		get
 		{
+			string file = Path.Combine(Application.persistentDataPath, SettingsFile);
 			TextAsset asset = Resources.Load<TextAsset>("MirrorsServer");
-			string text = SettingsFile != null ? File.ReadAllText(SettingsFile) : asset != null ? asset.text : null;
+			string text = File.Exists(file) ? File.ReadAllText(file) : asset != null ? asset.text : null;
 			return (text != null ? Json.Deserialize(text) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
 		}
 	}

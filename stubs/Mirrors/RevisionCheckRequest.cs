@@ -1,5 +1,5 @@
 // Stands in for the studio's backend client (Mirrors): the app version check. The answer comes from the server
-// settings (Resources/MirrorsServer.json): below MinimumRevision is INVALID (forced update), below LatestRevision is
+// settings (MirrorsServer.Settings): below MinimumRevision is INVALID (forced update), below LatestRevision is
 // DEPRECATED, else OK; with no setting every version is OK.
 using System;
 using System.Collections.Generic;

@@ -128,7 +128,7 @@ namespace Game.Tests
 		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field
 		// holding its own class, and UnityService's services; among them the Facebook session and the Facebook
 		// stand-in's store), the destroyed objects' static event handlers, the backend's login status, the active
-		// social platform, the file named for the backend's settings, and the audio's music and sound switches.
+		// social platform, and the audio's music and sound switches.
 		static void NewProcess()
 		{
 			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
@@ -150,7 +150,6 @@ namespace Game.Tests
 				service.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			FacebookLogin.LoginStatus = FacebookLogin.LoginStatusEnum.None;
 			Social.Active = null;
-			MirrorsServer.SettingsFile = null;
 			AudioController.EnableMusic(true);
 			AudioController.MuteSound(false);
 		}

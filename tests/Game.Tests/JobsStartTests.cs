@@ -29,20 +29,20 @@ namespace Game.Tests
 		[Fact]
 		public void Job02_TitleScreenOffersPlayOnlyToASupportedVersionAndPlayOpensTheMap()
 		{
-			using (GameRun run = new GameRun())
+			using (GameRun run = GameRun.LaterLaunch())
 			{
-				MirrorsServer.SettingsFile = Path.Combine(run.Data, "server.json");
-				File.WriteAllText(MirrorsServer.SettingsFile, "{\"MinimumRevision\": \"2.4.0\"}");
+				// The backend's settings in the data folder ask for a newer version (main-update.txt).
+				run.Copy(MirrorsServer.SettingsFile);
 				run.SwrveData("{\"resources\": [{\"uid\": \"config\", \"item_class\": \"configuration\", \"download_link\": \"https://store.example/game\"}]}");
-				run.PastAgeGate();
+				string screen = run.DoFile("main-update.txt", "send");
 				Assert.Equal("NewVersion", GameRun.Shown().Name);
-				string screen = run.Do("screen");
 				Assert.DoesNotContain("PlayAsGuestButton", screen);
 				Assert.DoesNotContain("CloseButton", screen);
 				run.Do("send NewVersion(Clone)/NextButton SimulateClick");
 				Assert.Equal(new[] { "https://store.example/game" }, Engine.OpenedUrls);
 				run.Do("quit");
-				// The next launch meets a server that no longer asks for a newer version (GameRun drops the setting).
+				// The next launch meets a server that no longer asks for a newer version (its settings taken back).
+				File.Delete(Path.Combine(run.Data, MirrorsServer.SettingsFile));
 				using (GameRun again = new GameRun(run.Data))
 				{
 					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");

@@ -1,5 +1,5 @@
 // Driver of the engine stand-in for the start (stubs/Player) and the tests: a fresh world, the scene table, frames,
-// folders, screen size, input, quit, and the log.
+// folders, input, quit, and the log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,19 +78,11 @@ namespace UnityEngine
 
 		public static List<GameObject> Roots() { return Lifecycle.Roots(); }
 
-		public static void SetScreen(int width, int height)
-		{
-			Screen.sWidth = width;
-			Screen.sHeight = height;
-		}
-
 		public static void SetMouse(float x, float y, bool pressed)
 		{
 			Input.sMouse = new Vector3(x, y, 0f);
 			Input.sPressedNext = pressed;
 		}
-
-		public static void SetAcceleration(Vector3 value) { Input.sAcceleration = value; }
 
 		public static void Pause(bool paused) { Lifecycle.SendAll("OnApplicationPause", paused); }
 

@@ -42,7 +42,7 @@ namespace Game.Tests
 			Run.SwrveData("{\"resources\": [" + uncapped + "]}");
 			Boot();
 			SupersonicAdsManager ads = SupersonicAdsManager.Instance;
-			ads.VideoProviders = new VideoAdProvider[] { ads.gameObject.AddComponent<JobsEconomyTests.VideoReady>() };
+			Supersonic.TestSetNextVideoWatched();
 			Engine.Frame();
 			for (int view = 0; view < 5; view++)
 				HomePlayerProfile.VideoAd.IncrementVideoCount();

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The friends' requests beside Job31's path: asking friends for a life, a gate's key asked and a life read on coming
+	// back to the app, an app link's request.
+	public class RulesFriendsTests
+	{
+		// A later launch (GameRun.LaterLaunch), up to the title screen;
+		// Ann (fb id "ann") is the Facebook user of the device, Bob and Cid her friends.
+		static GameRun LaterLaunch()
+		{
+			GameRun run = GameRun.LaterLaunch();
+			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}, " +
+				"{\"id\": \"cid\", \"name\": \"Cid Example\"}]}}");
+			run.Do("frames 30");
+			return run;
+		}
+
+		// The friends picked as in accounts-friends.txt: the select-all toggle, a tap on a friend.
+		[Fact]
+		public void AskingFriendsForALifeListsTheFriendsNotAskedAndSendsTheRequestToThosePicked()
+		{
+			using (GameRun run = LaterLaunch())
+			{
+				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send LivesBox/AddButton SimulateClick", "frames 30",
+					"send AskFriendsButton SimulateClick", "frames 120");
+				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
+				Assert.Equal(new[] { "bob", "cid" }, Object.FindObjectsOfType<FriendButton>().Select(b => b.FBId));
+				GameObject next = GameRun.Find<AskFriendsForLivesPopup>().NextButton;
+				run.Do("send CheckAllButton SimulateClick", "frames 2");
+				Assert.False(next.activeSelf);
+				Assert.All(Object.FindObjectsOfType<FriendButton>(), b => Assert.False(b.Selected));
+				run.Do("send CheckAllButton SimulateClick", "send FriendButton(Clone)[1] SimulateClick", "frames 2");
+				Assert.True(next.activeSelf);
+
+				run.Do("send AskFriendsForLivesPopup(Clone)/NextButton SimulateClick", "frames 30");
+				Dictionary<string, object> request = Assert.Single(FBStandIn.Current.Requests);
+				Assert.Equal("cid", ((Dictionary<string, object>)request["to"])["id"]);
+				Assert.Equal("askfor", request["action_type"]);
+				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
+
+				// Cid asked already: opened again, the popup lists Bob alone.
+				run.Do("send AskFriendsButton SimulateClick", "frames 120");
+				Assert.Equal("AskFriendsForLivesPopup", GameRun.Shown().Name);
+				Assert.Equal("bob", Assert.Single(Object.FindObjectsOfType<FriendButton>()).FBId);
+			}
+		}
+
+		[Fact]
+		public void AtAGateALifeFromAFriendComesInAsALifeAndTheGateAsksFriendsForItsKey()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				// Ann's friends: Bob, who sent her a life, and Carl, who has a picture (on the backend).
+				run.Backend("players.json", "{\"bob\": {\"Name\": \"Bob Example\"}, \"carl\": {\"Name\": \"Carl Example\", \"AvatarImageUrl\": \"carl.png\"}}");
+				run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}," +
+					"{\"id\": \"carl\", \"name\": \"Carl Example\"}], \"requests\": [{\"from\": \"bob\", \"action_type\": \"send\", \"object\": \"life\"}]}}");
+				// A save that has reached the first gate (level 4), one life short.
+				JobsEconomyTests.Saved("Progression", "lr", 4);
+				run.Do("frames 30", "send LoginButton SimulateClick", "frames 240");
+				Assert.NotNull(AvatarImageManager.Instance.GetPlayerEntry("carl"));
+				// She leaves the app and comes back: Bob's life is read.
+				run.Do("pause", "resume", "frames 30");
+				Assert.Equal(5, HomePlayerProfile.Player.Lives);
+				Assert.Empty(HomePlayerProfile.Messages.GetMessages());
+				Assert.Empty(FBStandIn.Current.Requests);
+
+				run.Do("send Gate1 SimulateClick", "frames 30", "send AskFriendButton SimulateClick", "frames 60", "send AskFriendsForSlushPopup(Clone)/NextButton SimulateClick", "frames 30");
+				Assert.Equal(new[] { "bob", "carl" }, FBStandIn.Current.Requests.Select(r => ((Dictionary<string, object>)r["to"])["id"]));
+				Assert.All(FBStandIn.Current.Requests, r => Assert.Equal("gate_key", ((Dictionary<string, object>)r["object"])["id"]));
+			}
+		}
+
+		// An app link's request (accounts-deeplink.txt): signed in within the title's 7-second wait, Ann's sign-in reads
+		// no waiting requests; the link, queued before she signed in, delivers Bob's life once the session starts.
+		[Fact]
+		public void AnAppLinksRequestIsFetchedAndAppliedOnceTheSessionStarts()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("accounts-deeplink.json", FBStandIn.AccountsFile);
+				run.DoFile("accounts-deeplink.txt");
+				Assert.Equal("Bob Example", Assert.Single(HomePlayerProfile.Messages.GetMessages()).ShortText);
+			}
+		}
+	}
+}

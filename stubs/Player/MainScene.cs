@@ -228,7 +228,8 @@ namespace Player
 			Shape(view);
 			if (view.Type == View.ViewTypes.Popup)
 			{
-				// Popups open and close with the distort effects (0.3 s): OnShown and OnClosed come at their end.
+				// Popups open and close with the distort effects (0.3 s), growing to full size and shrinking away: OnShown and
+				// OnClosed come at their end.
 				GameObject overlay = Part(go.transform, "WhiteOverlay", null);
 				overlay.SetActive(false);
 				TransitionDistortOpen open = go.AddComponent<TransitionDistortOpen>();
@@ -236,11 +237,13 @@ namespace Player
 				open.ObjectTransform = go.transform;
 				open.WhiteOverlay = overlay;
 				open.Duration = 0.3f;
+				open.XCurve = open.YCurve = AnimationCurve.Linear(0f, 0f, 0.3f, 1f);
 				TransitionDistortClose close = go.AddComponent<TransitionDistortClose>();
 				close.TransitionEffectType = TransitionEffect.TransitionType.Close;
 				close.ObjectTransform = go.transform;
 				close.WhiteOverlay = overlay;
 				close.Duration = 0.3f;
+				close.XCurve = close.YCurve = AnimationCurve.Linear(0f, 1f, 0.3f, 0f);
 			}
 			Placeholders.Fill(go);
 			// The age gate's wheels have no scrollbar: one would cancel their snapping.
@@ -567,12 +570,14 @@ namespace Player
 			return parallax;
 		}
 
-		// The character picker: the carousel of the playable characters (NextButton: OnPlayClicked).
+		// The character picker: the carousel of the playable characters (NextButton: OnPlayClicked; UnlockButton, with its
+		// price: OnUnlockClicked).
 		static void BuildSelectCharacter(SelectCharacter select)
 		{
 			select.NextButton = Button(select, "NextButton", "OnPlayClicked");
 			select.UnlockButton = Button(select, "UnlockButton", "OnUnlockClicked");
 			select.UnlockButton.SetActive(false);
+			select.UnlockButtonPrice = Part(select.UnlockButton.transform, "Price", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
 			select.HighscoreButton = Button(select, "HighscoreButton", "OnHighscoresClicked");
 			select.HighscoreButton.AddComponent<TransitionSlideFromSide>();
 			select.HighscoreButton.AddComponent<TransitionSlideToSide>();
@@ -584,13 +589,20 @@ namespace Player
 			select.CharactersScreen = Part(select.transform, "CharactersScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
 			select.Carousel = Part(select.CharactersScreen.transform, "Carousel", typeof(Carousel)).GetComponent<Carousel>();
 			select.Carousel.ItemContainer = Part(select.Carousel.transform, "Items", null);
+			// A drag on the strip's collider (as wide as the screen) moves it; the items sit an icon's width apart, the width
+			// the carousel takes for an item (128-pixel portraits).
+			BoxCollider drag = Part(select.Carousel.transform, "DragCollider", typeof(BoxCollider)).GetComponent<BoxCollider>();
+			drag.size = new Vector3(Screen.width, 300f, 1f);
+			select.Carousel.DragCollider = drag;
 			select.Characters.AddRange(Character.kAvailableCharacters);
 			select.Carousel.Items = select.Characters.Select((id, i) =>
 			{
 				CharacterCarouselItem item = Part(select.Carousel.ItemContainer.transform, id, typeof(CharacterCarouselItem)).GetComponent<CharacterCarouselItem>();
 				item.CharacterId = id;
 				item.SpecialMoveId = Character.kAvailableSpecialMoves[i];
-				item.transform.localPosition = new Vector3(i, 0f, 0f);
+				item.Icon = Part(item.transform, "Icon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+				item.Icon.scale = new Vector3(128f, 128f, 1f);
+				item.transform.localPosition = new Vector3(item.Icon.GetBounds().size.x * i, 0f, 0f);
 				item.Name = Part(item.transform, "Name", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
 				item.Name.text = id;
 				return (CarouselItem)item;

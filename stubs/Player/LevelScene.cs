@@ -31,7 +31,7 @@ namespace Player
 			ParticleSystem effect = Resources.Load<ParticleSystem>("Levels/FX/Effect");
 			foreach (string name in EffectNames())
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = effect });
-			// A virus source's effects carry the virus effect's idle and activation parts (VirusSource).
+			// A virus source's effects again, now with the virus effect's idle and activation parts (VirusSource).
 			foreach (string name in new[] { "FX_VirusOnSourceActivated", "FX_VirusSourceGorg" })
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = Resources.Load<ParticleSystem>("Levels/FX/Virus") });
 			BannerManager banners = fx.AddComponent<BannerManager>();
@@ -144,9 +144,17 @@ namespace Player
 			GameObject prefab = Resources.Load<GameObject>("Characters/" + id);
 			Character character = prefab.GetComponent<Character>();
 			character.SpecialMoveBoovCount = 40;
+			// Its meter is the HUD's, which the level hands it: none of its own.
+			if (character.SpecialMoveMeter != null)
+				Object.DestroyImmediate(character.SpecialMoveMeter.gameObject);
 			// Its special move button (shown when the meter is full): a tap arms the move.
 			if (character.ButtonSpecialMove.GetComponent<tk2dUIItem>() == null)
 				MainViews.Button(prefab, character.ButtonSpecialMove, "OnClick");
+			// Smek's aiming arrows are read through the HUD's camera (Smek.ThrowStick): they sit 50 units left of him, where
+			// that camera shows what the character's camera shows.
+			Smek smek = prefab.GetComponent<Smek>();
+			if (smek != null)
+				smek.MaskLower.transform.localPosition = smek.MaskUpper.transform.localPosition = new Vector3(-50f, 0f, 0f);
 			Oh oh = prefab.GetComponent<Oh>();
 			if (oh != null && oh.TileBall.GetComponent<Animator>() == null)
 				oh.TileBall.gameObject.AddComponent<Animator>();
@@ -208,6 +216,9 @@ namespace Player
 			}).ToList();
 			hud.GoalContainer = Add<GoalContainer>(go, "GoalContainer", 50f, 5.2f);
 			hud.GoalContainer.IsMainGoalContainer = true;
+			// The goals' background bounces when Pig's move completes them.
+			hud.GoalContainer.Background = Add<tk2dSlicedSprite>(hud.GoalContainer.gameObject, "Background", 50f, 5.2f);
+			hud.GoalContainer.Background.gameObject.AddComponent<Animation>();
 			hud.GoalContainer.ScoreLabel = Text(hud.GoalContainer.gameObject, "ScoreLabel", 50f, 4.8f).gameObject;
 			AddGoalUIPrefabs(hud.GoalContainer);
 			hud.PauseButton = Button(go, "PauseButton", go, "OnPauseClicked", 52.7f, 5.2f).GetComponent<tk2dUIItem>();
@@ -276,8 +287,12 @@ namespace Player
 				"BabyBoovRelease FX_ClusterPop GorgMove_Boov FrozenHit FrozenDeath ColorSwitchTile CounterExtraMoves CounterExtraTime PowerUpBar " +
 				"LevelStars_Sml LevelStars_Med LevelStars_Lrg FX_Level_NewHighScore FX_CoinUI MysteryBoxLoop GiftOpening FX_VirusOnBoov FX_GorgHit_Green " +
 				"GorgDefeated FX_GorgHP_GreenOrbs FX_GorgAbsorption01 FX_GorgAbsorption02 FX_GorgAbsorption03 FX_GorgAbsorption04 " +
-				"FX_GorgAbsorptionFinalState FX_LineDestroyer FX_LineDestroyerDisparition FX_ObjectAppearInBubble").Split(' '))
+				"FX_GorgAbsorptionFinalState FX_LineDestroyer FX_LineDestroyerDisparition FX_ObjectAppearInBubble FX_PigWavesUI " +
+				"FX_ScoreFeedback_PigAbility FX_VirusOnSourceActivated FX_VirusSourceGorg CharacterReveal LockReveal").Split(' '))
 				yield return name;
+			// A piece's colour change (Tip's move, an unfoompable piece).
+			foreach (string color in new[] { "Purple", "Red", "Green", "Yellow", "Blue", "Orange", "Pink" })
+				yield return "FX_TipTile_" + color;
 			foreach (string color in new[] { "Purple", "Red", "Green", "Yellow", "Blue", "Orange", "Pink", "Rainbow", "White" })
 			{
 				yield return "BoovPower_" + color;

@@ -225,8 +225,9 @@ namespace Player
 		// string `text` property (tk2dTextMesh and the like), each after its path below the view; sibling texts at the
 		// same path (lists) on one line, the first and last shown; empty single texts left out; then the view's active
 		// tk2d buttons (tk2dUIItem whose collider takes touches) by path, names indexed where siblings share them (such
-		// a button's first text after it); texts and buttons outside any view next (by whole path); the Swrve in-app
-		// message on show and its buttons (for `message N`) last.
+		// a button's first text after it); texts outside any view next (by whole path), the fill of the meters shown (the
+		// special move's, the in-level stars') and the buttons outside any view; the Swrve in-app message on show and its
+		// buttons (for `message N`) last.
 		static void PrintScreen(TextWriter output)
 		{
 			Dictionary<GameObject, List<KeyValuePair<string, string>>> texts = new Dictionary<GameObject, List<KeyValuePair<string, string>>>();
@@ -261,6 +262,10 @@ namespace Player
 				output.WriteLine("texts outside views:");
 				PrintTexts(loose, output);
 			}
+			List<string> meters = All().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>())
+				.Select(c => c is SpecialMoveMeter meter ? Fill(c, meter.Sprite) : c is InGameStarUI star ? Fill(c, star.Icon) : null).Where(m => m != null).ToList();
+			if (meters.Count > 0)
+				output.WriteLine("meters: " + string.Join(", ", meters));
 			PrintButtons(Engine.Roots().SelectMany(r => r.GetComponentsInChildren<tk2dUIItem>()), null, texts, output);
 			SwrveSDK sdk = SwrveService.Instance != null ? SwrveService.Instance.SDK : null;
 			if (sdk != null && sdk.CurrentFormat != null)
@@ -269,6 +274,12 @@ namespace Player
 				output.WriteLine("  buttons: " + string.Join(", ", sdk.CurrentFormat.Buttons.Select((b, i) => (i + 1) + " "
 					+ (b.ActionType == Swrve.Messaging.SwrveActionType.Dismiss ? "dismiss" : "\"" + b.Action + "\""))));
 			}
+		}
+
+		// A meter by path with its fill: the height of its clipped sprite, in percent.
+		static string Fill(Component meter, tk2dClippedSprite sprite)
+		{
+			return PathOf(meter.transform) + " " + Mathf.RoundToInt(sprite.clipTopRight.y * 100f) + "%";
 		}
 
 		// The shown buttons (tk2dUIItem whose collider takes touches) of the view (root null: outside any view).

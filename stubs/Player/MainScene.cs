@@ -554,6 +554,9 @@ namespace Player
 				Parallax(map, go, 200f * sGates[g] - 100f);
 				ProgressionGateMapElement gate = go.GetComponent<ProgressionGateMapElement>();
 				gate.PlayerIconTransform = Part(go.transform, "PlayerIconLocation", null).transform;
+				// The car that leaves once the gate opens stands beside the gate (which hides as it opens), off until then.
+				gate.CarLeaving = Part(map.NormalMap.transform, "CarLeaving" + (g + 1), typeof(CarLeavingEvents));
+				gate.CarLeaving.SetActive(false);
 				map.Gates.Add(gate);
 			}
 		}
@@ -668,6 +671,24 @@ namespace Player
 			void OnEnable()
 			{
 				GetComponent<ParticleSystem>().Play();
+			}
+		}
+
+		// Stands in for the car-leaving clip's events: a second in, the first level of the opened world grows in; at the
+		// clip's end (two seconds) the rest of the world unlock plays.
+		sealed class CarLeavingEvents : MonoBehaviour
+		{
+			void OnEnable()
+			{
+				StartCoroutine(Play(GetComponentInParent<MapScreen>()));
+			}
+
+			System.Collections.IEnumerator Play(MapScreen map)
+			{
+				yield return new WaitForSeconds(1f);
+				map.RevealNextLevelForWorldUnlockAnimation();
+				yield return new WaitForSeconds(1f);
+				map.EndWorldUnlockAnimation();
 			}
 		}
 	}

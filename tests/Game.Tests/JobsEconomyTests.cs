@@ -155,6 +155,9 @@ namespace Game.Tests
 				Assert.Equal(50, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.False(HomePlayerProfile.Progression.ProgressionGate);
 				Assert.True(WorldMap.Instance.GetLevelByNumber(4).AreRequirementsMet());
+				// The car leaves the gate's island; at its events the map grows level 4 in, in the same session.
+				run.Do("frames 90");
+				Assert.Equal(Vector3.one, MapScreen.Instance.LevelMapElements[3].CachedTransform.localScale);
 			}
 		}
 

@@ -308,7 +308,7 @@ namespace Player
 			{
 				List<string> values = group.ToList();
 				if (values.Count > 1)
-					output.WriteLine("  " + group.Key + " x" + values.Count + ": " + (values.Count > 3 ? values[0] + " ... " + values[values.Count - 1] : string.Join(" ", values)));
+					output.WriteLine("  " + group.Key + " x" + values.Count + ": " + (values.Count > 4 ? values[0] + " ... " + values[values.Count - 1] : string.Join(" ", values)));
 				else if (values[0] != "\"\"")
 					output.WriteLine("  " + group.Key + ": " + values[0]);
 			}

@@ -8,9 +8,9 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 
-		private Vector2 Center { get { return transform.TransformPoint(offset); } }
+		internal Vector2 Center { get { return transform.TransformPoint(offset); } }
 
-		private float WorldRadius
+		internal float WorldRadius
 		{
 			get
 			{

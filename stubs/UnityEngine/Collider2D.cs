@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Collider2D (base of the 2D colliders): the shape tests that Physics2D queries use, in world
-// space at the collider's transform. Nothing collides; the shape only answers queries.
+// space at the collider's transform, which also find the pairs that come to overlap (their Enter messages, Physics2D);
+// nothing is pushed apart.
 using System;
 
 namespace UnityEngine
@@ -7,6 +8,7 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		public Vector2 offset = Vector2.zero;
+		public bool isTrigger;
 
 		// True when a circle (radius r, may be 0) at c touches the shape.
 		internal abstract bool Overlaps(Vector2 c, float r);

@@ -5,7 +5,7 @@
 // A prefab's children are the lines under its path ("path/child: Type @ x y Field=value", "path/child/grandchild:
 // ..."): each a child GameObject with those components at that local position. Field=value sets a field of the line's
 // components (JSON; a bare word is a string: an enum name, or the path of a prefab or asset - a child's path loads that
-// child of the prefab), tag=value the object's tag.
+// child of the prefab), tag=value the object's tag, layer=value its layer.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -158,7 +158,7 @@ namespace UnityEngine
 			}
 		}
 
-		// The line's Field=value words: its tag, or a field of its components.
+		// The line's Field=value words: its tag or layer, or a field of its components.
 		static void SetFields(GameObject go, string path)
 		{
 			if (!Prefabs().TryGetValue(path, out string[] words))
@@ -169,6 +169,11 @@ namespace UnityEngine
 				if (name == "tag")
 				{
 					go.tag = value;
+					continue;
+				}
+				if (name == "layer")
+				{
+					go.layer = int.Parse(value, CultureInfo.InvariantCulture);
 					continue;
 				}
 				JsonDocument doc;

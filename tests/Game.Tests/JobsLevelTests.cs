@@ -262,7 +262,8 @@ namespace Game.Tests
 		{
 			// The command files from the start: level 1 won, then level 2's and level 3's obstacles played, each file on a
 			// new launch on the data folder the one before left. The goals left show on the screen after each move (level
-			// 2: babies, cluster pieces, the Gorg ship; level 3: bombs, the switch), the obstacles in the tree.
+			// 2: babies, cluster pieces, the Gorg ship; level 3: bombs, the switch, the delivery, the line destroyer), the
+			// obstacles in the tree.
 			string data;
 			using (GameRun first = GameRun.LaterLaunch())
 			{
@@ -283,26 +284,34 @@ namespace Game.Tests
 			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"2\" \"1\"", level2[1]);
 			Assert.Contains("    Frozen [Damageable, Frozen]", level2[1]);
 			Assert.Contains("MysteryGiftPosition\n    FreeMysteryBox [FreeObject]", level2[1]);
-			// The Gorg ship destroyed; the second baby freed, a piece infected; the infected piece a bubble.
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"2\" \"0\"", level2[2]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"0\" \"2\" \"0\"", level2[3]);
-			Assert.Contains("Infected]\n", level2[3]);
-			Assert.Contains("    Bubble [Damageable, Bubble]", level2[4]);
-			// The activator ended at its second hit, where its platform had carried it; the cluster cleared beside the
-			// unfoompable piece, which stays; the level won.
-			Assert.Contains("        Activator [Damageable, UnfoompableBoov, CircleCollider2D, Rigidbody2D] (inactive)", level2[6]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"0\" \"0\" \"0\"", level2[7]);
-			Assert.Contains("    Unfoompable [", level2[7]);
-			Assert.DoesNotContain("    Cluster [BoovCluster]", level2[7]);
-			Assert.Contains("view LevelViews/ViewManager/LevelPassMenu(Clone) [LevelPassMenu]", level2[7]);
+			// The activator's first hit: its platform, on its way a column right, pops the piece it meets.
+			Assert.Contains("    Piece [Damageable, Boov, CircleCollider2D, Rigidbody2D]\n", level2[1]);
+			Assert.Contains("    Piece [Damageable, Boov, CircleCollider2D, Rigidbody2D] (inactive)", level2[2]);
+			// The frozen block broken and the Gorg ship destroyed; the activator ended at its second hit.
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"2\" \"0\"", level2[3]);
+			Assert.Contains("    Frozen [Damageable, Frozen] (inactive)", level2[3]);
+			Assert.Contains("        Activator [Damageable, UnfoompableBoov, CircleCollider2D, Rigidbody2D] (inactive)", level2[4]);
+			// A piece infected; the second baby freed, the infected piece a bubble.
+			Assert.Contains("Infected]\n", level2[6]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"0\" \"2\" \"0\"", level2[7]);
+			Assert.Contains("    Bubble [Damageable, Bubble]", level2[7]);
+			// The cluster cleared, the unfoompable piece stays; the level won.
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"0\" \"0\" \"0\"", level2[8]);
+			Assert.Contains("    Unfoompable [", level2[8]);
+			Assert.DoesNotContain("    Cluster [BoovCluster]", level2[8]);
+			Assert.Contains("view LevelViews/ViewManager/LevelPassMenu(Clone) [LevelPassMenu]", level2[8]);
 
-			// Level 3: the bomb tutorial and Oh's move tutorial, then the bomb cleared and the sizing obstacle grown; the
-			// switch, purple since that move, cleared with the purple pieces.
+			// Level 3: the bomb tutorial and Oh's move tutorial; then the bomb cleared, the object delivered (its delivery line
+			// moved onto it by the activator's platform) and the sizing obstacle grown; the switch, purple since that move,
+			// cleared, and the line destroyer's line gone when its platform met the object that clears it.
 			Assert.Contains("GenericFTUEBanner/TitleTextMesh: \"Bombs\"", level3[0]);
 			Assert.Contains("GenericFTUEBanner/DescriptionTextMesh: \"to refill its special move.\"", level3[0]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x2: \"2\" \"1\"", level3[1]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x4: \"3\" \"1\" \"1\" \"1\"", level3[0]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x4: \"2\" \"1\" \"0\" \"1\"", level3[1]);
+			Assert.DoesNotContain("    Delivery [ObjectDelivery", level3[1]);
 			Assert.Contains("      Small [CircleCollider2D] (inactive)\n      Large [CircleCollider2D]\n", level3[1]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x2: \"2\" \"0\"", level3[2]);
+			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x4: \"2\" \"0\" \"0\" \"0\"", level3[2]);
+			Assert.DoesNotContain("    LineDestroyerObject [", level3[2]);
 			Assert.Contains("      Small [CircleCollider2D]\n      Large [CircleCollider2D] (inactive)\n", level3[2]);
 		}
 

@@ -128,10 +128,34 @@ namespace Player
 			menu.RetryButton = MainViews.Button(menu, "RetryButton", "OnRetryClicked");
 		}
 
-		// The goal widgets a goal container picks from, most specific first.
+		// The challenge tally: its sliding panel, the mission bar's three slush icons (each with its check mark, lock, ring
+		// and effect), and Next (to the map).
+		internal static void ShapeLevelPassSlushiousMenu(LevelPassSlushiousMenu menu)
+		{
+			menu.TallyScreenContainer = MainViews.Part(menu.transform, "TallyScreen", typeof(TransitionSlideFromTop), typeof(TransitionSlideToTop));
+			LevelPassSlushiousMenu.SlushIcon[] icons = new[] { "SlushOne", "SlushTwo", "SlushThree" }.Select(name =>
+			{
+				GameObject slush = MainViews.Part(menu.transform, name, typeof(tk2dSprite));
+				return new LevelPassSlushiousMenu.SlushIcon
+				{
+					Slush = slush.GetComponent<tk2dSprite>(),
+					CheckMark = MainViews.Part(slush.transform, "CheckMark", null),
+					Locker = MainViews.Part(slush.transform, "Locker", null),
+					SmallRound = MainViews.Part(slush.transform, "SmallRound", null).transform,
+					VFX = MainViews.Part(slush.transform, "VFX", null),
+				};
+			}).ToArray();
+			menu.SlushOne = icons[0];
+			menu.SlushTwo = icons[1];
+			menu.SlushThree = icons[2];
+			menu.NextButton = MainViews.Button(menu, "NextButton", "OnNextClicked");
+		}
+
+		// The goal widgets a goal container picks from, most specific first (a challenge's slush goals: without the fill bar
+		// outside the HUD's top).
 		static void AddGoalUIPrefabs(GoalContainer container)
 		{
-			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "ClearObstaclesUI" })
+			foreach (string name in new[] { "EarnMinimumScoreUI", "MatchGoalUI", "SlushiousGoalUI_NoFillBar", "SlushiousGoalUI", "ClearObstaclesUI" })
 				container.GoalUIPrefabsMoreSpecificFirst.Add(Resources.Load<GoalUI>("Levels/HUD/" + name));
 		}
 

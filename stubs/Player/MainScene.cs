@@ -121,7 +121,7 @@ namespace Player
 			{ "SelectCharacterPopup", typeof(SelectCharacter) },
 			{ "ServerDownPopup", typeof(GenericPopup) },
 			{ "Settings", typeof(OptionsMenu) },
-			{ "SlushiousChallengePopup", typeof(View) },
+			{ "SlushiousChallengePopup", typeof(SlushiousChallengePopup) },
 			{ "SpecialOfferMenu", typeof(SpecialOfferMenu) },
 			{ "StarsMenu", typeof(StarsMenu) },
 			{ "TheaterPopup", typeof(TheaterPopup) },
@@ -372,6 +372,13 @@ namespace Player
 						friendsGate.UnlockGateByFriendsButton = Button(gate, "UnlockGateByFriendsButton", "UnlockGateByFriends");
 					}
 					break;
+				case SlushiousChallengePopup challenge:
+					challenge.PlayButton = Button(challenge, "PlayButton", "OnPlayClicked");
+					Button(challenge, "CloseButton", "Close");
+					break;
+				case NewWorldUnlockedPopup unlocked:
+					Button(unlocked, "OkButton", "Close");
+					break;
 				case PlayerProfileConflictPopup conflict:
 					conflict.LocalProfileUI = ProfileInfo(Button(conflict, "LocalProfileButton", "OnLocalProfileChoosen"));
 					conflict.OnlineProfileUI = ProfileInfo(Button(conflict, "OnlineProfileButton", "OnOnlineProfileChoosen"));
@@ -433,6 +440,9 @@ namespace Player
 					break;
 				case LevelPassMenu pass:
 					Scenes.ShapeLevelPassMenu(pass);
+					break;
+				case LevelPassSlushiousMenu slushPass:
+					Scenes.ShapeLevelPassSlushiousMenu(slushPass);
 					break;
 			}
 		}

@@ -104,9 +104,13 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider2D a = all[i], b = all[j];
+					if (!body[i] && !body[j] || a.gameObject == b.gameObject)
+					{
+						continue;
+					}
 					bool touch = radius[i] >= 0f && radius[j] >= 0f ? (centre[i] - centre[j]).magnitude <= radius[i] + radius[j]
 						: radius[i] >= 0f ? b.Overlaps(centre[i], radius[i]) : radius[j] >= 0f && a.Overlaps(centre[j], radius[j]);
-					if (!body[i] && !body[j] || !touch || a.gameObject == b.gameObject)
+					if (!touch)
 					{
 						continue;
 					}

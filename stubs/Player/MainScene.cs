@@ -121,7 +121,7 @@ namespace Player
 			{ "SelectCharacterPopup", typeof(SelectCharacter) },
 			{ "ServerDownPopup", typeof(GenericPopup) },
 			{ "Settings", typeof(OptionsMenu) },
-			{ "SlushiousChallengePopup", typeof(View) },
+			{ "SlushiousChallengePopup", typeof(SlushiousChallengePopup) },
 			{ "SpecialOfferMenu", typeof(SpecialOfferMenu) },
 			{ "StarsMenu", typeof(StarsMenu) },
 			{ "TheaterPopup", typeof(TheaterPopup) },
@@ -385,6 +385,13 @@ namespace Player
 						friendsGate.UnlockGateByFriendsButton = Button(gate, "UnlockGateByFriendsButton", "UnlockGateByFriends");
 					}
 					break;
+				case SlushiousChallengePopup challenge:
+					challenge.PlayButton = Button(challenge, "PlayButton", "OnPlayClicked");
+					Button(challenge, "CloseButton", "Close");
+					break;
+				case NewWorldUnlockedPopup unlocked:
+					Button(unlocked, "OkButton", "Close");
+					break;
 				case PlayerProfileConflictPopup conflict:
 					conflict.LocalProfileUI = ProfileInfo(Button(conflict, "LocalProfileButton", "OnLocalProfileChoosen"));
 					conflict.OnlineProfileUI = ProfileInfo(Button(conflict, "OnlineProfileButton", "OnOnlineProfileChoosen"));
@@ -454,6 +461,9 @@ namespace Player
 					break;
 				case LevelPassMenu pass:
 					Scenes.ShapeLevelPassMenu(pass);
+					break;
+				case LevelPassSlushiousMenu slushPass:
+					Scenes.ShapeLevelPassSlushiousMenu(slushPass);
 					break;
 			}
 		}
@@ -583,6 +593,9 @@ namespace Player
 				Parallax(map, go, 200f * sGates[g] - 100f);
 				ProgressionGateMapElement gate = go.GetComponent<ProgressionGateMapElement>();
 				gate.PlayerIconTransform = Part(go.transform, "PlayerIconLocation", null).transform;
+				// The car that leaves once the gate opens stands beside the gate (which hides as it opens), off until then.
+				gate.CarLeaving = Part(map.NormalMap.transform, "CarLeaving" + (g + 1), typeof(CarLeavingEvents));
+				gate.CarLeaving.SetActive(false);
 				map.Gates.Add(gate);
 			}
 		}
@@ -723,6 +736,24 @@ namespace Player
 			void OnEnable()
 			{
 				GetComponent<ParticleSystem>().Play();
+			}
+		}
+
+		// Stands in for the car-leaving clip's events: a second in, the first level of the opened world grows in; at the
+		// clip's end (two seconds) the rest of the world unlock plays.
+		sealed class CarLeavingEvents : MonoBehaviour
+		{
+			void OnEnable()
+			{
+				StartCoroutine(Play(GetComponentInParent<MapScreen>()));
+			}
+
+			System.Collections.IEnumerator Play(MapScreen map)
+			{
+				yield return new WaitForSeconds(1f);
+				map.RevealNextLevelForWorldUnlockAnimation();
+				yield return new WaitForSeconds(1f);
+				map.EndWorldUnlockAnimation();
 			}
 		}
 	}

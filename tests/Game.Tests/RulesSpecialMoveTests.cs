@@ -112,7 +112,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SmeksStickCarriesThePowersOfTheTierThePiecesInHisAimMakeAndComesBack()
+		public void SmeksStickGivesThePowersOfTheTierThePiecesInHisAimMakeAndComesBack()
 		{
 			// Level 1: his aim, swept for two seconds, takes in more than thirty pieces: the stick carries the fourth pack's
 			// seven powers to seven of them.
@@ -128,6 +128,9 @@ namespace Game.Tests
 				// Back from its flight, the stick goes to the pool; the tutorial ends soon after.
 				run.Do("frames 150");
 				Assert.False(stick.gameObject.activeSelf);
+				// Each piece it reached took the next power of the pack.
+				Assert.Equal(smek.Powerpacks[3].PowerNames.OrderBy(p => p), LevelManager.Instance.Objects.OfType<Boov>()
+					.Where(b => b.Power != Boov.Powers.None).Select(b => b.Power.ToString()).OrderBy(p => p));
 				run.Do("frames 60");
 				TutorialEnded(Character.kSmekSpecialAbility);
 			}
@@ -156,7 +159,9 @@ namespace Game.Tests
 				Assert.InRange(changed.Count, 1, 6);
 				foreach (Boov boov in changed)
 				{
-					Assert.Contains(boov.Color, LevelManager.Instance.GetAllNeighbouringBoovs(boov).Where(before.ContainsKey).Select(n => before[n]));
+					// A neighbour's colour: its own, or the one the wave gave it first.
+					List<Boov> neighbours = LevelManager.Instance.GetAllNeighbouringBoovs(boov).Where(before.ContainsKey).ToList();
+					Assert.Contains(boov.Color, neighbours.Select(n => before[n]).Concat(neighbours.Where(changed.Contains).Select(n => n.Color)));
 					Assert.Equal(boov.Color, boov.GetOriginalColor());
 				}
 				run.Do("frames 60");

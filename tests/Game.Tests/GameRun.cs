@@ -69,6 +69,18 @@ namespace Game.Tests
 			return new GameRun(first.Data);
 		}
 
+		// The data folder that a later launch (LaterLaunch) leaves once it has run a command file of tests/commands to its
+		// end and quit.
+		public static string DataAfter(string file)
+		{
+			using (GameRun first = LaterLaunch())
+			{
+				first.DoFile(file);
+				first.Do("quit");
+				return first.Data;
+			}
+		}
+
 		// A save given something on the first launch's map (before the level 1 reveal), launched again and played as a
 		// guest: the map.
 		public static GameRun OnTheMapAfter(Action save)

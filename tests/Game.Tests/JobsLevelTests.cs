@@ -213,13 +213,7 @@ namespace Game.Tests
 
 			// Pig from the start (level-pig.txt, on the data level-win.txt leaves): picked on the level picker by a drag,
 			// bought, taken into level 2, his move used in its tutorial and in play, the meter filled by play between.
-			string data;
-			using (GameRun first = GameRun.LaterLaunch())
-			{
-				first.DoFile("level-win.txt");
-				first.Do("quit");
-				data = first.Data;
-			}
+			string data = GameRun.DataAfter("level-win.txt");
 			using (GameRun run = new GameRun(data))
 			{
 				string[] screens = run.DoFile("level-pig.txt").Split("> screen");
@@ -255,13 +249,7 @@ namespace Game.Tests
 			// new launch on the data folder the one before left. The goals left show on the screen after each move (level
 			// 2: babies, cluster pieces, the Gorg ship; level 3: bombs, the switch, the delivery, the line destroyer), the
 			// obstacles in the tree.
-			string data;
-			using (GameRun first = GameRun.LaterLaunch())
-			{
-				first.DoFile("level-win.txt");
-				first.Do("quit");
-				data = first.Data;
-			}
+			string data = GameRun.DataAfter("level-win.txt");
 			string[] level2, level3;
 			using (GameRun run = new GameRun(data))
 			{

@@ -12,7 +12,7 @@ namespace Game.Tests
 	{
 		// A later launch (GameRun.LaterLaunch), up to the title screen;
 		// Ann (fb id "ann") is the Facebook user of the device, Bob and Cid her friends.
-		static GameRun LaterLaunch()
+		internal static GameRun LaterLaunch()
 		{
 			GameRun run = GameRun.LaterLaunch();
 			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}, " +

@@ -10,22 +10,10 @@ namespace Game.Tests
 	// back to the app, an app link's request.
 	public class RulesFriendsTests
 	{
-		// A later launch (GameRun.LaterLaunch), up to the title screen;
-		// Ann (fb id "ann") is the Facebook user of the device, Bob and Cid her friends.
-		static GameRun LaterLaunch()
-		{
-			GameRun run = GameRun.LaterLaunch();
-			run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}, " +
-				"{\"id\": \"cid\", \"name\": \"Cid Example\"}]}}");
-			run.Do("frames 30");
-			return run;
-		}
-
-		// The friends picked as in accounts-friends.txt: the select-all toggle, a tap on a friend.
 		[Fact]
 		public void AskingFriendsForALifeListsTheFriendsNotAskedAndSendsTheRequestToThosePicked()
 		{
-			using (GameRun run = LaterLaunch())
+			using (GameRun run = JobsSocialTests.LaterLaunch())
 			{
 				run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send LivesBox/AddButton SimulateClick", "frames 30",
 					"send AskFriendsButton SimulateClick", "frames 120");

@@ -141,13 +141,7 @@ namespace Game.Tests
 		{
 			// Level 3 (three colours, and blue and purple pieces above the board), once level 2 is done; its bomb tutorial
 			// first (a tap ends it).
-			string data;
-			using (GameRun first = GameRun.LaterLaunch())
-			{
-				first.DoFile("level-win.txt");
-				first.Do("quit");
-				data = first.Data;
-			}
+			string data = GameRun.DataAfter("level-win.txt");
 			using (GameRun run = InLevelWith(data, 3, Character.kTip, () => HomePlayerProfile.Progression.SetLevelIsCompleted(2)))
 			{
 				run.Do("frames 360", "tap 320 300", "frames 60");

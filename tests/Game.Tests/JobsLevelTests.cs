@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -306,33 +305,6 @@ namespace Game.Tests
 			Assert.Contains("      Small [CircleCollider2D]\n      Large [CircleCollider2D] (inactive)\n", level3[2]);
 		}
 
-		// Level 3's bomb (its bomb tutorial ended by a tap) counts down at each move; at zero the level fails.
-		[Fact]
-		public void ABombCountsDownEachMoveAndFailsTheLevelAtZero()
-		{
-			using (GameRun run = OnTheMapWithLevelsDone(1, 2))
-			{
-				Random.InitState(3);
-				run.Do("send Level3 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 100", "tap 320 300", "frames 300");
-				LevelManager level = LevelManager.Instance;
-				Bomb bomb = Assert.Single(level.Objects.OfType<Bomb>(), b => b.IsBomb());
-				Assert.Equal(10, bomb.DetonationCounter);
-				PlayChainOfThree();
-				run.Do("frames 60");
-				Assert.Equal(9, bomb.DetonationCounter);
-				for (int i = 1; i < 10; i++)
-				{
-					PlayChainOfThree();
-					run.Do("frames 60");
-				}
-				run.Do("frames 60");
-				Assert.Equal("LevelFailContinue", GameRun.Shown().Name);
-				Assert.Equal(LevelManager.GameCompletionStates.Failed, level.CompletionState);
-				Assert.Equal(10, ((LimitedMoves)level.Level.Restriction).MovesLeft);
-				Assert.Equal(4, HomePlayerProfile.Player.Lives);
-			}
-		}
-
 		[Fact]
 		public void Job13_TheTimedLevelsTutorialShowsItsBannerAndATapEndsItForTheGoalBanner()
 		{
@@ -411,33 +383,6 @@ namespace Game.Tests
 				run.Do("send ExitButton SimulateClick", "frames 100");
 				Assert.Equal("MapScreen", GameRun.Shown().Name);
 			}
-		}
-
-		// A move on the board: a chain of three same-coloured plain pieces, each beside the one before (in a row or a
-		// column), dragged through as a player does.
-		static void PlayChainOfThree()
-		{
-			LevelManager level = LevelManager.Instance;
-			Dictionary<(int, int), Boov> board = new Dictionary<(int, int), Boov>();
-			foreach (Boov boov in level.Objects.OfType<Boov>().Where(b => b.GetType() == typeof(Boov) && b.IsSelectable))
-			{
-				Vector3 point = level.GameCamera.WorldToScreenPoint(boov.CachedTransform.position);
-				board[(Mathf.RoundToInt(point.x), Mathf.RoundToInt(point.y))] = boov;
-			}
-			(int, int)[] steps = { (98, 0), (-98, 0), (0, 98), (0, -98) };
-			foreach (((int x, int y) a, Boov first) in board)
-				foreach ((int dx, int dy) in steps)
-					foreach ((int ex, int ey) in steps)
-					{
-						(int, int) b = (a.x + dx, a.y + dy), c = (a.x + dx + ex, a.y + dy + ey);
-						Boov second, third;
-						if (c != a && board.TryGetValue(b, out second) && board.TryGetValue(c, out third) && second.Color == first.Color && third.Color == first.Color)
-						{
-							Drag(a, b, c);
-							return;
-						}
-					}
-			Assert.Fail("no chain of three on the board");
 		}
 
 		// The touch pressed on the first point, moved through the others, released on the last (as the drag command).

@@ -133,6 +133,7 @@ namespace Player
 
 		static readonly string[] sScreens = { "IAPDisclaimer", "MainMenu", "MapScreen" };
 		static int sLevelCount;
+		static int sMiniLevelCount;
 		static List<int> sGates = new List<int>();
 
 		public static GameObject Banner(GameObject root)
@@ -151,7 +152,8 @@ namespace Player
 
 		// The levels of the map, Resources/Levels/Level<N>.json from 1 up, shared out in order by four worlds (the
 		// achievements name worlds 1 to 4, so each needs a level: four levels at least); world W is closed by the
-		// progression gate Resources/Levels/Gate<W>.json where there is one.
+		// progression gate Resources/Levels/Gate<W>.json where there is one. The mini map's levels are
+		// Resources/Levels/Level <N>_LS.json from 300 up (the names the mini map event's data lists).
 		public static void BuildWorldMap(WorldMap map)
 		{
 			List<Level> levels = new List<Level>();
@@ -159,6 +161,9 @@ namespace Player
 				levels.Add(level);
 			map.Worlds = new List<WorldMap.World>();
 			map.MiniWorld = new WorldMap.World { Id = "MiniWorld", Levels = new List<Level>() };
+			for (Level level; (level = Resources.Load<Level>("Levels/Level " + (300 + map.MiniWorld.Levels.Count) + "_LS")) != null; )
+				map.MiniWorld.Levels.Add(level);
+			sMiniLevelCount = map.MiniWorld.Levels.Count;
 			for (int w = 0; w < 4; w++)
 				map.Worlds.Add(new WorldMap.World
 				{
@@ -574,16 +579,17 @@ namespace Player
 			navigation.ButtonTransforms = options.Select(m => Button(navigation.gameObject, Part(navigation.transform, m.Substring(2, m.Length - 7) + "Button", null), m).transform).ToArray();
 			navigation.IconTransforms = navigation.ButtonTransforms.Select(b => Part(b, "Icon", null).transform).ToArray();
 			for (int n = 1; n <= sLevelCount; n++)
+				map.LevelMapElements.Add(LevelBubble(map, map.NormalMap, "Level" + n, n));
+			// The mini map, which the MiniMap button shows instead of the normal map while a mini map event runs, and its
+			// heading; a bubble per mini level (named MiniLevel<N>), off until the map gives it its level.
+			map.MiniMap = Part(map.Offset, "MiniMap", null);
+			map.MiniMapHeading = Part(map.transform, "MiniMapHeading", null);
+			for (int n = 1; n <= sMiniLevelCount; n++)
 			{
-				GameObject go = Part(map.NormalMap.transform, "Level" + n, typeof(LevelMapElement));
-				Button(go, go, "OnClick");
-				Parallax(map, go, 200f * (n - 1));
-				LevelMapElement element = go.GetComponent<LevelMapElement>();
-				element.LevelIcon = Part(go.transform, "LevelIcon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
-				element.LevelNumberText = Part(go.transform, "LevelNumber", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
-				element.StarRatingObject = StarRating(go.transform, "Stars");
-				element.Gift = Part(go.transform, "Gift", typeof(tk2dSprite));
-				map.LevelMapElements.Add(element);
+				LevelMapElement element = LevelBubble(map, map.MiniMap, "MiniLevel" + n, n);
+				element.miniLevelIcon = Part(element.transform, "MiniLevelIcon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+				element.gameObject.SetActive(false);
+				map.LevelMiniMapElements.Add(element);
 			}
 			// A gate element (named Gate<N>, tap: its popup) above the last level of each world that has a gate.
 			for (int g = 0; g < sGates.Count; g++)
@@ -598,6 +604,20 @@ namespace Player
 				gate.CarLeaving.SetActive(false);
 				map.Gates.Add(gate);
 			}
+		}
+
+		// A level's bubble on the map (tap: OnClick), the n-th from the bottom: its icon, number, stars and gift.
+		static LevelMapElement LevelBubble(MapScreen map, GameObject parent, string name, int n)
+		{
+			GameObject go = Part(parent.transform, name, typeof(LevelMapElement));
+			Button(go, go, "OnClick");
+			Parallax(map, go, 200f * (n - 1));
+			LevelMapElement element = go.GetComponent<LevelMapElement>();
+			element.LevelIcon = Part(go.transform, "LevelIcon", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+			element.LevelNumberText = Part(go.transform, "LevelNumber", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+			element.StarRatingObject = StarRating(go.transform, "Stars");
+			element.Gift = Part(go.transform, "Gift", typeof(tk2dSprite));
+			return element;
 		}
 
 		static MapParallax Parallax(MapScreen map, GameObject go, float y)

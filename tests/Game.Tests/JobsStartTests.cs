@@ -98,6 +98,27 @@ namespace Game.Tests
 				Assert.Equal(2, (LevelManager.Instance.Level as Level).LevelNumber);
 				Assert.Equal("Oh", GameFlowManager.Instance.SelectedCharacter);
 			}
+			// The mini map (main-minimap.txt): its first level won there, the game comes back to the mini map, the next
+			// bubble open and offered; the MiniMap button brings back the normal map, and the next launch keeps the progress.
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				run.DoFile("main-minimap.txt", "tap 20 20");
+				MapScreen map = MapScreen.Instance;
+				Assert.Equal(new[] { true, false }, new[] { map.MiniMap.activeSelf, map.NormalMap.activeSelf });
+				List<LevelMapElement> bubbles = map.LevelMiniMapElements;
+				Assert.False(bubbles[0].gameObject.activeSelf);
+				Assert.Equal(new[] { true, false }, bubbles.GetRange(1, 2).ConvertAll(b => b.GetComponent<BoxCollider>().enabled));
+				Assert.Same(bubbles[1].Level, GameFlowManager.Instance.SelectedLevel);
+				run.Do("tap 20 20", "frames 30", "send SpecialButtons/MiniMap SimulateClick", "frames 30");
+				Assert.Equal(new[] { false, true }, new[] { map.MiniMap.activeSelf, map.NormalMap.activeSelf });
+				run.Do("quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
+					Assert.True(HomePlayerProfile.Progression.GetMiniLevelIsCompleted(1, true));
+					Assert.False(HomePlayerProfile.Progression.GetMiniLevelIsCompleted(2, true));
+				}
+			}
 		}
 
 		// Then the map's automatic popups: the rating asked after the tenth game (main-rateapp.txt), and the Facebook

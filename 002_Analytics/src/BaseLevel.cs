@@ -371,6 +371,7 @@ public abstract class BaseLevel : ScriptableObject
 				{
 					//give us the correct restriction (overridden)
 					_currentAbTestingInstance._cachedRestriction = overriequestData.Restriction;
+					_currentAbTestingInstance.RestrictionSelected = overriequestData.Restriction is TimeLimit ? RestrictionType.TimeLimit : RestrictionType.LimitedMoves;
 				}
 
 				if(overriequestData.GoalCounts != null && Goals.Count == overriequestData.GoalCounts.Count)

@@ -88,8 +88,9 @@ public class FixedGridLevelManager : MonoBehaviour {
         // Inverts the spawn formula: x = -269 gives (-269 + 465) / 98 = 2. Only exact column x
         // values map back reliably, as integer division truncates.
         int boovCol = ((int)xpos - kStartingBoovXpos) / kBoovDiameter;
-        // Ignores positions outside tracked columns, columns already empty and pieces outside the
-        // column, so counts never go negative and match the pieces in each column.
+        // Ignores positions outside tracked columns and columns already empty, so counts never go
+        // negative, and a piece that is not in the column: one outside the grid (a spawner's keeps
+        // FixedXPos 0, column 4) lowers no column's count.
         if(boovCol < _boovColumnsTemp.Count && _boovColumnsTemp[boovCol] > 0 && _columns[boovCol].GetBoovIndex(boov) >= 0) {
             _boovColumnsTemp[boovCol]--;
             _columns[boovCol].RemoveBoov(boov);

@@ -12,6 +12,23 @@ public class LevelFailContinue : View
 {
 	public GameObject VideoButton;
 
+	// Listened to for the popup's life, as the map's theater button does: the manager reports a video watched to the end
+	// (the view counted) first, then its close.
+	void Start()
+	{
+		SupersonicAdsManager.Instance.OnSmekCoinsCredited += OnVideoWatched;
+		SupersonicAdsManager.Instance.OnVideoAdClosed += OnVideoClosed;
+	}
+
+	void OnDestroy()
+	{
+		if (SupersonicAdsManager.Instance != null)
+		{
+			SupersonicAdsManager.Instance.OnSmekCoinsCredited -= OnVideoWatched;
+			SupersonicAdsManager.Instance.OnVideoAdClosed -= OnVideoClosed;
+		}
+	}
+
 	protected override void OnShow()
 	{
 		VideoButton.SetActive(SupersonicAdsManager.Instance.FailScreenVideosAreAvailable);
@@ -35,10 +52,6 @@ public class LevelFailContinue : View
 	{
 		UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.VideoAdFlowEvent(Analytics.VideoAdFlowEvent.Contexts.Level, Analytics.VideoAdFlowEvent.FlowPoints.VideoStarted, HomePlayerProfile.VideoAd.FirstTimeLevelVideoStarted));
 		HomePlayerProfile.VideoAd.FirstTimeLevelVideoStarted = false;
-
-		// Listened to until the video closes: the manager reports a video watched to the end (the view counted) first.
-		SupersonicAdsManager.Instance.OnSmekCoinsCredited += OnVideoWatched;
-		SupersonicAdsManager.Instance.OnVideoAdClosed += OnVideoClosed;
 		SupersonicAdsManager.Instance.ShowVideo();
 	}
 
@@ -55,8 +68,6 @@ public class LevelFailContinue : View
 
 	void OnVideoClosed()
 	{
-		SupersonicAdsManager.Instance.OnSmekCoinsCredited -= OnVideoWatched;
-		SupersonicAdsManager.Instance.OnVideoAdClosed -= OnVideoClosed;
 		UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.VideoAdFlowEvent(Analytics.VideoAdFlowEvent.Contexts.Level, Analytics.VideoAdFlowEvent.FlowPoints.VideoClosed));
 	}
 

@@ -1,5 +1,5 @@
-// The start's commands, one per line: frames N, send OBJECT METHOD [ARG], tap X Y, drag X1 Y1 X2 Y2, screen, tree,
-// quit; and the phone's part: pause (the app is left: OnApplicationFocus(false), OnApplicationPause(true)), resume
+// The start's commands, one per line: frames N, send OBJECT METHOD [ARG], tap X Y, drag X1 Y1 X2 Y2 [X3 Y3 ...] (pressed
+// on the first point, moved through the others in turn, released on the last), screen, tree, quit; and the phone's part: pause (the app is left: OnApplicationFocus(false), OnApplicationPause(true)), resume
 // (it comes back: OnApplicationPause(false), OnApplicationFocus(true)), push FIELD=VALUE ... (a push notification
 // arrives with those fields, handed to the game by the Swrve SDK; a word without = goes on the value before it),
 // message N (the N-th button of the Swrve in-app message on show, as `screen` lists them, is pressed). OBJECT is a
@@ -40,7 +40,7 @@ namespace Player
 						Tap(F(words[1]), F(words[2]));
 						break;
 					case "drag":
-						Drag(F(words[1]), F(words[2]), F(words[3]), F(words[4]));
+						Drag(words.Skip(1).Select(F).ToArray());
 						break;
 					case "screen":
 						PrintScreen(output);
@@ -142,7 +142,11 @@ namespace Player
 			if (SwrveService.Instance == null)
 				output.WriteLine("no push receiver");
 			else
-				SwrveService.Instance.SDK.NotificationReceived(fields);
+			{
+				// The push reaches the game as a message does: an exception in its handling is logged and the run goes on.
+				try { SwrveService.Instance.SDK.NotificationReceived(fields); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 		}
 
 		static void PressMessageButton(int number, TextWriter output)
@@ -196,17 +200,20 @@ namespace Player
 			Engine.Frame();
 		}
 
-		static void Drag(float x1, float y1, float x2, float y2)
+		static void Drag(float[] xy)
 		{
-			Engine.SetMouse(x1, y1, true);
+			if (xy.Length < 4 || xy.Length % 2 != 0)
+				throw new FormatException();
+			Engine.SetMouse(xy[0], xy[1], true);
 			Engine.Frame();
-			for (int i = 1; i <= DragSteps; i++)
-			{
-				float k = (float)i / DragSteps;
-				Engine.SetMouse(x1 + (x2 - x1) * k, y1 + (y2 - y1) * k, true);
-				Engine.Frame();
-			}
-			Engine.SetMouse(x2, y2, false);
+			for (int p = 2; p < xy.Length; p += 2)
+				for (int i = 1; i <= DragSteps; i++)
+				{
+					float k = (float)i / DragSteps;
+					Engine.SetMouse(xy[p - 2] + (xy[p] - xy[p - 2]) * k, xy[p - 1] + (xy[p + 1] - xy[p - 1]) * k, true);
+					Engine.Frame();
+				}
+			Engine.SetMouse(xy[xy.Length - 2], xy[xy.Length - 1], false);
 			Engine.Frame();
 		}
 

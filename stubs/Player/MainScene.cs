@@ -378,6 +378,7 @@ namespace Player
 						Button(friends.FriendButtonPrefab, friends.FriendButtonPrefab, "SetSelected");
 					friends.CheckAllCheckmark = Part(Button(friends, "CheckAllButton", "CheckAll").transform, "Checkmark", null);
 					friends.NextButton = Button(friends, "NextButton", friends is GiveLivesMenu ? "SendLives" : "AskFriendsForLives");
+					Button(friends, "CloseButton", "Close");
 					break;
 				case ProgressionGatePopup gate:
 					gate.PlayNextChallengeButton = Button(gate, "PlayNextChallengeButton", "SlushiousChallenges");

@@ -372,20 +372,5 @@ namespace Game.Tests
 				Assert.Equal("MapScreen", GameRun.Shown().Name);
 			}
 		}
-
-		// The touch pressed on the first point, moved through the others, released on the last (as the drag command).
-		internal static void Drag(params (int x, int y)[] points)
-		{
-			Engine.SetMouse(points[0].x, points[0].y, true);
-			Engine.Frame();
-			for (int i = 1; i < points.Length; i++)
-				for (int step = 1; step <= 10; step++)
-				{
-					Engine.SetMouse(Mathf.Lerp(points[i - 1].x, points[i].x, step / 10f), Mathf.Lerp(points[i - 1].y, points[i].y, step / 10f), true);
-					Engine.Frame();
-				}
-			Engine.SetMouse(points[points.Length - 1].x, points[points.Length - 1].y, false);
-			Engine.Frame();
-		}
 	}
 }

@@ -190,7 +190,7 @@ namespace Game.Tests
 						Boov second, third;
 						if (c != a && board.TryGetValue(b, out second) && board.TryGetValue(c, out third) && second.Color == first.Color && third.Color == first.Color)
 						{
-							JobsLevelTests.Drag(a, b, c);
+							Player.Commands.Run($"drag {a.x} {a.y} {b.Item1} {b.Item2} {c.Item1} {c.Item2}", System.IO.TextWriter.Null);
 							return;
 						}
 					}

@@ -19,8 +19,7 @@ namespace Game.Tests
 				level.OnNewScore += points.Add;
 
 				// The top row left to right, then the second row back: twelve pieces, the first move.
-				JobsLevelTests.Drag((75, 979), (565, 979), (565, 881), (75, 881));
-				run.Do("frames 75");
+				run.Do("drag 75 979 565 979 565 881 75 881", "frames 75");
 				// Places past the table's ten keep its last score; the goal's 2,000 points come as it is met.
 				Assert.Equal(new[] { 50, 100, 150, 200, 250, 300, 350, 400, 2000, 450, 500, 500, 500 }, points);
 				Assert.Equal(LevelManager.GameLogicStates.Ended, level.CurrentState);

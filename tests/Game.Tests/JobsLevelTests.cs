@@ -244,19 +244,18 @@ namespace Game.Tests
 		[Fact]
 		public void Job12_TheMovesBesideTheObstaclesClearThemAndTheObstaclesActAfterEachMove()
 		{
-			// The command files from the start: level 1 won, then level 2's and level 3's obstacles played, each file on a
-			// new launch on the data folder the one before left. The goals left show on the screen after each move (level
-			// 2: babies, cluster pieces, the Gorg ship; level 3: bombs, the switch, the delivery, the line destroyer), the
+			// The command files from the start: level 1 won, then level 2's obstacles played, on a new launch on the data folder
+			// the first left. The goals left show on the screen after each move (babies, cluster pieces, the Gorg ship), the
 			// obstacles in the tree.
-			string data = GameRun.DataAfter("level-win.txt");
-			string[] level2, level3;
-			using (GameRun run = new GameRun(data))
+			string[] level2;
+			using (GameRun run = new GameRun(GameRun.DataAfter("level-win.txt")))
 			{
 				level2 = run.DoFile("level-obstacles.txt").Split("> drag");
-				run.Do("quit");
+				// The mystery box's prize, given at the tally: a life (four before), 50 coins or a Rainbowfy charge beside
+				// the one its unlock gives.
+				Assert.True(HomePlayerProfile.Player.Lives == 5 || HomePlayerProfile.Player.VirtualCurrency >= Coins(level2[0]) + 50 ||
+					HomePlayerProfile.Powerup.GetPowerUpCount(Rainbowfy.Id) == 2);
 			}
-			using (GameRun run = new GameRun(data))
-				level3 = run.DoFile("level-switch.txt").Split("> drag");
 
 			// A baby freed, the ice spread, the mystery box gone to the HUD's gift spot.
 			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"2\" \"1\"", level2[1]);
@@ -278,19 +277,6 @@ namespace Game.Tests
 			Assert.Contains("    Unfoompable [", level2[8]);
 			Assert.DoesNotContain("    Cluster [BoovCluster]", level2[8]);
 			Assert.Contains("view LevelViews/ViewManager/LevelPassMenu(Clone) [LevelPassMenu]", level2[8]);
-
-			// Level 3: the bomb tutorial and Oh's move tutorial; then the bomb cleared, the object delivered (its delivery line
-			// moved onto it by the activator's platform) and the sizing obstacle grown; the switch, purple since that move,
-			// cleared, and the line destroyer's line gone when its platform met the object that clears it.
-			Assert.Contains("GenericFTUEBanner/TitleTextMesh: \"Bombs\"", level3[0]);
-			Assert.Contains("GenericFTUEBanner/DescriptionTextMesh: \"to refill its special move.\"", level3[0]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x4: \"3\" \"1\" \"1\" \"1\"", level3[0]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x4: \"2\" \"1\" \"0\" \"1\"", level3[1]);
-			Assert.DoesNotContain("    Delivery [ObjectDelivery", level3[1]);
-			Assert.Contains("      Small [CircleCollider2D] (inactive)\n      Large [CircleCollider2D]\n", level3[1]);
-			Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x4: \"2\" \"0\" \"0\" \"0\"", level3[2]);
-			Assert.DoesNotContain("    LineDestroyerObject [", level3[2]);
-			Assert.Contains("      Small [CircleCollider2D]\n      Large [CircleCollider2D] (inactive)\n", level3[2]);
 		}
 
 		[Fact]

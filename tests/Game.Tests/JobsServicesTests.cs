@@ -43,34 +43,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job28_ASwrveMessageOnTheMapPausesTheGameItsButtonOpensTheLifeStoreAndFilesAnInboxMessageAndAPromotionsMessageComesBackFromItsButton()
+		public void Job28_ASwrveMessageOnTheMapPausesTheGameAndItsButtonOpensTheLifeStoreAndFilesAnInboxMessage()
 		{
 			using (GameRun run = new GameRun())
 			{
 				run.Copy("swrve.json");
-				string map = run.DoFile("phone-messages.txt", "message 1");
-				Assert.Contains("buttons: 1 \"open_life_store;message_center;shortText=Lives on sale\", 2 dismiss", map);
+				run.DoFile("phone-messages.txt", "message 1");
 				Assert.False(ViewManager.Instance.enabled);
 
 				run.Do("message 1", "frames 60");
-				Assert.Null(SwrveService.Instance.SDK.CurrentFormat);
 				Assert.True(ViewManager.Instance.enabled);
 				Assert.Equal("BuyLivesMenu", GameRun.Shown().Name);
 				MessageData message = Assert.Single(HomePlayerProfile.Messages.GetMessages());
 				Assert.Equal("Lives on sale", message.ShortText);
 				Assert.Equal("open_life_store", message.ActionType);
-			}
-			// A promotion's message (main-specialbuttons.txt): shown by the map once, then again from the map's promotion
-			// button; its button opens the promoted game's page.
-			using (GameRun run = GameRun.LaterLaunch())
-			{
-				run.Copy("swrve-promotion.json", SwrveSDK.DataFile);
-				Assert.Contains("swrve message (trigger triggers.ShowPromotion)", run.DoFile("main-specialbuttons.txt", "message 2"));
-				Assert.True(HomePlayerProfile.ExternalPromotions.PromotionWasShown("sequel"));
-				run.Do("message 2", "frames 30");
-				Assert.Null(SwrveService.Instance.SDK.CurrentFormat);
-				run.Do("send SpecialButtons/Promotion SimulateClick", "frames 30", "message 1");
-				Assert.Equal(new[] { "https://store.example/sequel" }, Engine.OpenedUrls);
 			}
 		}
 

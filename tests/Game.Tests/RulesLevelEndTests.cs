@@ -19,18 +19,13 @@ namespace Game.Tests
 			Run.Do("frames 410");
 		}
 
-		// Five moves of three pieces fall short of the goal: the level is lost and its popup offers to continue. With 50
-		// coins, Continue buys five moves for 30 and the level goes on, its life given back.
+		// Level 1 cut to one move by the remote config: a move of three pieces falls short of the goal and loses the level
+		// (Job08 checks the loss). With 50 coins, Continue buys five moves for 30 and the level goes on, its life given back.
 		[Fact]
 		public void AMovesLevelLostOnItsLastMoveContinuesWithFiveMoreMoves()
 		{
-			InLevel1(null, 50);
-			for (int i = 0; i < 5; i++)
-				Run.Do("drag 75 979 271 979", "frames 45");
-			Assert.Contains("buttons: ContinueButton, QuitButton", Run.Do("frames 45", "screen"));
-			Assert.Equal(4, HomePlayerProfile.Player.Lives);
-
-			Run.Do("send ContinueButton SimulateClick", "frames 30");
+			InLevel1("moves, 1", 50);
+			Run.Do("drag 75 979 271 979", "frames 90", "send ContinueButton SimulateClick", "frames 30");
 			Assert.Null(GameRun.Shown());
 			Assert.Equal(20, HomePlayerProfile.Player.VirtualCurrency);
 			Assert.Equal(5, HomePlayerProfile.Player.Lives);

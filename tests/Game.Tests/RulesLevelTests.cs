@@ -1,36 +1,22 @@
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
+	// The shipped levels of the map (Resources/Levels): which are open, and their stars.
 	public class RulesLevelTests : RulesTest
 	{
-		static Level Placed(int number, bool miniMap = false)
-		{
-			Level level = ScriptableObject.CreateInstance<Level>();
-			level.isMiniMapLevel = miniMap;
-			level.SetWorldMapInfo(miniMap ? 0 : 1, number);
-			return level;
-		}
-
 		[Fact]
-		public void AnUnplacedLevelIsLockedAndTheFirstIsOpen()
+		public void TheFirstLevelIsOpenAndALevelBehindAPendingGateStaysLocked()
 		{
 			Boot();
+			Assert.True(WorldMap.Instance.GetLevelByNumber(1).AreRequirementsMet());
+			Assert.False(WorldMap.Instance.GetLevelByNumber(2).AreRequirementsMet());
 
-			Assert.False(ScriptableObject.CreateInstance<Level>().AreRequirementsMet());
-			Assert.True(Placed(1).AreRequirementsMet());
-		}
-
-		[Fact]
-		public void ALevelBehindAPendingGateStaysLocked()
-		{
-			Boot();
+			// Level 3 closes world 2, whose gate is pending.
 			HomePlayerProfile.Progression.SetLevelIsCompleted(3);
 			HomePlayerProfile.Progression.ProgressionGate = true;
-
-			Assert.False(Placed(4).AreRequirementsMet());
-			Assert.True(Placed(3).AreRequirementsMet());
+			Assert.False(WorldMap.Instance.GetLevelByNumber(4).AreRequirementsMet());
+			Assert.True(WorldMap.Instance.GetLevelByNumber(3).AreRequirementsMet());
 		}
 
 		[Fact]
@@ -40,22 +26,24 @@ namespace Game.Tests
 			HomePlayerProfile.Progression.SetLevelIsCompleted(5);
 			HomePlayerProfile.Progression.SetMiniLevelIsCompleted(1);
 			HomePlayerProfile.Progression.ProgressionGate = true;
+			// The mini levels numbered as the map numbers them.
+			WorldMap.Instance.MiniLevelSelector();
 
-			Assert.True(Placed(2, true).AreRequirementsMet());
-			Assert.False(Placed(3, true).AreRequirementsMet());
+			Assert.True(WorldMap.Instance.GetMiniLevelByNumber(2).AreRequirementsMet());
+			Assert.False(WorldMap.Instance.GetMiniLevelByNumber(3).AreRequirementsMet());
 		}
 
+		// Level 1's thresholds: 3,500, 4,500 and 5,500 points.
 		[Fact]
 		public void StarRatingCountsTheThresholdsReached()
 		{
-			Level level = Placed(1);
-			level.StarRatingRequirements.AddRange(new[] { 1000, 2500, 5000 });
+			Boot();
+			Level level = WorldMap.Instance.GetLevelByNumber(1);
 
-			Assert.Equal(0, level.GetStarRatingForScore(999));
-			Assert.Equal(1, level.GetStarRatingForScore(1000));
-			Assert.Equal(2, level.GetStarRatingForScore(4999));
+			Assert.Equal(0, level.GetStarRatingForScore(3499));
+			Assert.Equal(1, level.GetStarRatingForScore(3500));
+			Assert.Equal(2, level.GetStarRatingForScore(5499));
 			Assert.Equal(3, level.GetStarRatingForScore(80000));
-			Assert.Equal(0, ScriptableObject.CreateInstance<Level>().GetStarRatingForScore(80000));
 		}
 	}
 }

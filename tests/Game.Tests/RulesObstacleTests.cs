@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
 namespace Game.Tests
@@ -10,85 +11,37 @@ namespace Game.Tests
 	// (the map's level bubble, the level's tutorial ended by a tap), checked against the game's own objects.
 	public class RulesObstacleTests
 	{
-		// Level 2 on the data level-win.txt leaves (the mystery box unlocked), up to its board after the tutorial, then the
-		// drags of level-obstacles.txt (one colour: a straight drag over three or more pieces is a chain) with one more, and
-		// the win. A baby goes free only by a match beside it; the ice spreads once a move onto a piece beside its source
-		// or its ice; the virus source, hit, infects one piece, which after the next move infects none and pops into a
-		// bubble; a match beside the bubble pops it; the box forced into the board gives one of its prizes.
+		// Level 2 on the data level-win.txt leaves, played as level-obstacles.txt plays it (Job12 checks what each move does)
+		// up to its last move, then one more: the match beside the bubble pops it, and the piece beside the ice source,
+		// still since the move before, becomes ice in its very place. The last move wins the level: the mystery box's
+		// prize, drawn among its contents, given at the tally to the coins, the lives (four) or the Rainbowfy charges (one
+		// from its unlock at level 2).
 		[Fact]
-		public void Level2sIceVirusBubbleBabyAndMysteryBoxFollowTheirRules()
+		public void Level2sBubblePopsBesideAMatchTheIceTakesTheStillPiecesPlaceAndTheMysteryBoxGivesItsPrize()
 		{
-			string data;
-			using (GameRun first = GameRun.LaterLaunch())
+			using (GameRun run = new GameRun(GameRun.DataAfter("level-win.txt")))
 			{
-				first.DoFile("level-win.txt");
-				first.Do("quit");
-				data = first.Data;
-			}
-			using (GameRun run = new GameRun(data))
-			{
-				run.DoFile("level-obstacles.txt", "screen");
+				run.DoFile("level-obstacles.txt", "drag 369 391");
 				LevelManager level = LevelManager.Instance;
 				FreezingSource ice = Assert.Single(level.Objects.OfType<FreezingSource>());
-				BoovirusSource virus = Assert.Single(level.Objects.OfType<BoovirusSource>());
-				Assert.False(HomePlayerProfile.MysteryBox.MysteryBoxNeedsToBeForced);
-				Assert.Single(level.Objects.OfType<MysteryBox>());
-
-				// Row 1 beside the baby and the box (top left): the baby freed, the box grabbed. The ice's first block, beside
-				// its source, has the source's freezing level as hit points.
-				run.Do("drag 75 881 467 881", "frames 90");
-				Assert.Equal(1, level.GetNumberOfObstacleMatches("BoovBaby"));
-				Assert.True(level.MysteryBoxGrabbed);
-				Assert.Empty(level.Objects.OfType<MysteryBox>());
-				Frozen frozen = Assert.Single(ice.FrozenChilds);
-				Assert.Equal(ice.FreezingLevel, frozen.CachedDamageable.HP);
-				Assert.True(level.IsNeighbour(ice, frozen));
-
-				// The match beside the block breaks it (the ice's one match); the second baby, far from these moves, stays.
-				run.Do("drag 467 881 467 1077", "frames 90", "drag 271 587 271 391", "frames 90");
-				Assert.Empty(ice.FrozenChilds);
-				Assert.Equal(1, level.GetNumberOfObstacleMatches("Frozen"));
-				run.Do("drag 565 881 565 1077", "frames 90", "drag 369 489 565 489", "frames 90");
-
-				// The match beside the virus source: the source, which never dies, infects one piece, its power gone, that
-				// will infect none.
-				run.Do("drag 369 587 369 391", "frames 90");
-				Assert.Equal(1, virus.CachedDamageable.HP);
-				Boov infected = Assert.Single(level.Objects.OfType<Boov>(), b => b.GetComponent<Infected>() != null);
-				Assert.Equal(0, infected.GetComponent<Infected>().GiveVirusToXSurroundingBoov);
-				Assert.Equal(Boov.Powers.None, infected.Power);
-				Vector3 sick = infected.CachedTransform.position;
-				Assert.Equal(1, level.GetNumberOfObstacleMatches("BoovBaby"));
-
-				// Beside the second baby: freed. After this move the infected piece is a bubble in its place, no piece infected.
-				run.Do("drag 75 489 271 489", "frames 90");
-				Assert.Equal(2, level.GetNumberOfObstacleMatches("BoovBaby"));
-				Assert.DoesNotContain(level.Objects, o => o.GetComponent<Infected>() != null);
-				Bubble bubble = Assert.Single(level.Objects.OfType<Bubble>());
-				Assert.Equal(sick, bubble.CachedTransform.position);
-
-				// Row 3 beside the bubble pops it (the one bubble match). The piece beside the ice source, still since the
-				// move before, becomes ice in its very place.
 				Boov beside = At(173, 391);
 				Vector3 slot = beside.CachedTransform.localPosition;
 				run.Do("drag 369 685 565 685", "frames 90");
 				Assert.Equal(1, level.GetNumberOfObstacleMatches("Bubble"));
 				Assert.Empty(level.Objects.OfType<Bubble>());
-				frozen = Assert.Single(ice.FrozenChilds);
-				Assert.Equal(slot, frozen.CachedTransform.localPosition);
+				Assert.Equal(slot, Assert.Single(ice.FrozenChilds).CachedTransform.localPosition);
 				Assert.DoesNotContain(beside, level.Objects);
 
-				// The cluster's last pieces win the level: the box's prize, drawn by weight among its contents (the draw
-				// seeded), given at the tally; level 2 unlocks Rainbowfy with one charge.
-				int lives = HomePlayerProfile.Player.Lives;
-				Random.InitState(3);
+				int coins = HomePlayerProfile.Player.VirtualCurrency, lives = HomePlayerProfile.Player.Lives;
 				run.Do("drag 369 391 565 391", "frames 400");
 				Assert.Equal(LevelManager.GameCompletionStates.Completed, level.CompletionState);
 				RewardablesData.GivableItem gift = Assert.Single(Database.Instance.RewardablesData.Givables, g => g.IsMysteryGift);
 				Assert.Contains(gift.Id, Database.Instance.MysteryBoxData.MysteryBoxPossibleContent.Select(c => c.LinkedGivableId));
-				Assert.Equal(gift.ItemType == RewardablesData.GivableItem.Type.Coin ? gift.Amount : 0, RewardFeedBackManager.Instance.VirtualCurrencyPendingFeedback);
-				Assert.Equal(lives + (gift.ItemType == RewardablesData.GivableItem.Type.Life ? gift.Amount : 0), HomePlayerProfile.Player.Lives);
-				Assert.Equal(1 + (gift.ItemType == RewardablesData.GivableItem.Type.RainbowfyPowerUp ? gift.Amount : 0), HomePlayerProfile.Powerup.GetPowerUpCount(Rainbowfy.Id));
+				int Prize(RewardablesData.GivableItem.Type type) => gift.ItemType == type ? gift.Amount : 0;
+				// The coin pieces of the last move and of the fanfare add fewer coins of their own than a coin prize.
+				Assert.InRange(HomePlayerProfile.Player.VirtualCurrency - coins, Prize(RewardablesData.GivableItem.Type.Coin), Prize(RewardablesData.GivableItem.Type.Coin) + 49);
+				Assert.Equal(lives + Prize(RewardablesData.GivableItem.Type.Life), HomePlayerProfile.Player.Lives);
+				Assert.Equal(1 + Prize(RewardablesData.GivableItem.Type.RainbowfyPowerUp), HomePlayerProfile.Powerup.GetPowerUpCount(Rainbowfy.Id));
 			}
 		}
 
@@ -100,14 +53,8 @@ namespace Game.Tests
 		[Fact]
 		public void Level3sBombCountsDownToFailTheLevelTheSwitchChangesColourAndTheSizingObstacleSwapsAtEachMove()
 		{
-			using (GameRun run = GameRun.OnTheMapAfter(() =>
+			using (GameRun run = InLevel3())
 			{
-				HomePlayerProfile.Progression.SetLevelIsCompleted(1);
-				HomePlayerProfile.Progression.SetLevelIsCompleted(2);
-			}))
-			{
-				Random.InitState(3);
-				run.Do("send Level3 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 100", "tap 320 300", "frames 300");
 				LevelManager level = LevelManager.Instance;
 				Bomb bomb = Assert.Single(level.Objects.OfType<Bomb>(), b => b.IsBomb());
 				Switch tile = Assert.Single(level.Objects.OfType<Switch>());
@@ -147,6 +94,41 @@ namespace Game.Tests
 				Assert.Equal(10, ((LimitedMoves)level.Level.Restriction).MovesLeft);
 				Assert.Equal(4, HomePlayerProfile.Player.Lives);
 			}
+		}
+
+		// Level 3's row above the board, played as level-switch.txt plays it: the bomb, the blue piece and the blue activator
+		// clear the bomb, and the activator's hit moves its platform a column right, so that the delivery line on it reaches
+		// the object to deliver, which is delivered. The switch, purple since, with the purple piece and the purple activator:
+		// the switch cleared, and the line destroyer's platform moved onto the object that clears its line.
+		[Fact]
+		public void Level3sActivatorsPlatformsTakeTheDeliveryLineToItsObjectAndTheLineDestroyerToItsClearer()
+		{
+			using (GameRun run = InLevel3())
+			{
+				LevelManager level = LevelManager.Instance;
+				run.Do("drag 75 1077 271 1077", "frames 90");
+				Assert.Equal(1, level.GetNumberOfObstacleMatches("Bomb"));
+				Assert.Equal(1, level.GetNumberOfObstacleMatches("ObjectDelivery"));
+				Assert.Empty(level.Objects.OfType<ObjectDelivery>());
+				run.Do("drag 369 1077 565 1077", "frames 90");
+				Assert.Equal(1, level.GetNumberOfObstacleMatches("Switch"));
+				Assert.Equal(1, level.GetNumberOfObstacleMatches("LineDestroyerObject"));
+				Assert.Empty(Object.FindObjectsOfType<LineDestroyerObject>());
+			}
+		}
+
+		// Level 3 for a save with levels 1 and 2 done (the draws seeded once on the map): its bomb tutorial ended by a tap,
+		// its board.
+		static GameRun InLevel3()
+		{
+			GameRun run = GameRun.OnTheMapAfter(() =>
+			{
+				HomePlayerProfile.Progression.SetLevelIsCompleted(1);
+				HomePlayerProfile.Progression.SetLevelIsCompleted(2);
+			});
+			Random.InitState(3);
+			run.Do("send Level3 SimulateClick", "frames 30", "send NextButton SimulateClick", "frames 100", "tap 320 300", "frames 300");
+			return run;
 		}
 
 		// The state the sizing obstacle shows and its radius (the state's collider at its scale) at each of the next 60

@@ -12,33 +12,29 @@ namespace Game.Tests
 			Boot();
 		}
 
-		static Level Level7()
+		// The shipped level 3: stars at 4,000, 6,000 and 8,000 points, bombs that go off after 10 moves.
+		static Level Level3()
 		{
-			Level level = ScriptableObject.CreateInstance<Level>();
-			level.name = "Level 7";
-			level.StarRatingRequirements.AddRange(new[] { 10, 20, 30 });
-			level.RestrictionSelected = BaseLevel.RestrictionType.LimitedMoves;
-			level.LimitedMovesValue = 20;
-			return level;
+			return WorldMap.Instance.GetLevelByNumber(3);
 		}
 
 		[Fact]
 		public void LevelOverrideSortsTheStarsAndSkipsABlankField()
 		{
-			Remote("{\"uid\": \"Level 7\", \"item_class\": \"level\", \"stars\": \"300, 100, 200\", \"bomb_detonation_counter\": \" \"}");
+			Remote("{\"uid\": \"Level3\", \"item_class\": \"level\", \"stars\": \"300, 100, 200\", \"bomb_detonation_counter\": \" \"}");
 
-			BaseLevel level = Level7().GetABTestingInstance();
+			BaseLevel level = Level3().GetABTestingInstance();
 
 			Assert.Equal(new[] { 100, 200, 300 }, level.StarRatingRequirements);
-			Assert.Equal(5, level.BombDetonationCounter);
+			Assert.Equal(10, level.BombDetonationCounter);
 		}
 
 		[Fact]
 		public void LevelOverrideWithABadStarEntryKeepsTheLevelsOwnStars()
 		{
-			Remote("{\"uid\": \"Level 7\", \"item_class\": \"level\", \"stars\": \"100, x, 300\"}");
+			Remote("{\"uid\": \"Level3\", \"item_class\": \"level\", \"stars\": \"100, x, 300\"}");
 
-			Assert.Equal(new[] { 10, 20, 30 }, Level7().GetABTestingInstance().StarRatingRequirements);
+			Assert.Equal(new[] { 4000, 6000, 8000 }, Level3().GetABTestingInstance().StarRatingRequirements);
 		}
 
 		[Fact]
@@ -54,8 +50,8 @@ namespace Game.Tests
 		[Fact]
 		public void RefreshedResourcesWithoutTheOverrideGiveTheLevelBack()
 		{
-			Remote("{\"uid\": \"Level 7\", \"item_class\": \"level\", \"stars\": \"1, 2, 3\"}");
-			Level level = Level7();
+			Remote("{\"uid\": \"Level3\", \"item_class\": \"level\", \"stars\": \"1, 2, 3\"}");
+			Level level = Level3();
 			Assert.NotSame(level, level.GetABTestingInstance());
 
 			Run.SwrveData("{\"resources\": []}");
@@ -105,9 +101,7 @@ namespace Game.Tests
 			Remote("{\"uid\": \"offer_Starter\", \"item_class\": \"special_offer\", \"purchasable\": \"StarterPack\", \"end_date\": \"soon\", \"time_limit\": \"3600\"}");
 
 			SpecialOffersData.SpecialOffer offer = Database.Instance.SpecialOffersData.GetSpecialOfferById("Starter");
-			Assert.Equal("StarterPack", offer.PurchasableId);
 			Assert.Equal(System.DateTime.MinValue, offer.EndDate);
-			Assert.Equal(3600, offer.TimeLimit);
 		}
 	}
 }

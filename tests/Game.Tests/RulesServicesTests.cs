@@ -8,8 +8,9 @@ namespace Game.Tests
 	public class RulesServicesTests : RulesTest
 	{
 		// Once the player has signed in to Google Play from the navigation menu's achievements button (which hands the
-		// game's achievements to the services), the counters that a level's end reports reach Google Play as their share
-		// of the achievement's target: whole once reached, at least 1% once begun, nothing before.
+		// game's achievements to the services), the counters that a level's end reports (here the shipped gate's first
+		// challenge level, which reports only these) reach Google Play as their share of the achievement's target: whole once
+		// reached, at least 1% once begun, nothing before.
 		[Fact]
 		public void AchievementCountersReachGooglePlayAsTheirShareOfTheTarget()
 		{
@@ -25,7 +26,7 @@ namespace Game.Tests
 			Run.Do("send PlayAsGuestButton SimulateClick", "frames 90");
 			Run.Do("send MenuButton SimulateClick", "frames 30", "send LeaderboardButton SimulateClick", "frames 2");
 
-			AchievementManager.Instance.UpdateEndLevelRelatedAchievements(ScriptableObject.CreateInstance<SlushiousChallengeLevel>(), true);
+			AchievementManager.Instance.UpdateEndLevelRelatedAchievements(WorldMap.Instance.GetGateByNumber(1).Challenges[0], true);
 			Engine.Frames(2);
 
 			var reported = Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active).Achievements;
@@ -33,6 +34,26 @@ namespace Game.Tests
 			Assert.Equal(50.0, reported["blue2"], 3);
 			Assert.Equal(1.0, reported["blue3"], 3);
 			Assert.Equal(0.0, reported["babies"]);
+		}
+
+		// A promotion running (the sample campaign swrve-promotion.json: "sequel" and its Swrve message): the map of a later
+		// launch shows its message once, and not on the next launch; the map's promotion button shows it again, and its first
+		// button opens the promoted game's store page.
+		[Fact]
+		public void APromotionsMessageShowsOnceOnTheMapThenFromItsButtonWhichOpensThePromotedGamesPage()
+		{
+			Run.Copy("swrve-promotion.json", SwrveSDK.DataFile);
+			Boot();
+			Run.PastAgeGate();
+			Run.Do("send PlayAsGuestButton SimulateClick", "frames 400");
+			Relaunch();
+			Assert.Contains("swrve message (trigger triggers.ShowPromotion)", Run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90", "screen"));
+			Run.Do("message 2", "frames 30");
+			Relaunch();
+			Assert.DoesNotContain("swrve message", Run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90", "screen"));
+
+			Run.Do("send SpecialButtons/Promotion SimulateClick", "frames 30", "message 1");
+			Assert.Equal(new[] { "https://store.example/sequel" }, Engine.OpenedUrls);
 		}
 
 		// A device that an older dictionary of the CDN left: the wheel's bundle under its old file, world 2's as it still

@@ -151,13 +151,14 @@ namespace Game.Tests
 				run.Do("send ButtonSpecialMove SimulateClick", "frames 30", "tap 320 600", "frames 5");
 				List<Boov> changed = before.Keys.Where(b => b.Color != before[b]).ToList();
 				Assert.InRange(changed.Count, 1, 6);
-				foreach (Boov boov in changed)
-				{
-					// A neighbour's colour: its own, or the one the wave gave it first.
-					List<Boov> neighbours = LevelManager.Instance.GetAllNeighbouringBoovs(boov).Where(before.ContainsKey).ToList();
-					Assert.Contains(boov.Color, neighbours.Select(n => before[n]).Concat(neighbours.Where(changed.Contains).Select(n => n.Color)));
-					Assert.Equal(boov.Color, boov.GetOriginalColor());
-				}
+				Assert.All(changed, b => Assert.Equal(b.Color, b.GetOriginalColor()));
+				// Each took a neighbour's colour: one the neighbour had before the move, or one the wave gave a neighbour
+				// that took its own so.
+				List<Boov> taken = new List<Boov>();
+				for (Boov next; (next = changed.Except(taken).FirstOrDefault(b => LevelManager.Instance.GetAllNeighbouringBoovs(b)
+					.Any(n => before.ContainsKey(n) && before[n] == b.Color || taken.Contains(n) && n.Color == b.Color))) != null; )
+					taken.Add(next);
+				Assert.Equal(changed.Count, taken.Count);
 				run.Do("frames 60");
 				TutorialEnded(Character.kTipSpecialAbility);
 			}

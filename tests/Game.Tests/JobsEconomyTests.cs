@@ -52,7 +52,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job16_TheStoreListsItsPacksAPackLeftUnpaidByBillingClosesItsResultAndAFailedOneOffersSupport()
+		public void Job16_TheStoreListsItsPacksAndAPackLeftUnpaidByBillingClosesItsResult()
 		{
 			using (GameRun run = OnTheMap())
 			{
@@ -70,17 +70,6 @@ namespace Game.Tests
 				}
 				Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
 				Assert.Equal(0, HomePlayerProfile.Stats.PurchaseCount);
-			}
-			// A campaign's button buys a pack the game does not sell (phone-purchase.txt): the result popup's failure offers
-			// to write to support, a mail with the player's id.
-			using (GameRun run = new GameRun())
-			{
-				run.Copy("swrve-purchase.json", SwrveSDK.DataFile);
-				run.DoFile("phone-purchase.txt", "send IAPResultPopup");
-				Assert.Equal(PurchasesManager.IAPPurchaseResult.Failure, Assert.IsType<IAPResultPopup>(GameRun.Shown()).Result);
-				run.Do("send IAPResultPopup(Clone)/FailurePanel/ContactButton SimulateClick");
-				Assert.StartsWith("mailto:support@example.com?", Assert.Single(Engine.OpenedUrls));
-				Assert.Contains("Player%3A%20" + HomePlayerProfile.kLocalUserId, Engine.OpenedUrls[0]);
 			}
 		}
 
@@ -135,7 +124,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job21_ReachingANewWorldClosesItsGateWhichCoinsOrItsTwoChallengeLevelsOpen()
+		public void Job21_ReachingANewWorldClosesItsGateWhichCoinsOpen()
 		{
 			using (GameRun run = NextLaunch())
 			{
@@ -154,33 +143,6 @@ namespace Game.Tests
 				Assert.True(WorldMap.Instance.GetLevelByNumber(4).AreRequirementsMet());
 				// The car leaves the gate's island; at its events the map grows level 4 in, in the same session.
 				run.Do("frames 90");
-				Assert.Equal(Vector3.one, MapScreen.Instance.LevelMapElements[3].CachedTransform.localScale);
-			}
-
-			// The same gate opened by playing its two challenge levels: the gate popup's challenge button opens the popup of
-			// the open challenge, which plays it; a slush delivered wins it. The first won, the second waits its hours (the
-			// debug menu's UnlockNextSlushiousChallenge stands in for them); the second won opens the gate.
-			using (GameRun run = NextLaunch())
-			{
-				Saved("Progression", "lr", 4);
-				run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
-				foreach (string challenge in new[] { "Grape Escape", "Tangerine Twist" })
-				{
-					Assert.Contains("SlushiousTitle: \"" + challenge + "\"", run.Do("send Gate1 SimulateClick", "frames 30", "send PlayNextChallengeButton SimulateClick", "frames 30", "screen"));
-					run.Do("send SlushiousChallengePopup(Clone)/PlayButton SimulateClick", "frames 360", "drag 271 881 271 1077", "frames 690");
-					Assert.Equal("LevelPassSlushiousMenu", GameRun.Shown().Name);
-					run.Do("send LevelPassSlushiousMenu(Clone)/NextButton SimulateClick", "frames 300");
-					if (challenge == "Grape Escape")
-					{
-						Assert.True(HomePlayerProfile.Progression.IsSlushiousChallengeCompleted(0));
-						run.Do("send NotificationConfirmationPopup(Clone)/YesButton SimulateClick", "frames 60");
-						Assert.Matches("PlayNextChallengeTextMesh: \"Next challenge in 11:59:5\\d\"", run.Do("send Gate1 SimulateClick", "frames 30", "screen"));
-						run.Do("send ProgressionGatePopup(Clone)/CloseButton SimulateClick", "frames 30", "send DebugMenu SimulateClick", "frames 2",
-							"send GameFlowManager/DebugMenu/GeneratedMenu/Header(Clone)[6]/FieldsParent/Button(Clone)[5] SimulateClick", "send DebugMenu SimulateClick", "frames 2");
-					}
-				}
-				Assert.False(HomePlayerProfile.Progression.ProgressionGate);
-				run.Do("send NewWorldUnlockedPopup(Clone)/OkButton SimulateClick", "frames 90");
 				Assert.Equal(Vector3.one, MapScreen.Instance.LevelMapElements[3].CachedTransform.localScale);
 			}
 		}

@@ -162,7 +162,7 @@ namespace Game.Tests
 		// The meter not full, a poke on Oh (his head or belly, level-poke.txt) offers the rest for coins, and a poke takes
 		// the offer back.
 		[Fact]
-		public void Job11_PlayOrAPokesRefillFillsTheMeterAndEachCharactersSpecialMovePlaysOhsFoompingEveryPieceOfTheBallsColour()
+		public void Job11_PlayOrAPokesRefillFillsTheMeterAndOhsSpecialMoveFoompsEveryPieceOfTheBallsColour()
 		{
 			// A save with Oh's move unlocked, its tutorial seen and its meter at 90% (a piece fills 1/40).
 			using (GameRun run = InLevel1(() =>
@@ -208,36 +208,6 @@ namespace Game.Tests
 				Assert.Equal(42, foomped);
 				Assert.Equal(1, LevelManager.Instance.MoveCounter);
 				Assert.True(LevelManager.Instance.Level.Goals[0].IsAchieved());
-			}
-
-			// Pig from the start (level-pig.txt, on the data level-win.txt leaves): picked on the level picker by a drag,
-			// bought, taken into level 2, his move used in its tutorial and in play, the meter filled by play between.
-			string data = GameRun.DataAfter("level-win.txt");
-			using (GameRun run = new GameRun(data))
-			{
-				string[] screens = run.DoFile("level-pig.txt").Split("> screen");
-				// The drag brings Pig to the centre, locked: Unlock (not Next) offered, and with too few coins the store.
-				Assert.Contains("CharactersScreen/Carousel/Items/Pig/Name: \"Pig\"", screens[1]);
-				Assert.Contains("  buttons: UnlockButton, HighscoreButton, ", screens[1]);
-				Assert.Contains("view Main/ViewManager/GetCoinsMenu(Clone)", screens[2]);
-				Assert.Contains("  buttons: NextButton, HighscoreButton, ", screens[3]);
-				Assert.True(HomePlayerProfile.Characters.IsCharacterUnlocked(Character.kPig));
-				// His move's tutorial: used, a tenth of the 12 red pieces done; it hands back with the meter full.
-				Assert.Contains("GenericFTUEBanner/TitleTextMesh: \"Pig's special move\"", screens[4]);
-				Assert.Contains("MatchGoalUI(Clone)/CompletionTextMesh: \"11\"", screens[6]);
-				Assert.DoesNotContain("GenericFTUEBanner", screens[6]);
-				Assert.Contains("GameHUD/SpecialMoveMeter 100%", screens[6]);
-				// In play: used again (a piece, a baby and a cluster piece fewer), the meter empty; play fills it, across a
-				// restart, and full, the move is used again.
-				Assert.Contains("MatchGoalUI(Clone)/CompletionTextMesh: \"10\"", screens[7]);
-				Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"1\" \"1\"", screens[7]);
-				Assert.Contains("GameHUD/SpecialMoveMeter 0%", screens[7]);
-				Assert.Contains("GameHUD/SpecialMoveMeter 62%", screens[9]);
-				Assert.Contains("GameHUD/SpecialMoveMeter 62%", screens[10]);
-				Assert.Contains("GameHUD/SpecialMoveMeter 100%", screens[11]);
-				Assert.Contains("LevelManager/CharacterAnchor/Pig/ButtonSpecialMove", screens[11]);
-				Assert.Contains("ClearObstaclesUI(Clone)/CompletionTextMesh x3: \"1\" \"1\" \"0\"", screens[12]);
-				Assert.Contains("GameHUD/SpecialMoveMeter 0%", screens[12]);
 			}
 		}
 

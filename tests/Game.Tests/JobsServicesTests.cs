@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using AppPersistentDataPages;
 using UnityEngine;
@@ -131,7 +130,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job35_AllowedNotificationsScheduleTheRefillForFullLivesOnLeavingTheAppAndSubscribeTheDeviceForPushes()
+		public void Job35_AllowedNotificationsScheduleTheRefillForFullLivesOnLeavingTheApp()
 		{
 			using (GameRun run = new GameRun())
 			{
@@ -149,23 +148,6 @@ namespace Game.Tests
 				Assert.InRange(refill.Value.FireTimeUtc - HomePlayerProfile.Player.NewLifeTimerStart.AddMinutes(5 * 20), System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1));
 				run.Do("resume");
 				Assert.Empty(device);
-			}
-
-			// Ann, signed in with Facebook at the first launch (accounts-facebook.txt), allows notifications at the next
-			// (accounts-push.txt): the map registers the device and subscribes its registration id on the backend.
-			string data;
-			using (GameRun run = new GameRun())
-			{
-				run.Copy("accounts.json");
-				run.DoFile("accounts-facebook.txt");
-				run.Do("quit");
-				data = run.Data;
-			}
-			using (GameRun run = new GameRun(data))
-			{
-				run.DoFile("accounts-push.txt");
-				JsonNode subscriber = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "Mirrors", "subscribers.json")))["ann"];
-				Assert.Equal(new[] { "gcm", File.ReadAllText(Path.Combine(data, GCM.RegistrationFile)) }, new[] { (string)subscriber["Proto"], (string)subscriber["Token"] });
 			}
 		}
 

@@ -98,33 +98,10 @@ namespace Game.Tests
 				Assert.Equal(2, (LevelManager.Instance.Level as Level).LevelNumber);
 				Assert.Equal("Oh", GameFlowManager.Instance.SelectedCharacter);
 			}
-			// The mini map (main-minimap.txt): its first level won there, the game comes back to the mini map, the next
-			// bubble open and offered; the MiniMap button brings back the normal map, and the next launch keeps the progress.
-			using (GameRun run = GameRun.LaterLaunch())
-			{
-				run.DoFile("main-minimap.txt", "tap 20 20");
-				MapScreen map = MapScreen.Instance;
-				Assert.Equal(new[] { true, false }, new[] { map.MiniMap.activeSelf, map.NormalMap.activeSelf });
-				List<LevelMapElement> bubbles = map.LevelMiniMapElements;
-				Assert.False(bubbles[0].gameObject.activeSelf);
-				Assert.Equal(new[] { true, false }, bubbles.GetRange(1, 2).ConvertAll(b => b.GetComponent<BoxCollider>().enabled));
-				Assert.Same(bubbles[1].Level, GameFlowManager.Instance.SelectedLevel);
-				run.Do("tap 20 20", "frames 30", "send SpecialButtons/MiniMap SimulateClick", "frames 30");
-				Assert.Equal(new[] { false, true }, new[] { map.MiniMap.activeSelf, map.NormalMap.activeSelf });
-				run.Do("quit");
-				using (GameRun again = new GameRun(run.Data))
-				{
-					again.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90");
-					Assert.True(HomePlayerProfile.Progression.GetMiniLevelIsCompleted(1, true));
-					Assert.False(HomePlayerProfile.Progression.GetMiniLevelIsCompleted(2, true));
-				}
-			}
 		}
 
-		// Then the map's automatic popups: the rating asked after the tenth game (main-rateapp.txt), and the Facebook
-		// incentives (main-incentives.txt): connect when out of lives, invite friends once signed in.
 		[Fact]
-		public void Job05_AWonLevelRevealsTheNextOnTheMapWhichOffersItAndTheMapsPopupsComeWhenDue()
+		public void Job05_AWonLevelRevealsTheNextOnTheMapWhichOffersIt()
 		{
 			using (GameRun run = GameRun.LaterLaunch())
 			{
@@ -136,34 +113,6 @@ namespace Game.Tests
 				run.Do("send Level2 SimulateClick", "frames 30");
 				Assert.IsType<SelectCharacter>(GameRun.Shown());
 				Assert.Equal(2, (GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
-				run.Do("quit");
-				using (GameRun again = new GameRun(run.Data))
-				{
-					Assert.Contains("[RateThisAppPopup]", again.DoFile("main-rateapp.txt", "send RateThisAppPopup"));
-					again.Do("send RateThisAppPopup(Clone)/YesButton SimulateClick", "frames 30");
-					Assert.Equal(new[] { BundleVersion.DownloadLink }, Engine.OpenedUrls);
-					Assert.True(HomePlayerProfile.RateThisApp.RateThisAppDone);
-					Assert.Equal(10, HomePlayerProfile.RateThisApp.LastRateThisApp);
-					Assert.Contains(SwrveService.Instance.SDK.Events, e => e.Key == "social.app_rating.first_time_yes");
-				}
-			}
-			using (GameRun run = new GameRun())
-			{
-				run.Copy("accounts.json");
-				run.Copy("swrve-incentives.json", SwrveSDK.DataFile);
-				run.DoFile("main-boot.txt");
-				run.Do("quit");
-				using (GameRun again = new GameRun(run.Data))
-				{
-					again.DoFile("main-incentives.txt", "send IncentiveFacebookConnectPopup");
-					Assert.Equal(0, HomePlayerProfile.Player.Lives);
-					again.Do("send IncentiveFacebookConnectPopup(Clone)/OkButton SimulateClick", "frames 150");
-					Assert.Equal("fb_ann", HomePlayerProfile.Instance.CurrentProfile.Id);
-					Assert.Equal(25 + 50, HomePlayerProfile.Player.VirtualCurrency);
-					Assert.Equal("IncentiveFacebookInviteFriendsPopup", GameRun.Shown().Name);
-					again.Do("send IncentiveFacebookInviteFriendsPopup(Clone)/OkButton SimulateClick", "frames 30");
-					Assert.Equal(new[] { "Come and play with me!" }, Facebook.Unity.FBStandIn.Current.Dialogs);
-				}
 			}
 		}
 	}

@@ -55,5 +55,30 @@ namespace Game.Tests
 			AppPersistentData.General.IsAgeMinor = true;
 			Assert.False(ads.MapScreenVideosAreAvailable);
 		}
+
+		// A later launch's level picker (25 coins): a drag brings Pig to the centre, locked, and Unlock (his price) is
+		// offered, not Next. Short of coins, Unlock opens the coin store; with them it buys him and his move, and Next is
+		// offered.
+		[Fact]
+		public void ALockedCharacterOnTheLevelPickerIsBoughtForItsPriceOrTheCoinStoreOpens()
+		{
+			Boot();
+			Run.DoFile("main-boot.txt");
+			Relaunch();
+			int width = 128 * System.Array.IndexOf(Character.kAvailableCharacters, Character.kPig);
+			string picker = Run.Do("frames 30", "send PlayAsGuestButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 30",
+				"drag " + (320 + width / 2) + " 568 " + (320 - width / 2) + " 568", "frames " + (width + 30), "screen");
+			Assert.Contains("  buttons: UnlockButton, HighscoreButton, ", picker);
+			Run.Do("send UnlockButton SimulateClick", "frames 30");
+			Assert.Equal("GetCoinsMenu", GameRun.Shown().Name);
+			Run.Do("send GetCoinsMenu(Clone)/CloseButton SimulateClick", "frames 30");
+			Assert.False(HomePlayerProfile.Characters.IsCharacterUnlocked(Character.kPig));
+
+			HomePlayerProfile.Player.AddVirtualCurrency(200);
+			Assert.Contains("  buttons: NextButton, HighscoreButton, ", Run.Do("send UnlockButton SimulateClick", "frames 330", "screen"));
+			Assert.Equal(25, HomePlayerProfile.Player.VirtualCurrency);
+			Assert.True(HomePlayerProfile.Characters.IsCharacterUnlocked(Character.kPig));
+			Assert.True(HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(Character.kPigSpecialAbility));
+		}
 	}
 }

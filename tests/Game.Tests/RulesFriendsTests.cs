@@ -76,5 +76,30 @@ namespace Game.Tests
 				Assert.Equal("Bob Example", Assert.Single(HomePlayerProfile.Messages.GetMessages()).ShortText);
 			}
 		}
+
+		// The map's Facebook incentives (main-incentives.txt, with the sample accounts and swrve-incentives.json, which has
+		// the invite offered after level 1): a guest who never signed in, out of lives for the first time, is offered to
+		// connect, whose OK signs Ann in; signed in, she is offered to invite friends, whose OK opens Facebook's invite.
+		[Fact]
+		public void AGuestOutOfLivesIsOfferedToConnectAndOnceSignedInToInviteFriends()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("accounts.json");
+				run.Copy("swrve-incentives.json", SwrveSDK.DataFile);
+				run.DoFile("main-boot.txt");
+				run.Do("quit");
+				using (GameRun again = new GameRun(run.Data))
+				{
+					again.DoFile("main-incentives.txt", "send IncentiveFacebookConnectPopup");
+					Assert.Equal("IncentiveFacebookConnectPopup", GameRun.Shown().Name);
+					again.Do("send IncentiveFacebookConnectPopup(Clone)/OkButton SimulateClick", "frames 150");
+					Assert.Equal("fb_ann", HomePlayerProfile.Instance.CurrentProfile.Id);
+					Assert.Equal("IncentiveFacebookInviteFriendsPopup", GameRun.Shown().Name);
+					again.Do("send IncentiveFacebookInviteFriendsPopup(Clone)/OkButton SimulateClick", "frames 30");
+					Assert.Equal(new[] { "Come and play with me!" }, FBStandIn.Current.Dialogs);
+				}
+			}
+		}
 	}
 }

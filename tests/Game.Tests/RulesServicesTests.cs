@@ -60,5 +60,24 @@ namespace Game.Tests
 			Assert.True(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
 			Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
 		}
+
+		// Ann, signed in with Facebook on the title screen, wins level 1 (the map's first visit enters it), a best score.
+		// Back on the map (the give-lives popup closed), she is asked to be told when a friend beats it: Yes, and the map
+		// registers the device for pushes (GCM) and subscribes its registration id on the backend under her id.
+		[Fact]
+		public void AllowedHighScoreNotificationsSubscribeTheDevicesPushIdOnTheBackend()
+		{
+			Run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\"}}");
+			Boot();
+			Run.PastAgeGate();
+			Run.Do("send LoginButton SimulateClick", "frames 500", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979",
+				"frames 390", "send NextButton SimulateClick", "frames 200", "send GiveLivesPopup(Clone)/CloseButton SimulateClick", "frames 30");
+			NotificationConfirmationPopup ask = Assert.IsType<NotificationConfirmationPopup>(GameRun.Shown());
+			Assert.Equal(AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore, ask.NotificationPermission);
+			Run.Do("send YesButton SimulateClick", "frames 60");
+
+			var subscriber = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Run.Data, "Mirrors", "subscribers.json")))["ann"];
+			Assert.Equal(new[] { "gcm", File.ReadAllText(Path.Combine(Run.Data, GCM.RegistrationFile)) }, new[] { (string)subscriber["Proto"], (string)subscriber["Token"] });
+		}
 	}
 }

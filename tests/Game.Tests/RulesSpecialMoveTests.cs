@@ -162,5 +162,24 @@ namespace Game.Tests
 				TutorialEnded(Character.kTipSpecialAbility);
 			}
 		}
+
+		[Fact]
+		public void PigsMoveTakesATenthOfAMatchGoalAndOfEachObstacleGoalAndHitsTheBoss()
+		{
+			// Level 2 (its timer's tutorial first, a tap ends it): 12 red pieces, 2 babies, 2 cluster pieces and the Gorg
+			// ship to clear. His tutorial's move takes a red piece and hits the ship for a tenth of its points, at least one
+			// (a tutorial counts no obstacle).
+			using (GameRun run = InLevelWith(GameRun.DataAfter("level-win.txt"), 2, Character.kPig))
+			{
+				run.Do("frames 100", "tap 320 300", "frames 250", "send ButtonSpecialMove SimulateClick", "frames 60", "tap 320 600", "frames 5");
+				List<GoalBase> goals = LevelManager.Instance.Level.Goals;
+				Assert.Equal(1, goals[0].GetCompletedValue());
+				Damageable ship = GameRun.Find<Gorg>().CachedDamageable;
+				Assert.Equal(ship.TotalHP - 1, ship.HP);
+				// In play: a red piece, a baby and a cluster piece more.
+				run.Do("frames 295", "send ButtonSpecialMove SimulateClick", "frames 30", "tap 320 600", "frames 5");
+				Assert.Equal(new[] { 2, 1, 1, 0 }, goals.Select(g => g.GetCompletedValue()));
+			}
+		}
 	}
 }

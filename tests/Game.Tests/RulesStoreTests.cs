@@ -46,5 +46,21 @@ namespace Game.Tests
 				Assert.Equal((250, 1), (coins, purchases));
 			}
 		}
+
+		// A campaign's button buys a pack the game does not sell (phone-purchase.txt, with swrve-purchase.json): the result
+		// popup shows the failure, whose contact button writes to support, a mail with the player's id.
+		[Fact]
+		public void AFailedPurchasesResultOffersAMailToSupportWithThePlayersId()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.Copy("swrve-purchase.json", SwrveSDK.DataFile);
+				run.DoFile("phone-purchase.txt", "send IAPResultPopup");
+				Assert.Equal(PurchasesManager.IAPPurchaseResult.Failure, Assert.IsType<IAPResultPopup>(GameRun.Shown()).Result);
+				run.Do("send IAPResultPopup(Clone)/FailurePanel/ContactButton SimulateClick");
+				Assert.StartsWith("mailto:support@example.com?", Assert.Single(Engine.OpenedUrls));
+				Assert.Contains("Player%3A%20" + HomePlayerProfile.kLocalUserId, Engine.OpenedUrls[0]);
+			}
+		}
 	}
 }

@@ -139,8 +139,8 @@ namespace Game.Tests
 
 		// What a process would start without: the lazily made singletons of the game and the stand-ins (a static field
 		// holding its own class, and UnityService's services; among them the Facebook session and the Facebook
-		// stand-in's store), the destroyed objects' static event handlers, the backend's login status, the active
-		// social platform, and the audio's music and sound switches.
+		// stand-in's store), the destroyed objects' static event handlers, the backend's store as read and its login
+		// status, the active social platform, and the audio's music and sound switches.
 		static void NewProcess()
 		{
 			foreach (Assembly assembly in new[] { typeof(GameFlowManager).Assembly, typeof(InAppPurchasesManager).Assembly })
@@ -160,6 +160,7 @@ namespace Game.Tests
 			}
 			foreach (Type service in new[] { typeof(UnityService<AnalyticsService>), typeof(UnityService<MirrorsManager>) })
 				service.GetField("sInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(MirrorsServer).GetField("sFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			FacebookLogin.LoginStatus = FacebookLogin.LoginStatusEnum.None;
 			Social.Active = null;
 			AudioController.EnableMusic(true);

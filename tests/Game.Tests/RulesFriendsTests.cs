@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The friends' requests beside Job31's path: asking friends for a life, a gate's key asked and a life read on coming
-	// back to the app, an app link's request.
+	// back to the app, an app link's request; and a Facebook sign-in cancelled.
 	public class RulesFriendsTests
 	{
 		[Fact]
@@ -74,6 +74,29 @@ namespace Game.Tests
 				run.Copy("accounts-deeplink.json", FBStandIn.AccountsFile);
 				run.DoFile("accounts-deeplink.txt");
 				Assert.Equal("Bob Example", Assert.Single(HomePlayerProfile.Messages.GetMessages()).ShortText);
+			}
+		}
+
+		// A Facebook sign-in cancelled: with no Facebook user in the run's accounts, the sign-in dialog answers cancelled.
+		// From the title screen the server-down popup shows and the guest's profile loads again, the title offering both
+		// buttons; from the map's settings the switch popup closes on the settings, which still offer the sign-in.
+		[Fact]
+		public void ACancelledFacebookSignInKeepsTheGuestsProfileAndOffersTheSignInAgain()
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.PastAgeGate();
+				Assert.Contains("view Main/ViewManager/ServerDownPopup(Clone)", run.Do("send LoginButton SimulateClick", "frames 150", "screen"));
+				Assert.Contains("buttons: LoginButton, PlayAsGuestButton", run.Do("send ServerDownPopup(Clone)/OkButton SimulateClick", "frames 60", "screen"));
+				Assert.False(AppPersistentData.General.LoggedFacebook);
+				Assert.Equal("LocalUser", HomePlayerProfile.Instance.CurrentProfile.Id);
+
+				string settings = run.Do("send PlayAsGuestButton SimulateClick", "frames 90", "send NavigationMenu/MenuButton SimulateClick", "frames 20",
+					"send NavigationMenu/OptionsButton SimulateClick", "frames 30", "send LogInButton SimulateClick", "frames 150", "screen");
+				Assert.DoesNotContain("PlayerProfileSwitchPopup", settings);
+				Assert.Contains("RestoreButton, LogInButton", settings);
+				Assert.False(AppPersistentData.General.LoggedFacebook);
+				Assert.Equal("LocalUser", HomePlayerProfile.Instance.CurrentProfile.Id);
 			}
 		}
 	}

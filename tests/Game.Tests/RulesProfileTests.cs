@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +61,55 @@ namespace Game.Tests
 
 			Assert.Equal(6, HomePlayerProfile.Progression.LevelReached);
 			Assert.Contains("\"later\":\"kept\"", PlayerPrefs.GetString("PlayerProfile.LocalUser.Progression"));
+		}
+
+		// Ann's profile as profile-device1.txt leaves it, here and on the backend (her inbox's message changed here since),
+		// then her pages on the backend as `edit` changes them, and the title's Play at the next launch: what it shows.
+		string PlayedAfterTheBackendChanged(Action<JsonNode> edit)
+		{
+			Run.Copy("accounts.json");
+			Boot();
+			Run.DoFile("profile-device1.txt");
+			string players = Path.Combine(Run.Data, "Mirrors", "players.json");
+			JsonNode store = JsonNode.Parse(File.ReadAllText(players));
+			edit(store["ann"]["States"]);
+			File.WriteAllText(players, store.ToJsonString());
+			Relaunch();
+			Run.Do("frames 60", "send PlayButton SimulateClick", "frames 150");
+			return Run.Do("screen");
+		}
+
+		// Her coins changed on the backend (40, the Player page a version on): saved by another device, the newer page is
+		// taken without asking, the page changed here (the inbox's message) kept; saved last by this device, the page
+		// here is kept.
+		[Theory]
+		[InlineData("another device", 40)]
+		[InlineData(null, 25)]
+		public void ANewerPageOnTheBackendIsTakenWithoutAskingUnlessThisDeviceSavedItAndThePageChangedHereIsKept(string device, int coins)
+		{
+			string map = PlayedAfterTheBackendChanged(pages =>
+			{
+				pages["Player"]["Data"]["c"] = 40;
+				pages["Player"]["Version"] = 3;
+				if (device != null)
+					pages["SaveInfo"]["Data"]["i"] = device;
+			});
+
+			Assert.Contains("[MapScreen]", map);
+			Assert.DoesNotContain("PlayerProfileConflictPopup", map);
+			Assert.Equal("fb_ann", HomePlayerProfile.Instance.CurrentProfile.Id);
+			Assert.Equal(coins, HomePlayerProfile.Player.VirtualCurrency);
+			Assert.Single(HomePlayerProfile.Messages.GetMessages());
+		}
+
+		// The backend's profile saved by a newer schema (3): the title forces the update and offers no Play.
+		[Fact]
+		public void AProfileOfANewerSchemaOnTheBackendForcesTheUpdate()
+		{
+			string title = PlayedAfterTheBackendChanged(pages => pages["SaveInfo"]["SchemaVersion"] = "3");
+
+			Assert.Contains("[NewVersion]", title);
+			Assert.DoesNotContain("PlayButton", title);
 		}
 	}
 }

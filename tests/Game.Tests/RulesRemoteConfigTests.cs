@@ -109,5 +109,19 @@ namespace Game.Tests
 			Assert.Equal(System.DateTime.MinValue, offer.EndDate);
 			Assert.Equal(3600, offer.TimeLimit);
 		}
+
+		// A variant that changes the restriction's kind: level 1, a moves level, played as a 40-second one; its goal met
+		// by three chains of five, the fanfare runs on the time left and the tally comes.
+		[Fact]
+		public void ALevelOverrideThatMakesTheLevelTimedReachesTheTallyWhenItsGoalIsMet()
+		{
+			Remote("{\"uid\": \"Level1\", \"item_class\": \"level\", \"restriction\": \"Time, 40\"}");
+			Run.PastAgeGate();
+
+			Assert.Contains("GameHUD/GameTimer/TimeLabel: \"00:40\"", Run.Do("send PlayAsGuestButton SimulateClick", "frames 500", "screen"));
+			Run.Do("drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 60", "drag 75 979 467 979", "frames 490");
+			Assert.IsType<LevelPassMenu>(GameRun.Shown());
+			Assert.Equal(LevelManager.GameCompletionStates.Completed, LevelManager.Instance.CompletionState);
+		}
 	}
 }

@@ -168,21 +168,7 @@ public class LevelPassMenu : View
 		if (baseLevel is SlushiousChallengeLevel)
 		{
 			SlushiousChallengeLevel slushLevel = baseLevel as SlushiousChallengeLevel;
-			switch (slushLevel.ChallengeNumber)
-			{
-			case 1:
-				SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_GrapeEscape");
-				break;
-			case 2:
-				SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_TangerineTwist");
-				break;
-			case 3:
-				SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_LimeSensation");
-				break;
-			default:
-				SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_Title");
-				break;
-			}
+			SlushiousTitle.text = slushLevel.Title;
 
 		}
 		else

@@ -34,20 +34,7 @@ public class PauseMenu : View {
         }
 
         if (challengeLevel != null) {
-            switch (challengeLevel.ChallengeNumber) {
-                case 1:
-                SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_GrapeEscape");
-                break;
-                case 2:
-                SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_TangerineTwist");
-                break;
-                case 3:
-                SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_LimeSensation");
-                break;
-                default:
-                SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_Title");
-                break;
-            }
+            SlushiousTitle.text = challengeLevel.Title;
         }
         else {
             // The ^G prefixes are inline colour codes for the text mesh: one colours the label and

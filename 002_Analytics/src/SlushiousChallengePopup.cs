@@ -19,21 +19,7 @@ public class SlushiousChallengePopup : View
 
 		if (_challenge != null)
 		{
-			switch (_challenge.ChallengeNumber)
-			{
-				case 1:
-					SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_GrapeEscape");
-					break;
-				case 2:
-					SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_TangerineTwist");
-					break;
-				case 3:
-					SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_LimeSensation");
-					break;
-				default:
-					SlushiousTitle.text = SellariaLocalization.Instance.GetValue("Progression_Slushious_Title");
-					break;
-			}
+			SlushiousTitle.text = _challenge.Title;
 		}
 	}
 

@@ -1,9 +1,6 @@
 // Stand-in for the AppsFlyer attribution SDK (static AppsFlyer): records the currency code and the tracked events,
 // each call also a line of analytics.log in the data folder.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 
 public static class AppsFlyer
 {
@@ -25,6 +22,6 @@ public static class AppsFlyer
 
 	private static void Log(string call)
 	{
-		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "appsflyer " + call + Environment.NewLine);
+		AnalyticsLog.Append("appsflyer", call);
 	}
 }

@@ -1,10 +1,7 @@
 // Stand-in for the GameAnalytics SDK's event queue (GA_Queue): keeps the queued events; a forced submit moves them to
 // Submitted (there is no server to send them to). Each call is also a line of analytics.log in the data folder.
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 
 public static class GA_Queue
 {
@@ -26,6 +23,6 @@ public static class GA_Queue
 
 	private static void Log(string call)
 	{
-		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "gameanalytics " + call + Environment.NewLine);
+		AnalyticsLog.Append("gameanalytics", call);
 	}
 }

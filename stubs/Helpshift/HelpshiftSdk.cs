@@ -3,9 +3,7 @@
 // is no support screen to show and no conversation, so no notification; a session that opens asks the game for its
 // metadata (the "updateMetaData" callback) and ends on the next frame (the "helpshiftSessionEnded" callback), each
 // callback sent to the scene's objects.
-using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace Helpshift
 {
@@ -52,7 +50,7 @@ namespace Helpshift
 
 		private static void Log(string line)
 		{
-			File.AppendAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "analytics.log"), "helpshift " + line + Environment.NewLine);
+			AnalyticsLog.Append("helpshift", line);
 		}
 
 		private void Show(string call)

@@ -89,7 +89,7 @@ public class SwrveSDK
 		{
 			UserProperties[item.Key] = item.Value;
 		}
-		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "swrve user " + SellariaMiniJSON.Json.Serialize(attributes) + Environment.NewLine);
+		AnalyticsLog.Append("swrve", "user " + SellariaMiniJSON.Json.Serialize(attributes));
 	}
 
 	// A push notification that the device received, with its fields, as the SDK hands it to the game.
@@ -169,7 +169,7 @@ public class SwrveSDK
 	private void Log(string name, Dictionary<string, string> payload)
 	{
 		Events.Add(new KeyValuePair<string, Dictionary<string, string>>(name, payload));
-		File.AppendAllText(Path.Combine(Application.persistentDataPath, "analytics.log"), "swrve event " + name + " " + SellariaMiniJSON.Json.Serialize(payload) + Environment.NewLine);
+		AnalyticsLog.Append("swrve", "event " + name + " " + SellariaMiniJSON.Json.Serialize(payload));
 	}
 
 	private void LoadData()

@@ -31,7 +31,7 @@ namespace Player
 			ParticleSystem effect = Resources.Load<ParticleSystem>("Levels/FX/Effect");
 			foreach (string name in EffectNames())
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = effect });
-			// A virus source's effects again, now with the virus effect's idle and activation parts (VirusSource).
+			// A virus source's effects: the virus effect with its idle and activation parts (VirusSource).
 			foreach (string name in new[] { "FX_VirusOnSourceActivated", "FX_VirusSourceGorg" })
 				fxHelper.EffectPrefabs.Add(new FXHelper.Effect { Name = name, Fx = Resources.Load<ParticleSystem>("Levels/FX/Virus") });
 			BannerManager banners = fx.AddComponent<BannerManager>();
@@ -327,7 +327,7 @@ namespace Player
 				"LevelStars_Sml LevelStars_Med LevelStars_Lrg FX_Level_NewHighScore FX_CoinUI MysteryBoxLoop GiftOpening FX_VirusOnBoov FX_GorgHit_Green " +
 				"GorgDefeated FX_GorgHP_GreenOrbs FX_GorgAbsorption01 FX_GorgAbsorption02 FX_GorgAbsorption03 FX_GorgAbsorption04 " +
 				"FX_GorgAbsorptionFinalState FX_LineDestroyer FX_LineDestroyerDisparition FX_ObjectAppearInBubble FX_PigWavesUI " +
-				"FX_ScoreFeedback_PigAbility FX_VirusOnSourceActivated FX_VirusSourceGorg CharacterReveal LockReveal").Split(' '))
+				"FX_ScoreFeedback_PigAbility CharacterReveal LockReveal").Split(' '))
 				yield return name;
 			// A piece's colour change (Tip's move, an unfoompable piece).
 			foreach (string color in new[] { "Purple", "Red", "Green", "Yellow", "Blue", "Orange", "Pink" })

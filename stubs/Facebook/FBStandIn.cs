@@ -38,17 +38,17 @@ namespace Facebook.Unity
 
 		public static FBStandIn Current
 		{
-			get { return sCurrent ?? (sCurrent = Load(Path.Combine(UnityEngine.Application.persistentDataPath, AccountsFile))); }
+			get { return sCurrent ?? (sCurrent = Load()); }
 		}
 
-		private static FBStandIn Load(string file)
+		private static FBStandIn Load()
 		{
-			string kept = Path.Combine(Path.GetDirectoryName(file), StoreFile);
+			string kept = Path.Combine(UnityEngine.Application.persistentDataPath, StoreFile);
 			if (File.Exists(kept))
 			{
 				return Restore((Dictionary<string, object>)Json.Deserialize(File.ReadAllText(kept)));
 			}
-			FBStandIn store = Seed(file);
+			FBStandIn store = Seed();
 			if (store.Me != null)
 			{
 				store.Save();
@@ -56,11 +56,18 @@ namespace Facebook.Unity
 			return store;
 		}
 
-		private static FBStandIn Seed(string file)
+		// The part of the run's accounts file for one service; null without the file or that part.
+		public static Dictionary<string, object> Account(string service)
+		{
+			string file = Path.Combine(UnityEngine.Application.persistentDataPath, AccountsFile);
+			Dictionary<string, object> accounts = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
+			return accounts != null ? accounts.GetValueOrDefault(service) as Dictionary<string, object> : null;
+		}
+
+		private static FBStandIn Seed()
 		{
 			FBStandIn store = new FBStandIn();
-			Dictionary<string, object> accounts = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
-			Dictionary<string, object> me = accounts != null ? accounts.GetValueOrDefault("facebook") as Dictionary<string, object> : null;
+			Dictionary<string, object> me = Account("facebook");
 			if (me == null)
 			{
 				return store;

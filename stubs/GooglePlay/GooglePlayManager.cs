@@ -5,7 +5,6 @@
 // player is signed in.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GooglePlayGames;
 using UnityEngine;
 
@@ -22,9 +21,7 @@ public class GooglePlayManager : MonoBehaviour
 
 	public void GoogleAuthenticate()
 	{
-		string file = Path.Combine(Application.persistentDataPath, Facebook.Unity.FBStandIn.AccountsFile);
-		Dictionary<string, object> accounts = File.Exists(file) ? SellariaMiniJSON.Json.Deserialize(File.ReadAllText(file)) as Dictionary<string, object> : null;
-		Dictionary<string, object> player = accounts != null ? accounts.GetValueOrDefault("google_play") as Dictionary<string, object> : null;
+		Dictionary<string, object> player = Facebook.Unity.FBStandIn.Account("google_play");
 		Lifecycle.sLater.Add(delegate
 		{
 			if (player == null)

@@ -28,6 +28,7 @@ public class BlurController : MonoBehaviour
     bool _lastViewPopup = false;
     tk2dCameraResolutionOverride.AutoScaleMode _cameraScaleMode;
     List<MeshRenderer> _meshListToUpdate = new List<MeshRenderer>();
+    RenderTexture _lastRenderTarget;
 
     #region singleton controller
     /// <summary>
@@ -54,7 +55,7 @@ public class BlurController : MonoBehaviour
 		
         if (_cachedBlur == null)
         {
-            _cachedBlur = gameObject.AddComponent<BlurEffect>();
+            _cachedBlur = _targetUnityCamera.gameObject.AddComponent<BlurEffect>();
             _cachedBlur.blurShader = Shader.Find("Hidden/BlurEffectConeTap");
         }
 		
@@ -74,6 +75,13 @@ public class BlurController : MonoBehaviour
         if (_instance.Contains(this))
         {
             _instance.Remove(this);
+        }
+
+        if (_lastRenderTarget != null)
+        {
+            _lastRenderTarget.Release();
+            Destroy(_lastRenderTarget);
+            _lastRenderTarget = null;
         }
     }
 
@@ -174,7 +182,8 @@ public class BlurController : MonoBehaviour
         var cachedScale = GetCameraScale(CurrentChannel);
         _targetUnityCamera.gameObject.SetActive(true);
 
-        // The size comes from the camera scale. A new texture is created on every call.
+        // The size comes from the camera scale. A new texture is created on every call and the
+        // previous one is released once the materials point at the new one.
         var renderTarget = new RenderTexture((int)cachedScale.x, (int)cachedScale.y, 16, RenderTextureFormat.RGB565);
 
         // The active target and clear flags are restored afterwards so other rendering is
@@ -206,6 +215,13 @@ public class BlurController : MonoBehaviour
                     mat.SetTexture("_MainTex", renderTarget);
             }
         }
+
+        if (_lastRenderTarget != null)
+        {
+            _lastRenderTarget.Release();
+            Destroy(_lastRenderTarget);
+        }
+        _lastRenderTarget = renderTarget;
 
         _targetUnityCamera.gameObject.SetActive(false);
     }

@@ -16,5 +16,7 @@ namespace UnityEngine
 			this.depth = depth;
 			this.format = format;
 		}
+
+		public void Release() { }
 	}
 }

@@ -1723,7 +1723,7 @@ public class Boov : LevelObject
 						    objAsBoov.CachedRigidBody.isKinematic == false &&
 							!float.IsInfinity(forceModifier))
                         {
-                            objAsBoov.CachedRigidBody.velocity += forceModifier * distance;
+                            objAsBoov.CachedRigidBody.velocity += forceModifier * distance.normalized;
                         }
 					}
 				}
@@ -2018,7 +2018,7 @@ public class Boov : LevelObject
       CachedTransform.localPosition = new Vector3(
         CachedTransform.localPosition.x,
         CachedTransform.localPosition.y,
-        gorgPosition.x - 100);
+        gorgPosition.z - 100);
       destination = new Vector3(destination.x, destination.y, CachedTransform.position.z);
       while (elapsedTime < timeForWindUp)
       {

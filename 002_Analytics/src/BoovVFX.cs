@@ -366,7 +366,7 @@ public class BoovVFX : MonoBehaviour {
 			// remaining effects, so this pass stops.
 			if(_deltaTimeCurrent >= TweakerExplosionTime)
 			{
-				SetNewAdditiveEffect((int)VFX.Explosion, false);
+				SetNewAdditiveEffect((int)VFX.Explosion, false, _onEffectEnded);
 				return;
 			}
 			bool random = ((_currentEffect & (int)VFX.MultiBomb) != 0) ? true : false;
@@ -437,7 +437,7 @@ public class BoovVFX : MonoBehaviour {
 			// in all.
 			if(_deltaTimeCurrent > TweakerPopTime+TweakerPopTime*TweakerPopDelayRatio)
 			{
-				SetNewAdditiveEffect((int)VFX.BubblePop, false);
+				SetNewAdditiveEffect((int)VFX.BubblePop, false, _onEffectEnded);
 				return;
 			}
 			uint seedLoc = _bubblePopSeed;
@@ -462,7 +462,7 @@ public class BoovVFX : MonoBehaviour {
 				if(_deltaTimeCurrent < randomTime || _deltaTimeCurrent > randomTime+TweakerPopTime)
 				{
 					_transformPool[particle].localScale = new Vector3(0,0,1.1234568f);
-					GetRandomRationFromSeed(seedLoc, out seedLoc, 5);
+					GetRandomRationFromSeed(seedLoc, out seedLoc, 4);
 				}
 				else
 				{

@@ -657,8 +657,11 @@ public class BundleManager : MonoBehaviour
 		// with download mask Bundle needed
 		ForceBundleUpdate(new string[] {bundleName});
 		
-		// The lock is released, and the callback fires, as soon as the update coroutine is
-		// started, not when it finishes.
+		// The lock is released, and the callback fires, once the update has finished and the
+		// bundle tables are rebuilt.
+		while (_managerStatus != BundlesStatus.FinishedUpdating)
+			yield return null;
+
 		_Lock(false);
 
 		yield break;
@@ -964,7 +967,7 @@ public class BundleManager : MonoBehaviour
 							bool IsUpToDate = true;
 							for(int j = 0; j < localList.Count && IsUpToDate != false; j++)
 							{
-								IsUpToDate = !FilesWeNeed.Contains(localList[j]);
+								IsUpToDate = !FilesMustDownload.Contains(localList[j]);
 							}
 
 							if(IsUpToDate)

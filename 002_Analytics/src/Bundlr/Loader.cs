@@ -307,7 +307,7 @@ namespace Bundlr {
 
       private void Unload() {
         // Passing false unloads only the bundle data. Objects already taken from it stay alive.
-        AssetBundle.Unload(false);
+        if(AssetBundle != null) { AssetBundle.Unload(false); }
         LoadingProgress = 0.0f;
         Error = null;
         LoadState = LoadState.NotLoaded;
@@ -330,6 +330,7 @@ namespace Bundlr {
               }
               if(task.Success) {
                 AssetBundle = job.AssetBundle;
+                LoadingProgress = 1.0f;
                 LoadState = LoadState.Loaded;
               } else {
                 Error = task.Error;
@@ -429,7 +430,17 @@ namespace Bundlr {
             }
           }
           yield return WaitForBundles();
-          yield return RoutineExecutor.StartRoutine(LoadResource());
+          foreach(var bundle in Bundles) {
+            if(bundle.LoadState == LoadState.Error) {
+              LoadState = LoadState.Error;
+              Error = bundle.Error;
+            }
+          }
+          if(LoadState != LoadState.Error) {
+            yield return RoutineExecutor.StartRoutine(LoadResource());
+          }
+          ResourceLoadingProgress = 1.0f;
+          UpdateProgress();
           // The references are released once the resource step ends. A bundle no other resource is
           // holding is unloaded here, and the extracted object outlives it because the unload
           // passes false.
@@ -449,7 +460,7 @@ namespace Bundlr {
 
       /// <summary>
       /// Progress is refreshed before each check, so it also advances on the frame the last bundle
-      /// finishes. The wait ends only when every bundle is Loaded.
+      /// finishes. The wait ends only when every bundle is Loaded or in Error.
       /// </summary>
       private IEnumerator WaitForBundlesRoutine() {
         bool finished;
@@ -457,7 +468,7 @@ namespace Bundlr {
           UpdateProgress();
           finished = true;
           foreach(var bundle in _bundles) {
-            if(bundle.LoadState != LoadState.Loaded) {
+            if((bundle.LoadState != LoadState.Loaded) && (bundle.LoadState != LoadState.Error)) {
               finished = false;
               break;
             }
@@ -469,7 +480,7 @@ namespace Bundlr {
       }
 
       /// <summary>
-      /// The base step does nothing. Level does not override it, so a level's own scene load is
+      /// The base step does nothing. Level overrides it only to mark itself Loaded, so a level's own scene load is
       /// driven by LevelRequestImpl instead.
       /// </summary>
       protected virtual IEnumerator LoadResource() {
@@ -839,6 +850,11 @@ namespace Bundlr {
         base(provider, name, bundles) {
       }
 
+      protected override IEnumerator LoadResource() {
+        LoadState = LoadState.Loaded;
+        yield break;
+      }
+
     }
 
     #endregion Resource building
@@ -895,10 +911,15 @@ namespace Bundlr {
       #region Private functions
 
       /// <summary>
-      /// The scene can only start after level.Load has made the level's bundles available.
+      /// The scene can only start once the level's bundles are loaded: their jobs go ahead of the
+      /// scene job in the bundle worker's queue, also when the level is already Loaded.
       /// </summary>
       private IEnumerator LoadRoutine() {
         var level = Resource as Level;
+        foreach(var bundle in level.Bundles) {
+          bundle.IncrReference();
+          bundle.Load();
+        }
         yield return level.Load();
         using(var job = new LevelLoadJob(level, Additive)) {
           var provider = level.Provider;
@@ -910,6 +931,9 @@ namespace Bundlr {
               yield return null;
             }
           }
+        }
+        foreach(var bundle in level.Bundles) {
+          bundle.DecrReference();
         }
       }
 

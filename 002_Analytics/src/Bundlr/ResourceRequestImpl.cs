@@ -69,6 +69,9 @@ namespace Bundlr {
       /// the resource.
       /// </summary>
       public void Dispose() {
+        if (Resource == null) {
+          return;
+        }
         Resource.DecrReference();
         Resource = null;
         DisposeRequest();

@@ -31,6 +31,8 @@ public class CDN_Downloading : View
 
 	protected override void OnShow()
 	{
+		_disableCallback = false;
+
 		// If nothing is waiting to download, close at once and ignore any further status events.
 		if (BundleManager.GetStatus() != BundleManager.BundlesStatus.NeedDownloading)
 		{

@@ -40,9 +40,8 @@ public class ClearObstaclesUI : GoalUI {
 
     public override float GetHeight()
     {
-        // A default Bounds includes the origin, so the height can include the distance from the
-        // origin to the renderers.
-        Bounds bounds = new Bounds();
+        // Bounds start from the icon's bounds, so the height covers only the renderers.
+        Bounds bounds = CachedIconRenderer.bounds;
         bounds.Encapsulate(CachedIconRenderer.bounds);
         bounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
         return bounds.extents.y * 2;

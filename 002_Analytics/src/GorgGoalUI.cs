@@ -75,9 +75,8 @@ public class GorgGoalUI : GoalUI
 
     public override float GetHeight()
     {
-        // A default Bounds is centred on the origin, so the height also covers the origin, not
-        // only the two renderers.
-        Bounds bounds = new Bounds();
+        // Bounds start from the icon's bounds, so the height covers only the two renderers.
+        Bounds bounds = CachedIconRenderer.bounds;
         bounds.Encapsulate(CachedIconRenderer.bounds);
         bounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
         return bounds.extents.y * 2.0f;

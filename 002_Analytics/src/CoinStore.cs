@@ -215,10 +215,14 @@ public abstract class CoinStore : View
 					// Icons follow quantity rank, not slot order: the smallest valid pack gets the
 					// icon layout captured from the first slot in Awake, the next smallest the
 					// second, and so on.
-					ItemIconLayout originalIconLayout = _originalItemIconLayouts[validSortedItems.IndexOf(itemInfos)];
-					ui.Icon.spriteId = originalIconLayout.SpriteId;
-					ui.Icon.scale = originalIconLayout.Scale;
-					ui.Icon.transform.localPosition = originalIconLayout.Position;
+					int iconRank = validSortedItems.IndexOf(itemInfos);
+					if (iconRank < _originalItemIconLayouts.Count)
+					{
+						ItemIconLayout originalIconLayout = _originalItemIconLayouts[iconRank];
+						ui.Icon.spriteId = originalIconLayout.SpriteId;
+						ui.Icon.scale = originalIconLayout.Scale;
+						ui.Icon.transform.localPosition = originalIconLayout.Position;
+					}
 
 					loadedItemCount++;
 				}

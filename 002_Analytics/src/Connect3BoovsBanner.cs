@@ -28,6 +28,7 @@ public class Connect3BoovsBanner : MonoBehaviour {
 	Color _activatedColor;
 	float _originalLinkWidth;
 	int _handLoopCounter;
+	bool _closeButtonScaleStarted;
 
 	/// <summary>
 	/// _xLeft and _xRight are _xCenter minus and plus _halfWidth, the ellipse's two ends.
@@ -73,8 +74,9 @@ public class Connect3BoovsBanner : MonoBehaviour {
 		case HandState.CircularMoving:
 
 			// The counter is 1 after Awake, so this fires on the second sweep.
-			if(_handLoopCounter == 2)
+			if(_handLoopCounter == 2 && !_closeButtonScaleStarted)
 			{
+				_closeButtonScaleStarted = true;
 				StartCoroutine ( ScaleCloseButton ());
 			}
 

@@ -165,9 +165,9 @@ public abstract class FTUESequenceBase : MonoBehaviour
                 yield return null;
             }
 
-            // WaitForSeconds uses scaled time, unlike the loops here, so this pause stretches if
-            // timeScale changes; 0.2 × 2.5 = 0.5 s.
-            yield return new WaitForSeconds(_kHandStayAfterClickDuration * 2.5f);
+            // WaitForSecondsRealtime uses unscaled time, like the loops here, so this pause also
+            // runs while paused; 0.2 × 2.5 = 0.5 s.
+            yield return new WaitForSecondsRealtime(_kHandStayAfterClickDuration * 2.5f);
 
             float xPosition = 0.0f;
             float yPosition = 0.0f;
@@ -278,7 +278,7 @@ public abstract class FTUESequenceBase : MonoBehaviour
             // tight loop; an empty list then fails at Points[0].
             if (Points.Count > 1)
             {
-                yield return new WaitForSeconds(_kHandSlideDuration);
+                yield return new WaitForSecondsRealtime(_kHandSlideDuration);
             }
             else
             {

@@ -95,6 +95,8 @@ namespace UnityEngine
 				c.mYieldPhase = sPhase;
 				if (y is WaitForSeconds w)
 					c.mUntil = Time.Exact + w.mSeconds - 1e-6;
+				else if (y is WaitForSecondsRealtime r)
+					c.mUntil = Time.ExactUnscaled + r.mSeconds - 1e-6;
 				return;
 			}
 		}
@@ -119,6 +121,8 @@ namespace UnityEngine
 				return false;
 			if (w is WaitForSeconds)
 				return Time.Exact >= c.mUntil;
+			if (w is WaitForSecondsRealtime)
+				return Time.ExactUnscaled >= c.mUntil;
 			if (w is Coroutine child)
 				return child.mDone;
 			if (w is AsyncOperation op)

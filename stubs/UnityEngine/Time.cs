@@ -29,6 +29,7 @@ namespace UnityEngine
 
 		// Scaled time in double precision, for due times (WaitForSeconds, Invoke) free of float drift.
 		internal static double Exact { get { return sTime; } }
+		internal static double ExactUnscaled { get { return sUnscaledTime; } }
 
 		internal static void Advance()
 		{

@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine's yield instructions and async operations: YieldInstruction, WaitForSeconds,
-// WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation, ResourceRequest, AssetBundleRequest.
+// WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation, ResourceRequest, AssetBundleRequest.
 namespace UnityEngine
 {
 	public class YieldInstruction
@@ -11,6 +11,13 @@ namespace UnityEngine
 		internal float mSeconds;
 
 		public WaitForSeconds(float seconds) { mSeconds = seconds; }
+	}
+
+	public sealed class WaitForSecondsRealtime : YieldInstruction
+	{
+		internal float mSeconds;
+
+		public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction

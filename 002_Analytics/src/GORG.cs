@@ -567,8 +567,8 @@ public class Gorg : LevelObject
 			_hitsSinceLastPowerSteal++;
 			SetState(States.Shaking);
 
-			// With HitsBeforePowerSteal at 0 or less, every counted hit triggers a steal.
-			if (_hitsSinceLastPowerSteal >= HitsBeforePowerSteal) {
+			// With HitsBeforePowerSteal at 0 or less, power stealing is turned off.
+			if (HitsBeforePowerSteal > 0 && _hitsSinceLastPowerSteal >= HitsBeforePowerSteal) {
 				StealPowerFromBoovs();
 			}
 		}

@@ -225,11 +225,11 @@ public class GameHUD : MonoBehaviour {
         // tutorial, the top bar is left as it is.
         if (LevelManager.Instance.Level is Level) {
             ShowPowerUps();
-            SpecialMoveMeter.ForceHidden = false;
-            SpecialMoveMeter.Show();
+            SpecialMoveMeter.ForceHidden = true;
             if (!LevelManager.Instance.CurrentCharacter.MustHideSpecialMove()) {
                 SpecialMoveMeter.ForceHidden = false;
             }
+            SpecialMoveMeter.Show();
             CharacterMoveBuyPrompt.Hide();
             if (!LevelManager.Instance.InTutorial) {
                 ShowTopElements(TopMenuState.Normal);

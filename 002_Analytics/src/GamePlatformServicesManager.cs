@@ -92,6 +92,8 @@ public class GamePlatformServicesManager : MonoBehaviour
 
 	List<ScoreRequest> _wantedLeaderboardScores = new List<ScoreRequest>();
 
+	private ScoreRequest _currentScoreRequest = null;
+
 	/// <summary>
 	/// Best pending score per platform leaderboard id.
 	/// </summary>
@@ -182,6 +184,9 @@ public class GamePlatformServicesManager : MonoBehaviour
 			{
 					string oldPlayerId = previousPlayerId;
 					previousPlayerId = currentPlayerId;
+					if(_localPlayerInfo == null)
+						_localPlayerInfo = new LocalPlayerInfo();
+					_localPlayerInfo.PlayerId = currentPlayerId;
 					
 					if( OnPlayerChanged != null )
 						OnPlayerChanged( oldPlayerId, previousPlayerId );
@@ -451,6 +456,7 @@ public class GamePlatformServicesManager : MonoBehaviour
 		{
 			// Requests are served from the end of the list and removed only on success, so a
 			// failed request is retried after _kScoresRetryTime rather than skipped.
+			_currentScoreRequest = _wantedLeaderboardScores[_wantedLeaderboardScores.Count - 1];
 			DoRetrieveLeaderboardScores( _wantedLeaderboardScores[_wantedLeaderboardScores.Count - 1].LeaderboardType, _wantedLeaderboardScores[_wantedLeaderboardScores.Count - 1].Scope );
 			return true;
 		}
@@ -506,7 +512,7 @@ public class GamePlatformServicesManager : MonoBehaviour
 	{
 		if( _wantedLeaderboardScores.Count > 0 )
 		{
-			_wantedLeaderboardScores.RemoveAt( _wantedLeaderboardScores.Count - 1 );
+			_wantedLeaderboardScores.Remove( _currentScoreRequest );
 		}
 		
 		RetrieveNextLeaderboardScores();
@@ -531,10 +537,10 @@ public class GamePlatformServicesManager : MonoBehaviour
 	{
 		if( Time.time > _askAchievementsDescriptionTime )
 		{
-			// No descriptions request is made here; setting the flag only lets the progress
-			// request below run.
-			_receivedAchievementsDescription = true;
+			// Requests the descriptions; their success callback sets the flag that lets the
+			// progress request below run.
 			_askAchievementsDescriptionTime = float.MaxValue;
+			DoRetrieveAchievementDescriptions();
 		}
 		
 		if( Time.time > _askAchievementsProgressTime && _receivedAchievementsDescription)
@@ -714,7 +720,7 @@ public class GamePlatformServicesManager : MonoBehaviour
 				if(this._achievements != null) { 
 					foreach(GamePlatformAchievement a in this._achievements)
 						if(a.Identifier == id) { 
-								if(Mathf.Clamp((float)(a.CompletionRatio / 100.0), 0.0f, 1.0f) >= newCompletion) {
+								if(Mathf.Clamp((float)(a.CompletionRatio), 0.0f, 1.0f) >= newCompletion) {
 									return;
 								} else {
 									a.CompletionRatio = newCompletion;
@@ -810,11 +816,11 @@ public class GamePlatformServicesManager : MonoBehaviour
 		if(OnAuthenticatePlayerSuccess != null)
 		{
 			OnAuthenticatePlayerSuccess();
-			// Both loads start together on sign-in, and only when a success listener is attached.
-			// Progress that arrives before descriptions finds no entries to update.
-			DoRetrieveAchievementDescriptions();
-			DoRetrieveAchievementProgression();
 		}
+		// Both loads are requested on sign-in; progress waits until descriptions have been
+		// received.
+		RetrieveAchievementDescriptions();
+		RetrieveAchievementProgression();
 	}
 
 	private void GoogleOnSignInFail()

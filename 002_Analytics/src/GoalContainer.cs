@@ -201,6 +201,7 @@ public class GoalContainer : MonoBehaviour {
     private void CreateGoalsUI() {
         //Create the goals
         float goalsTotalWidth = 0;
+        float padding = Padding;
 		_goalUIs.Clear();
         GoalUI goalUI = null;
 		for (int i = 0; i < _level.Goals.Count; i++)
@@ -218,7 +219,7 @@ public class GoalContainer : MonoBehaviour {
 
         // One padding gap sits before, between and after the goals, e.g. three goals give four
         // gaps.
-        goalsTotalWidth += Padding * (_goalUIs.Count + 1);
+        goalsTotalWidth += padding * (_goalUIs.Count + 1);
         bool resized = false;
         if (ContainerResize) {
             resized = ResizeContainer(goalsTotalWidth);
@@ -231,11 +232,11 @@ public class GoalContainer : MonoBehaviour {
         if(backgroundSpriteWidth > goalsTotalWidth) {
             // Spare background width is shared evenly across all gaps; e.g. 400 wide, 320 total
             // and 3 goals adds 20 to each of 4 gaps.
-            Padding = Padding + (backgroundSpriteWidth - goalsTotalWidth) / (_goalUIs.Count + 1);
+            padding = padding + (backgroundSpriteWidth - goalsTotalWidth) / (_goalUIs.Count + 1);
         }
 
         //Position the goals
-        float xPosition = Padding;
+        float xPosition = padding;
         for (int i = 0; i < _goalUIs.Count; i++)
         {
             goalUI = _goalUIs[i];
@@ -265,7 +266,7 @@ public class GoalContainer : MonoBehaviour {
                 GameObject goalSeparationBar = (GameObject)GameObject.Instantiate(GoalSeparationBar);
                 goalSeparationBar.name = "GoalSeparationBar" + i.ToString();
                 goalSeparationBar.transform.parent = CachedGoalsParentTransform;
-                goalSeparationBar.transform.localPosition = goalUI.transform.localPosition + new Vector3((eachGoalWidth + Padding) * 0.5f, 0, 0);
+                goalSeparationBar.transform.localPosition = goalUI.transform.localPosition + new Vector3((eachGoalWidth + padding) * 0.5f, 0, 0);
                 if (LevelManager.Instance.Level.CompleteGoalsInOrder) {
                     tk2dSprite separatorSprite = goalSeparationBar.GetComponentInChildren<tk2dSprite>();
                     separatorSprite.SetSprite("ArrowMissions");
@@ -275,7 +276,7 @@ public class GoalContainer : MonoBehaviour {
                 goalSeparationBar.SetActive(true);
             }
 
-            xPosition += eachGoalWidth + Padding;
+            xPosition += eachGoalWidth + padding;
         }
     }
 
@@ -313,7 +314,7 @@ public class GoalContainer : MonoBehaviour {
             GameObject goalUIChildObject = CachedGoalsParentTransform.GetChild(i).gameObject;
             // Background and score label may live under the same parent and must survive
             // rebuilding.
-            if(goalUIChildObject == Background || goalUIChildObject == ScoreLabel) {
+            if((Background != null && goalUIChildObject == Background.gameObject) || goalUIChildObject == ScoreLabel) {
                 continue;
             }
             // Detaching first removes the child from childCount right away, since destruction

@@ -268,7 +268,7 @@ public class Highscore : MonoBehaviour
 
                 // The give-life button hides on the player's own entry, so the player is never
                 // added to the list of lives to send.
-                if (go.GiveLifeCircle.activeSelf && _friends.ContainsKey(entry.Player.Name))
+                if (go.GiveLifeCircle.activeSelf && entry.Player.Name != null && _friends.ContainsKey(entry.Player.Name))
                 {
                     go.FacebookId = _friends[entry.Player.Name];
                     if (HomePlayerProfile.LifeGifting.IsAlreadySendToId(_friends[entry.Player.Name], 1))

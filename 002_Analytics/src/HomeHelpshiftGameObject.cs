@@ -14,9 +14,17 @@ public class HomeHelpshiftGameObject : BaseHelpshiftGameObject
 		iOS_HandlePushNotifications();
 	}
 
+	private void Start()
+	{
+		if (GCMPushNotification.Instance != null)
+		{
+			GCMPushNotification.Instance.OnMessage += Android_OnMessage;
+		}
+	}
+
 	private void OnDestroy()
 	{
-        // Only unsubscribes; nothing shown here subscribes Android_OnMessage.
+        // Unsubscribes the Android_OnMessage handler that Start subscribed.
         if(GCMPushNotification.Instance != null)
         {
 		    GCMPushNotification.Instance.OnMessage -= Android_OnMessage;

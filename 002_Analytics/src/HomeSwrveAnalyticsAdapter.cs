@@ -87,7 +87,7 @@ public class HomeSwrveAnalyticsAdapter : BaseSwrveAnalyticsAdapter
         // Event parameters for device type, OS version and game version
         eventParams["device_type"] = SystemInfo.deviceModel;
         eventParams["OS_version"] = SystemInfo.operatingSystem;
-        eventParams["game_version"] = "2.3.1";
+        eventParams["game_version"] = BundleVersion.Version;
 
         if (HomePlayerProfile.Stats.SessionCount > 0)
         {

@@ -429,7 +429,7 @@ public class ServerCommandManager : MonoBehaviour
 			_isAskingNewVersion = true;
 			RevisionCheckRequest revisionCheckRequest = new RevisionCheckRequest();
 			_timeBeforeAskNewVersion = Time.time;
-			revisionCheckRequest.SetupRequest("REVISION_APP_ID_PLACEHOLDER", "2.3.1");
+			revisionCheckRequest.SetupRequest("REVISION_APP_ID_PLACEHOLDER", BundleVersion.Version);
 			revisionCheckRequest.OnCompleted += OnCheckNewVersionCompleted;
 			UnityService<MirrorsManager>.Instance.Commit(revisionCheckRequest);
 		}

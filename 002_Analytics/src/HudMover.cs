@@ -36,7 +36,7 @@ internal class HudMover : MonoBehaviour
             // relative to the original position.
             newPos += (_cachedTransform.localPosition - _originalLocalPosition);
             // Puts the bar _threshold (10) units above the touch.
-            float newY = newPos.y + _threshold;
+            float newY = _originalLocalPosition.y + newPos.y + _threshold;
             _cachedTransform.localPosition = new Vector3(_originalLocalPosition.x, newY, _originalLocalPosition.z);
         } else if (_cachedTransform.localPosition != _originalLocalPosition &&
                    GameFlowManager.Instance.CurrentState != GameFlowManager.GameFlowStates.LoadingMenus) {

@@ -39,15 +39,17 @@ public class IAPDisclaimer : View
 
     void OnNextButtonClick()
     {
-        if (!AgeCheckCOPPA.Instance.AgeValid)
+        var ageCheck = AgeCheckCOPPA.Instance;
+        if (ageCheck != null && !ageCheck.AgeValid)
         {
             // nothing
             return;
         }
 
         Close();
-        HelpshiftManager.Instance.EnableFullPrivacy = AgeCheckCOPPA.Instance.IsMinor;
-        AppPersistentData.General.IsAgeMinor = AgeCheckCOPPA.Instance.IsMinor;
+        bool isMinor = ageCheck != null ? ageCheck.IsMinor : AppPersistentData.General.IsAgeMinor;
+        HelpshiftManager.Instance.EnableFullPrivacy = isMinor;
+        AppPersistentData.General.IsAgeMinor = isMinor;
         AppPersistentData.General.IAPDisclaimerHasBeenSeen = true;
 
         UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.AfterAgeGateEvent());

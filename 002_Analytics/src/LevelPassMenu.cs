@@ -362,7 +362,7 @@ public class LevelPassMenu : View
 			}
 			else
 			{
-				if (baseLevel.isMiniMapLevel)
+				if (!baseLevel.isMiniMapLevel)
 				{
 					HighscoreButton.GetComponent<TransitionSlideFromSide>().StartEffect(null);
 				}

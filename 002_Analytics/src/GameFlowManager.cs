@@ -281,7 +281,7 @@ public class GameFlowManager : MonoBehaviour
 
 		if (withTransition)
 		{
-			// The transition calls back on every frame once the screen is covered.
+			// The transition calls back once the screen is covered.
 			bool covered = false;
 			Loading.Instance.StartLoading(Loading.InTransition.Normal, kLoadingInDuration, delegate { covered = true; });
 			while (!covered)

@@ -63,15 +63,17 @@ public class Loading : MonoBehaviour
         // paused.
         _elapsed += Mathf.Clamp(Time.unscaledDeltaTime, 0f, Time.maximumDeltaTime);
 
-        // Once finished, the callback runs again on every later frame while the object stays
-        // active, which is the case after a fade-in.
+        // Once finished, the callback runs a single time; the end state is held on every later
+        // frame while the object stays active, which is the case after a fade-in.
         if (_elapsed >= _duration)
         {
             LoadingAnimationRatio = FadingIn ? 1.0f : 0.0f;
 
             if (_onAnimationFinishedDelegate != null)
             {
-                _onAnimationFinishedDelegate();
+                var onFinished = _onAnimationFinishedDelegate;
+                _onAnimationFinishedDelegate = null;
+                onFinished();
             }
 
             if (!FadingIn)

@@ -146,9 +146,9 @@ public class Lucy : Character
                 Animator.SetTrigger("Trigger_LucyActive");
                 GameHUD.Instance.SlidePowerupsToTheLeft();
                 
-                // The candidate list is built only once per Lucy instance, on first entry to the
-                // dancing state, and reused on later activations even if the board has changed
-                // since.
+                // The candidate list is rebuilt on every entry to the dancing state so it
+                // matches the current board.
+                _boovsToSelect = null;
                 if (_boovsToSelect == null)
                 {
                     List<LevelObject> objects = LevelManager.Instance.Objects;

@@ -250,13 +250,17 @@ public class MainMenu : View
         }
         else if (result == ServerCommandManager.NewVersionResult.Depreciated)
         {
-            // When the popup has already been shown, the version check never completes on this
+            // When the popup has already been shown, the version check completes at once on this
             // screen.
             if (!_popupUpdatedNewVersion)
             {
                 View popup = ViewManager.Instance.ShowView("NewVersion");
                 popup.OnClosed += this.OnNewVersionCheckDone;
                 _popupUpdatedNewVersion = true;
+            }
+            else
+            {
+                this.OnNewVersionCheckDone();
             }
         }
         else

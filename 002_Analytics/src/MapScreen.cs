@@ -515,7 +515,8 @@ public class MapScreen : View
                 popup.OnClosed += OnProgressionGateNotificationConfirmationPopupClosed;
             }
         }
-        else if (!HomePlayerProfile.Player.HasEnoughLives(1))
+        else if (!_hasAskedForLivesNotification && !HomePlayerProfile.Player.HasEnoughLives(1)
+                 && AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
         {
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
             {
@@ -866,8 +867,10 @@ public class MapScreen : View
                 {
                     MapElement miniMapElement = GetMiniMapElementFromLevelNumber(GameFlowManager.Instance.LastMiniLevelCompleted);
                     // If no mini element has that number, the lookup falls back to the first mini
-                    // element.
+                    // element, so the icon then stays on the completed one.
                     MapElement next = GetMiniMapElementFromLevelNumber(GameFlowManager.Instance.LastMiniLevelCompleted + 1);
+                    if (((LevelMapElement)next).Level.LevelNumber != GameFlowManager.Instance.LastMiniLevelCompleted + 1)
+                        next = miniMapElement;
 
                     StartCoroutine(ShowProgressionToNextLevelAnimation(miniMapElement, next));
                 }

@@ -13,6 +13,10 @@ public class MysteryBoxGifLib : MonoBehaviour
   {
     List<MysteryBoxItem> availableGifts = GetAvailableGifts();
     MysteryBoxItem mysteryBoxGift = RollForMysteryBoxGift(availableGifts);
+    if (mysteryBoxGift == null)
+    {
+      return;
+    }
     GivableItem givable = Database.Instance.RewardablesData.GetGivableItemByName(mysteryBoxGift.LinkedGivableId);
     
     // The flag is set before the item is queued and given, so the feedback and reward code both

@@ -48,8 +48,8 @@ public class ProgressionGateManager : MonoBehaviour
     {
         get
         {
-            // FindIndex gives -1 when no givable has the id, and indexing with -1 in
-            // UnlockCurrentProgressionGate then throws.
+            // FindIndex gives -1 when no givable has the id; UnlockCurrentProgressionGate then
+            // gives no end game reward.
             if (!string.IsNullOrEmpty(Database.Instance.ABTestingData.EndGameRewardOverride))
             {
                 return Database.Instance.RewardablesData.Givables.FindIndex(g => g.Id == Database.Instance.ABTestingData.EndGameRewardOverride);
@@ -121,8 +121,12 @@ public class ProgressionGateManager : MonoBehaviour
             GameFlowManager.Instance.ReachedEndGame = true;
             GameFlowManager.Instance.LastCompletedProgressionGateIdThisSession = string.Empty;
             HomePlayerProfile.Progression.WaitingNextWorld = true;
-            RewardablesData.GivableItem givableItem = Database.Instance.RewardablesData.Givables[EndGameRewardIndex];
-            RewardFeedBackManager.Instance.EnqueuePendingFeedback(givableItem);
+            int endGameRewardIndex = EndGameRewardIndex;
+            if (endGameRewardIndex >= 0)
+            {
+                RewardablesData.GivableItem givableItem = Database.Instance.RewardablesData.Givables[endGameRewardIndex];
+                RewardFeedBackManager.Instance.EnqueuePendingFeedback(givableItem);
+            }
         }
 
         if (MapScreen.Instance != null)

@@ -71,6 +71,8 @@ public class RewardItemPopup : View
         _name = name;
         _description = description;
         _isMysteryBox = isMysteryBox;
+        _isMysteryBoxCoin = false;
+        _alreadyClicked = false;
         _id = UnlockId;
         // A mystery box is always shown as a gift to be opened.
         _isGift = isGift || isMysteryBox;
@@ -130,6 +132,7 @@ public class RewardItemPopup : View
         else
         {
             GiftOpenCollider.enabled = false;
+            Gift.SetActive(true);
             Gift.GetComponent<tk2dSprite>().SetSprite(icon);
             Icon.SetActive(false);
             NextButton.SetActive(true);

@@ -90,6 +90,7 @@ public class RewardablesData : DataPage
         MiniLevelGift.LevelNumber = currentLvlNumber;
     }
 
+    [System.Serializable]
     public class RewardableItem
     {
         public string Id;

@@ -59,6 +59,13 @@ public class ScaleLerpAbility : MonoBehaviour {
 		_scaleTime = ScaleTime;
 		_targetScaleValue = targetScale;
 		_scaleTimeRemain = ScaleTime;
+		if(ScaleTime <= 0)
+		{
+			_scaleTimeRemain = 0;
+			CancelInvoke();
+			UpdateScaleLerp();
+			return;
+		}
 		// The first step runs at once, then every UpdateRate seconds until Update cancels it.
 		InvokeRepeating("UpdateScaleLerp",0,UpdateRate);
     }
@@ -69,7 +76,7 @@ public class ScaleLerpAbility : MonoBehaviour {
 		Vector3 result = _startScaleValue;
 		// ratio falls from 1 to 0 as time runs out. For example, start 1, target 3 and ratio 0.25
 		// give 3 - 2 * 0.25 = 2.5.
-		float ratio = _scaleTimeRemain / _scaleTime;
+		float ratio = _scaleTime > 0 ? _scaleTimeRemain / _scaleTime : 0;
 		if(ScaleX)
 		{
 			posResult.x = (_targetScaleValue.x - (_targetScaleValue.x - _startScaleValue.x) * ratio);

@@ -223,7 +223,7 @@ public class ServerCommandManager : MonoBehaviour
 			}
 			else
 			{
-				yield return new WaitForSeconds(0.125f);
+				yield return new WaitForSecondsRealtime(0.125f);
 			}
 		}
 		if (!ConnectionAvaillable)
@@ -927,7 +927,7 @@ public class ServerCommandManager : MonoBehaviour
 
 	/// <summary>
 	/// On success every recorded "askfor" request is deleted and each delete reopens the check
-	/// gate. On failure the pending lists are cleared and the request IDs are kept.
+	/// gate. Either way the pending lists are cleared; on failure the request IDs are kept.
 	/// </summary>
 	private void RequestSendBack(IResult response)
 	{
@@ -938,6 +938,7 @@ public class ServerCommandManager : MonoBehaviour
 				Facebook.Unity.FB.API("/" + fbRequestId + "?method=delete", HttpMethod.GET, DeleteRequestSendCallback);
 			}
 			_fbRequestIds.Clear();
+			ClearDeepLinkInfo();
 		}
 		else
 		{
@@ -1370,7 +1371,7 @@ public class ServerCommandManager : MonoBehaviour
 			NotificationId = 2,
 			SummaryMode = true
 		};
-		if (_friendList.Result.Count <= 0)
+		if (_friendList == null || _friendList.Result == null || _friendList.Result.Count <= 0)
 		{
 			return;
 		}

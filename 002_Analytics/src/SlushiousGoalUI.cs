@@ -36,9 +36,8 @@ public class SlushiousGoalUI : GoalUI
 	
 	public override float GetHeight()
 	{
-        // The bounds start at the origin with zero size, so the height always includes the origin
-        // as well as the icon and text.
-        Bounds bounds = new Bounds();
+        // The bounds start from the icon's own bounds, so the height covers only the icon and text.
+        Bounds bounds = CachedIconRenderer.bounds;
         bounds.Encapsulate(CachedIconRenderer.bounds);
         bounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
 		return bounds.extents.y * 2.0f;

@@ -193,13 +193,13 @@ public class SpecialMoveMeter : MonoBehaviour
     /// </summary>
     public void SetRatio(float ratio)
     {
-        // A reset to zero snaps the bar empty instead of easing down; the sprite is redrawn when
-        // coming from full.
+        // A reset to zero snaps the bar empty instead of easing down; the sprite is redrawn unless
+        // it was already empty.
         if (ratio == 0)
         {
             _currentRatioShown = ratio;
 
-            if (_oldRatio == 1)
+            if (_oldRatio != 0)
             {
                 UpdateRatioUI();
             }

@@ -99,11 +99,11 @@ public class SupersonicAdsManager : MonoBehaviour
 
     private void Update()
     {
-        // && binds tighter than ||. The reset runs either when the session has started and no
-        // video was ever viewed, or when more than a day has passed since the first view. The
-        // second case holds on every frame until the view time changes.
-        if (GameFlowManager.Instance.IsGameSessionStarted && HomePlayerProfile.VideoAd.FirstVideoViewTime == System.DateTime.MinValue
-           || HomePlayerProfile.VideoAd.FirstVideoViewTime.AddDays(1) < System.DateTime.UtcNow)
+        // The reset runs only once the session has started, either when no video was ever
+        // viewed or when more than a day has passed since the first view. This holds on every
+        // frame until the view time changes.
+        if (GameFlowManager.Instance.IsGameSessionStarted && (HomePlayerProfile.VideoAd.FirstVideoViewTime == System.DateTime.MinValue
+           || HomePlayerProfile.VideoAd.FirstVideoViewTime.AddDays(1) < System.DateTime.UtcNow))
         {
             HomePlayerProfile.VideoAd.ResetVideoCount();
             if (ProviderVideosAreAvailable())

@@ -132,7 +132,7 @@ public class Switch : Bomb
         _timeSinceLastEffect += Time.deltaTime;
         // Idle pulse that repeats every SecondsBetweenEffect seconds, showing the colour that
         // comes next.
-        if (_timeSinceLastEffect >= SecondsBetweenEffect)
+        if (_switchEffect != null && _timeSinceLastEffect >= SecondsBetweenEffect)
         {
             StartSwitchEffect();
         }

@@ -254,8 +254,7 @@ public class MainMenu : View
             // screen.
             if (!_popupUpdatedNewVersion)
             {
-                View popup = ViewManager.Instance.ShowView("NewVersion");
-                popup.OnClosed += this.OnNewVersionCheckDone;
+                ViewManager.Instance.ShowView("NewVersion", this.OnNewVersionCheckDone);
                 _popupUpdatedNewVersion = true;
             }
             else
@@ -301,8 +300,7 @@ public class MainMenu : View
         if (newStatus == BundleManager.BundlesStatus.NeedDownloading)
         {
             // Bundles count as checked only when the download popup closes.
-            View popUp = ViewManager.Instance.ShowView("CDN_Downloading");
-            popUp.OnClosed += this.OnBundleCheckDone;
+            ViewManager.Instance.ShowView("CDN_Downloading", this.OnBundleCheckDone);
         }
         else if (this.IsBundleReady())
         {

@@ -509,10 +509,9 @@ public class MapScreen : View
 
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate))
             {
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", OnProgressionGateNotificationConfirmationPopupClosed) as NotificationConfirmationPopup;
                 popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate;
                 popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_ProgressionGate");
-                popup.OnClosed += OnProgressionGateNotificationConfirmationPopupClosed;
             }
         }
         else if (!_hasAskedForLivesNotification && !HomePlayerProfile.Player.HasEnoughLives(1)
@@ -522,10 +521,9 @@ public class MapScreen : View
             {
                 // The lives prompt is offered at most once per map instance.
                 _hasAskedForLivesNotification = true;
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (view) => StartProgressionAnimation()) as NotificationConfirmationPopup;
                 popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill;
                 popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_NewLives");
-                popup.OnClosed += (view) => StartProgressionAnimation();
             }
         }
         else if (GameFlowManager.Instance.AskForHighScorePushNotificationPermission)
@@ -535,10 +533,9 @@ public class MapScreen : View
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore)
                 && ServerCommandManager.Instance.IsLoggedInFacebook())
             {
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (view) => StartProgressionAnimation()) as NotificationConfirmationPopup;
                 popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore;
                 popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_HighScoreBeaten");
-                popup.OnClosed += (view) => StartProgressionAnimation();
             }
         }
     }
@@ -547,8 +544,7 @@ public class MapScreen : View
     {
         yield return null;
 
-        var popup = ViewManager.Instance.ShowView("GiveLivesPopup");
-        popup.OnClosed += (view) => StartProgressionAnimation();
+        ViewManager.Instance.ShowView("GiveLivesPopup", (view) => StartProgressionAnimation());
     }
 
     private IEnumerator ShowPlayerProfileConflictPopup()

@@ -164,12 +164,11 @@ public class OptionsMenu : View {
         UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.SettingsMenuUIEvent(Analytics.SettingsMenuUIEvent.Types.HelpButton));
         if (Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.Features.Helpshift)) {
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.Helpshift)) {
-                NotificationConfirmationPopup notificationPopup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup notificationPopup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (View view) => {
+                    ShowHelpshift();
+                }) as NotificationConfirmationPopup;
                 notificationPopup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.Helpshift;
                 notificationPopup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_Helpshift");
-                notificationPopup.OnClosed += (View view) => {
-                    ShowHelpshift();
-                };
             }
             else {
                 ShowHelpshift();

@@ -107,7 +107,9 @@ public class ViewManager : MonoBehaviour
 		ShowPreparedView(view);
 		if (onClosedCallback != null)
 		{
-			view.OnClosed += onClosedCallback;
+			Action<View> handler = null;
+			handler = v => { view.OnClosed -= handler; onClosedCallback(v); };
+			view.OnClosed += handler;
 		}
 		return view;
 	}
@@ -140,7 +142,7 @@ public class ViewManager : MonoBehaviour
 	{
 		// Each RequestClose pops one history entry. With a name that is never reached, this closes
 		// everything.
-		while (_currentView != null && (downToViewName == null || _currentView.name != downToViewName))
+		while (_currentView != null && (downToViewName == null || _currentView.Name != downToViewName))
 		{
 			RequestClose(CurrentView);
 		}

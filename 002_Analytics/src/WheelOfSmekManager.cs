@@ -273,7 +273,7 @@ public class WheelOfSmekManager : MonoBehaviour
 
 		// A stored TargetSlot keeps the outcome fixed across visits; a negative value means none
 		// is stored yet and one is rolled below and saved.
-		_targetSlotIndex = Mathf.Min(Slots.Count, HomePlayerProfile.WheelOfSmek.TargetSlot);
+		_targetSlotIndex = Mathf.Min(Slots.Count - 1, HomePlayerProfile.WheelOfSmek.TargetSlot);
 		for(int i = 0; i < Slots.Count; ++i)
 		{
 			Slots[i].Selected = false;

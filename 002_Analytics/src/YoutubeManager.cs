@@ -42,6 +42,8 @@ public class YoutubeManager : MonoBehaviour {
 		catch(Exception ex)
 		{
 			Debug.LogWarning(ex.Message);
+			if(GameFlowManager.Instance != null)
+				GameFlowManager.Instance.YouTubeVideoPlaying = false;
 		}
 	}
 }

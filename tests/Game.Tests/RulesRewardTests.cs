@@ -32,5 +32,24 @@ namespace Game.Tests
 				Assert.Equal(coins + 30, HomePlayerProfile.Player.VirtualCurrency);
 			}
 		}
+
+		// Level 1 won (level-win.txt) with the remote config putting two gifts and a plain reward on it: the map shows them
+		// in turn in the one reward popup, each gift opening by itself, and the plain reward after a gift shows its icon.
+		[Fact]
+		public void TheRewardPopupOpensEachGiftInTurnAndShowsAPlainRewardsIconAfterAGift()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				run.SwrveData("{\"resources\": [" +
+					"{\"uid\": \"unlockable_GiftA\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\", \"type\": \"coins\", \"amount\": \"30\", \"is_gift\": \"true\"}," +
+					"{\"uid\": \"unlockable_GiftB\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\", \"type\": \"coins\", \"amount\": \"20\", \"is_gift\": \"true\"}," +
+					"{\"uid\": \"unlockable_Plain\", \"item_class\": \"rewardables_unlockables\", \"level\": \"1\", \"type\": \"coins\", \"amount\": \"10\"}]}");
+				run.DoFile("level-win.txt", "frames 300");
+				run.Do("frames 300", "send NextButton SimulateClick", "frames 200", "send RewardItemPopup(Clone)/NextButton SimulateClick");
+				Assert.Contains("ItemName: \"20\"", run.Do("frames 200", "screen"));
+				run.Do("send RewardItemPopup(Clone)/NextButton SimulateClick", "frames 30");
+				Assert.True(GameRun.Find<RewardItemPopup>().Gift.activeSelf);
+			}
+		}
 	}
 }

@@ -112,6 +112,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LucysMoveUsedAgainAfterPlayFlashesThePiecesOnTheBoardThen()
+		{
+			// Level 1: her move's tutorial, a chain of five popped (its pieces to the pool, new ones in), the move readied
+			// again: each flash of its dance falls on the pieces on the board now.
+			using (GameRun run = InLevelWith(LaterLaunchData(), 1, Character.kLucy, () => HomePlayerProfile.Powerup.SetPowerUpUnlocked(CrossClear.Id, true)))
+			{
+				run.Do("frames 400", "send ButtonSpecialMove SimulateClick", "frames 30", "tap 320 600", "frames 5", "tap 320 600", "frames 70");
+				run.Do("frames 200", "drag 75 979 467 979", "frames 60", "send ButtonSpecialMove SimulateClick");
+				for (int i = 0; i < 10; i++)
+				{
+					run.Do("frames 10");
+					Assert.All(LevelManager.Instance.LevelObjectsParent.GetComponentsInChildren<Boov>(true)
+						.Where(b => b.CachedSpriteRenderer.sharedMaterial == LevelManager.Instance.GorgReshuffleMaterial),
+						b => Assert.Contains(b, LevelManager.Instance.Objects));
+				}
+			}
+		}
+
+		[Fact]
 		public void SmeksStickGivesThePowersOfTheTierThePiecesInHisAimMakeAndComesBack()
 		{
 			// Level 1: his aim, swept for two seconds, takes in more than thirty pieces: the stick carries the fourth pack's

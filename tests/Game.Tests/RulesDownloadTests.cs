@@ -35,5 +35,49 @@ namespace Game.Tests
 			Assert.DoesNotContain("[CDN_Downloading]", failed);
 			Assert.False(BundleManager.IsMasterBundleDownloaded("World2"));
 		}
+
+		// World 2's file missing, the download fails; back on the CDN, the next try fetches it: the download popup, shown a
+		// second time, closes on the finished download for the success popup.
+		[Fact]
+		public void ADownloadTriedAgainAfterAFailureClosesItsPopupOnSuccess()
+		{
+			string world2 = Path.Combine(Engine.ResourcesRoot, "CDN", "world2.bundle");
+			Boot();
+			Run.DoFile("main-boot.txt");
+			Relaunch();
+			Run.DoFile("level-win.txt", "send DownloadLevel");
+
+			File.Move(world2, world2 + ".old");
+			Assert.Contains("[CDN_Failed]", Run.Do("send DownloadLevel SimulateClick", "frames 30", "send CDN_MoreLevel(Clone)/YesButton SimulateClick", "frames 30", "screen"));
+			Run.Do("send CDN_Failed(Clone)/YesButton SimulateClick", "frames 30");
+
+			File.Move(world2 + ".old", world2);
+			string fetched = Run.Do("send DownloadLevel SimulateClick", "frames 30", "send CDN_MoreLevel(Clone)/YesButton SimulateClick", "frames 30", "screen");
+			Assert.Contains("[CDN_Success]", fetched);
+			Assert.DoesNotContain("[CDN_Downloading]", fetched);
+			Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
+		}
+
+		// A device that an older app left (the dictionary's schema was another), world 2's bundle on it and the wheel's
+		// still to fetch, which the CDN lacks for now: the boot's fetch fails, and world 2 stays on the device after the
+		// next launch.
+		[Fact]
+		public void ABundleCheckOnANewSchemaKeepsTheCompleteBundlesWhenADownloadFails()
+		{
+			string bundles = Path.Combine(Run.Data, "Bundles");
+			Directory.CreateDirectory(Path.Combine(bundles, "Files"));
+			File.Copy(Path.Combine(Engine.ResourcesRoot, "CDN", "dictionary.xml"), Path.Combine(bundles, "dictionary"));
+			File.WriteAllText(Path.Combine(bundles, "masterbundles"), "World2\nWheelOfSmek");
+			File.WriteAllText(Path.Combine(bundles, "schema"), "dictionary_v1.xml");
+			File.WriteAllText(Path.Combine(bundles, "Files", "world2.bundle"), "kept");
+			File.Delete(Path.Combine(Engine.ResourcesRoot, "CDN", "wheelofsmek.bundle"));
+
+			Boot();
+			Run.PastAgeGate();
+			Relaunch();
+			Run.PastAgeGate();
+			Assert.True(BundleManager.IsMasterBundleDownloaded("World2"));
+			Assert.False(BundleManager.IsMasterBundleDownloaded("WheelOfSmek"));
+		}
 	}
 }

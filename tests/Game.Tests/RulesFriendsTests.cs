@@ -64,6 +64,23 @@ namespace Game.Tests
 			}
 		}
 
+		// Cid's ask for a life is answered on coming back to the app; Bob asks later: coming back again answers Bob alone.
+		[Fact]
+		public void AnAskForALifeAnsweredIsNotAnsweredAgainWithALaterAsk()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"Bob Example\"}, " +
+					"{\"id\": \"cid\", \"name\": \"Cid Example\"}], \"requests\": [{\"from\": \"cid\", \"action_type\": \"askfor\", \"object\": \"life\"}]}}");
+				run.Do("frames 30", "send LoginButton SimulateClick", "frames 240", "pause", "resume", "frames 30");
+				FBStandIn.Current.Requests.Add(new Dictionary<string, object> { { "id", "2000_ann" }, { "from", new Dictionary<string, object> { { "id", "bob" } } },
+					{ "to", new Dictionary<string, object> { { "id", "ann" } } }, { "action_type", "askfor" }, { "object", new Dictionary<string, object> { { "id", "life" } } } });
+				run.Do("pause", "resume", "frames 30");
+				Assert.Equal(new[] { "cid", "bob" }, FBStandIn.Current.Requests.Select(r => ((Dictionary<string, object>)r["to"])["id"]));
+				Assert.All(FBStandIn.Current.Requests, r => Assert.Equal("send", r["action_type"]));
+			}
+		}
+
 		// An app link's request (accounts-deeplink.txt): signed in within the title's 7-second wait, Ann's sign-in reads
 		// no waiting requests; the link, queued before she signed in, delivers Bob's life once the session starts.
 		[Fact]

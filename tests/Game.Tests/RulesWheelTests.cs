@@ -65,6 +65,21 @@ namespace Game.Tests
 			Assert.All(Wheel(), slot => Assert.Equal("LivesBig 1", slot));
 		}
 
+		// A target slot kept from a wheel of more slots (the ninth; this wheel has eight): the spin stops on the last slot
+		// and gives its reward.
+		[Fact]
+		public void AKeptTargetSlotPastTheLastSlotStopsOnTheLastSlot()
+		{
+			Saved("Wheel", "{\"ss\": 1, \"ts\": 8}");
+			Data("{\"LinkedGivableId\": \"Coins\"}");
+			Wheel();
+			int coins = HomePlayerProfile.Player.VirtualCurrency;
+
+			Run.Do("frames 300", "send PlayButton SimulateClick", "frames 300");
+
+			Assert.Equal(coins + 50, HomePlayerProfile.Player.VirtualCurrency);
+		}
+
 		[Fact]
 		public void TheWheelIsReadyUntilSpunThenWaitsForItsCooldown()
 		{

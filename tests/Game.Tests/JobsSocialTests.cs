@@ -99,5 +99,23 @@ namespace Game.Tests
 				Assert.Equal(0.281f, GameRun.Find<Highscore>().ScrollableArea.Value, 3);
 			}
 		}
+
+		// A guest with no name among the scores (Bob 5,000, the guest 4,000, Ann 3,000): the strip is built whole, the guest
+		// shown as Guest, and Bob's circle still offers a life.
+		[Fact]
+		public void Job32_AGuestWithNoNameOnTheStripShowsAsGuest()
+		{
+			using (GameRun run = GameRun.LaterLaunch())
+			{
+				run.Backend("players.json", "{\"bob\": {\"Name\": \"bob\"}, \"gus\": {}}");
+				run.Backend("scores.json", "{\"level1\": {\"bob\": 5000, \"gus\": 4000, \"ann\": 3000}}");
+				run.Accounts("{\"facebook\": {\"id\": \"ann\", \"name\": \"Ann Example\", \"friends\": [{\"id\": \"bob\", \"name\": \"bob\"}, {\"id\": \"gus\", \"name\": \"gus\"}]}}");
+				run.Do("frames 30", "send LoginButton SimulateClick", "frames 90", "send Level1 SimulateClick", "frames 60");
+				UILeaderboardEntry[] strip = Object.FindObjectsOfType<UILeaderboardEntry>().OrderBy(e => int.Parse(e.LabelPosition.text)).ToArray();
+				Assert.Equal(new[] { "BOB", "Guest", "ANN" }, strip.Select(e => e.LabelName.text));
+				Assert.Equal("3", GameRun.Find<Highscore>().SelfPosition.text);
+				Assert.True(strip[0].GiveLifeCollider.enabled);
+			}
+		}
 	}
 }

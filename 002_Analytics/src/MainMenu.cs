@@ -250,13 +250,16 @@ public class MainMenu : View
         }
         else if (result == ServerCommandManager.NewVersionResult.Depreciated)
         {
-            // When the popup has already been shown, the version check never completes on this
+            // When the popup has already been shown, the version check completes at once on this
             // screen.
             if (!_popupUpdatedNewVersion)
             {
-                View popup = ViewManager.Instance.ShowView("NewVersion");
-                popup.OnClosed += this.OnNewVersionCheckDone;
+                ViewManager.Instance.ShowView("NewVersion", this.OnNewVersionCheckDone);
                 _popupUpdatedNewVersion = true;
+            }
+            else
+            {
+                this.OnNewVersionCheckDone();
             }
         }
         else
@@ -297,8 +300,7 @@ public class MainMenu : View
         if (newStatus == BundleManager.BundlesStatus.NeedDownloading)
         {
             // Bundles count as checked only when the download popup closes.
-            View popUp = ViewManager.Instance.ShowView("CDN_Downloading");
-            popUp.OnClosed += this.OnBundleCheckDone;
+            ViewManager.Instance.ShowView("CDN_Downloading", this.OnBundleCheckDone);
         }
         else if (this.IsBundleReady())
         {

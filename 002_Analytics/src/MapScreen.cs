@@ -509,22 +509,21 @@ public class MapScreen : View
 
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate))
             {
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", OnProgressionGateNotificationConfirmationPopupClosed) as NotificationConfirmationPopup;
                 popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate;
                 popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_ProgressionGate");
-                popup.OnClosed += OnProgressionGateNotificationConfirmationPopupClosed;
             }
         }
-        else if (!HomePlayerProfile.Player.HasEnoughLives(1))
+        else if (!_hasAskedForLivesNotification && !HomePlayerProfile.Player.HasEnoughLives(1)
+                 && AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
         {
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
             {
                 // The lives prompt is offered at most once per map instance.
                 _hasAskedForLivesNotification = true;
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (view) => StartProgressionAnimation()) as NotificationConfirmationPopup;
                 popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill;
                 popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_NewLives");
-                popup.OnClosed += (view) => StartProgressionAnimation();
             }
         }
         else if (GameFlowManager.Instance.AskForHighScorePushNotificationPermission)
@@ -534,10 +533,9 @@ public class MapScreen : View
             if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore)
                 && ServerCommandManager.Instance.IsLoggedInFacebook())
             {
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup") as NotificationConfirmationPopup;
+                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (view) => StartProgressionAnimation()) as NotificationConfirmationPopup;
                 popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore;
                 popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_HighScoreBeaten");
-                popup.OnClosed += (view) => StartProgressionAnimation();
             }
         }
     }
@@ -546,8 +544,7 @@ public class MapScreen : View
     {
         yield return null;
 
-        var popup = ViewManager.Instance.ShowView("GiveLivesPopup");
-        popup.OnClosed += (view) => StartProgressionAnimation();
+        ViewManager.Instance.ShowView("GiveLivesPopup", (view) => StartProgressionAnimation());
     }
 
     private IEnumerator ShowPlayerProfileConflictPopup()
@@ -866,8 +863,10 @@ public class MapScreen : View
                 {
                     MapElement miniMapElement = GetMiniMapElementFromLevelNumber(GameFlowManager.Instance.LastMiniLevelCompleted);
                     // If no mini element has that number, the lookup falls back to the first mini
-                    // element.
+                    // element, so the icon then stays on the completed one.
                     MapElement next = GetMiniMapElementFromLevelNumber(GameFlowManager.Instance.LastMiniLevelCompleted + 1);
+                    if (((LevelMapElement)next).Level.LevelNumber != GameFlowManager.Instance.LastMiniLevelCompleted + 1)
+                        next = miniMapElement;
 
                     StartCoroutine(ShowProgressionToNextLevelAnimation(miniMapElement, next));
                 }

@@ -20,13 +20,13 @@ public class BoundsHelper
 		// The box starts at the root's position with zero size, so the root position is always
 		// inside the result. With no sprites, a zero-size box at the root is returned.
 		Bounds result = new Bounds(root.transform.position, Vector3.zero);
-		tk2dBaseSprite[] componentsInChildren = root.GetComponentsInChildren<tk2dBaseSprite>();
+		tk2dBaseSprite[] sprites = root.GetComponentsInChildren<tk2dBaseSprite>();
 
-		foreach (tk2dBaseSprite tk2dBaseSprite in componentsInChildren)
+		foreach (tk2dBaseSprite sprite in sprites)
 		{
-			Bounds bounds = tk2dBaseSprite.GetBounds();
+			Bounds bounds = sprite.GetBounds();
 			// Only the centre is moved into world space. The size stays as GetBounds returned it.
-			bounds.center = tk2dBaseSprite.transform.localToWorldMatrix.MultiplyPoint(bounds.center);
+			bounds.center = sprite.transform.localToWorldMatrix.MultiplyPoint(bounds.center);
 			result.Encapsulate(bounds);
 		}
 
@@ -41,10 +41,10 @@ public class BoundsHelper
 			return;
 		}
 
-		MeshFilter component = t.GetComponent<MeshFilter>();
-		if (component != null && component.sharedMesh != null)
+		MeshFilter meshFilter = t.GetComponent<MeshFilter>();
+		if (meshFilter != null && meshFilter.sharedMesh != null)
 		{
-			Bounds bounds = component.sharedMesh.bounds;
+			Bounds bounds = meshFilter.sharedMesh.bounds;
 			Matrix4x4 m = rootWorldToLocal * t.localToWorldMatrix;
 
 			for (int i = 0; i < 8; i++)
@@ -54,9 +54,9 @@ public class BoundsHelper
 				Vector3 point = bounds.center + Vector3.Scale(bounds.extents, boxExtents[i]);
 				// Corners are taken into the root's local space, so the result is axis-aligned
 				// there.
-				Vector3 rhs = m.MultiplyPoint(point);
-				minMax[0] = Vector3.Min(minMax[0], rhs);
-				minMax[1] = Vector3.Max(minMax[1], rhs);
+				Vector3 rootPoint = m.MultiplyPoint(point);
+				minMax[0] = Vector3.Min(minMax[0], rootPoint);
+				minMax[1] = Vector3.Max(minMax[1], rootPoint);
 			}
 		}
 
@@ -77,18 +77,18 @@ public class BoundsHelper
 
 	private static Bounds GetRendererBoundsInChildren(Transform root, HashSet<Transform> ignoreItems, Transform transform, bool includeAllChildren)
 	{
-		Vector3 vector = new Vector3(float.MinValue, float.MinValue, float.MinValue);
-		Vector3 vector2 = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+		Vector3 startMax = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+		Vector3 startMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
 		// Min starts at float.MaxValue and max at float.MinValue, so the first corner replaces
 		// both.
-		Vector3[] array = new Vector3[2] { vector2, vector };
-		GetRendererBoundsInChildren(root.worldToLocalMatrix, array, ignoreItems, transform, includeAllChildren);
+		Vector3[] minMax = new Vector3[2] { startMin, startMax };
+		GetRendererBoundsInChildren(root.worldToLocalMatrix, minMax, ignoreItems, transform, includeAllChildren);
 		Bounds result = default(Bounds);
 
 		// Unchanged sentinels mean no mesh was found, and a default Bounds is returned.
-		if (array[0] != vector2 && array[1] != vector)
+		if (minMax[0] != startMin && minMax[1] != startMax)
 		{
-			result.SetMinMax(array[0], array[1]);
+			result.SetMinMax(minMax[0], minMax[1]);
 		}
 
 		return result;

@@ -239,10 +239,10 @@ public class Smek : BoovCharacter
 		Collider2D[] objects = Physics2D.OverlapCircleAll( worldPos, distance );
 		
 		//Get the normalized direction for comparison
-		Vector3 vector = new Vector3(-1f, 0f, 0f) + new Vector3(0f, 0.7f, 0f);
+		Vector3 aimDirection = new Vector3(-1f, 0f, 0f) + new Vector3(0f, 0.7f, 0f);
 		// Aim direction is up and to the left, (-1, 0.7) normalized, about 35 degrees above the
 		// negative x axis.
-		Vector3 unitDirection = vector.normalized;
+		Vector3 unitDirection = aimDirection.normalized;
 
 		List<Boov> boovInRange = new List<Boov>();
 		

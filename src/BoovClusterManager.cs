@@ -17,9 +17,9 @@ public class BoovClusterManager : MonoBehaviour {
     public static BoovClusterManager Instance {
         get {
             if (_instance == null) {
-                GameObject obj = new GameObject(typeof(BoovClusterManager).ToString());
+                GameObject managerObject = new GameObject(typeof(BoovClusterManager).ToString());
 
-                _instance = obj.AddComponent<BoovClusterManager>();
+                _instance = managerObject.AddComponent<BoovClusterManager>();
             }
             return _instance;
         }

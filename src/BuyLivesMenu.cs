@@ -94,9 +94,9 @@ public class BuyLivesMenu : View
 		{
 			// Gifting is enabled unless the player is linked to Facebook on the server but the
 			// local Facebook session is logged out.
-			bool flag = Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.Features.LifeGifting) && (!ServerCommandManager.Instance.IsLoggedInFacebook() || global::Facebook.Unity.FB.IsLoggedIn);
-			AskFriendsButtonCollider.enabled = flag;
-			AskFriendsGreyedOutOverlay.SetActive(!flag);
+			bool canAskFriends = Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.Features.LifeGifting) && (!ServerCommandManager.Instance.IsLoggedInFacebook() || global::Facebook.Unity.FB.IsLoggedIn);
+			AskFriendsButtonCollider.enabled = canAskFriends;
+			AskFriendsGreyedOutOverlay.SetActive(!canAskFriends);
 		}
 		UnlimitedLivesPriceLabel.text = _unlimitedLivesPurchasable.Price.ToString();
 		// A quantity of 0 or 1 uses the singular text; only values above 1 use the plural key.
@@ -132,11 +132,11 @@ public class BuyLivesMenu : View
 	/// </summary>
 	private void Update()
 	{
-		int num = _lifePurchasable.Price * (HomePlayerProfile.Player.MaxLives - HomePlayerProfile.Player.Lives);
-		RefillPriceLabel.text = SellariaLocalization.Instance.GetFormattedInt(num);
-		RefillCheck.SetActive(num <= 0);
-		GreyedOutOverlay.SetActive(num <= 0);
-		RefillButton.SetActive(num > 0);
+		int refillPrice = _lifePurchasable.Price * (HomePlayerProfile.Player.MaxLives - HomePlayerProfile.Player.Lives);
+		RefillPriceLabel.text = SellariaLocalization.Instance.GetFormattedInt(refillPrice);
+		RefillCheck.SetActive(refillPrice <= 0);
+		GreyedOutOverlay.SetActive(refillPrice <= 0);
+		RefillButton.SetActive(refillPrice > 0);
 		LifePoolPriceLabel.text = SellariaLocalization.Instance.GetFormattedInt(_lifeExtensionPurchasable.Price);
 		LifePoolCheck.SetActive(HomePlayerProfile.Player.MaxLivesExtended);
 		LifePoolButton.SetActive(!HomePlayerProfile.Player.MaxLivesExtended);

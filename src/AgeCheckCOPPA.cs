@@ -72,19 +72,19 @@ public class AgeCheckCOPPA : MonoBehaviour
 
     public void UpdateButton(tk2dUILayoutItem item)
     {
-        GameObject obj = item.gameObj;
+        GameObject snappedObject = item.gameObj;
 
-        switch (obj.name)
+        switch (snappedObject.name)
         {
             case "Day":
-                dayText.text = obj.GetComponentInChildren<tk2dTextMesh>().text;
+                dayText.text = snappedObject.GetComponentInChildren<tk2dTextMesh>().text;
                 break;
             case "Month":
-                monthText.text = obj.GetComponentInChildren<tk2dTextMesh>().text;
+                monthText.text = snappedObject.GetComponentInChildren<tk2dTextMesh>().text;
                 _chosenMonth = VerifyMonth(monthText.text);
                 break;
             case "Year":
-                yearText.text = obj.GetComponentInChildren<tk2dTextMesh>().text;
+                yearText.text = snappedObject.GetComponentInChildren<tk2dTextMesh>().text;
                 break;
         }
         CalculateAge();

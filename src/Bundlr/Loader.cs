@@ -630,11 +630,11 @@ namespace Bundlr {
           yield return null;
         }
         completer.Update(1.0f);
-        var obj = request.asset;
+        var loadedAsset = request.asset;
         // A missing asset rejects the task with both names, so the error shows which bundle was
         // searched.
-        if(obj != null) {
-          Object = obj;
+        if(loadedAsset != null) {
+          Object = loadedAsset;
           completer.Resolve();
         } else {
           completer.Reject(string.Format("Unable to load the asset {0} from its main bundle {1}", 

@@ -61,8 +61,8 @@ namespace Bundlr.DefaultProviders
 		/// </summary>
 		public string[] GetDownloadedMasterBundle()
 		{
-			string list = ReadState(kMasterBundlesFile);
-			return string.IsNullOrEmpty(list) ? null : list.Split('\n');
+			string storedBundles = ReadState(kMasterBundlesFile);
+			return string.IsNullOrEmpty(storedBundles) ? null : storedBundles.Split('\n');
 		}
 
 		public void SetDownloadedMasterBundle(string[] bundles)

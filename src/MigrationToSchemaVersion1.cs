@@ -32,11 +32,11 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 
 	private void MigrateBoosters(Dictionary<string, Dictionary<string, object>> data)
 	{
-		object obj;
-		Dictionary<string, object> dict;
-		if (data.TryGetValue("Boosters", out dict) && dict.TryGetValue("b", out obj))
+		object storedValue;
+		Dictionary<string, object> boostersDict;
+		if (data.TryGetValue("Boosters", out boostersDict) && boostersDict.TryGetValue("b", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				var boosterIDs = new List<string>()
@@ -57,21 +57,21 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 						bytes[0] |= (byte)(1 << boosterIndex);
 					}
 				}
-				dict["bu"] = GetSerializedBitfieldFromBytes(bytes);
+				boostersDict["bu"] = GetSerializedBitfieldFromBytes(bytes);
 			}
 			// The old key is removed even when it was not a dictionary, so malformed data is
 			// dropped.
-			dict.Remove("b");
+			boostersDict.Remove("b");
 		}
 	}
 
 	private void MigrateCharacters(Dictionary<string, Dictionary<string, object>> data)
 	{
-		object obj;
-		Dictionary<string, object> dict;
-		if (data.TryGetValue("Characters", out dict) && dict.TryGetValue("c", out obj))
+		object storedValue;
+		Dictionary<string, object> charactersDict;
+		if (data.TryGetValue("Characters", out charactersDict) && charactersDict.TryGetValue("c", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				var characterIDs = new List<string>()
@@ -90,19 +90,19 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 						bytes[0] |= (byte)(1 << characterIndex);
 					}
 				}
-				dict["cu"] = GetSerializedBitfieldFromBytes(bytes);
+				charactersDict["cu"] = GetSerializedBitfieldFromBytes(bytes);
 			}
-			dict.Remove("c");
+			charactersDict.Remove("c");
 		}
 	}
 
 	private void MigrateRewards(Dictionary<string, Dictionary<string, object>> data)
 	{
-		object obj;
+		object storedValue;
 		Dictionary<string, object> coinsDict;
-		if (data.TryGetValue("Coins", out coinsDict) && coinsDict.TryGetValue("c", out obj))
+		if (data.TryGetValue("Coins", out coinsDict) && coinsDict.TryGetValue("c", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				// Only the reward keys are kept, deduplicated, in enumeration order.
@@ -122,10 +122,10 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 
 	private void MigrateLevelProgression(Dictionary<string, object> progressionStateData)
 	{
-		object obj;
-		if (progressionStateData.TryGetValue("lv", out obj))
+		object storedValue;
+		if (progressionStateData.TryGetValue("lv", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				int lastVisitedLevel = 0;
@@ -144,7 +144,7 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 						Dictionary<string, object> levelProgressionData = kvp.Value as Dictionary<string, object>;
 						if (levelProgressionData != null)
 						{
-							if (levelNumber > 0 && levelProgressionData.TryGetValue("sc", out obj) && obj is long)
+							if (levelNumber > 0 && levelProgressionData.TryGetValue("sc", out storedValue) && storedValue is long)
 							{
 								// Scores are padded with zeros so index N-1 belongs to level N;
 								// e.g. only level 3 scored gives [0,0,score].
@@ -152,11 +152,11 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 								{
 									levelScores.Add(0);
 								}
-								levelScores[levelNumber - 1] = (int)(long)obj;
+								levelScores[levelNumber - 1] = (int)(long)storedValue;
 							}
 							// A missing "sd" counts as set, so levels without the key get their
 							// bit.
-							if (levelNumber > 0 && (!levelProgressionData.TryGetValue("sd", out obj) || GetBoolFromObject(obj)))
+							if (levelNumber > 0 && (!levelProgressionData.TryGetValue("sd", out storedValue) || GetBoolFromObject(storedValue)))
 							{
 								int byteIndex = levelNumber - 1 >> 3; // same as divide by 8
 								int bitIndex = (levelNumber - 1) & 7; // same as modulo 8
@@ -164,13 +164,13 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 								// layout where bit 0 is in the last byte.
 								levelDifficults[levelDifficults.Length - byteIndex - 1] |= (byte)(1 << bitIndex);
 							}
-							if (levelNumber > 0 && levelProgressionData.TryGetValue("s", out obj) && obj is long && (long)obj > 0)
+							if (levelNumber > 0 && levelProgressionData.TryGetValue("s", out storedValue) && storedValue is long && (long)storedValue > 0)
 							{
 								int bitOffset = (levelNumber - 1) * 2; // 2 bits per level for star data
 								int byteIndex = bitOffset >> 3; // same as divide by 8
 								int bitIndex = bitOffset & 7; // same as modulo 8
 								// Stars are capped at 3 to fit 2 bits.
-								levelStars[levelStars.Length - byteIndex - 1] |= (byte)(Mathf.Min(3, (int)(long)obj) << bitIndex);
+								levelStars[levelStars.Length - byteIndex - 1] |= (byte)(Mathf.Min(3, (int)(long)storedValue) << bitIndex);
 							}
 							// Dictionary order is not guaranteed, so only levels at or past the
 							// current furthest one update the resume point.
@@ -179,17 +179,17 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 								bool completed = false;
 								bool entered = false;
 								bool failed = false;
-								if (levelProgressionData.TryGetValue("c", out obj))
+								if (levelProgressionData.TryGetValue("c", out storedValue))
 								{
-									completed = GetBoolFromObject(obj);
+									completed = GetBoolFromObject(storedValue);
 								}
-								if (levelProgressionData.TryGetValue("e", out obj))
+								if (levelProgressionData.TryGetValue("e", out storedValue))
 								{
-									entered = GetBoolFromObject(obj);
+									entered = GetBoolFromObject(storedValue);
 								}
-								if (levelProgressionData.TryGetValue("p", out obj))
+								if (levelProgressionData.TryGetValue("p", out storedValue))
 								{
-									failed = GetBoolFromObject(obj);
+									failed = GetBoolFromObject(storedValue);
 								}
 								if (completed)
 								{
@@ -220,11 +220,11 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 
 	private void MigrateGateProgression(Dictionary<string, object> progressionStateData)
 	{
-		object obj;
+		object storedValue;
 
-		if (progressionStateData.TryGetValue("sc", out obj))
+		if (progressionStateData.TryGetValue("sc", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				// -1 means no locked challenge was found.
@@ -244,21 +244,21 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 						bool completed = false;
 						bool aborted = false;
 						long unavailabilityTicks = 0;
-						if (challengeProgressionData.TryGetValue("u", out obj))
+						if (challengeProgressionData.TryGetValue("u", out storedValue))
 						{
-							locked = GetBoolFromObject(obj);
+							locked = GetBoolFromObject(storedValue);
 						}
-						if (challengeProgressionData.TryGetValue("c", out obj))
+						if (challengeProgressionData.TryGetValue("c", out storedValue))
 						{
-							completed = GetBoolFromObject(obj);
+							completed = GetBoolFromObject(storedValue);
 						}
-						if (challengeProgressionData.TryGetValue("a", out obj))
+						if (challengeProgressionData.TryGetValue("a", out storedValue))
 						{
-							aborted = GetBoolFromObject(obj);
+							aborted = GetBoolFromObject(storedValue);
 						}
-						if (challengeProgressionData.TryGetValue("ud", out obj) && obj is long)
+						if (challengeProgressionData.TryGetValue("ud", out storedValue) && storedValue is long)
 						{
-							unavailabilityTicks = (long)obj;
+							unavailabilityTicks = (long)storedValue;
 						}
 						if (locked)
 						{
@@ -279,19 +279,19 @@ public class MigrationToSchemaVersion1 : BasePreUpdate3Migration
 			}
 			progressionStateData.Remove("sc");
 		}
-		if (progressionStateData.TryGetValue("pa", out obj))
+		if (progressionStateData.TryGetValue("pa", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				var gateUnlockIDs = new List<string>();
 				foreach (var kvp in subdict)
 				{
 					Dictionary<string, object> gateProgressionData = kvp.Value as Dictionary<string, object>;
-					if (gateProgressionData != null && gateProgressionData.TryGetValue("w", out obj) && obj is string
-						&& !string.IsNullOrEmpty((string)obj) && !gateUnlockIDs.Contains((string)obj))
+					if (gateProgressionData != null && gateProgressionData.TryGetValue("w", out storedValue) && storedValue is string
+						&& !string.IsNullOrEmpty((string)storedValue) && !gateUnlockIDs.Contains((string)storedValue))
 					{
-						gateUnlockIDs.Add((string)obj);
+						gateUnlockIDs.Add((string)storedValue);
 					}
 				}
 				// Distinct non-empty "w" values only.

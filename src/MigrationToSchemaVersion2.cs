@@ -17,11 +17,11 @@ public class MigrationToSchemaVersion2 : BasePreUpdate3Migration
 
 	private void MigratePowerUps(Dictionary<string, Dictionary<string, object>> data)
 	{
-		object obj;
-		Dictionary<string, object> dict;
-		if (data.TryGetValue("Powerup", out dict) && dict.TryGetValue("p", out obj))
+		object storedValue;
+		Dictionary<string, object> powerUpDict;
+		if (data.TryGetValue("Powerup", out powerUpDict) && powerUpDict.TryGetValue("p", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				var powerUpIDs = new List<string>()
@@ -44,7 +44,7 @@ public class MigrationToSchemaVersion2 : BasePreUpdate3Migration
 						Dictionary<string, object> powerUpData = kvp.Value as Dictionary<string, object>;
 						if (powerUpData != null)
 						{
-							if (powerUpData.TryGetValue("c", out obj) && obj is long)
+							if (powerUpData.TryGetValue("c", out storedValue) && storedValue is long)
 							{
 								// Lists are padded so list index equals the ID's bit index;
 								// missing entries read as 0.
@@ -52,34 +52,34 @@ public class MigrationToSchemaVersion2 : BasePreUpdate3Migration
 								{
 									unlockCounts.Add(0);
 								}
-								unlockCounts[powerUpIndex] = (int)(long)obj;
+								unlockCounts[powerUpIndex] = (int)(long)storedValue;
 							}
-							if (powerUpData.TryGetValue("f", out obj) && obj is long)
+							if (powerUpData.TryGetValue("f", out storedValue) && storedValue is long)
 							{
 								while (frenzyCounts.Count <= powerUpIndex)
 								{
 									frenzyCounts.Add(0);
 								}
-								frenzyCounts[powerUpIndex] = (int)(long)obj;
+								frenzyCounts[powerUpIndex] = (int)(long)storedValue;
 							}
 						}
 					}
 				}
-				dict["pu"] = GetSerializedBitfieldFromBytes(bytes);
-				dict["pc"] = unlockCounts;
-				dict["pfc"] = frenzyCounts;
+				powerUpDict["pu"] = GetSerializedBitfieldFromBytes(bytes);
+				powerUpDict["pc"] = unlockCounts;
+				powerUpDict["pfc"] = frenzyCounts;
 			}
-			dict.Remove("p");
+			powerUpDict.Remove("p");
 		}
 	}
 
 	private void MigrateBoovMoves(Dictionary<string, Dictionary<string, object>> data)
 	{
-		object obj;
-		Dictionary<string, object> dict;
-		if (data.TryGetValue("BoovMoves", out dict) && dict.TryGetValue("b", out obj))
+		object storedValue;
+		Dictionary<string, object> boovMovesDict;
+		if (data.TryGetValue("BoovMoves", out boovMovesDict) && boovMovesDict.TryGetValue("b", out storedValue))
 		{
-			Dictionary<string, object> subdict = obj as Dictionary<string, object>;
+			Dictionary<string, object> subdict = storedValue as Dictionary<string, object>;
 			if (subdict != null)
 			{
 				var boovMoveIDs = new List<string>()
@@ -101,28 +101,28 @@ public class MigrationToSchemaVersion2 : BasePreUpdate3Migration
 						Dictionary<string, object> boovMoveData = kvp.Value as Dictionary<string, object>;
 						if (boovMoveData != null)
 						{
-							if (boovMoveData.TryGetValue("r", out obj))
+							if (boovMoveData.TryGetValue("r", out storedValue))
 							{
 								while (remainingCooldowns.Count <= boovMoveIndex)
 								{
 									remainingCooldowns.Add(0f);
 								}
 								// Cooldown may be stored as an integer or a double.
-								remainingCooldowns[boovMoveIndex] = GetFloatFromObject(obj);
+								remainingCooldowns[boovMoveIndex] = GetFloatFromObject(storedValue);
 							}
-							if (boovMoveData.TryGetValue("fd", out obj) && GetBoolFromObject(obj))
+							if (boovMoveData.TryGetValue("fd", out storedValue) && GetBoolFromObject(storedValue))
 							{
 								forceDisableBytes[0] |= (byte)(1 << boovMoveIndex);
 							}
 						}
 					}
 				}
-				dict["bu"] = GetSerializedBitfieldFromBytes(unlockBytes);
-				dict["bf"] = GetSerializedBitfieldFromBytes(forceDisableBytes);
-				dict["br"] = remainingCooldowns;
+				boovMovesDict["bu"] = GetSerializedBitfieldFromBytes(unlockBytes);
+				boovMovesDict["bf"] = GetSerializedBitfieldFromBytes(forceDisableBytes);
+				boovMovesDict["br"] = remainingCooldowns;
 			}
 			// Old dictionary removed even if malformed.
-			dict.Remove("b");
+			boovMovesDict.Remove("b");
 		}
 	}
 }

@@ -206,7 +206,7 @@ public class PersistentDataHelper
 
 	private static Dictionary<string, T> DeserializePlayerProfileDataDictionary< T >( Dictionary<string, object> data ) where T : PlayerProfileData, new()
 	{
-		var serializedMap = new Dictionary<string, T>();
+		var deserializedMap = new Dictionary<string, T>();
 
 		if( data != null )
 		{
@@ -219,33 +219,33 @@ public class PersistentDataHelper
 				playerProfileData.Data.Data = kvp.Value as Dictionary<string, object>;
 				playerProfileData.Deserialize();
 
-				serializedMap[ kvp.Key ] = playerProfileData;
+				deserializedMap[ kvp.Key ] = playerProfileData;
 			}
 		}
 
-		return serializedMap;
+		return deserializedMap;
 	}
 
 
 	private static List<T> DeserializeList< T >( List<object> data )
 	{
-		var list = new List<T>();
+		var deserializedList = new List<T>();
 		
 		if( data != null )
 		{
 			for( int i = 0; i < data.Count; i++ )
 			{
-				list.Add( (T)Convert.ChangeType( data[ i ], typeof ( T ) ) );
+				deserializedList.Add( (T)Convert.ChangeType( data[ i ], typeof ( T ) ) );
 			}
 		}
 
-		return list;
+		return deserializedList;
 	}
 
 
 	private static Dictionary<string, T> DeserializeDictionary< T >( Dictionary<string, object> data )
 	{
-		var serializedMap = new Dictionary<string, T>();
+		var deserializedMap = new Dictionary<string, T>();
 
 		if( data != null )
 		{
@@ -253,10 +253,10 @@ public class PersistentDataHelper
 			{
 				// Add throws on a duplicate key; JSON object keys from one parse are already
 				// unique.
-				serializedMap.Add( kvp.Key, (T)Convert.ChangeType( kvp.Value, typeof( T ) ) );
+				deserializedMap.Add( kvp.Key, (T)Convert.ChangeType( kvp.Value, typeof( T ) ) );
 			}
 		}
 
-		return serializedMap;
+		return deserializedMap;
 	}
 }

@@ -27,7 +27,7 @@ public class PlayerProfileConflictButton : MonoBehaviour
 	{
 		if ((HomePlayerProfile.Instance.CurrentProfileHasConflicts || HomePlayerProfile.Instance.CurrentProfileHasSchemaConflicts) && !HomePlayerProfile.Instance.IsProfileOnlineSyncing)
 		{
-			float num = this.PulseScaleCurve.Evaluate(Time.time);
+			float pulseScale = this.PulseScaleCurve.Evaluate(Time.time);
 			if (!this.Body.activeSelf)
 			{
 				this.Body.SetActive(true);
@@ -35,7 +35,7 @@ public class PlayerProfileConflictButton : MonoBehaviour
 			}
 			// The curve is sampled at absolute time, so it should loop for a steady pulse; Z is
 			// left unscaled.
-			this._cachedBodyTransform.localScale = Vector3.Scale(this._originalBodyScale, new Vector3(num, num, 1f));
+			this._cachedBodyTransform.localScale = Vector3.Scale(this._originalBodyScale, new Vector3(pulseScale, pulseScale, 1f));
 		}
 		else if (this.Body.activeSelf)
 		{

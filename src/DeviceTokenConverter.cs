@@ -92,8 +92,7 @@ public class DeviceTokenConverter
         for (int i = 0; i < token.Length; i++)
         {
             ByteToHexString(token[i], ref buffer);
-            string str = new string(buffer);
-            builder.Append(str);
+            builder.Append(new string(buffer));
         }
 
         return builder.ToString();
@@ -136,14 +135,14 @@ public class DeviceTokenConverter
 
     private void HexStringToByte(char[] buffer, ref byte b)
     {
-        int first = 0;
+        int lowNibble = 0;
 
         // Callers pass a 2-char buffer, so the low nibble is always read.
         if (buffer.Length > 1)
         {
-            first = HexCharToInt(buffer[1]);
+            lowNibble = HexCharToInt(buffer[1]);
         }
-        b = (byte)((HexCharToInt(buffer[0]) << 4) + first);
+        b = (byte)((HexCharToInt(buffer[0]) << 4) + lowNibble);
     }
 
     private char HexValueToString(byte value)

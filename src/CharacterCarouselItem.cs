@@ -23,22 +23,22 @@ public class CharacterCarouselItem : CarouselItem {
     /// Otherwise a star requirement shows the stars still missing, never below zero.
     /// </summary>
     private string GetUnlockableDescription(string id) {
-        string str = "CharacterSelect_" + id + "_LockedText";
-        RewardablesData.UnlockableItem unlockableItemByName = Database.Instance.RewardablesData.GetUnlockableItemByName(id);
-        if (unlockableItemByName != null) {
-            if (!String.IsNullOrEmpty(unlockableItemByName.LevelNumber)) {
-                return string.Format(SellariaLocalization.Instance.GetValue(str), unlockableItemByName.LevelNumber);
+        string lockedTextKey = "CharacterSelect_" + id + "_LockedText";
+        RewardablesData.UnlockableItem unlockableItem = Database.Instance.RewardablesData.GetUnlockableItemByName(id);
+        if (unlockableItem != null) {
+            if (!String.IsNullOrEmpty(unlockableItem.LevelNumber)) {
+                return string.Format(SellariaLocalization.Instance.GetValue(lockedTextKey), unlockableItem.LevelNumber);
             }
 
-            if (unlockableItemByName.CollectedStars > 0) {
-                int count = Math.Max(0, unlockableItemByName.CollectedStars - HomePlayerProfile.Progression.CollectedStars);
+            if (unlockableItem.CollectedStars > 0) {
+                int count = Math.Max(0, unlockableItem.CollectedStars - HomePlayerProfile.Progression.CollectedStars);
                 // The "_Multiple" key is used for 0 and for more than 1. For example, 30 required
                 // with 28 collected gives 2 and the plural key.
-                return string.Format(SellariaLocalization.Instance.GetValue(str + (count > 1 || count == 0 ? "_Multiple" : string.Empty)), count);
+                return string.Format(SellariaLocalization.Instance.GetValue(lockedTextKey + (count > 1 || count == 0 ? "_Multiple" : string.Empty)), count);
             }
         }
 
-        return SellariaLocalization.Instance.GetValue(str);
+        return SellariaLocalization.Instance.GetValue(lockedTextKey);
     }
 
     /// <summary>

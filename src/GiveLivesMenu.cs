@@ -12,7 +12,7 @@ public class GiveLivesMenu : FriendsSelectorPopup
     /// </summary>
     protected override void SetButtons()
     {
-        var list = ScrollableArea.contentContainer.transform;
+        var contentTransform = ScrollableArea.contentContainer.transform;
         List<string> idsToRemove = new List<string>();
         foreach (FBFriend Buddy in _friendsList)
         {
@@ -23,7 +23,7 @@ public class GiveLivesMenu : FriendsSelectorPopup
         for (int i = 0; i < _friendsList.Count; ++i)
         {
             FriendButton button = Instantiate(FriendButtonPrefab).GetComponent<FriendButton>();
-            button.gameObject.transform.parent = list;
+            button.gameObject.transform.parent = contentTransform;
             // Buttons stack downward 100 units apart, e.g. the fourth sits at y = -300.
             button.gameObject.transform.localPosition = new Vector3(0, i * -100, 0);
 

@@ -42,13 +42,13 @@ public class CharacterSelectionScreenSpecialMoveMeter : MonoBehaviour
 	{
 		// The meter shows only when the carousel item is not locked and the character's special
 		// move is unlocked.
-		bool flag = !_cachedCarouselItemLockIconGameObject.activeSelf && HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(GetSpecialMoveName());
+		bool showMeter = !_cachedCarouselItemLockIconGameObject.activeSelf && HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(GetSpecialMoveName());
 		// SetActive is called only on a state change, not every frame.
-		if (flag && !Meter.activeSelf)
+		if (showMeter && !Meter.activeSelf)
 		{
 			Meter.SetActive(value: true);
 		}
-		else if (!flag && Meter.activeSelf)
+		else if (!showMeter && Meter.activeSelf)
 		{
 			Meter.SetActive(value: false);
 		}

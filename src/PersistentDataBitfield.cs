@@ -92,12 +92,12 @@ public class PersistentDataBitfield
 
 	public override string ToString()
 	{
-		string str = string.Empty;
+		string bitsText = string.Empty;
 		for (var i = 0; i < _bytes.Count; ++i)
 		{
-			str += System.Convert.ToString(_bytes[i], 2).PadLeft(8, '0') + " ";
+			bitsText += System.Convert.ToString(_bytes[i], 2).PadLeft(8, '0') + " ";
 		}
-		return str;
+		return bitsText;
 	}
 
 	private void Extend(int byteCount)

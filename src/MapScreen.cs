@@ -1026,16 +1026,16 @@ public class MapScreen : View
                 continue;
             }
 
-            List<FriendIcon> list = pair.Value;
+            List<FriendIcon> friendIcons = pair.Value;
             // Each level has three icon slots; only the first three friends are placed and added
             // to FriendList.
-            int max = Mathf.Min(3, list.Count);
+            int max = Mathf.Min(3, friendIcons.Count);
 
             for (int i = 0; i < max; ++i)
             {
                 Transform tran = GetTransformForFriendIcon(levelElement, i);
-                this.SetPosition(tran, list[i].CachedTransform, list[i].CachedMapParallax);
-                this.FriendList.Add(list[i]);
+                this.SetPosition(tran, friendIcons[i].CachedTransform, friendIcons[i].CachedMapParallax);
+                this.FriendList.Add(friendIcons[i]);
             }
         }
     }
@@ -1097,12 +1097,12 @@ public class MapScreen : View
             return;
         }
 
-        int num = _lastLevelAvailable.Level.LevelNumber;
+        int lastLevelNumber = _lastLevelAvailable.Level.LevelNumber;
 
         LevelMapElement lastMapElement = LevelMapElements[0];
         LevelMapElement mapElement = null;
         // Segment i joins element i-1 to element i; the name uses the 1-based level numbers.
-        for (int i = 1; i < num; ++i)
+        for (int i = 1; i < lastLevelNumber; ++i)
         {
             mapElement = LevelMapElements[i];
 

@@ -490,12 +490,11 @@ public class MapScreen : View
         // && binds tighter than ||, so there are three alternatives. The OS-controlled check
         // applies only to the progression-gate prompt, and the Facebook login check only to the
         // high-score prompt. This mirrors the branch order in ShowNotificationConfirmationPopup.
-        bool result = !Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.ABTestedFeatures.OSControlledNotifications)
+        return !Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.ABTestedFeatures.OSControlledNotifications)
                 && GameFlowManager.Instance.AskForProgressionGateNotificationPermission && AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.ProgressionGate)
             || !_hasAskedForLivesNotification && !HomePlayerProfile.Player.HasEnoughLives(1) && AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill)
             || GameFlowManager.Instance.AskForHighScorePushNotificationPermission && AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.HighScore)
                                                                               && ServerCommandManager.Instance.IsLoggedInFacebook();
-        return result;
     }
 
     private IEnumerator ShowNotificationConfirmationPopup()

@@ -142,7 +142,6 @@ public class FXHelper : MonoBehaviour
 
     private ParticleSystem InstantiateEffect (ParticleSystem fx)
     {
-        ParticleSystem s = UnityEngine.Object.Instantiate (fx) as ParticleSystem;
-        return s;
+        return UnityEngine.Object.Instantiate (fx);
     }
 }

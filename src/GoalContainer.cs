@@ -263,7 +263,7 @@ public class GoalContainer : MonoBehaviour {
             // of each goal's centre.
             if (i != _goalUIs.Count - 1)
             {
-                GameObject goalSeparationBar = (GameObject)GameObject.Instantiate(GoalSeparationBar);
+                GameObject goalSeparationBar = GameObject.Instantiate(GoalSeparationBar);
                 goalSeparationBar.name = "GoalSeparationBar" + i.ToString();
                 goalSeparationBar.transform.parent = CachedGoalsParentTransform;
                 goalSeparationBar.transform.localPosition = goalUI.transform.localPosition + new Vector3((eachGoalWidth + padding) * 0.5f, 0, 0);
@@ -333,7 +333,7 @@ public class GoalContainer : MonoBehaviour {
         {
             GoalUI goalUIPrefab = GoalUIPrefabsMoreSpecificFirst[i];
             if(goalUIPrefab.IsForGoal(goal, _isFullFormat)) {
-                GoalUI goalUI = (GoalUI)GameObject.Instantiate(goalUIPrefab);
+                GoalUI goalUI = GameObject.Instantiate(goalUIPrefab);
                 goalUI.Init(goal, _level);
                 goalUI.InGoalBanner = this.InGoalBanner;
                 return goalUI;

@@ -236,14 +236,14 @@ public class Highscore : MonoBehaviour
             for (int i = 0; i < _lastLeaderboardRequest.Items.Count; i++)
             {
                 MirrorsPlayer.LeaderboardEntry entry = _lastLeaderboardRequest.Items[i];
-                UILeaderboardEntry go = Instantiate(LeaderboardEntryPrefab) as UILeaderboardEntry;
-                go.transform.parent = LeaderboardEntryParent;
-                go.transform.localPosition = new Vector3(currentX, 0, 0);
-                go.transform.localScale = new Vector3(0.95f, 0.95f, 0.95f);
+                UILeaderboardEntry entryUI = Instantiate(LeaderboardEntryPrefab);
+                entryUI.transform.parent = LeaderboardEntryParent;
+                entryUI.transform.localPosition = new Vector3(currentX, 0, 0);
+                entryUI.transform.localScale = new Vector3(0.95f, 0.95f, 0.95f);
 
-                go.LabelName.text = FormatNameOnLeaderboard(entry.Player.Name);
-                go.LabelScore.text = SellariaLocalization.Instance.GetFormattedInt(entry.Value);
-                go.LabelPosition.text = (i + 1).ToString();
+                entryUI.LabelName.text = FormatNameOnLeaderboard(entry.Player.Name);
+                entryUI.LabelScore.text = SellariaLocalization.Instance.GetFormattedInt(entry.Value);
+                entryUI.LabelPosition.text = (i + 1).ToString();
                 
 
                 // The player's own entry is the one matching the active player's id, or the entry
@@ -255,43 +255,43 @@ public class Highscore : MonoBehaviour
                     PositionCircle.SetActive(true);
                     // The first-place color set below takes priority over the current-user color.
                     if (i != 0)
-                        go.SetColor(UILeaderboardEntry.CurrentUserColor);
+                        entryUI.SetColor(UILeaderboardEntry.CurrentUserColor);
                     _playerXPosition = currentX;
-                    go.GiveLifeCircle.SetActive(false);
+                    entryUI.GiveLifeCircle.SetActive(false);
                 }
 
                 if (i == 0)
                 {
-                    go.SetColor(UILeaderboardEntry.FirstPlaceColor);
-                    go.SetFirstPlaceIcon(FirstPlaceIcon);
+                    entryUI.SetColor(UILeaderboardEntry.FirstPlaceColor);
+                    entryUI.SetFirstPlaceIcon(FirstPlaceIcon);
                 }
 
                 // The give-life button hides on the player's own entry, so the player is never
                 // added to the list of lives to send.
-                if (go.GiveLifeCircle.activeSelf && entry.Player.Name != null && _friends.ContainsKey(entry.Player.Name))
+                if (entryUI.GiveLifeCircle.activeSelf && entry.Player.Name != null && _friends.ContainsKey(entry.Player.Name))
                 {
-                    go.FacebookId = _friends[entry.Player.Name];
+                    entryUI.FacebookId = _friends[entry.Player.Name];
                     if (HomePlayerProfile.LifeGifting.IsAlreadySendToId(_friends[entry.Player.Name], 1))
                     {
-                        go.GiveLifeCollider.enabled = false;
-                        go.GiveLifeIcon.SetSprite("CheckMark");
-                        go.GiveLifeIcon.scale = Vector3.one;
+                        entryUI.GiveLifeCollider.enabled = false;
+                        entryUI.GiveLifeIcon.SetSprite("CheckMark");
+                        entryUI.GiveLifeIcon.scale = Vector3.one;
                     }
                     else
                     {
-                        go.GiveLifeCollider.enabled = true;
-                        go.GiveLifeIcon.SetSprite("LifeGifting");
-                        go.GiveLifeIcon.scale = new Vector3(.55f, .55f, 1);
+                        entryUI.GiveLifeCollider.enabled = true;
+                        entryUI.GiveLifeIcon.SetSprite("LifeGifting");
+                        entryUI.GiveLifeIcon.scale = new Vector3(.55f, .55f, 1);
                         _availableIdsToSendLife.Add(_friends[entry.Player.Name]);
                     }
                 }
 
-                var pl = AvatarImageManager.Instance.GetPlayerEntry(entry.Player.Id);
-                if (pl != null)
+                var avatarEntry = AvatarImageManager.Instance.GetPlayerEntry(entry.Player.Id);
+                if (avatarEntry != null)
                 {
-                    go.Image.GetComponent<Renderer>().sharedMaterial.mainTexture = AvatarImageManager.Instance.Atlas;
+                    entryUI.Image.GetComponent<Renderer>().sharedMaterial.mainTexture = AvatarImageManager.Instance.Atlas;
 
-                    Mesh mesh = go.Image.GetComponent<MeshFilter>().mesh;
+                    Mesh mesh = entryUI.Image.GetComponent<MeshFilter>().mesh;
                     Vector2[] uvs = mesh.uv;
                     Vector2[] newUVs = new Vector2[uvs.Length];
 
@@ -299,19 +299,19 @@ public class Highscore : MonoBehaviour
                     {
                         // Remaps the quad's 0–1 UVs into this player's rectangle inside the atlas,
                         // e.g. u 0.5 with width 0.25 and x 0.5 gives 0.625.
-                        newUVs[j] = new Vector2(uvs[j].x * pl.AltasUVs.width + pl.AltasUVs.x, uvs[j].y * pl.AltasUVs.height + pl.AltasUVs.y);
+                        newUVs[j] = new Vector2(uvs[j].x * avatarEntry.AltasUVs.width + avatarEntry.AltasUVs.x, uvs[j].y * avatarEntry.AltasUVs.height + avatarEntry.AltasUVs.y);
                     }
 
                     mesh.uv = newUVs;
                 }
                 else
                 {
-                    go.Image.GetComponent<Renderer>().material.mainTexture = null;
+                    entryUI.Image.GetComponent<Renderer>().material.mainTexture = null;
                 }
 
 
                 currentX += _kItemWidth;
-                _leaderboardItems.Add(go.gameObject);
+                _leaderboardItems.Add(entryUI.gameObject);
             }
             // Width is both paddings plus 2 per entry, e.g. 3 entries give 1.1 + 6 + 0.6 = 7.7.
             _totalWidth = currentX + _kRightPadding;

@@ -15,14 +15,14 @@ public class Infected : MonoBehaviour {
         _cachedGameObject = gameObject;
         _vfx = FXHelper.Instance.GetOrCreateEffect("FX_VirusOnBoov");
         // An infected piece loses any current and queued power.
-        var bm = _cachedGameObject.GetComponent<Boov>();
-        if (bm != null) {
-            bm.NextPower = Boov.Powers.None;
-            bm.Power = Boov.Powers.None;
-            bm.UpdatePowerVisual();
+        var boov = _cachedGameObject.GetComponent<Boov>();
+        if (boov != null) {
+            boov.NextPower = Boov.Powers.None;
+            boov.Power = Boov.Powers.None;
+            boov.UpdatePowerVisual();
             // Parenting to the sprite keeps the effect on the visual; the z of -200 puts it in
             // front.
-            _vfx.CachedTransform.parent = bm.Sprite.transform;
+            _vfx.CachedTransform.parent = boov.Sprite.transform;
         } else {
             _vfx.CachedTransform.parent = _cachedGameObject.transform;
         }
@@ -50,20 +50,20 @@ public class Infected : MonoBehaviour {
         // Unsubscribe first so the spread runs once, and so the newly infected neighbours, which
         // subscribe in their own Awake, are not triggered by the same move notification.
         LevelManager.Instance.OnMovePlayed -= SpreadVirus;
-        var bms = LevelManager.Instance.GetAllNeighbouringBoovs(_cachedGameObject.GetComponent<LevelObject>());
+        var neighbours = LevelManager.Instance.GetAllNeighbouringBoovs(_cachedGameObject.GetComponent<LevelObject>());
         // Skips unstable, already infected and unfoompable pieces, so a piece is never infected
         // twice.
-        bms.RemoveAll(b => !b.IsStable || b.GetComponent<Infected>() != null || b is UnfoompableBoov);
+        neighbours.RemoveAll(b => !b.IsStable || b.GetComponent<Infected>() != null || b is UnfoompableBoov);
 
         // Picks distinct random neighbours; stops early when fewer candidates remain than the
         // count, and does nothing when the count is zero or negative.
-        for (int i=0; i<GiveVirusToXSurroundingBoov && bms.Count > 0; ++i) {
-            var r = UnityEngine.Random.Range(0, bms.Count);
-            var boov = bms[r];
+        for (int i=0; i<GiveVirusToXSurroundingBoov && neighbours.Count > 0; ++i) {
+            var r = UnityEngine.Random.Range(0, neighbours.Count);
+            var boov = neighbours[r];
             var infected = boov.CachedGameObject.AddComponent<Infected>();
             // Each new piece inherits the same spread count, so the chain keeps its width.
             infected.GiveVirusToXSurroundingBoov = GiveVirusToXSurroundingBoov;
-            bms.RemoveAt(r);
+            neighbours.RemoveAt(r);
         }
 
         var pop = LevelManager.Instance.GetOrCreateLevelObject("Bubble") as Bubble;

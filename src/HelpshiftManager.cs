@@ -127,8 +127,7 @@ public class HelpshiftManager : MonoBehaviour
         configMap[kConfigEnableFullPrivacy] = EnableFullPrivacy;
 
 
-        ContactUs enableContactUsConfig = contactUs;
-        switch (enableContactUsConfig)
+        switch (contactUs)
         {
             case ContactUs.Always:
                 configMap[kConfigEnableContactUs] = "always";
@@ -157,8 +156,7 @@ public class HelpshiftManager : MonoBehaviour
         configMap[kConfigRequireEmail] = RequireEmail;
         configMap[kConfigEnableFullPrivacy] = EnableFullPrivacy;
 
-        ContactUs enableContactUsConfig = contactUs;
-        switch (enableContactUsConfig)
+        switch (contactUs)
         {
             case ContactUs.Always:
                 configMap[kConfigEnableContactUs] = "always";
@@ -185,8 +183,7 @@ public class HelpshiftManager : MonoBehaviour
         configMap[kConfigRequireEmail] = RequireEmail;
         configMap[kConfigEnableFullPrivacy] = EnableFullPrivacy;
 
-		ContactUs enableContactUsConfig = contactUs;
-		switch (enableContactUsConfig)
+		switch (contactUs)
 		{
 		    case ContactUs.Always:
                 configMap[kConfigEnableContactUs] = "always";

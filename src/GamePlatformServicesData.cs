@@ -77,8 +77,7 @@ public class GamePlatformServicesData : ScriptableObject
 	/// </summary>
 	public Achievement GetAchievement(string type)
 	{
-		Achievement[] achievements = Achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in Achievements)
 		{
 			if (achievement.Type == type)
 			{
@@ -93,8 +92,7 @@ public class GamePlatformServicesData : ScriptableObject
 	/// </summary>
 	public Achievement GetAchievementById(string key, bool releaseId)
 	{
-		Achievement[] achievements = Achievements;
-		foreach (Achievement achievement in achievements)
+		foreach (Achievement achievement in Achievements)
 		{
 			if (achievement.GetId(releaseId) == key)
 			{

@@ -296,7 +296,7 @@ public class GamePlatformServicesManager : MonoBehaviour
 		GetLeaderboardInfoFromType(type, out id);
 		ILeaderboard lb = Social.CreateLeaderboard();
 			lb.id = id;
-			lb.userScope = (int)scope == 0 ? UserScope.Global : UserScope.FriendsOnly;
+			lb.userScope = scope == LeaderboardScopes.Global ? UserScope.Global : UserScope.FriendsOnly;
 			
 			lb.LoadScores( ( bool success )=>
 			              {

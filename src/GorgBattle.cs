@@ -136,9 +136,9 @@ public class GorgBattle : FTUEGameplaySequenceBase
                 if (Input.GetMouseButton(0))
                 {
                     Vector3 mousePosition = Input.mousePosition;
-                    Vector3 p = LevelManager.Instance.GameCamera.ScreenToWorldPoint(mousePosition);
+                    Vector3 touchWorldPosition = LevelManager.Instance.GameCamera.ScreenToWorldPoint(mousePosition);
                     // A zero direction makes the ray hit only the collider under the touch point.
-                    RaycastHit2D raycastHit = Physics2D.Raycast(p, Vector2.zero);
+                    RaycastHit2D raycastHit = Physics2D.Raycast(touchWorldPosition, Vector2.zero);
 
                     Boov objDragged = null;
                     if (raycastHit.collider != null)

@@ -15,7 +15,7 @@ public class FixedGridLevelManager : MonoBehaviour {
     public const int kBoovDiameter = 98;
     public const float kMovingFactor = 800f;
 
-    private List<int> _boovColumnsTemp = new List<int>();
+    private List<int> _boovCountPerColumn = new List<int>();
     private List<GridColumn> _columns = new List<GridColumn>();
 
     private static FixedGridLevelManager _sInstance;
@@ -39,13 +39,13 @@ public class FixedGridLevelManager : MonoBehaviour {
     private int getNextColumnToSpawnBoov() {
         int column = 0;
         int minVal = kMaxBoovsPerColumn;
-        if(_boovColumnsTemp.Count < kNumberOfColumns) {
-            column = _boovColumnsTemp.Count;
+        if(_boovCountPerColumn.Count < kNumberOfColumns) {
+            column = _boovCountPerColumn.Count;
         } else {
-            for(int i=0; i<_boovColumnsTemp.Count; i++) {
-                if(_boovColumnsTemp[i] < minVal) {
+            for(int i=0; i<_boovCountPerColumn.Count; i++) {
+                if(_boovCountPerColumn[i] < minVal) {
                     column = i;
-                    minVal = _boovColumnsTemp[i];
+                    minVal = _boovCountPerColumn[i];
                 }
             }
         }
@@ -64,7 +64,7 @@ public class FixedGridLevelManager : MonoBehaviour {
     }
 
     public void Reset() {
-        _boovColumnsTemp.Clear();
+        _boovCountPerColumn.Clear();
         _columns.Clear();
         FillColumns();
     }
@@ -73,10 +73,10 @@ public class FixedGridLevelManager : MonoBehaviour {
         int col = getNextColumnToSpawnBoov();
         // Compares a column index to the per-column maximum; with 6 columns this always holds.
         if(col < kMaxBoovsPerColumn) {
-            if(col < _boovColumnsTemp.Count) {
-                _boovColumnsTemp[col]++;
+            if(col < _boovCountPerColumn.Count) {
+                _boovCountPerColumn[col]++;
             } else {
-                _boovColumnsTemp.Add(1);
+                _boovCountPerColumn.Add(1);
             }
         }
 
@@ -91,8 +91,8 @@ public class FixedGridLevelManager : MonoBehaviour {
         // Ignores positions outside tracked columns and columns already empty, so counts never go
         // negative, and a piece that is not in the column: one outside the grid (a spawner's keeps
         // FixedXPos 0, column 4) lowers no column's count.
-        if(boovCol < _boovColumnsTemp.Count && _boovColumnsTemp[boovCol] > 0 && _columns[boovCol].GetBoovIndex(boov) >= 0) {
-            _boovColumnsTemp[boovCol]--;
+        if(boovCol < _boovCountPerColumn.Count && _boovCountPerColumn[boovCol] > 0 && _columns[boovCol].GetBoovIndex(boov) >= 0) {
+            _boovCountPerColumn[boovCol]--;
             _columns[boovCol].RemoveBoov(boov);
         }
     }
@@ -126,8 +126,8 @@ public class FixedGridLevelManager : MonoBehaviour {
     public bool HasReachedMaxBoovCount {
         get {
             int counter = 0;
-            for(int i=0; i<_boovColumnsTemp.Count; i++) {
-                counter += _boovColumnsTemp[i];
+            for(int i=0; i<_boovCountPerColumn.Count; i++) {
+                counter += _boovCountPerColumn[i];
             }
 
             // Full at 6 * 10 = 60 pieces in total.

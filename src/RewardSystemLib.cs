@@ -79,15 +79,15 @@ public class RewardSystemLib : MonoBehaviour
                 // All three power-ups must be unlocked.
                 return HomePlayerProfile.Powerup.IsPowerUpUnlocked(MagneticPowerup.Id) && HomePlayerProfile.Powerup.IsPowerUpUnlocked(CrossClear.Id) && HomePlayerProfile.Powerup.IsPowerUpUnlocked(Rainbowfy.Id);
             case RewardablesData.GivableItem.Type.OhBoovMove:
-                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked("GravityGizmo");
+                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(Character.kOhSpecialAbility);
             case RewardablesData.GivableItem.Type.TipBoovMove:
-                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked("MusicalMixUp");
+                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(Character.kTipSpecialAbility);
             case RewardablesData.GivableItem.Type.SmekBoovMove:
-                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked("ShushStick");
+                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(Character.kSmekSpecialAbility);
             case RewardablesData.GivableItem.Type.LucyBoovMove:
-                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked("TheGiftOfReshuffle");
+                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(Character.kLucySpecialAbility);
             case RewardablesData.GivableItem.Type.PigBoovMove:
-                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked("PigBuffer");
+                return HomePlayerProfile.BoovMoves.IsBoovMoveUnlocked(Character.kPigSpecialAbility);
             case RewardablesData.GivableItem.Type.WheelOfSmekSpin:
                 return Database.Instance.ABTestingData.IsFeatureEnabled(ABTestingData.ABTestedFeatures.WheelOfSmek) &&
                     HomePlayerProfile.WheelOfSmek.IsWheelUnlocked;
@@ -117,7 +117,7 @@ public class RewardSystemLib : MonoBehaviour
                 
                 // The first character move only logs a tutorial step; other moves set the
                 // character to force.
-                if (item.Id == "GravityGizmo")
+                if (item.Id == Character.kOhSpecialAbility)
                 {
                     UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.TutorialEvent("23_character_ability_unlocked"));
                 }
@@ -251,19 +251,19 @@ public class RewardSystemLib : MonoBehaviour
                 break;
             // BoovMoves
             case RewardablesData.GivableItem.Type.OhBoovMove:
-                GiveBoovMove("GravityGizmo", MessageData.MessageType.ExtraOhRefillReceived);
+                GiveBoovMove(Character.kOhSpecialAbility, MessageData.MessageType.ExtraOhRefillReceived);
                 break;
             case RewardablesData.GivableItem.Type.TipBoovMove:
-                GiveBoovMove("MusicalMixUp", MessageData.MessageType.ExtraTipRefillReceived);
+                GiveBoovMove(Character.kTipSpecialAbility, MessageData.MessageType.ExtraTipRefillReceived);
                 break;
             case RewardablesData.GivableItem.Type.SmekBoovMove:
-                GiveBoovMove("ShushStick", MessageData.MessageType.ExtraSmekRefillReceived);
+                GiveBoovMove(Character.kSmekSpecialAbility, MessageData.MessageType.ExtraSmekRefillReceived);
                 break;
             case RewardablesData.GivableItem.Type.LucyBoovMove:
-                GiveBoovMove("TheGiftOfReshuffle", MessageData.MessageType.ExtraLucyRefillReceived);
+                GiveBoovMove(Character.kLucySpecialAbility, MessageData.MessageType.ExtraLucyRefillReceived);
                 break;
             case RewardablesData.GivableItem.Type.PigBoovMove:
-                GiveBoovMove("PigBuffer", MessageData.MessageType.ExtraPigRefillReceived);
+                GiveBoovMove(Character.kPigSpecialAbility, MessageData.MessageType.ExtraPigRefillReceived);
                 break;
             // Wheel of smek spin
             case RewardablesData.GivableItem.Type.WheelOfSmekSpin:

@@ -580,11 +580,11 @@ public class WheelOfSmekManager : MonoBehaviour
 		// When the reward would overflow the cap (lives beyond MaxLives, or a move already full),
 		// the message center is shown; the reward is still given below.
 		if((rewardEarned.ItemType == RewardablesData.GivableItem.Type.Life && HomePlayerProfile.Player.Lives + rewardEarned.Amount > HomePlayerProfile.Player.MaxLives) ||
-		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.OhBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio("GravityGizmo") >= 1.0f) ||
-		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.TipBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio("MusicalMixUp") >= 1.0f) ||
-		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.SmekBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio("ShushStick") >= 1.0f) ||
-		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.LucyBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio("TheGiftOfReshuffle") >= 1.0f) ||
-		    (rewardEarned.ItemType == RewardablesData.GivableItem.Type.PigBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio("PigBuffer") >= 1.0f))
+		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.OhBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio(Character.kOhSpecialAbility) >= 1.0f) ||
+		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.TipBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio(Character.kTipSpecialAbility) >= 1.0f) ||
+		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.SmekBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio(Character.kSmekSpecialAbility) >= 1.0f) ||
+		   (rewardEarned.ItemType == RewardablesData.GivableItem.Type.LucyBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio(Character.kLucySpecialAbility) >= 1.0f) ||
+		    (rewardEarned.ItemType == RewardablesData.GivableItem.Type.PigBoovMove && HomePlayerProfile.BoovMoves.GetBoovMoveRatio(Character.kPigSpecialAbility) >= 1.0f))
 		{
 			InMessageCenterGo.SetActive(true);
 

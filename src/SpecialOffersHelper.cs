@@ -146,13 +146,13 @@ public class SpecialOffersHelper {
 			return HomePlayerProfile.Progression.ProgressionGate;
 		
 		case PurchasablesData.PurchasableItemType.Tip:
-			return !HomePlayerProfile.Characters.IsCharacterUnlocked("Tip");
+			return !HomePlayerProfile.Characters.IsCharacterUnlocked(Character.kTip);
 			
 		case PurchasablesData.PurchasableItemType.Smek:
-			return !HomePlayerProfile.Characters.IsCharacterUnlocked("Smek");
+			return !HomePlayerProfile.Characters.IsCharacterUnlocked(Character.kSmek);
 		
 		case PurchasablesData.PurchasableItemType.Lucy:
-			return !HomePlayerProfile.Characters.IsCharacterUnlocked("Lucy");
+			return !HomePlayerProfile.Characters.IsCharacterUnlocked(Character.kLucy);
 
 		case PurchasablesData.PurchasableItemType.Move:
 		case PurchasablesData.PurchasableItemType.Time:

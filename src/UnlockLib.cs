@@ -220,7 +220,7 @@ public class UnlockLib: MonoBehaviour
         {
             if (Database.Instance.RewardablesData.MiniLevelGift.LevelNumber == levelNumber.ToString())
             {
-                string[] minilevelgiftIDs = { "Rainbowfy", "CrossClear", "MagneticPowerup" };
+                string[] minilevelgiftIDs = { Rainbowfy.Id, CrossClear.Id, MagneticPowerup.Id };
                 string[] minilevelgiftSprites = { "RainbowfyBig", "CrossClearBig", "MagneticBig" };
                 // The gift index is clamped, so an out-of-range GiftID gives the first or last
                 // gift instead of throwing.

@@ -50,7 +50,7 @@ public static class SwrveResourceExtensions
         string rawValue = res.GetAttribute(key, string.Empty).Trim();
         // Blank and "#DEFAULT#" count as missing; e.g. "  #DEFAULT# " falls back to the default
         // and returns false.
-        if (string.IsNullOrEmpty(rawValue) || rawValue == "#DEFAULT#")
+        if (string.IsNullOrEmpty(rawValue) || rawValue == BaseABTestingDataHandler.kDefaultValue)
         {
             value = defaultValue;
             return false;

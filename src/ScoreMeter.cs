@@ -160,9 +160,9 @@ public class ScoreMeter : MonoBehaviour
         // from the normal colour each time it becomes critical.
         if (LevelManager.Instance.Level.Restriction.IsCritical())
         {
-            float n = Mathf.PingPong(_elapsedTimeCriticalPulse, 1);
+            float pulse = Mathf.PingPong(_elapsedTimeCriticalPulse, 1);
 
-            newColor = Color.Lerp(BackgroundColorNormal, BackgroundColorCritical, n);
+            newColor = Color.Lerp(BackgroundColorNormal, BackgroundColorCritical, pulse);
 
             _elapsedTimeCriticalPulse += Time.deltaTime * CriticalPulseSpeed;
         }
@@ -181,7 +181,7 @@ public class ScoreMeter : MonoBehaviour
     }
     void UpdateScoreAndStars()
     {
-        var v = _currentScore;
+        var previousScore = _currentScore;
 
         if (_scoreToReach > _currentScore)
         {
@@ -210,16 +210,16 @@ public class ScoreMeter : MonoBehaviour
                 {
                     // Each star fills over the range from the previous threshold to its own, e.g.
                     // thresholds 100, 300, 600 at score 200 fill star two half way.
-                    int v1 = i == 0 ? 0 : _level.StarRatingRequirements[i - 1];
-                    int v2 = _level.StarRatingRequirements[i];
-                    ratio = Mathf.InverseLerp(v1, v2, _currentScore);
+                    int previousThreshold = i == 0 ? 0 : _level.StarRatingRequirements[i - 1];
+                    int threshold = _level.StarRatingRequirements[i];
+                    ratio = Mathf.InverseLerp(previousThreshold, threshold, _currentScore);
                 }
 
                 Stars[i].SetRatio(ratio);
             }
             
             // Label and pulse only refresh when the shown score actually changed this frame.
-            if(_currentScore != v)
+            if(_currentScore != previousScore)
             {
                 ScorePulseAnimator.Pulse();
 

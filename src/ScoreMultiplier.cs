@@ -63,16 +63,16 @@ public class ScoreMultiplier : MonoBehaviour
     /// </summary>
     public Vector3 GetLocalScale(int multiplier)
     {
-        float s = 1.0f;
+        float scale = 1.0f;
         if (multiplier == 2)
         {
-            s = 1.2f;
+            scale = 1.2f;
         }
         else if (multiplier >= 3)
         {
-            s = 1.4f;
+            scale = 1.4f;
         }
 
-        return new Vector3(s, s, s);
+        return new Vector3(scale, scale, scale);
     }
 }

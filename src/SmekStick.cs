@@ -35,7 +35,7 @@ public class SmekStick : LevelObject
 
     private bool _returnStick = false;
 
-    private Vector3 tempTar;
+    private Vector3 _moveTarget;
 
     private List<string> _powersToGive;
 
@@ -83,12 +83,12 @@ public class SmekStick : LevelObject
             // FlyToBoovs to set the next boov.
             _targetReached = false;
             // The target keeps the stick's own z, so the smooth-damp moves it only in x and y.
-            tempTar = new Vector3(_targetPosition.position.x, _targetPosition.position.y, CachedTransform.position.z);
+            _moveTarget = new Vector3(_targetPosition.position.x, _targetPosition.position.y, CachedTransform.position.z);
             CachedTransform.position =
-                Vector3.SmoothDamp(CachedTransform.position, tempTar, ref Velocity, 0.2f);
+                Vector3.SmoothDamp(CachedTransform.position, _moveTarget, ref Velocity, 0.2f);
 
-            var d = Vector2.Distance(_targetPosition.position, CachedTransform.position);
-            if (d <= 0.2f)
+            var distance = Vector2.Distance(_targetPosition.position, CachedTransform.position);
+            if (distance <= 0.2f)
             {
                 _movingToPosition = false;
                 if (!_isPausing)
@@ -102,12 +102,12 @@ public class SmekStick : LevelObject
         if (_returnStick)
         {
             // Retracts horizontally to x = -4 and keeps the current height.
-            tempTar = new Vector3(-4f, CachedTransform.position.y, CachedTransform.position.z);
+            _moveTarget = new Vector3(-4f, CachedTransform.position.y, CachedTransform.position.z);
             CachedTransform.position =
-                Vector3.SmoothDamp(CachedTransform.position, tempTar, ref Velocity, 0.1f);
+                Vector3.SmoothDamp(CachedTransform.position, _moveTarget, ref Velocity, 0.1f);
 
-            var d = Vector2.Distance(tempTar, CachedTransform.position);
-            if (d <= 0.1f)
+            var distance = Vector2.Distance(_moveTarget, CachedTransform.position);
+            if (distance <= 0.1f)
             {
                 _returnStick = false;
 
@@ -129,23 +129,23 @@ public class SmekStick : LevelObject
     /// <param name="other"></param>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        var b = other.GetComponent<Boov>();
+        var boov = other.GetComponent<Boov>();
         // Check if the boov has been reached
-        if (b != null && b.gameObject == _targetBoov)
+        if (boov != null && boov.gameObject == _targetBoov)
         {
             _targetBoov = null;
 
             _fx = (GameObject)Instantiate(ParticleFX);
-            _fx.transform.parent = b.CachedTransform;
+            _fx.transform.parent = boov.CachedTransform;
             _fx.transform.localPosition = new Vector3(0,0,-3f);
             _ps = _fx.GetComponent<ParticleSystem>();
             // The burst takes the boov's original colour.
-            _ps.startColor = GetRGB(b.GetOriginalColor());
+            _ps.startColor = GetRGB(boov.GetOriginalColor());
             _ps.Stop();
             _ps.Play();
 
             // Give the power to the boov
-            b.Power = (Boov.Powers)System.Enum.Parse(typeof(Boov.Powers), _powersToGive[_powerIndex]);
+            boov.Power = (Boov.Powers)System.Enum.Parse(typeof(Boov.Powers), _powersToGive[_powerIndex]);
             _powerIndex++;
 
             // The effect is parented to the boov and destroyed after one particle duration.

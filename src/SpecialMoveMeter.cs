@@ -100,10 +100,10 @@ public class SpecialMoveMeter : MonoBehaviour
 
     void UpdateRatioUI()
     {
-        int v = Mathf.CeilToInt(_currentRatioShown * 100.0f);
+        int percentShown = Mathf.CeilToInt(_currentRatioShown * 100.0f);
         
         // Uses the same rounding as the spin check, so the on sprite and the spin start together.
-        Sprite.SetSprite(v == 100 ? "AbilityOn" : "AbilityOff");
+        Sprite.SetSprite(percentShown == 100 ? "AbilityOn" : "AbilityOff");
 
         Sprite.clipTopRight = new Vector2(1f, _currentRatioShown);
     }

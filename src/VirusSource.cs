@@ -128,14 +128,14 @@ public class VirusSource : MonoBehaviour {
 
     private void SpreadVirus() {
         if (_canSpreadVirus) {
-            var bms = LevelManager.Instance.GetAllNeighbouringBoovs(_levelObject);
-            bms.RemoveAll(b => !b.IsStable || b.GetComponent<Infected>() != null || b is UnfoompableBoov);
-            for (int i = 0; i < GiveVirusToXSurroundingBoov && bms.Count > 0; ++i) {
-                int r = UnityEngine.Random.Range(0, bms.Count);
-                var boov = bms[r];
+            var neighbours = LevelManager.Instance.GetAllNeighbouringBoovs(_levelObject);
+            neighbours.RemoveAll(b => !b.IsStable || b.GetComponent<Infected>() != null || b is UnfoompableBoov);
+            for (int i = 0; i < GiveVirusToXSurroundingBoov && neighbours.Count > 0; ++i) {
+                int index = UnityEngine.Random.Range(0, neighbours.Count);
+                var boov = neighbours[index];
                 var infected = boov.CachedGameObject.AddComponent<Infected>();
                 infected.GiveVirusToXSurroundingBoov = InfectedWillGiveVirusToXSurroundingBoov;
-                bms.RemoveAt(r);
+                neighbours.RemoveAt(index);
                 // Cleared only if at least one piece was infected, so with no valid neighbours the
                 // source retries on later moves.
                 _canSpreadVirus = false;

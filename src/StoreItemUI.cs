@@ -139,14 +139,14 @@ public class StoreItemUI : MonoBehaviour
             // current colours stay.
             for (var i = 0; i < ColorStyles.Length; i++)
             {
-                var s = ColorStyles[i];
-                if (s.Name == styleName)
+                var style = ColorStyles[i];
+                if (style.Name == styleName)
                 {
-                    BackgroundFill.color = s.BackgroundFillColor;
-                    BackgroundStroke.color = s.BackgroundStrokeColor;
-                    ButtonFill.color = s.ButtonFillColor;
-                    ButtonStroke.color = s.ButtonStrokeColor;
-                    IconBackground.color = MakeDarkerColor(s.BackgroundFillColor);
+                    BackgroundFill.color = style.BackgroundFillColor;
+                    BackgroundStroke.color = style.BackgroundStrokeColor;
+                    ButtonFill.color = style.ButtonFillColor;
+                    ButtonStroke.color = style.ButtonStrokeColor;
+                    IconBackground.color = MakeDarkerColor(style.BackgroundFillColor);
                 }
             }
         }

@@ -77,7 +77,7 @@ public class UnfoompableBoov : Boov
 		    // Survival path: the tile resets its damage, state and effects and stays on the board.
 		    SetHighlight(false);
             CachedDamageable.Reset();
-            SetState(0);
+            SetState(StateNormal);
             EffectStop();
             UpdateCurrentPowerVisual();
             UpdateSelectingPowerVisual();

@@ -18,8 +18,8 @@ public class UsingActivators : FTUESteppedSequenceBase
 
         // Step 0's first sub-step must contain an UnfoompableBoov, because the next line
         // dereferences the result.
-        UnfoompableBoov unfoompableBoovs = _stepInfos[0].SubSteps[0].ToMatch.Find(b => b is UnfoompableBoov) as UnfoompableBoov;
-        unfoompableBoovs.Color = Boov.Colors.Purple;
+        UnfoompableBoov unfoompableBoov = _stepInfos[kMatchActivatorStepIndex].SubSteps[0].ToMatch.Find(b => b is UnfoompableBoov) as UnfoompableBoov;
+        unfoompableBoov.Color = Boov.Colors.Purple;
 
         SetFirstStep();
     }

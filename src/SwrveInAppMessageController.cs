@@ -180,8 +180,8 @@ public class SwrveInAppMessageController: ISwrveMessageListener, ISwrveCustomBut
 			if (messageCenterIndex < 0) {
 				return;
 			}
-			string mbParts = customAction.Substring(messageCenterIndex);
-			string[] separateParts = mbParts.Split(';');	
+			string messageCenterSection = customAction.Substring(messageCenterIndex);
+			string[] separateParts = messageCenterSection.Split(';');	
 			for (int i = 1; i < separateParts.Length; i++) {
 				separateParts[i] = separateParts[i].Trim();
 				// Pairs without '=' are skipped; text after a second '=' is dropped and duplicate

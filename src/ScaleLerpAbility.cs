@@ -72,25 +72,23 @@ public class ScaleLerpAbility : MonoBehaviour {
 	
 	private void UpdateScaleLerp()
 	{
-		Vector3 posResult = _startScaleValue;
-		Vector3 result = _startScaleValue;
+		Vector3 scale = _startScaleValue;
 		// ratio falls from 1 to 0 as time runs out. For example, start 1, target 3 and ratio 0.25
 		// give 3 - 2 * 0.25 = 2.5.
 		float ratio = _scaleTime > 0 ? _scaleTimeRemain / _scaleTime : 0;
 		if(ScaleX)
 		{
-			posResult.x = (_targetScaleValue.x - (_targetScaleValue.x - _startScaleValue.x) * ratio);
+			scale.x = (_targetScaleValue.x - (_targetScaleValue.x - _startScaleValue.x) * ratio);
 		}
 		if(ScaleY)
 		{
-			posResult.y = (_targetScaleValue.y - (_targetScaleValue.y - _startScaleValue.y) * ratio);
+			scale.y = (_targetScaleValue.y - (_targetScaleValue.y - _startScaleValue.y) * ratio);
 		}
 		if(ScaleZ)
 		{
-			posResult.z = (_targetScaleValue.z - (_targetScaleValue.z - _startScaleValue.z) * ratio);
+			scale.z = (_targetScaleValue.z - (_targetScaleValue.z - _startScaleValue.z) * ratio);
 		}
-		result = new Vector3(posResult.x,posResult.y,posResult.z);
-		TargetTransform.localScale = result;
+		TargetTransform.localScale = scale;
 	}
 	
     public void LerpScaleCoroutine(Vector3 targetScale, float ScaleTime, float delay)

@@ -15,25 +15,25 @@ public class AlphaUIAnimation : BaseUIAnimation
 			
 			while (i < cachedSprites.Length)
 			{
-				tk2dBaseSprite tk2dBaseSprite = cachedSprites[i];
-				tk2dBaseSprite.color = new UnityEngine.Color(tk2dBaseSprite.color.r, tk2dBaseSprite.color.g, tk2dBaseSprite.color.b, alpha);
+				tk2dBaseSprite sprite = cachedSprites[i];
+				sprite.color = new UnityEngine.Color(sprite.color.r, sprite.color.g, sprite.color.b, alpha);
 				i++;
 			}
 		}
 		tk2dTextMesh[] cachedTextMeshes = uiAnimator.CachedTextMeshes;
 		if (cachedTextMeshes != null)
 		{
-			int num = 0;
+			int textMeshIndex = 0;
 			
-			while (num < cachedTextMeshes.Length)
+			while (textMeshIndex < cachedTextMeshes.Length)
 			{
-				tk2dTextMesh tk2dTextMesh = cachedTextMeshes[num];
-				tk2dTextMesh.color = new UnityEngine.Color(tk2dTextMesh.color.r, tk2dTextMesh.color.g, tk2dTextMesh.color.b, alpha);
-				if (tk2dTextMesh.useGradient)
+				tk2dTextMesh textMesh = cachedTextMeshes[textMeshIndex];
+				textMesh.color = new UnityEngine.Color(textMesh.color.r, textMesh.color.g, textMesh.color.b, alpha);
+				if (textMesh.useGradient)
 				{
-					tk2dTextMesh.color2 = new UnityEngine.Color(tk2dTextMesh.color2.r, tk2dTextMesh.color2.g, tk2dTextMesh.color2.b, alpha);
+					textMesh.color2 = new UnityEngine.Color(textMesh.color2.r, textMesh.color2.g, textMesh.color2.b, alpha);
 				}
-				num++;
+				textMeshIndex++;
 			}
 		}
 		// Mesh vertex colours are changed only when there are no sprites or text meshes.
@@ -42,12 +42,12 @@ public class AlphaUIAnimation : BaseUIAnimation
 			UnityEngine.Color32[] colors = uiAnimator.CachedMeshFilter.mesh.colors32;
 			if (colors.Length > 0)
 			{
-				int num2 = 0;
-				while (num2 < colors.Length)
+				int colorIndex = 0;
+				while (colorIndex < colors.Length)
 				{
 					// The cast truncates, so alpha 0.5 gives 127.
-					colors[num2].a = (byte)(alpha * 255f);
-					num2++;
+					colors[colorIndex].a = (byte)(alpha * 255f);
+					colorIndex++;
 				}
 				// Mesh.colors32 returns a copy, so the edited array has to be assigned back.
 				uiAnimator.CachedMeshFilter.mesh.colors32 = colors;
@@ -56,14 +56,14 @@ public class AlphaUIAnimation : BaseUIAnimation
 			
 			// A mesh without vertex colours gets white ones, so only alpha alters its look.
 			colors = new UnityEngine.Color32[uiAnimator.CachedMeshFilter.mesh.vertexCount];
-			int num3 = 0;
-			while (num3 < colors.Length)
+			int vertexIndex = 0;
+			while (vertexIndex < colors.Length)
 			{
-				colors[num3].r = byte.MaxValue;
-				colors[num3].g = byte.MaxValue;
-				colors[num3].b = byte.MaxValue;
-				colors[num3].a = (byte)(alpha * 255f);
-				num3++;
+				colors[vertexIndex].r = byte.MaxValue;
+				colors[vertexIndex].g = byte.MaxValue;
+				colors[vertexIndex].b = byte.MaxValue;
+				colors[vertexIndex].a = (byte)(alpha * 255f);
+				vertexIndex++;
 			}
 			uiAnimator.CachedMeshFilter.mesh.colors32 = colors;
 		}

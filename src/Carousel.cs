@@ -88,27 +88,27 @@ public class Carousel : MonoBehaviour
 	{
 		add
 		{
-			Action<int> action = this._onSelectedIndexChanged;
-			Action<int> action2;
+			Action<int> current = this._onSelectedIndexChanged;
+			Action<int> expected;
 			do
 			{
-				action2 = action;
+				expected = current;
 				// Lock-free add: retries until no other thread swapped the delegate between read
 				// and write.
-				action = Interlocked.CompareExchange<Action<int>>(ref this._onSelectedIndexChanged, (Action<int>)Delegate.Combine(action2, value), action);
+				current = Interlocked.CompareExchange<Action<int>>(ref this._onSelectedIndexChanged, (Action<int>)Delegate.Combine(expected, value), current);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 		remove
 		{
-			Action<int> action = this._onSelectedIndexChanged;
-			Action<int> action2;
+			Action<int> current = this._onSelectedIndexChanged;
+			Action<int> expected;
 			do
 			{
-				action2 = action;
-				action = Interlocked.CompareExchange<Action<int>>(ref this._onSelectedIndexChanged, (Action<int>)Delegate.Remove(action2, value), action);
+				expected = current;
+				current = Interlocked.CompareExchange<Action<int>>(ref this._onSelectedIndexChanged, (Action<int>)Delegate.Remove(expected, value), current);
 			}
-			while (action != action2);
+			while (current != expected);
 		}
 	}
 
@@ -160,9 +160,9 @@ public class Carousel : MonoBehaviour
 		// the first and the last item centres.
 		this._itemWidth = this.Items[0].Icon.GetBounds().size.x;
 		this.IsShowingCharacterUnlockAnimation = false;
-		float num = this._itemWidth * 0.5f;
-		this._maximumScrollDistance = this.Items[this.Items.Length - 1].CachedTransform.localPosition.x + num;
-		this._minimumScrollDistance = -num;
+		float halfItemWidth = this._itemWidth * 0.5f;
+		this._maximumScrollDistance = this.Items[this.Items.Length - 1].CachedTransform.localPosition.x + halfItemWidth;
+		this._minimumScrollDistance = -halfItemWidth;
 		for (int i = 0; i < this.Items.Length; i++)
 		{
 			this.Items[i].CachedTransform.localScale = new Vector3(this.MinimumScale, this.MinimumScale, this.MinimumScale);
@@ -179,7 +179,7 @@ public class Carousel : MonoBehaviour
 	{
 		// Frame-rate independent easing factor: the same fraction of distance is covered per
 		// second whatever the frame time.
-		float num = Mathf.Pow(this._lockingSpeedRatio, Time.deltaTime);
+		float easingFactor = Mathf.Pow(this._lockingSpeedRatio, Time.deltaTime);
 		Vector3 mousePosition = Input.mousePosition;
 		if (!this._touching && this.DragCollider.enabled && Input.GetMouseButtonDown(0))
 		{
@@ -220,25 +220,25 @@ public class Carousel : MonoBehaviour
 			}
 			// Coasting speed loses 3 units each frame (not per second) and is zeroed once it would
 			// change sign.
-			float num2 = 3f * Mathf.Sign(this._touchSpeed);
-			if (Mathf.Abs(this._touchSpeed) < Mathf.Abs(num2))
+			float deceleration = 3f * Mathf.Sign(this._touchSpeed);
+			if (Mathf.Abs(this._touchSpeed) < Mathf.Abs(deceleration))
 			{
 				this._touchSpeed = 0f;
 			}
 			else
 			{
-				this._touchSpeed -= num2;
+				this._touchSpeed -= deceleration;
 			}
 			this._targetPosition += this._touchSpeed * Time.deltaTime;
 			// Only once coasting has nearly stopped does the target start being pulled to the
 			// selected item.
 			if (Mathf.Abs(this._touchSpeed) < 0.6f)
 			{
-				this._targetPosition = this._targetPosition * num + this.Items[this._selectedIndex].CachedTransform.localPosition.x * (1f - num);
+				this._targetPosition = this._targetPosition * easingFactor + this.Items[this._selectedIndex].CachedTransform.localPosition.x * (1f - easingFactor);
 			}
 		}
 		this._targetPosition = Mathf.Clamp(this._targetPosition, this._minimumScrollDistance, this._maximumScrollDistance);
-		this._currentPosition = this._currentPosition * num + this._targetPosition * (1f - num);
+		this._currentPosition = this._currentPosition * easingFactor + this._targetPosition * (1f - easingFactor);
 		this._currentPosition = Mathf.Clamp(this._currentPosition, this._minimumScrollDistance, this._maximumScrollDistance);
 		if (Mathf.Abs(this._lastPosition - this._currentPosition) > 0.0001f)
 		{
@@ -351,10 +351,10 @@ public class Carousel : MonoBehaviour
 			}
 			if (position < x)
 			{
-				float x2 = this.Items[i - 1].CachedTransform.localPosition.x;
-				float num = Mathf.Abs(x - position);
-				float num2 = Mathf.Abs(x2 - position);
-				if (num < num2)
+				float previousX = this.Items[i - 1].CachedTransform.localPosition.x;
+				float distance = Mathf.Abs(x - position);
+				float previousDistance = Mathf.Abs(previousX - position);
+				if (distance < previousDistance)
 				{
 					return i;
 				}
@@ -386,46 +386,46 @@ public class Carousel : MonoBehaviour
 	{
 		// Scale falls from 1 at the centre to MinimumScale at three quarters of an item width
 		// away, and stays there beyond.
-		float num = this._itemWidth * 0.75f;
+		float minimumScaleDistance = this._itemWidth * 0.75f;
 		if (this._touching)
 		{
 			this.LockedText.EaseOut();
 			this._lastIndexDescriptionTextShown = -1;
 		}
-		int num2 = -1;
+		int centredIndex = -1;
 		for (int i = 0; i < this.Items.Length; i++)
 		{
 			Transform cachedTransform = this.Items[i].CachedTransform;
-			float value = Mathf.Abs(this._currentPosition - cachedTransform.localPosition.x);
-			float num3 = Mathf.Lerp(1f, this.MinimumScale, value / num);
-			if (cachedTransform.localScale.x != num3 || force)
+			float distance = Mathf.Abs(this._currentPosition - cachedTransform.localPosition.x);
+			float scale = Mathf.Lerp(1f, this.MinimumScale, distance / minimumScaleDistance);
+			if (cachedTransform.localScale.x != scale || force)
 			{
-				cachedTransform.localScale = new Vector3(num3, num3, num3);
-				if (num3 >= 0.9f && !this.Items[i].CachedNameGameObject.activeSelf)
+				cachedTransform.localScale = new Vector3(scale, scale, scale);
+				if (scale >= 0.9f && !this.Items[i].CachedNameGameObject.activeSelf)
 				{
 					this.Items[i].CachedNameGameObject.SetActive(true);
 					// Enlarged items with their name showing are pulled forward in Z so they draw
 					// over their neighbours.
 					cachedTransform.localPosition = new Vector3(cachedTransform.localPosition.x, cachedTransform.localPosition.y, -0.5f);
 				}
-				else if (num3 <= 0.9f && this.Items[i].CachedNameGameObject.activeSelf)
+				else if (scale <= 0.9f && this.Items[i].CachedNameGameObject.activeSelf)
 				{
 					this.Items[i].CachedNameGameObject.SetActive(false);
 					cachedTransform.localPosition = new Vector3(cachedTransform.localPosition.x, cachedTransform.localPosition.y, 0f);
 				}
 				// An item at scale 0.99 or more counts as centred and drives the description text,
 				// but not while dragging.
-				if (num3 >= 0.99f && !this._touching)
+				if (scale >= 0.99f && !this._touching)
 				{
-					num2 = i;
+					centredIndex = i;
 				}
 			}
 		}
 		// A forced call with no centred item reaches Items[-1] here.
-		if ((num2 >= 0 && num2 != this._lastIndexDescriptionTextShown) || force)
+		if ((centredIndex >= 0 && centredIndex != this._lastIndexDescriptionTextShown) || force)
 		{
-			this._lastIndexDescriptionTextShown = num2;
-			string descriptionText = this.Items[num2].GetDescriptionText();
+			this._lastIndexDescriptionTextShown = centredIndex;
+			string descriptionText = this.Items[centredIndex].GetDescriptionText();
 			if (!string.IsNullOrEmpty(descriptionText))
 			{
 				this.LockedText.LockedTextMesh.text = descriptionText;

@@ -76,7 +76,7 @@ public class Carousel : MonoBehaviour
 
 	private float _lastPosition = float.MinValue;
 
-	private float _lockingSpeedRatio = 1E-09f;
+	private float _lockingSpeedRatio = _kNormalLockingSpeedRatio;
 
 	private int _lastIndexDescriptionTextShown = -1;
 
@@ -183,11 +183,10 @@ public class Carousel : MonoBehaviour
 		Vector3 mousePosition = Input.mousePosition;
 		if (!this._touching && this.DragCollider.enabled && Input.GetMouseButtonDown(0))
 		{
-			RaycastHit[] array = Physics.RaycastAll(this._uiCamera.ScreenPointToRay(mousePosition));
-			RaycastHit[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			RaycastHit[] hits = Physics.RaycastAll(this._uiCamera.ScreenPointToRay(mousePosition));
+			for (int i = 0; i < hits.Length; i++)
 			{
-				RaycastHit raycastHit = array2[i];
+				RaycastHit raycastHit = hits[i];
 				if (raycastHit.collider == this.DragCollider)
 				{
 					this._touching = true;
@@ -281,7 +280,7 @@ public class Carousel : MonoBehaviour
 		}
 		// The slower easing only lasts until the lock effect ends, then the normal ratio is
 		// restored.
-		this._lockingSpeedRatio = 0.01f;
+		this._lockingSpeedRatio = _kSlowLockingSpeedRatio;
 		this.SelectedIndex = index;
 		if (!popupReady)
 		{
@@ -301,7 +300,7 @@ public class Carousel : MonoBehaviour
 		}
 		// The lock icon is refreshed only after the lock effect has finished, so the reveal plays
 		// over the old lock.
-		this._lockingSpeedRatio = 1E-09f;
+		this._lockingSpeedRatio = _kNormalLockingSpeedRatio;
 		this.Items[index].UpdateLockIcon();
 		this.UpdateSprites(true);
 		while (fx.Fx.isPlaying)

@@ -205,14 +205,14 @@ public class ServerCommandManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator WaitOnFacebookOrConnection()
 	{
-		float timestep = Time.realtimeSinceStartup + 7.5f;
+		float deadline = Time.realtimeSinceStartup + 7.5f;
 		bool ConnectionStatusKnown = false;
 		bool ConnectionAvaillable = false;
 		while (!ConnectionStatusKnown)
 		{
 			// realtimeSinceStartup keeps counting while Time.timeScale is 0, so the 7.5 s limit
 			// still holds when the game is paused.
-			if (timestep < Time.realtimeSinceStartup || Application.internetReachability == NetworkReachability.NotReachable || (_doneCheckingFacebook && !_facebookSucessfullyInited))
+			if (deadline < Time.realtimeSinceStartup || Application.internetReachability == NetworkReachability.NotReachable || (_doneCheckingFacebook && !_facebookSucessfullyInited))
 			{
 				ConnectionStatusKnown = true;
 			}
@@ -314,8 +314,8 @@ public class ServerCommandManager : MonoBehaviour
 		{
 			UnityService<AnalyticsService>.Instance.LogEvent(new Analytics.FacebookEvent("ask_life", HomePlayerProfile.Player.Lives));
 		}
-		string value = SellariaLocalization.Instance.GetValue("FB_Life_Title");
-		FB.AppRequest(SellariaLocalization.Instance.GetValue("FB_Ask_For_Life"), OGActionType.ASKFOR, LifeFacebookId, to, string.Empty, value, AskFriendsForLifeCallback);
+		string title = SellariaLocalization.Instance.GetValue("FB_Life_Title");
+		FB.AppRequest(SellariaLocalization.Instance.GetValue("FB_Ask_For_Life"), OGActionType.ASKFOR, LifeFacebookId, to, string.Empty, title, AskFriendsForLifeCallback);
 	}
 
 	public void InviteFacebookFriendsToPlay()
@@ -346,8 +346,8 @@ public class ServerCommandManager : MonoBehaviour
 		{
 			string[] levelNames = null;
 			int[] scores = null;
-			int dirtyScoreList = HomePlayerProfile.Progression.GetDirtyScoreList(out levelNames, out scores);
-			if (dirtyScoreList > 0)
+			int dirtyScoreCount = HomePlayerProfile.Progression.GetDirtyScoreList(out levelNames, out scores);
+			if (dirtyScoreCount > 0)
 			{
 				_isUpdatingUploadingScore = true;
 				PostMassScoreRequest postMassScoreRequest = new PostMassScoreRequest();
@@ -373,26 +373,26 @@ public class ServerCommandManager : MonoBehaviour
 				_lastHighScore = HomePlayerProfile.Progression.GetLevelBestScore(levelNumber);
 			}
 			_newHighScore = Score;
-			float _timeBeforePostScoreToMirrors = Time.time;
+			float timeBeforePostScoreToMirrors = Time.time;
 			PostScoreRequest postScoreRequest = new PostScoreRequest();
 			postScoreRequest.SetupRequest(levelName, Score);
 			postScoreRequest.OnCompleted += delegate(RequestResult result, PostScoreRequest request)
 			{
-				int num = (int)(Time.time - _timeBeforePostScoreToMirrors);
+				int elapsedSeconds = (int)(Time.time - timeBeforePostScoreToMirrors);
 				if (result != RequestResult.Succeeded && request.ResponseBody.ContainsKey("ErrorCode"))
 				{
 					if (request.ResponseBody["ErrorCode"].ToString() == "ServerTimeOut")
 					{
-						UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:PostScoreToMirrors:ServerTimeout:" + num + "seconds"));
+						UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:PostScoreToMirrors:ServerTimeout:" + elapsedSeconds + "seconds"));
 					}
 					else if (request.ResponseBody["ErrorCode"].ToString() == "ServerError")
 					{
-						UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:PostScoreToMirrors:ServerError:" + num + "seconds"));
+						UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:PostScoreToMirrors:ServerError:" + elapsedSeconds + "seconds"));
 					}
 				}
-				else if (num >= (ConfigPattern<MirrorsConfig, UnityMirrorsConfig>.Instance.Config as MirrorsConfig).SlowSucceedTreshold)
+				else if (elapsedSeconds >= (ConfigPattern<MirrorsConfig, UnityMirrorsConfig>.Instance.Config as MirrorsConfig).SlowSucceedTreshold)
 				{
-					UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:PostScoreToMirrors:SucceededSlowly:" + num + "seconds"));
+					UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:PostScoreToMirrors:SucceededSlowly:" + elapsedSeconds + "seconds"));
 				}
 				if (result == RequestResult.Succeeded)
 				{
@@ -627,40 +627,40 @@ public class ServerCommandManager : MonoBehaviour
 			int startIndex = uri.IndexOf("http");
 			uri = uri.Substring(startIndex, uri.Length - startIndex);
 		}
-		Uri uri2 = new Uri(Uri.UnescapeDataString(uri));
+		Uri parsedUri = new Uri(Uri.UnescapeDataString(uri));
 		// A stop after the query, so that ids at its end end the scan as a following parameter does.
-		string text = uri2.Query + "&";
-		int num = text.IndexOf("request_ids");
-		string text2 = string.Empty;
-		char c = text[num];
-		List<string> list = new List<string>();
+		string query = parsedUri.Query + "&";
+		int index = query.IndexOf("request_ids");
+		string requestId = string.Empty;
+		char c = query[index];
+		List<string> requestIds = new List<string>();
 		while ((c >= '0' && c <= '9') || (c >= 'a' && c <= 'z') || c == '=' || c == '_' || c == '%' || c == ',')
 		{
 			if (c == '%')
 			{
-				list.Add(text2);
-				text2 = string.Empty;
-				num += 3;
-				c = text[num];
+				requestIds.Add(requestId);
+				requestId = string.Empty;
+				index += 3;
+				c = query[index];
 			}
 			else if (c == ',')
 			{
-				list.Add(text2);
-				text2 = string.Empty;
-				num++;
-				c = text[num];
+				requestIds.Add(requestId);
+				requestId = string.Empty;
+				index++;
+				c = query[index];
 			}
 			else
 			{
-				text2 += c;
-				c = text[++num];
+				requestId += c;
+				c = query[++index];
 			}
 		}
-		list.Add(text2);
+		requestIds.Add(requestId);
 		// TrimStart takes a set of characters, not a prefix, so any leading digits or letters that
 		// appear in "request_ids=" are also trimmed from the first ID.
-		list[0] = list[0].TrimStart("request_ids=".ToCharArray());
-		return list;
+		requestIds[0] = requestIds[0].TrimStart("request_ids=".ToCharArray());
+		return requestIds;
 	}
 
 	private FBObjectType GetFBObjectType(string objectId)
@@ -695,11 +695,11 @@ public class ServerCommandManager : MonoBehaviour
 	{
 		// Each recipient gets a life-sent timestamp in UTC, and OnLivesSend fires only when the
 		// reply holds a "to" value (a comma-separated string).
-		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> dictionary && dictionary.ContainsKey("to"))
+		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> responseData && responseData.ContainsKey("to"))
 		{
-			foreach (string text in ExtractParts(',', dictionary["to"].ToString()))
+			foreach (string friendId in ExtractParts(',', responseData["to"].ToString()))
 			{
-				HomePlayerProfile.LifeGifting.SetLifeSent(text, DateTime.UtcNow);
+				HomePlayerProfile.LifeGifting.SetLifeSent(friendId, DateTime.UtcNow);
 			}
 			if (this.OnLivesSend != null)
 			{
@@ -718,36 +718,36 @@ public class ServerCommandManager : MonoBehaviour
 		{
 			return;
 		}
-		Dictionary<string, object> dictionary = Json.Deserialize(response.RawResult) as Dictionary<string, object>;
-		IDictionary dictionary2 = (IDictionary)Json.Deserialize(response.RawResult);
-		if (dictionary2.Contains("error"))
+		Dictionary<string, object> responseData = Json.Deserialize(response.RawResult) as Dictionary<string, object>;
+		IDictionary root = (IDictionary)Json.Deserialize(response.RawResult);
+		if (root.Contains("error"))
 		{
 			return;
 		}
 		// A single request (fetched by its id from a deep link) is handled as a list of one.
-		if (dictionary2.Contains("action_type"))
+		if (root.Contains("action_type"))
 		{
-			dictionary2 = new Dictionary<string, object> { { "apprequests", new Dictionary<string, object> { { "data", new List<object> { dictionary } } } } };
+			root = new Dictionary<string, object> { { "apprequests", new Dictionary<string, object> { { "data", new List<object> { responseData } } } } };
 		}
-		if (dictionary2.Contains("apprequests"))
+		if (root.Contains("apprequests"))
 		{
-			object obj;
-			IDictionary dictionary3 = (IDictionary)dictionary2["apprequests"];
-			if (!dictionary3.Contains("data"))
+			object jsonValue;
+			IDictionary appRequests = (IDictionary)root["apprequests"];
+			if (!appRequests.Contains("data"))
 			{
 				return;
 			}
-			IList list = (IList)dictionary3["data"];
-			if (list.Count > 0)
+			IList requests = (IList)appRequests["data"];
+			if (requests.Count > 0)
 			{
-				foreach (IDictionary item in (IEnumerable)list)
+				foreach (IDictionary item in (IEnumerable)requests)
 				{
 					if (!item.Contains("action_type"))
 					{
 						continue;
 					}
-					string text = item["action_type"] as string;
-					if (text == null)
+					string actionType = item["action_type"] as string;
+					if (actionType == null)
 					{
 						continue;
 					}
@@ -762,12 +762,12 @@ public class ServerCommandManager : MonoBehaviour
 						};
 						_actionTypeIndices = obj2;
 					}
-					int value;
-					if (!_actionTypeIndices.TryGetValue(text, out value))
+					int actionTypeIndex;
+					if (!_actionTypeIndices.TryGetValue(actionType, out actionTypeIndex))
 					{
 						continue;
 					}
-					switch (value)
+					switch (actionTypeIndex)
 					{
 					case 0:
 					{
@@ -778,27 +778,27 @@ public class ServerCommandManager : MonoBehaviour
 						{
 							break;
 						}
-						IDictionary dictionary4 = (IDictionary)item["object"];
-						if (!dictionary4.Contains("id"))
+						IDictionary requestObject = (IDictionary)item["object"];
+						if (!requestObject.Contains("id"))
 						{
 							break;
 						}
-						FBObjectType fBObjectType = GetFBObjectType(dictionary4["id"] as string);
+						FBObjectType objectType = GetFBObjectType(requestObject["id"] as string);
 						if (!item.Contains("from"))
 						{
 							break;
 						}
-						IDictionary dictionary5 = (IDictionary)item["from"];
-						if (dictionary5.Contains("id"))
+						IDictionary sender = (IDictionary)item["from"];
+						if (sender.Contains("id"))
 						{
-							string item2 = (string)dictionary5["id"];
-							if (fBObjectType == FBObjectType.ProgressionGateKey)
+							string senderId = (string)sender["id"];
+							if (objectType == FBObjectType.ProgressionGateKey)
 							{
-								_idsToSendHelp.Add(item2);
+								_idsToSendHelp.Add(senderId);
 							}
-							else if (fBObjectType == FBObjectType.Life)
+							else if (objectType == FBObjectType.Life)
 							{
-								_idsToSendLives.Add(item2);
+								_idsToSendLives.Add(senderId);
 							}
 						}
 						break;
@@ -809,19 +809,19 @@ public class ServerCommandManager : MonoBehaviour
 						{
 							break;
 						}
-						IDictionary dictionary6 = (IDictionary)item["object"];
-						if (!dictionary6.Contains("id"))
+						IDictionary requestObject = (IDictionary)item["object"];
+						if (!requestObject.Contains("id"))
 						{
 							break;
 						}
-						FBObjectType fBObjectType2 = GetFBObjectType(dictionary6["id"] as string);
+						FBObjectType objectType = GetFBObjectType(requestObject["id"] as string);
 						if (!item.Contains("from"))
 						{
 							break;
 						}
-						IDictionary dictionary7 = (IDictionary)item["from"];
-						string text2 = (string)dictionary7["id"];
-						if (fBObjectType2 == FBObjectType.ProgressionGateKey)
+						IDictionary sender = (IDictionary)item["from"];
+						string senderId = (string)sender["id"];
+						if (objectType == FBObjectType.ProgressionGateKey)
 						{
 							// Gate answers count only while the player is stuck at a progression
 							// gate.
@@ -829,7 +829,7 @@ public class ServerCommandManager : MonoBehaviour
 							{
 								break;
 							}
-							HomePlayerProfile.Progression.AddProgressionGateAnswer(text2);
+							HomePlayerProfile.Progression.AddProgressionGateAnswer(senderId);
 							// On the map the gate popup opens; on the gate popup it refreshes;
 							// anywhere else the answer becomes a message.
 							if (ViewManager.Instance.CurrentView.Name == "MapScreen")
@@ -856,14 +856,14 @@ public class ServerCommandManager : MonoBehaviour
 								break;
 							}
 							string name = string.Empty;
-							if ((dictionary7 as Dictionary<string, object>).TryGetValue("name", out obj))
+							if ((sender as Dictionary<string, object>).TryGetValue("name", out jsonValue))
 							{
-								name = (string)obj;
+								name = (string)jsonValue;
 							}
 							HomePlayerProfile.Messages.AddNewMessage(MessageData.MessageType.SlushReceived, string.Empty, name, string.Empty, string.Empty, string.Empty, false, false, 0, string.Empty, string.Empty, string.Empty, 0L, string.Empty);
 							break;
 						}
-						if (fBObjectType2 != FBObjectType.Life)
+						if (objectType != FBObjectType.Life)
 						{
 							break;
 						}
@@ -875,14 +875,14 @@ public class ServerCommandManager : MonoBehaviour
 						}
 						else
 						{
-							Facebook.Unity.FB.API(text2 + "?fields=id,name,picture", HttpMethod.GET, AddLifeReceivedToMessageCenter);
+							Facebook.Unity.FB.API(senderId + "?fields=id,name,picture", HttpMethod.GET, AddLifeReceivedToMessageCenter);
 						}
 						break;
 					}
 					}
 					// Only "send" requests are deleted here; "askfor" requests are deleted in
 					// RequestSendBack once the reply has gone out.
-					if (value == 1)
+					if (actionTypeIndex == 1)
 					{
 						Facebook.Unity.FB.API("/" + item["id"].ToString() + "?method=delete", HttpMethod.GET, DeleteRequestAskForCallback);
 					}
@@ -948,23 +948,23 @@ public class ServerCommandManager : MonoBehaviour
 
 	private void AddLifeReceivedToMessageCenter(IResult response)
 	{
-		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> dictionary)
+		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> responseData)
 		{
-			object obj;
+			object jsonValue;
 			string pictureUrlLarge = string.Empty;
 			string name = string.Empty;
 			string fbID = string.Empty;
-			if (dictionary.TryGetValue("id", out obj))
+			if (responseData.TryGetValue("id", out jsonValue))
 			{
-				fbID = obj as string;
+				fbID = jsonValue as string;
 			}
-			if (dictionary.TryGetValue("picture", out obj) && (obj as Dictionary<string, object>).TryGetValue("data", out obj) && (obj as Dictionary<string, object>).TryGetValue("url", out obj))
+			if (responseData.TryGetValue("picture", out jsonValue) && (jsonValue as Dictionary<string, object>).TryGetValue("data", out jsonValue) && (jsonValue as Dictionary<string, object>).TryGetValue("url", out jsonValue))
 			{
-				pictureUrlLarge = obj as string;
+				pictureUrlLarge = jsonValue as string;
 			}
-			if (dictionary.TryGetValue("name", out obj))
+			if (responseData.TryGetValue("name", out jsonValue))
 			{
-				name = obj as string;
+				name = jsonValue as string;
 			}
 			HomePlayerProfile.Messages.AddNewMessage(MessageData.MessageType.FacebookLifeReceived, string.Empty, name, string.Empty, pictureUrlLarge, string.Empty, false, false, 0, string.Empty, string.Empty, string.Empty, 0L, fbID);
 		}
@@ -972,22 +972,22 @@ public class ServerCommandManager : MonoBehaviour
 
 	public void AskFriendsForSlush(List<string> to)
 	{
-		string value = SellariaLocalization.Instance.GetValue("FB_AskFriend_Title");
-		FB.AppRequest(SellariaLocalization.Instance.GetValue("FB_AskFriend_Message"), OGActionType.ASKFOR, ProgressionGateManager.Instance.ProgressionGateKeyFacebookId, to, string.Empty, value, null);
+		string title = SellariaLocalization.Instance.GetValue("FB_AskFriend_Title");
+		FB.AppRequest(SellariaLocalization.Instance.GetValue("FB_AskFriend_Message"), OGActionType.ASKFOR, ProgressionGateManager.Instance.ProgressionGateKeyFacebookId, to, string.Empty, title, null);
 	}
 
 	private void AskFriendsForLifeCallback(IAppRequestResult response)
 	{
 		Debug.LogError("AskFriendsForLivesPopup     AskFriendsForLifeCallback   call back fn      " + response.RawResult);
-		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> dictionary && dictionary.ContainsKey("to"))
+		if (!string.IsNullOrEmpty(response.RawResult) && Json.Deserialize(response.RawResult) is Dictionary<string, object> responseData && responseData.ContainsKey("to"))
 		{
 			// The "to" value is split on commas, so it must be a comma-separated string and not a
 			// JSON array.
-			List<string> list = ExtractParts(',', dictionary["to"].ToString());
-			if (list != null)
+			List<string> friendIds = ExtractParts(',', responseData["to"].ToString());
+			if (friendIds != null)
 			{
 				{
-					foreach (string item in list)
+					foreach (string item in friendIds)
 					{
 						string text = item;
 						HomePlayerProfile.LifeGifting.SetLifeAsked(text, DateTime.UtcNow);
@@ -1002,17 +1002,17 @@ public class ServerCommandManager : MonoBehaviour
 	protected List<string> ExtractParts(char separator, string attribute)
 	{
 		// Entries are trimmed and empty ones dropped; "a, ,b" gives "a" and "b".
-		string[] array = attribute.Split(separator);
-		List<string> list = new List<string>();
-		for (int i = 0; i < array.Length; i++)
+		string[] parts = attribute.Split(separator);
+		List<string> nonEmptyParts = new List<string>();
+		for (int i = 0; i < parts.Length; i++)
 		{
-			array[i] = array[i].Trim();
-			if (!string.IsNullOrEmpty(array[i]))
+			parts[i] = parts[i].Trim();
+			if (!string.IsNullOrEmpty(parts[i]))
 			{
-				list.Add(array[i]);
+				nonEmptyParts.Add(parts[i]);
 			}
 		}
-		return list;
+		return nonEmptyParts;
 	}
 
 	public void GetFacebookPersonalInfos()
@@ -1029,46 +1029,46 @@ public class ServerCommandManager : MonoBehaviour
 		{
 			return;
 		}
-		if (Json.Deserialize(response.RawResult) is Dictionary<string, object> dictionary)
+		if (Json.Deserialize(response.RawResult) is Dictionary<string, object> responseData)
 		{
-			object obj;
-			string fBProfilePictureSaveName = string.Empty;
+			object jsonValue;
+			string pictureUrl = string.Empty;
 			string fbName = string.Empty;
-			if (dictionary.TryGetValue("picture", out obj) && (obj as Dictionary<string, object>).TryGetValue("data", out obj) && (obj as Dictionary<string, object>).TryGetValue("url", out obj))
+			if (responseData.TryGetValue("picture", out jsonValue) && (jsonValue as Dictionary<string, object>).TryGetValue("data", out jsonValue) && (jsonValue as Dictionary<string, object>).TryGetValue("url", out jsonValue))
 			{
-				fBProfilePictureSaveName = obj as string;
+				pictureUrl = jsonValue as string;
 			}
-			if (dictionary.TryGetValue("name", out obj))
+			if (responseData.TryGetValue("name", out jsonValue))
 			{
-				fbName = obj as string;
+				fbName = jsonValue as string;
 			}
 			if (this.OnGetFacebookPersonalInfosCompleted != null)
 			{
-				this.OnGetFacebookPersonalInfosCompleted(fbName, fBProfilePictureSaveName);
+				this.OnGetFacebookPersonalInfosCompleted(fbName, pictureUrl);
 			}
 		}
 	}
 
 	private void OnCheckNewVersionCompleted(RequestResult result, RevisionCheckRequest request)
 	{
-		int num = (int)(Time.time - _timeBeforeAskNewVersion);
+		int elapsedSeconds = (int)(Time.time - _timeBeforeAskNewVersion);
 		if (result != RequestResult.Succeeded && request.ResponseBody.ContainsKey("ErrorCode"))
 		{
 			if (request.ResponseBody["ErrorCode"].ToString() == "ServerTimeOut")
 			{
-				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:AskNewVersion:ServerTimeout:" + num + "seconds"));
+				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:AskNewVersion:ServerTimeout:" + elapsedSeconds + "seconds"));
 			}
 			else if (request.ResponseBody["ErrorCode"].ToString() == "ServerError")
 			{
-				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:AskNewVersion:ServerError:" + num + "seconds"));
+				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:AskNewVersion:ServerError:" + elapsedSeconds + "seconds"));
 			}
 		}
-		else if (num >= (ConfigPattern<MirrorsConfig, UnityMirrorsConfig>.Instance.Config as MirrorsConfig).SlowSucceedTreshold)
+		else if (elapsedSeconds >= (ConfigPattern<MirrorsConfig, UnityMirrorsConfig>.Instance.Config as MirrorsConfig).SlowSucceedTreshold)
 		{
-			UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:AskNewVersion:SucceededSlowly:" + num + "seconds"));
+			UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:AskNewVersion:SucceededSlowly:" + elapsedSeconds + "seconds"));
 		}
 		_isAskingNewVersion = false;
-		NewVersionResult newVersionResult = _newVersionResult;
+		NewVersionResult previousResult = _newVersionResult;
 		// Set to NoResponse first so an unrecognised or missing status leaves it retryable.
 		_newVersionResult = NewVersionResult.NoResponse;
 		if (request.ResponseRevisionStatus != null)
@@ -1088,7 +1088,7 @@ public class ServerCommandManager : MonoBehaviour
 		}
 		// Listeners hear only about changes, so repeated NoResponse results do not fire the event
 		// again.
-		if (this.OnNewVersion != null && newVersionResult != _newVersionResult)
+		if (this.OnNewVersion != null && previousResult != _newVersionResult)
 		{
 			this.OnNewVersion(_newVersionResult);
 		}
@@ -1135,10 +1135,10 @@ public class ServerCommandManager : MonoBehaviour
 
 	private IEnumerator GetFBUserPicture(string avatarUrl, Renderer renderer)
 	{
-		WWW url = new WWW(avatarUrl);
+		WWW download = new WWW(avatarUrl);
 		Texture2D texture = new Texture2D(128, 128, TextureFormat.ARGB32, false);
-		yield return url;
-		url.LoadImageIntoTexture(texture);
+		yield return download;
+		download.LoadImageIntoTexture(texture);
 		// An 8x8 texture after loading is treated as a failed download, and the default picture is
 		// used instead.
 		if (texture.height == 8 && texture.width == 8)
@@ -1173,78 +1173,78 @@ public class ServerCommandManager : MonoBehaviour
 	/// </summary>
 	private void OnRequestLeaderboard(RequestResult result, FetchLeaderboardRequest request)
 	{
-		int num = (int)(Time.time - _timeBeforeFetchLeaderboards);
+		int elapsedSeconds = (int)(Time.time - _timeBeforeFetchLeaderboards);
 		if (request != null && result != RequestResult.Succeeded && request.ResponseBody.ContainsKey("ErrorCode"))
 		{
 			if (request.ResponseBody["ErrorCode"].ToString() == "ServerTimeOut")
 			{
-				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:FetchLeaderboards:ServerTimeout:" + num + "seconds"));
+				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:FetchLeaderboards:ServerTimeout:" + elapsedSeconds + "seconds"));
 			}
 			else if (request.ResponseBody["ErrorCode"].ToString() == "ServerError")
 			{
-				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:FetchLeaderboards:ServerError:" + num + "seconds"));
+				UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:FetchLeaderboards:ServerError:" + elapsedSeconds + "seconds"));
 			}
 		}
-		else if (num >= (ConfigPattern<MirrorsConfig, UnityMirrorsConfig>.Instance.Config as MirrorsConfig).SlowSucceedTreshold)
+		else if (elapsedSeconds >= (ConfigPattern<MirrorsConfig, UnityMirrorsConfig>.Instance.Config as MirrorsConfig).SlowSucceedTreshold)
 		{
-			UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:FetchLeaderboards:SucceededSlowly:" + num + "seconds"));
+			UnityService<AnalyticsService>.Instance.LogEvent(new MirrorsAnalytics.MirrorsNamedEvent("Mirrors:FetchLeaderboards:SucceededSlowly:" + elapsedSeconds + "seconds"));
 		}
 		// Response IDs are handed out in arrival order, not matched to the request that produced
 		// them, so they only line up with the IDs from RequestLeaderboard when responses arrive in
 		// the order the requests were sent.
-		int num2 = _leaderboardIDRequestCurrent++;
+		int responseID = _leaderboardIDRequestCurrent++;
 		if (this.OnLeaderboardRequest != null)
 		{
 			// A missing leaderboard is replaced by an empty one so that listeners still get a
 			// result holding at least the player's own entry.
 			MirrorsPlayer.Leaderboard leaderboard = ((request.ResponseLeaderboard != null) ? request.ResponseLeaderboard : new MirrorsPlayer.Leaderboard());
-			MirrorsPlayer.LeaderboardEntry leaderboardEntry = leaderboard.PlayerScore;
-			if (leaderboardEntry == null)
+			MirrorsPlayer.LeaderboardEntry playerEntry = leaderboard.PlayerScore;
+			if (playerEntry == null)
 			{
-				leaderboardEntry = new MirrorsPlayer.LeaderboardEntry();
+				playerEntry = new MirrorsPlayer.LeaderboardEntry();
 			}
-			if (leaderboardEntry.Player == null)
+			if (playerEntry.Player == null)
 			{
 				// With no player entry from the server, a placeholder named after the active
 				// cached player stands in so the local player still appears in the list.
-				leaderboardEntry.Player = new MirrorsPlayer.Player();
-				leaderboardEntry.Player.IsDefaultPlayer = true;
-				leaderboardEntry.Player.IsOnlinePlayer = true;
+				playerEntry.Player = new MirrorsPlayer.Player();
+				playerEntry.Player.IsDefaultPlayer = true;
+				playerEntry.Player.IsOnlinePlayer = true;
 				if (MirrorsCache.Instance.ActivePlayer != null)
 				{
-					leaderboardEntry.Player.Id = MirrorsCache.Instance.ActivePlayer.Id;
-					leaderboardEntry.Player.Name = MirrorsCache.Instance.ActivePlayer.Name;
+					playerEntry.Player.Id = MirrorsCache.Instance.ActivePlayer.Id;
+					playerEntry.Player.Name = MirrorsCache.Instance.ActivePlayer.Name;
 				}
 			}
-			leaderboard.PlayerScore = leaderboardEntry;
+			leaderboard.PlayerScore = playerEntry;
 			// Placeholder rank, always overwritten by the ranking pass below because the player's
 			// entry is always in the merged list.
-			leaderboardEntry.Rank = 9999;
-			int num3 = 0;
+			playerEntry.Rank = 9999;
+			int localBestScore = 0;
 			if (GameFlowManager.Instance.SelectedLevel.isMiniMapLevel)
 			{
-				num3 = HomePlayerProfile.Progression.GetMiniMapScores((GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
+				localBestScore = HomePlayerProfile.Progression.GetMiniMapScores((GameFlowManager.Instance.SelectedLevel as Level).LevelNumber);
 			}
 			else
 			{
-				num3 = HomePlayerProfile.Progression.GetLevelBestScore(request.LeaderboardName.ToInt());
+				localBestScore = HomePlayerProfile.Progression.GetLevelBestScore(request.LeaderboardName.ToInt());
 			}
 			// The local best score wins over the server value when it is higher, so a score not
 			// yet uploaded still shows.
-			if (num3 > leaderboardEntry.Value)
+			if (localBestScore > playerEntry.Value)
 			{
-				leaderboardEntry.Value = num3;
+				playerEntry.Value = localBestScore;
 			}
 			// If the shown score is already above the score just posted, the post did not raise
 			// the player's standing, so no "score beaten" notification is sent.
-			if (leaderboardEntry.Value > _newHighScore)
+			if (playerEntry.Value > _newHighScore)
 			{
 				_lastHighScore = (_newHighScore = -1);
 			}
 			// The player's entry goes in first, so a server row with the same player ID is folded
 			// into it rather than listed twice.
-			List<MirrorsPlayer.LeaderboardEntry> list = new List<MirrorsPlayer.LeaderboardEntry>();
-			list.Add(leaderboardEntry);
+			List<MirrorsPlayer.LeaderboardEntry> mergedEntries = new List<MirrorsPlayer.LeaderboardEntry>();
+			mergedEntries.Add(playerEntry);
 			if (leaderboard.Items != null)
 			{
 				for (int i = 0; i < leaderboard.Items.Count; i++)
@@ -1258,69 +1258,69 @@ public class ServerCommandManager : MonoBehaviour
 					{
 						continue;
 					}
-					int num4 = -1;
-					for (int j = 0; j < list.Count; j++)
+					int existingIndex = -1;
+					for (int j = 0; j < mergedEntries.Count; j++)
 					{
 						// Rows with a repeated player ID are merged and the higher value kept; for
 						// example rows of 500 and 700 for one ID leave one entry of 700.
-						if (id == list[j].Player.Id)
+						if (id == mergedEntries[j].Player.Id)
 						{
-							num4 = j;
+							existingIndex = j;
 							break;
 						}
 					}
-					if (num4 == -1)
+					if (existingIndex == -1)
 					{
-						list.Add(leaderboard.Items[i]);
+						mergedEntries.Add(leaderboard.Items[i]);
 					}
-					else if (list[num4].Value < leaderboard.Items[i].Value)
+					else if (mergedEntries[existingIndex].Value < leaderboard.Items[i].Value)
 					{
-						list[num4].Value = leaderboard.Items[i].Value;
+						mergedEntries[existingIndex].Value = leaderboard.Items[i].Value;
 					}
 				}
 			}
 			// Selection sort by descending value: each pass takes the highest remaining entry and
 			// nulls its slot, so equal values keep their list order and the player's entry comes
 			// before others with the same score.
-			List<MirrorsPlayer.LeaderboardEntry> list2 = new List<MirrorsPlayer.LeaderboardEntry>(list.Count);
-			for (int k = 0; k < list.Count; k++)
+			List<MirrorsPlayer.LeaderboardEntry> sortedEntries = new List<MirrorsPlayer.LeaderboardEntry>(mergedEntries.Count);
+			for (int pass = 0; pass < mergedEntries.Count; pass++)
 			{
-				int num5 = int.MinValue;
-				int num6 = -1;
-				for (int l = 0; l < list.Count; l++)
+				int highestValue = int.MinValue;
+				int highestIndex = -1;
+				for (int i = 0; i < mergedEntries.Count; i++)
 				{
-					if (list[l] != null && list[l].Value > num5)
+					if (mergedEntries[i] != null && mergedEntries[i].Value > highestValue)
 					{
-						num5 = list[l].Value;
-						num6 = l;
+						highestValue = mergedEntries[i].Value;
+						highestIndex = i;
 					}
 				}
-				if (num6 >= 0)
+				if (highestIndex >= 0)
 				{
-					list2.Add(list[num6]);
-					list[num6] = null;
+					sortedEntries.Add(mergedEntries[highestIndex]);
+					mergedEntries[highestIndex] = null;
 				}
 			}
 			// Competition ranking: tied values share a rank and the next distinct value skips the
 			// tied places. Scores 900, 800, 800, 700 get ranks 1, 2, 2, 4.
-			int num7 = int.MaxValue;
-			int num8 = 0;
-			int num9 = 0;
-			for (int m = 0; m < list2.Count; m++)
+			int previousValue = int.MaxValue;
+			int rank = 0;
+			int tiedCount = 0;
+			for (int i = 0; i < sortedEntries.Count; i++)
 			{
-				if (list2[m].Value != num7)
+				if (sortedEntries[i].Value != previousValue)
 				{
-					num8 = num8 + num9 + 1;
-					num9 = 0;
+					rank = rank + tiedCount + 1;
+					tiedCount = 0;
 				}
 				else
 				{
-					num9++;
+					tiedCount++;
 				}
-				list2[m].Rank = num8;
-				num7 = list2[m].Value;
+				sortedEntries[i].Rank = rank;
+				previousValue = sortedEntries[i].Value;
 			}
-			leaderboard.Items = list2;
+			leaderboard.Items = sortedEntries;
 			// Only the top 10 entries are kept, matching MAX_LeaderboardEntry.
 			if (leaderboard.Items.Count >= 10)
 			{
@@ -1328,21 +1328,21 @@ public class ServerCommandManager : MonoBehaviour
 			}
 			// Only checked when a new high score raised the player's best and the player still
 			// ranks inside the kept top 10.
-			if (_lastHighScore < _newHighScore && _newHighScore > 0 && leaderboardEntry.Rank < 10)
+			if (_lastHighScore < _newHighScore && _newHighScore > 0 && playerEntry.Rank < 10)
 			{
-				MirrorsPlayer.LeaderboardEntry leaderboardEntry2 = null;
+				MirrorsPlayer.LeaderboardEntry beatenEntry = null;
 				// The search starts at rank - 1 because with ties the player's entry can sit at or
 				// after that index, never before it.
-				for (int n = leaderboardEntry.Rank - 1; n < leaderboard.Items.Count; n++)
+				for (int i = playerEntry.Rank - 1; i < leaderboard.Items.Count; i++)
 				{
-					if (leaderboard.Items[n] == leaderboardEntry)
+					if (leaderboard.Items[i] == playerEntry)
 					{
 						// The entry just below the player is notified only if its score is above
 						// the player's previous best, meaning this new score passed it.
-						if (n + 1 < leaderboard.Items.Count && leaderboard.Items[n + 1].Value > _lastHighScore)
+						if (i + 1 < leaderboard.Items.Count && leaderboard.Items[i + 1].Value > _lastHighScore)
 						{
-							leaderboardEntry2 = leaderboard.Items[n + 1];
-							SendPushNotifToPlayer(leaderboardEntry2, "PushNotification_HighScoreBeatenText_", "PushNotification_HighScoreBeatenTitle_", request.LeaderboardName);
+							beatenEntry = leaderboard.Items[i + 1];
+							SendPushNotifToPlayer(beatenEntry, "PushNotification_HighScoreBeatenText_", "PushNotification_HighScoreBeatenTitle_", request.LeaderboardName);
 						}
 						break;
 					}
@@ -1351,7 +1351,7 @@ public class ServerCommandManager : MonoBehaviour
 			// High-score markers are reset on every path so a later fetch cannot send a second
 			// notification for the same score.
 			_lastHighScore = (_newHighScore = -1);
-			this.OnLeaderboardRequest(true, num2, leaderboard);
+			this.OnLeaderboardRequest(true, responseID, leaderboard);
 		}
 		_lastHighScore = (_newHighScore = -1);
 	}
@@ -1375,10 +1375,10 @@ public class ServerCommandManager : MonoBehaviour
 		{
 			return;
 		}
-		List<string> list = new List<string>();
+		List<string> friendIds = new List<string>();
 		if (_friendList.Result.Exists((MirrorsPlayer.Friend x) => x.Id == leaderboardEntry.Player.Id))
 		{
-			list.Add(leaderboardEntry.Player.Id);
+			friendIds.Add(leaderboardEntry.Player.Id);
 		}
 		else
 		{
@@ -1387,7 +1387,7 @@ public class ServerCommandManager : MonoBehaviour
 		PushDirectNotif(new MirrorsPlayer.PushDirectNotification
 		{
 			Payload = payload,
-			FriendsList = list
+			FriendsList = friendIds
 		});
 	}
 
@@ -1422,15 +1422,15 @@ public class ServerCommandManager : MonoBehaviour
 				NotificationId = 3,
 				SummaryMode = true
 			};
-			List<string> list = new List<string>();
+			List<string> friendIds = new List<string>();
 			for (int i = 0; i < _friendList.Result.Count; i++)
 			{
-				list.Add(_friendList.Result[i].Id);
+				friendIds.Add(_friendList.Result[i].Id);
 			}
 			PushDirectNotif(new MirrorsPlayer.PushDirectNotification
 			{
 				Payload = payload,
-				FriendsList = list
+				FriendsList = friendIds
 			});
 		}
 	}
@@ -1551,21 +1551,21 @@ public class ServerCommandManager : MonoBehaviour
 	{
 		Facebook.Unity.FB.API("/me/permissions", HttpMethod.GET, delegate(IGraphResult permissionsResult)
 		{
-			bool flag = false;
-			Dictionary<string, object> diction = Json.Deserialize(permissionsResult.RawResult) as Dictionary<string, object>;
-			if (diction.ContainsKey("data") && diction["data"] is List<object> list)
+			bool hasPublishPermission = false;
+			Dictionary<string, object> responseData = Json.Deserialize(permissionsResult.RawResult) as Dictionary<string, object>;
+			if (responseData.ContainsKey("data") && responseData["data"] is List<object> entries)
 			{
-				foreach (object current in list)
+				foreach (object current in entries)
 				{
-					Dictionary<string, object> dictionary = current as Dictionary<string, object>;
-					if (dictionary != null && (string)dictionary["permission"] == "publish_actions" && (string)dictionary["status"] == "granted")
+					Dictionary<string, object> permissionEntry = current as Dictionary<string, object>;
+					if (permissionEntry != null && (string)permissionEntry["permission"] == "publish_actions" && (string)permissionEntry["status"] == "granted")
 					{
-						flag = true;
+						hasPublishPermission = true;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (hasPublishPermission)
 			{
 				PublishOpenGraphHighscores(highscore, levelName, callback);
 			}
@@ -1603,12 +1603,12 @@ public class ServerCommandManager : MonoBehaviour
 			{ "highscore", "OG_HIGHSCORE_OBJECT_ID_PLACEHOLDER" },
 			{ "fb:explicitly_shared", "true" }
 		};
-		Facebook.Unity.FB.API("me/homebooviepop:new_highscore", HttpMethod.POST, delegate(IGraphResult result2)
+		Facebook.Unity.FB.API("me/homebooviepop:new_highscore", HttpMethod.POST, delegate(IGraphResult result)
 		{
-			Debug.Log(result2.Error);
-			Debug.Log(result2.RawResult);
+			Debug.Log(result.Error);
+			Debug.Log(result.RawResult);
 			// The second callback argument is always false on this path.
-			callback(result2.Error == null, arg2: false);
+			callback(result.Error == null, arg2: false);
 		}, query);
 	}
 }

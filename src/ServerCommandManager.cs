@@ -414,7 +414,7 @@ public class ServerCommandManager : MonoBehaviour
 		fetchLeaderboardRequest.SetupRequest(leaderboard, LeaderboardCollection.SOCIAL);
 		// Mini-map levels use the level object's name as the leaderboard name, other levels use
 		// their number.
-		fetchLeaderboardRequest.LeaderboardName = ((!level.isMiniMapLevel) ? level.LevelNumber.ToString() : ((UnityEngine.Object)level).name.ToString());
+		fetchLeaderboardRequest.LeaderboardName = ((!level.isMiniMapLevel) ? level.LevelNumber.ToString() : level.name.ToString());
 		_timeBeforeFetchLeaderboards = Time.time;
 		fetchLeaderboardRequest.OnCompleted += OnRequestLeaderboard;
 		UnityService<MirrorsManager>.Instance.Commit(fetchLeaderboardRequest);
@@ -740,7 +740,7 @@ public class ServerCommandManager : MonoBehaviour
 			IList requests = (IList)appRequests["data"];
 			if (requests.Count > 0)
 			{
-				foreach (IDictionary item in (IEnumerable)requests)
+				foreach (IDictionary item in requests)
 				{
 					if (!item.Contains("action_type"))
 					{
@@ -755,12 +755,11 @@ public class ServerCommandManager : MonoBehaviour
 					// field shared by all instances.
 					if (_actionTypeIndices == null)
 					{
-						Dictionary<string, int> obj2 = new Dictionary<string, int>(2)
+						_actionTypeIndices = new Dictionary<string, int>(2)
 						{
 							{ "askfor", 0 },
 							{ "send", 1 }
 						};
-						_actionTypeIndices = obj2;
 					}
 					int actionTypeIndex;
 					if (!_actionTypeIndices.TryGetValue(actionType, out actionTypeIndex))
@@ -903,8 +902,7 @@ public class ServerCommandManager : MonoBehaviour
 
 	private void SendObject(List<string> toId, string objectId, string message, string title)
 	{
-		string value = title;
-		FB.AppRequest(message, OGActionType.SEND, objectId, toId, string.Empty, value, RequestSendBack);
+		FB.AppRequest(message, OGActionType.SEND, objectId, toId, string.Empty, title, RequestSendBack);
 	}
 
 	private void DeleteRequestAskForCallback(IResult response)
@@ -987,10 +985,9 @@ public class ServerCommandManager : MonoBehaviour
 			if (friendIds != null)
 			{
 				{
-					foreach (string item in friendIds)
+					foreach (string friendId in friendIds)
 					{
-						string text = item;
-						HomePlayerProfile.LifeGifting.SetLifeAsked(text, DateTime.UtcNow);
+						HomePlayerProfile.LifeGifting.SetLifeAsked(friendId, DateTime.UtcNow);
 					}
 					return;
 				}

@@ -1319,9 +1319,9 @@ public class ServerCommandManager : MonoBehaviour
 			}
 			leaderboard.Items = sortedEntries;
 			// Only the top 10 entries are kept, matching MAX_LeaderboardEntry.
-			if (leaderboard.Items.Count >= 10)
+			if (leaderboard.Items.Count >= MAX_LeaderboardEntry)
 			{
-				leaderboard.Items = leaderboard.Items.GetRange(0, 10);
+				leaderboard.Items = leaderboard.Items.GetRange(0, MAX_LeaderboardEntry);
 			}
 			// Only checked when a new high score raised the player's best and the player still
 			// ranks inside the kept top 10.
@@ -1365,7 +1365,7 @@ public class ServerCommandManager : MonoBehaviour
 		}
 		MirrorsPlayer.PushdPayload payload = new MirrorsPlayer.PushdPayload(message, title, string.Empty, args)
 		{
-			NotificationId = 2,
+			NotificationId = kScoreBeatenNotificationId,
 			SummaryMode = true
 		};
 		if (_friendList == null || _friendList.Result == null || _friendList.Result.Count <= 0)
@@ -1416,7 +1416,7 @@ public class ServerCommandManager : MonoBehaviour
 		{
 			MirrorsPlayer.PushdPayload payload = new MirrorsPlayer.PushdPayload(message, title, string.Empty, args)
 			{
-				NotificationId = 3,
+				NotificationId = kNewFriendNotificationId,
 				SummaryMode = true
 			};
 			List<string> friendIds = new List<string>();

@@ -53,24 +53,24 @@ public class PlayerProfileConflictPopup : View
 
 	private void UpdateUI()
 	{
-		PlayerProfileConflictPopup.PlayerProfileInfo playerProfileInfo = new PlayerProfileConflictPopup.PlayerProfileInfo();
-		PlayerProfileConflictPopup.PlayerProfileInfo playerProfileInfo2 = new PlayerProfileConflictPopup.PlayerProfileInfo();
+		PlayerProfileConflictPopup.PlayerProfileInfo localProfileInfo = new PlayerProfileConflictPopup.PlayerProfileInfo();
+		PlayerProfileConflictPopup.PlayerProfileInfo onlineProfileInfo = new PlayerProfileConflictPopup.PlayerProfileInfo();
 		// Casts assume the online counterpart pages exist with these types; a null here fails
 		// later in UpdateUI.
 		PlayerProfilePages.PageSaveInfo pageSaveInfo = HomePlayerProfile.Instance.GetCurrentProfileOnlineCounterpart("SaveInfo") as PlayerProfilePages.PageSaveInfo;
 		PlayerProfilePages.PageProgression pageProgression = HomePlayerProfile.Instance.GetCurrentProfileOnlineCounterpart("Progression") as PlayerProfilePages.PageProgression;
 		PlayerProfilePages.PageSocialMap pageSocialMap = HomePlayerProfile.Instance.GetCurrentProfileOnlineCounterpart("SocialMap") as PlayerProfilePages.PageSocialMap;
 		PlayerProfilePages.PagePlayer pagePlayer = HomePlayerProfile.Instance.GetCurrentProfileOnlineCounterpart("Player") as PlayerProfilePages.PagePlayer;
-		playerProfileInfo.LatestSave = HomePlayerProfile.SaveInfo.LastSave;
-		playerProfileInfo.LevelReached = HomePlayerProfile.SocialMap.ReachedLevel.Replace("Level ", string.Empty);
-		playerProfileInfo.CollectedStars = HomePlayerProfile.Progression.CollectedStars;
-		playerProfileInfo.VirtualCurrency = HomePlayerProfile.Player.VirtualCurrency;
-		playerProfileInfo2.LatestSave = pageSaveInfo.LastSave;
-		playerProfileInfo2.LevelReached = pageSocialMap.ReachedLevel.Replace("Level ", string.Empty);
-		playerProfileInfo2.CollectedStars = pageProgression.CollectedStars;
-		playerProfileInfo2.VirtualCurrency = pagePlayer.VirtualCurrency;
-		this.SetProfileInfo(playerProfileInfo, this.LocalProfileUI);
-		this.SetProfileInfo(playerProfileInfo2, this.OnlineProfileUI);
+		localProfileInfo.LatestSave = HomePlayerProfile.SaveInfo.LastSave;
+		localProfileInfo.LevelReached = HomePlayerProfile.SocialMap.ReachedLevel.Replace("Level ", string.Empty);
+		localProfileInfo.CollectedStars = HomePlayerProfile.Progression.CollectedStars;
+		localProfileInfo.VirtualCurrency = HomePlayerProfile.Player.VirtualCurrency;
+		onlineProfileInfo.LatestSave = pageSaveInfo.LastSave;
+		onlineProfileInfo.LevelReached = pageSocialMap.ReachedLevel.Replace("Level ", string.Empty);
+		onlineProfileInfo.CollectedStars = pageProgression.CollectedStars;
+		onlineProfileInfo.VirtualCurrency = pagePlayer.VirtualCurrency;
+		this.SetProfileInfo(localProfileInfo, this.LocalProfileUI);
+		this.SetProfileInfo(onlineProfileInfo, this.OnlineProfileUI);
 	}
 
 	private void SetProfileInfo(PlayerProfileConflictPopup.PlayerProfileInfo profileInfo, PlayerProfileConflictPopup.PlayerProfileInfoUI ui)

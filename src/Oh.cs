@@ -115,7 +115,7 @@ public class Oh : BoovCharacter
         {
             base.UseSpecialMove();
 
-            if ((object) OnColourPicked != null)
+            if (OnColourPicked != null)
                 OnColourPicked();
 
             PlayReleased();
@@ -145,7 +145,7 @@ public class Oh : BoovCharacter
         SetState(StateChoosingBoov);
         GameHUD.Instance.SlidePowerupsToTheLeft();
 
-        if ((object) OnCharacterReady != null)
+        if (OnCharacterReady != null)
             OnCharacterReady();
     }
 
@@ -172,7 +172,7 @@ public class Oh : BoovCharacter
 
                 _colorTime = 0.0f;
 
-                if ((object) OnStripeColourChange != null)
+                if (OnStripeColourChange != null)
                     OnStripeColourChange(MoodManager.GetRGB(color), GetMaterialGravityBall(color));
             }
         }
@@ -329,7 +329,7 @@ public class Oh : BoovCharacter
 
         yield return new WaitForSeconds(1.5f);
 
-        if ((object) OnGravityGizmoEnd != null)
+        if (OnGravityGizmoEnd != null)
             OnGravityGizmoEnd();
     }
 
@@ -366,7 +366,7 @@ public class Oh : BoovCharacter
         Animator.SetTrigger("Trigger_Released");
         _tileBallAnimator.SetTrigger("Trigger_Released");
 
-        if ((object) OnTileLaunched != null)
+        if (OnTileLaunched != null)
             OnTileLaunched();
     }
 

@@ -971,7 +971,7 @@ public class LevelManager : MonoBehaviour {
 			if (_otherObjectsCount[i] < _baseLevel.OtherObjectsToSpawn[i].MaxOnScreen &&
 				_spawnLastOtherObjects[i] >= _baseLevel.OtherObjectsToSpawn[i].SpawnRate)
 			{
-				LevelObject temp = (LevelObject)Instantiate(_baseLevel.OtherObjectsToSpawn[i].Prefab);
+				LevelObject temp = Instantiate(_baseLevel.OtherObjectsToSpawn[i].Prefab);
 				
 				temp.IndexInOtherObjectList = i;
 				temp.IsSpawnedAsOtherObject = true;
@@ -1106,7 +1106,7 @@ public class LevelManager : MonoBehaviour {
 	
 	private BoovCluster SpawnCluster()
 	{
-		BoovCluster cluster = (BoovCluster)Instantiate(_clusterToSpawn[_clusterCircularIndex]);
+		BoovCluster cluster = Instantiate(_clusterToSpawn[_clusterCircularIndex]);
 		cluster.name = "BoovCluster";
 		if (_needsDownscale)
 		{
@@ -1137,7 +1137,7 @@ public class LevelManager : MonoBehaviour {
 	
 	private ObjectDelivery SpawnObjectDelivery()
 	{
-		ObjectDelivery objectDelivery = (ObjectDelivery)Instantiate(_objectDeliveryToSpawn[_objectDeliveryCircularIndex]);
+		ObjectDelivery objectDelivery = Instantiate(_objectDeliveryToSpawn[_objectDeliveryCircularIndex]);
 		objectDelivery.name = "ObjectDelivery";
 		if (_needsDownscale)
 		{
@@ -1158,7 +1158,7 @@ public class LevelManager : MonoBehaviour {
 	
 	private LineDestroyerObject SpawnLineDestroyerObject()
 	{
-		LineDestroyerObject lineDestroyer = (LineDestroyerObject)Instantiate(_lineDestroyerObjectToSpawn[_lineDestroyerObjectCircularIndex]);
+		LineDestroyerObject lineDestroyer = Instantiate(_lineDestroyerObjectToSpawn[_lineDestroyerObjectCircularIndex]);
 		lineDestroyer.name = "LineDestroyerObject";
 		if (_needsDownscale)
 		{
@@ -1509,7 +1509,7 @@ public class LevelManager : MonoBehaviour {
 		{
 			if (prefab != null)
 			{
-				GameObject instance = Instantiate(prefab) as GameObject;
+				GameObject instance = Instantiate(prefab);
 				LevelObject lo = instance.GetComponent<LevelObject>();
 				instance.name = name;
 				lo.CachedTransform.parent = LevelObjectsParent;
@@ -1931,7 +1931,7 @@ public class LevelManager : MonoBehaviour {
 			//Load character if not already done
 			string character = GetCharacterToUse();
 			// The character is replaced only when a different one is selected.
-			if (CurrentCharacter != null && ((UnityEngine.Object)CurrentCharacter).name != character)
+			if (CurrentCharacter != null && CurrentCharacter.name != character)
 			{
 				Destroy(CurrentCharacter.gameObject);
 				CurrentCharacter = null;
@@ -2118,8 +2118,8 @@ public class LevelManager : MonoBehaviour {
 		
 		if (CurrentCharacter == null)
 		{
-			CurrentCharacter = ((GameObject)Instantiate(loadedCharacter)).GetComponent<Character>();
-			((UnityEngine.Object)CurrentCharacter).name = character;
+			CurrentCharacter = Instantiate(loadedCharacter).GetComponent<Character>();
+			CurrentCharacter.name = character;
 			CurrentCharacter.Transform.parent = CharacterTransformParent;
 			CurrentCharacter.Transform.localPosition = Vector3.zero;
 			CurrentCharacter.Transform.localScale = Vector3.one;

@@ -971,42 +971,42 @@ public class LevelManager : MonoBehaviour {
 			if (_otherObjectsCount[i] < _baseLevel.OtherObjectsToSpawn[i].MaxOnScreen &&
 				_spawnLastOtherObjects[i] >= _baseLevel.OtherObjectsToSpawn[i].SpawnRate)
 			{
-				LevelObject temp = Instantiate(_baseLevel.OtherObjectsToSpawn[i].Prefab);
+				LevelObject otherObject = Instantiate(_baseLevel.OtherObjectsToSpawn[i].Prefab);
 				
-				temp.IndexInOtherObjectList = i;
-				temp.IsSpawnedAsOtherObject = true;
-				if (temp is Bomb)
+				otherObject.IndexInOtherObjectList = i;
+				otherObject.IsSpawnedAsOtherObject = true;
+				if (otherObject is Bomb)
 				{
-					temp.IsRecyclable = true;
+					otherObject.IsRecyclable = true;
 				}
 				else
 				{
-					temp.IsRecyclable = false;
+					otherObject.IsRecyclable = false;
 				}
 				
-				temp.CachedTransform.parent = LevelObjectsParent;
-				temp.CachedTransform.localScale = Vector3.one;
-				if (temp is BoovCluster)
+				otherObject.CachedTransform.parent = LevelObjectsParent;
+				otherObject.CachedTransform.localScale = Vector3.one;
+				if (otherObject is BoovCluster)
 				{
-					Boov[] boovs = (temp as BoovCluster).CachedGameObject.GetComponentsInChildren<Boov>();
+					Boov[] boovs = (otherObject as BoovCluster).CachedGameObject.GetComponentsInChildren<Boov>();
 					List<Boov> newCluster = new List<Boov>();
 					for (int j = 0; j < boovs.Length; j++)
 					{
-						boovs[j].CachedTransform.parent = (temp as BoovCluster).CachedTransform;
+						boovs[j].CachedTransform.parent = (otherObject as BoovCluster).CachedTransform;
 						newCluster.Add(boovs[j]);
 					}
-					BoovClusterManager.Instance.AddClusterToList(newCluster, temp.IndexInOtherObjectList);
+					BoovClusterManager.Instance.AddClusterToList(newCluster, otherObject.IndexInOtherObjectList);
 				}
 				_otherObjectsCount[i]++;
-				_objects.Add(temp);
+				_objects.Add(otherObject);
 
-				Bomb bomb = temp as Bomb;
+				Bomb bomb = otherObject as Bomb;
 				if (bomb != null && bomb.IsBomb()) {
 					_bombs.Add(bomb);
 					bomb.SetInitialDetonationCounter(_baseLevel.BombDetonationCounter);
 				}
 
-				boovItems.Add(temp);
+				boovItems.Add(otherObject);
 
 				_spawnLastOtherObjects[i] = 0;
 			}
@@ -1921,10 +1921,10 @@ public class LevelManager : MonoBehaviour {
 			//Load ground only if a new one is required
 			if (_baseLevel != baseLevel && !string.IsNullOrEmpty(baseLevel.GroundPrefab.Path) )
 			{
-				GroundHud temp = UnityEngine.Resources.Load(baseLevel.GroundPrefab.Path, typeof(GroundHud)) as GroundHud;
-				if (temp != null)
+				GroundHud groundPrefab = UnityEngine.Resources.Load(baseLevel.GroundPrefab.Path, typeof(GroundHud)) as GroundHud;
+				if (groundPrefab != null)
 				{
-					GameHUDPersp.Instance.SetGroundHud(Instantiate(temp));
+					GameHUDPersp.Instance.SetGroundHud(Instantiate(groundPrefab));
 				}
 			}
 			
@@ -2692,18 +2692,18 @@ public class LevelManager : MonoBehaviour {
 			}
 		}
 		
-		foreach (LevelObject boov_ in _objects)
+		foreach (LevelObject levelObject in _objects)
 		{
-			Boov temp = boov_ as Boov;
-			if (temp != null)
+			Boov otherBoov = levelObject as Boov;
+			if (otherBoov != null)
 			{
-				if (!_neighbours.Contains(temp) && !_selectedObjs.Contains(temp))
+				if (!_neighbours.Contains(otherBoov) && !_selectedObjs.Contains(otherBoov))
 				{
-					temp.SetAlpha(0.5f);
+					otherBoov.SetAlpha(0.5f);
 				}
 				else
 				{
-					temp.SetAlpha(1f);
+					otherBoov.SetAlpha(1f);
 				}
 			}
 		}
@@ -2711,12 +2711,12 @@ public class LevelManager : MonoBehaviour {
 	
 	private void ClearPossibilities()
 	{
-		foreach (LevelObject boov in _objects)
+		foreach (LevelObject levelObject in _objects)
 		{
-			Boov temp = boov as Boov;
-			if (temp != null)
+			Boov boov = levelObject as Boov;
+			if (boov != null)
 			{
-				temp.SetAlpha(1f);
+				boov.SetAlpha(1f);
 			}
 		}
 		_neighbours.Clear();

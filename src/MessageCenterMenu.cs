@@ -101,7 +101,7 @@ public class MessageCenterMenu : View
         switch ((MessageData.MessageType)message.Type)
         {
             case MessageData.MessageType.Embedded:
-                EmbeddedMessageButton embeddedButton = ((GameObject)Instantiate(EmbeddedMessageButtonPrefab)).GetComponent<EmbeddedMessageButton>();
+                EmbeddedMessageButton embeddedButton = Instantiate(EmbeddedMessageButtonPrefab).GetComponent<EmbeddedMessageButton>();
                 embeddedButton.Id = message.Id;
                 string title = SellariaLocalization.Instance.GetValue(message.Title);
                 // Titles over 16 chars keep 16 and are padded with dots to 19, e.g. a 25-char
@@ -119,7 +119,7 @@ public class MessageCenterMenu : View
                 _messageButtons.Add(embeddedButton.gameObject);
                 break;
             case MessageData.MessageType.FacebookLifeReceived:
-                LifeReceivedMessageButton lifeButton = ((GameObject)Instantiate(LifeReceivedMessageButtonPrefab)).GetComponent<LifeReceivedMessageButton>();
+                LifeReceivedMessageButton lifeButton = Instantiate(LifeReceivedMessageButtonPrefab).GetComponent<LifeReceivedMessageButton>();
                 lifeButton.Id = message.Id;
                 string fbName = message.ShortText;
                 // Names over 20 chars are cut to 20 plus a single dot, 21 chars total.
@@ -133,7 +133,7 @@ public class MessageCenterMenu : View
                 _messageButtons.Add(lifeButton.gameObject);
                 break;
             case MessageData.MessageType.FromSwrve:
-                SwrveInAppMessageButton swrveButton = ((GameObject)Instantiate(SwrveInAppMessageButtonPrefab)).GetComponent<SwrveInAppMessageButton>();
+                SwrveInAppMessageButton swrveButton = Instantiate(SwrveInAppMessageButtonPrefab).GetComponent<SwrveInAppMessageButton>();
                 swrveButton.Id = message.Id;
                 string swrveName = message.ShortText;
                 // Here the cut keeps the total at 50: 47 chars plus "...".
@@ -150,7 +150,7 @@ public class MessageCenterMenu : View
                 _messageButtons.Add(swrveButton.gameObject);
                 break;
             case MessageData.MessageType.SlushReceived:
-                SlushReceivedMessageButton slushButton = ((GameObject)Instantiate(SlushReceivedMessageButtonPrefab)).GetComponent<SlushReceivedMessageButton>();
+                SlushReceivedMessageButton slushButton = Instantiate(SlushReceivedMessageButtonPrefab).GetComponent<SlushReceivedMessageButton>();
                 slushButton.Id = message.Id;
                 string slushName = message.ShortText;
                 if (slushName.Length > 20)
@@ -162,12 +162,12 @@ public class MessageCenterMenu : View
                 _messageButtons.Add(slushButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraLifeReceived:
-                ExtraLifeMessageButton extraLifeButton = ((GameObject)Instantiate(ExtraLifeMessageButtonPrefab)).GetComponent<ExtraLifeMessageButton>();
+                ExtraLifeMessageButton extraLifeButton = Instantiate(ExtraLifeMessageButtonPrefab).GetComponent<ExtraLifeMessageButton>();
                 extraLifeButton.Id = message.Id;
                 _messageButtons.Add(extraLifeButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraOhRefillReceived:
-                ExtraAbilityRefillMessageButton gravityGizmoButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
+                ExtraAbilityRefillMessageButton gravityGizmoButton = Instantiate(ExtraAbilityRefillMessageButtonPrefab).GetComponent<ExtraAbilityRefillMessageButton>();
                 gravityGizmoButton.Id = message.Id;
                 // Each ability gift reuses the same prefab; only AbilityId and the label differ.
                 gravityGizmoButton.AbilityId = "GravityGizmo";
@@ -175,35 +175,35 @@ public class MessageCenterMenu : View
                 _messageButtons.Add(gravityGizmoButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraTipRefillReceived:
-                ExtraAbilityRefillMessageButton musicalMixUpButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
+                ExtraAbilityRefillMessageButton musicalMixUpButton = Instantiate(ExtraAbilityRefillMessageButtonPrefab).GetComponent<ExtraAbilityRefillMessageButton>();
                 musicalMixUpButton.Id = message.Id;
                 musicalMixUpButton.AbilityId = "MusicalMixUp";
                 musicalMixUpButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_TipBoovMoveName");
                 _messageButtons.Add(musicalMixUpButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraSmekRefillReceived:
-                ExtraAbilityRefillMessageButton shushStickButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
+                ExtraAbilityRefillMessageButton shushStickButton = Instantiate(ExtraAbilityRefillMessageButtonPrefab).GetComponent<ExtraAbilityRefillMessageButton>();
                 shushStickButton.Id = message.Id;
                 shushStickButton.AbilityId = "ShushStick";
                 shushStickButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_SmekBoovMoveName");
                 _messageButtons.Add(shushStickButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraLucyRefillReceived:
-                ExtraAbilityRefillMessageButton lucyButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
+                ExtraAbilityRefillMessageButton lucyButton = Instantiate(ExtraAbilityRefillMessageButtonPrefab).GetComponent<ExtraAbilityRefillMessageButton>();
                 lucyButton.Id = message.Id;
                 lucyButton.AbilityId = "TheGiftOfReshuffle";
                 lucyButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_LucyBoovMoveName");
                 _messageButtons.Add(lucyButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraPigRefillReceived:
-                ExtraAbilityRefillMessageButton pigButton = ((GameObject)Instantiate(ExtraAbilityRefillMessageButtonPrefab)).GetComponent<ExtraAbilityRefillMessageButton>();
+                ExtraAbilityRefillMessageButton pigButton = Instantiate(ExtraAbilityRefillMessageButtonPrefab).GetComponent<ExtraAbilityRefillMessageButton>();
                 pigButton.Id = message.Id;
                 pigButton.AbilityId = "PigBuffer";
                 pigButton.ShortText.text = SellariaLocalization.Instance.GetValue("GiftSystem_PigBoovMoveName");
                 _messageButtons.Add(pigButton.gameObject);
                 break;
             case MessageData.MessageType.ExtraWheelSpinReceived:
-                ExtraWheelSpinMessageButton extraSpinsButton = ((GameObject)Instantiate(ExtraWheelSpinMessageButtonPrefab)).GetComponent<ExtraWheelSpinMessageButton>();
+                ExtraWheelSpinMessageButton extraSpinsButton = Instantiate(ExtraWheelSpinMessageButtonPrefab).GetComponent<ExtraWheelSpinMessageButton>();
                 extraSpinsButton.Id = message.Id;
                 _messageButtons.Add(extraSpinsButton.gameObject);
                 break;

@@ -132,27 +132,27 @@ public class ObjectDelivery : LevelObject
 			// The switch compares the character's GameObject name, so a renamed character falls
 			// through to the default model.
 			case "Oh":
-                _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/OilBottle"));
+                _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/OilBottle"));
                 SetCustomObject("OilBottle");
                 break;
 			case "Smek":
-                _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Football"));
+                _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Football"));
                 SetCustomObject("Football");
                 break;
 			case "Tip":
-                _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Butterfly"));
+                _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Butterfly"));
                 SetCustomObject("Butterfly");
                 break;
 			case "Lucy":
-                _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Flowers"));
+                _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Flowers"));
                 SetCustomObject("Flowers");
                 break;
 			case "Pig":
-                _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Catfood"));
+                _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/Catfood"));
                 SetCustomObject("Catfood");
                 break;
 			default:
-                _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/OilBottle"));
+                _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/OilBottle"));
                 SetCustomObject("OilBottle");
                 break;
 			}
@@ -162,7 +162,7 @@ public class ObjectDelivery : LevelObject
         {
             // SetCustomObject expects this prefab to carry a DeliverDown component and hands it
             // this object's rigidbody.
-            _customObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/DeliverDownObject"));
+            _customObject = GameObject.Instantiate(Resources.Load<GameObject>("FromModels/LevelObjects/Delivery/DeliverDownObject"));
             SetCustomObject("DeliverDownObject");
         }
 

@@ -159,7 +159,7 @@ public class PersistentDataMigrator
 
 			// A missing page reads as null, then becomes an empty dictionary, so migrations never
 			// get a null page.
-			string stateString = PlayerPrefs.GetString( string.Format( "PlayerProfile.{0}.{1}", playerProfileId, pageName ), (string)null );
+			string stateString = PlayerPrefs.GetString( string.Format( "PlayerProfile.{0}.{1}", playerProfileId, pageName ), null );
 
 			Dictionary<string, object> stateData = null;
 

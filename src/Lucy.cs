@@ -79,7 +79,7 @@ public class Lucy : Character
         PlayReleased();
 
         _specialMoveActivated = false;
-        SetState(0);
+        SetState(StateNormal);
         SpecialAbilityUsed();
         
         AudioController.Play("sfx_lucy_powerup");
@@ -230,7 +230,7 @@ public class Lucy : Character
         // Cancelling does nothing unless the dancing state is active.
         if (_currentState == Lucy.StateDancing)
         {
-            SetState(0);
+            SetState(StateNormal);
             RemoveBoovHighlight();
             
             base.CancelSpecialMove();

@@ -253,7 +253,7 @@ public class Pig : Character
         Animator.SetTrigger("Trigger_Released");
         
         _specialMoveActivated = false;
-        SetState(0);
+        SetState(StateNormal);
         SpecialAbilityUsed();
         
         // Goals advance before the captured bubbles are popped, so any bubble goal counts both the
@@ -293,7 +293,7 @@ public class Pig : Character
         // Stop camera shake
         GameCamera.Instance.EndContinuousShake();
         
-        SetState(0);
+        SetState(StateNormal);
     }
 
     protected override void SetNameHashes()

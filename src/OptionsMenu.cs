@@ -223,8 +223,8 @@ public class OptionsMenu : View {
         // menu while the app resets to the main menu. On failure it resubscribes and resyncs the
         // buttons.
         ServerCommandManager.Instance.OnLoginFacebook -= OnLoginStatusChange;
-        bool res = ServerCommandManager.Instance.LogOutFacebook();
-        if (res) {
+        bool logOutStarted = ServerCommandManager.Instance.LogOutFacebook();
+        if (logOutStarted) {
             HomePlayerProfile.Instance.LoadLocalUserProfile();
             GameFlowManager.Instance.ResetToMainMenu();
         }

@@ -10,7 +10,7 @@ public class LevelMapElement : MapElement
 {
 	public tk2dSprite LevelIcon;
     public tk2dSprite miniLevelIcon;
-    private tk2dSprite tempLevelIcon;
+    private tk2dSprite _currentLevelIcon;
 
 	public tk2dSprite GorgIcon;
 	public tk2dTextMesh LevelNumberText;
@@ -80,7 +80,7 @@ public class LevelMapElement : MapElement
 	{
         // Until Level is assigned, the regular icon is the one that gets animated and checked for
         // visibility.
-        tempLevelIcon = LevelIcon;
+        _currentLevelIcon = LevelIcon;
 		_cachedGameObject = gameObject;
 		_cachedTransform = transform;
 		_cachedCollider = gameObject.GetComponent<BoxCollider>();
@@ -107,11 +107,11 @@ public class LevelMapElement : MapElement
 			_isGorgLevel = IsGorgLevel();
             if (_level.isMiniMapLevel)
             {
-                this.tempLevelIcon = miniLevelIcon;
+                this._currentLevelIcon = miniLevelIcon;
             }
             else
             {
-                this.tempLevelIcon = LevelIcon;
+                this._currentLevelIcon = LevelIcon;
             }
 		}
 	}
@@ -138,7 +138,7 @@ public class LevelMapElement : MapElement
 	{
 		// Hidden icons stay untappable even when requirements are met, because the renderer state
 		// gates the collider.
-		_cachedCollider.enabled = requirementsMet && this.tempLevelIcon.GetComponent<Renderer>().enabled;
+		_cachedCollider.enabled = requirementsMet && this._currentLevelIcon.GetComponent<Renderer>().enabled;
 
         RewardablesData.UnlockableItem item;
         bool active;
@@ -163,11 +163,11 @@ public class LevelMapElement : MapElement
             this.StarRatingObject.gameObject.SetActive(isCompleted);
             this.LevelNumberText.text = this.Level.LevelNumber.ToString();
             // The level number is hidden while a gift is shown, so the two never overlap.
-            this.LevelNumberText.gameObject.SetActive(requirementsMet && !active && this.tempLevelIcon.GetComponent<Renderer>().enabled);
+            this.LevelNumberText.gameObject.SetActive(requirementsMet && !active && this._currentLevelIcon.GetComponent<Renderer>().enabled);
         }
-		this.GorgIcon.gameObject.SetActive(this._isGorgLevel && this.tempLevelIcon.GetComponent<Renderer>().enabled);
+		this.GorgIcon.gameObject.SetActive(this._isGorgLevel && this._currentLevelIcon.GetComponent<Renderer>().enabled);
         
-        Gift.SetActive(active && this.tempLevelIcon.GetComponent<Renderer>().enabled);
+        Gift.SetActive(active && this._currentLevelIcon.GetComponent<Renderer>().enabled);
         // item cannot be null here, because Gift is active only when active is true, and that
         // implies a non-null item.
         if (Gift.activeSelf && item.ItemType == RewardablesData.UnlockableItem.Type.Coins)
@@ -180,7 +180,7 @@ public class LevelMapElement : MapElement
         {
             // The sprite only ever switches to the "on" bubble and is never switched back in this
             // method.
-            this.tempLevelIcon.SetSprite(kLastBubbleSpriteName);
+            this._currentLevelIcon.SetSprite(kLastBubbleSpriteName);
         }
 		if (isLastLevelAvailable)
 		{
@@ -209,7 +209,7 @@ public class LevelMapElement : MapElement
 
 			// The timer keeps growing, so the curve's wrap mode decides whether the pulse repeats.
 			float scale = _animationXCurve.Evaluate(_animationTimer);
-            this.tempLevelIcon.transform.localScale = new Vector3(scale, scale, scale);
+            this._currentLevelIcon.transform.localScale = new Vector3(scale, scale, scale);
 		}
 	}
 

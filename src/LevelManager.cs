@@ -971,42 +971,42 @@ public class LevelManager : MonoBehaviour {
 			if (_otherObjectsCount[i] < _baseLevel.OtherObjectsToSpawn[i].MaxOnScreen &&
 				_spawnLastOtherObjects[i] >= _baseLevel.OtherObjectsToSpawn[i].SpawnRate)
 			{
-				LevelObject temp = (LevelObject)Instantiate(_baseLevel.OtherObjectsToSpawn[i].Prefab);
+				LevelObject otherObject = Instantiate(_baseLevel.OtherObjectsToSpawn[i].Prefab);
 				
-				temp.IndexInOtherObjectList = i;
-				temp.IsSpawnedAsOtherObject = true;
-				if (temp is Bomb)
+				otherObject.IndexInOtherObjectList = i;
+				otherObject.IsSpawnedAsOtherObject = true;
+				if (otherObject is Bomb)
 				{
-					temp.IsRecyclable = true;
+					otherObject.IsRecyclable = true;
 				}
 				else
 				{
-					temp.IsRecyclable = false;
+					otherObject.IsRecyclable = false;
 				}
 				
-				temp.CachedTransform.parent = LevelObjectsParent;
-				temp.CachedTransform.localScale = Vector3.one;
-				if (temp is BoovCluster)
+				otherObject.CachedTransform.parent = LevelObjectsParent;
+				otherObject.CachedTransform.localScale = Vector3.one;
+				if (otherObject is BoovCluster)
 				{
-					Boov[] boovs = (temp as BoovCluster).CachedGameObject.GetComponentsInChildren<Boov>();
+					Boov[] boovs = (otherObject as BoovCluster).CachedGameObject.GetComponentsInChildren<Boov>();
 					List<Boov> newCluster = new List<Boov>();
 					for (int j = 0; j < boovs.Length; j++)
 					{
-						boovs[j].CachedTransform.parent = (temp as BoovCluster).CachedTransform;
+						boovs[j].CachedTransform.parent = (otherObject as BoovCluster).CachedTransform;
 						newCluster.Add(boovs[j]);
 					}
-					BoovClusterManager.Instance.AddClusterToList(newCluster, temp.IndexInOtherObjectList);
+					BoovClusterManager.Instance.AddClusterToList(newCluster, otherObject.IndexInOtherObjectList);
 				}
 				_otherObjectsCount[i]++;
-				_objects.Add(temp);
+				_objects.Add(otherObject);
 
-				Bomb bomb = temp as Bomb;
+				Bomb bomb = otherObject as Bomb;
 				if (bomb != null && bomb.IsBomb()) {
 					_bombs.Add(bomb);
 					bomb.SetInitialDetonationCounter(_baseLevel.BombDetonationCounter);
 				}
 
-				boovItems.Add(temp);
+				boovItems.Add(otherObject);
 
 				_spawnLastOtherObjects[i] = 0;
 			}
@@ -1106,7 +1106,7 @@ public class LevelManager : MonoBehaviour {
 	
 	private BoovCluster SpawnCluster()
 	{
-		BoovCluster cluster = (BoovCluster)Instantiate(_clusterToSpawn[_clusterCircularIndex]);
+		BoovCluster cluster = Instantiate(_clusterToSpawn[_clusterCircularIndex]);
 		cluster.name = "BoovCluster";
 		if (_needsDownscale)
 		{
@@ -1137,7 +1137,7 @@ public class LevelManager : MonoBehaviour {
 	
 	private ObjectDelivery SpawnObjectDelivery()
 	{
-		ObjectDelivery objectDelivery = (ObjectDelivery)Instantiate(_objectDeliveryToSpawn[_objectDeliveryCircularIndex]);
+		ObjectDelivery objectDelivery = Instantiate(_objectDeliveryToSpawn[_objectDeliveryCircularIndex]);
 		objectDelivery.name = "ObjectDelivery";
 		if (_needsDownscale)
 		{
@@ -1158,7 +1158,7 @@ public class LevelManager : MonoBehaviour {
 	
 	private LineDestroyerObject SpawnLineDestroyerObject()
 	{
-		LineDestroyerObject lineDestroyer = (LineDestroyerObject)Instantiate(_lineDestroyerObjectToSpawn[_lineDestroyerObjectCircularIndex]);
+		LineDestroyerObject lineDestroyer = Instantiate(_lineDestroyerObjectToSpawn[_lineDestroyerObjectCircularIndex]);
 		lineDestroyer.name = "LineDestroyerObject";
 		if (_needsDownscale)
 		{
@@ -1509,7 +1509,7 @@ public class LevelManager : MonoBehaviour {
 		{
 			if (prefab != null)
 			{
-				GameObject instance = Instantiate(prefab) as GameObject;
+				GameObject instance = Instantiate(prefab);
 				LevelObject lo = instance.GetComponent<LevelObject>();
 				instance.name = name;
 				lo.CachedTransform.parent = LevelObjectsParent;
@@ -1921,17 +1921,17 @@ public class LevelManager : MonoBehaviour {
 			//Load ground only if a new one is required
 			if (_baseLevel != baseLevel && !string.IsNullOrEmpty(baseLevel.GroundPrefab.Path) )
 			{
-				GroundHud temp = UnityEngine.Resources.Load(baseLevel.GroundPrefab.Path, typeof(GroundHud)) as GroundHud;
-				if (temp != null)
+				GroundHud groundPrefab = UnityEngine.Resources.Load(baseLevel.GroundPrefab.Path, typeof(GroundHud)) as GroundHud;
+				if (groundPrefab != null)
 				{
-					GameHUDPersp.Instance.SetGroundHud(Instantiate(temp));
+					GameHUDPersp.Instance.SetGroundHud(Instantiate(groundPrefab));
 				}
 			}
 			
 			//Load character if not already done
 			string character = GetCharacterToUse();
 			// The character is replaced only when a different one is selected.
-			if (CurrentCharacter != null && ((UnityEngine.Object)CurrentCharacter).name != character)
+			if (CurrentCharacter != null && CurrentCharacter.name != character)
 			{
 				Destroy(CurrentCharacter.gameObject);
 				CurrentCharacter = null;
@@ -2118,8 +2118,8 @@ public class LevelManager : MonoBehaviour {
 		
 		if (CurrentCharacter == null)
 		{
-			CurrentCharacter = ((GameObject)Instantiate(loadedCharacter)).GetComponent<Character>();
-			((UnityEngine.Object)CurrentCharacter).name = character;
+			CurrentCharacter = Instantiate(loadedCharacter).GetComponent<Character>();
+			CurrentCharacter.name = character;
 			CurrentCharacter.Transform.parent = CharacterTransformParent;
 			CurrentCharacter.Transform.localPosition = Vector3.zero;
 			CurrentCharacter.Transform.localScale = Vector3.one;
@@ -2692,18 +2692,18 @@ public class LevelManager : MonoBehaviour {
 			}
 		}
 		
-		foreach (LevelObject boov_ in _objects)
+		foreach (LevelObject levelObject in _objects)
 		{
-			Boov temp = boov_ as Boov;
-			if (temp != null)
+			Boov otherBoov = levelObject as Boov;
+			if (otherBoov != null)
 			{
-				if (!_neighbours.Contains(temp) && !_selectedObjs.Contains(temp))
+				if (!_neighbours.Contains(otherBoov) && !_selectedObjs.Contains(otherBoov))
 				{
-					temp.SetAlpha(0.5f);
+					otherBoov.SetAlpha(0.5f);
 				}
 				else
 				{
-					temp.SetAlpha(1f);
+					otherBoov.SetAlpha(1f);
 				}
 			}
 		}
@@ -2711,12 +2711,12 @@ public class LevelManager : MonoBehaviour {
 	
 	private void ClearPossibilities()
 	{
-		foreach (LevelObject boov in _objects)
+		foreach (LevelObject levelObject in _objects)
 		{
-			Boov temp = boov as Boov;
-			if (temp != null)
+			Boov boov = levelObject as Boov;
+			if (boov != null)
 			{
-				temp.SetAlpha(1f);
+				boov.SetAlpha(1f);
 			}
 		}
 		_neighbours.Clear();

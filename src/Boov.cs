@@ -1434,8 +1434,8 @@ public class Boov : LevelObject
 				// The multiplier is at least 1, so a boov popped outside a power chain keeps its
 				// base score. Example: a base score of 50 reached through 3 power hits in the
 				// chain scores 150.
-				int dmgtyp = Math.Max(1, _damageContext.GetDamageTypeCountInChain(Damageable.DamageTypes.PowerBoovs));
-				score = Mathf.CeilToInt(score * dmgtyp);
+				int powerMultiplier = Math.Max(1, _damageContext.GetDamageTypeCountInChain(Damageable.DamageTypes.PowerBoovs));
+				score = Mathf.CeilToInt(score * powerMultiplier);
 			}
 			LevelManager.Instance.GiveInGameScore(score, CachedTransform.position);
 		}
@@ -1549,7 +1549,7 @@ public class Boov : LevelObject
 				
 				// One of the level's colours is picked at random, and every non-obstacle on-screen
 				// boov of that colour takes 1 damage at once, with no delay.
-				int r = Random.Range(0, LevelManager.Instance.Level.DifferentBoovTypeCount);		
+				int colorIndex = Random.Range(0, LevelManager.Instance.Level.DifferentBoovTypeCount);		
 				
 				var boovs = LevelManager.Instance.Objects;
 				for (int i = 0; i < boovs.Count; ++i)
@@ -1558,7 +1558,7 @@ public class Boov : LevelObject
 					if (boov != null && 
 						boov.IsObstacle() == false && 
 						LevelManager.Instance.IsOnScreen(boov) && 
-						boov.Color == LevelManager.Instance.Level.GetColors()[r])
+						boov.Color == LevelManager.Instance.Level.GetColors()[colorIndex])
 					{
 						boov.CachedDamageable.Damage(Damageable.DamageContext.Chained(_damageContext, Damageable.DamageTypes.PowerBoovs, this), 1);
 					}
@@ -1686,11 +1686,11 @@ public class Boov : LevelObject
 			if (obj.CachedDamageable != null && obj.CachedDamageable.HP > 0)
 			{
 				Boov objAsBoov = obj as Boov;
-				bool b = boov.IsInBombArea(obj);
+				bool inBombArea = boov.IsInBombArea(obj);
 				
 				if (objAsBoov != null)
 				{					
-					if (b)
+					if (inBombArea)
 					{
 						if (objAsBoov.IsRainbow() &&
 						    objAsBoov.Power == Powers.None &&
@@ -1729,7 +1729,7 @@ public class Boov : LevelObject
 				}
 				
 				// NOTE -- finally check if we should blow up and add if true
-				if (b)
+				if (inBombArea)
 				{
 					objectsToDamage.Add(obj);
 				}

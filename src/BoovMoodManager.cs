@@ -163,47 +163,47 @@ public class BoovMoodManager : MonoBehaviour
 		// A fade to Normal takes 1 s and other moods take 0.5 s. At 60 fps, Normal reaches ratio 1
 		// after about 60 frames.
 		_fadeDuration = ((newMood != BoovMoodManager.BoovMoods.Normal) ? 0.5f : 1f);
-		Material material = SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex];
-		Material material2;
+		Material startMaterial = SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex];
+		Material targetMaterial;
 
 		// Leaving a striped look for Normal keeps the stripe shader by fading to
 		// BaseStripeMaterial.
-		if (newMood == BoovMoods.Normal && BaseStripeMaterial != null && material.shader == MoodMaterials[4].shader)
+		if (newMood == BoovMoods.Normal && BaseStripeMaterial != null && startMaterial.shader == MoodMaterials[4].shader)
 		{
-			material2 = BaseStripeMaterial;
+			targetMaterial = BaseStripeMaterial;
 		}
 		else
 		{
-			material2 = MoodMaterials[(int)newMood];
+			targetMaterial = MoodMaterials[(int)newMood];
 			if (newMood == BoovMoods.Stripes)
 			{
 				// These writes go into the mood material assets themselves. The real stripe colour
 				// comes later from UpdateStripeColor.
-				material2.SetColor("_StripesColor", SkinBasicColor);
-				material2.SetColor("_Color", SkinBasicColor);
-				material.SetColor("_StripesColor", SkinBasicColor);
-				material.SetColor("_Color", SkinBasicColor);
+				targetMaterial.SetColor("_StripesColor", SkinBasicColor);
+				targetMaterial.SetColor("_Color", SkinBasicColor);
+				startMaterial.SetColor("_StripesColor", SkinBasicColor);
+				startMaterial.SetColor("_Color", SkinBasicColor);
 			}
 		}
 
 		// When the shaders differ, the fade starts from a baseline that has the target's shader
 		// instead of the current look.
-		if (material2.shader != material.shader)
+		if (targetMaterial.shader != startMaterial.shader)
 		{
-			if (BaseStripeMaterial != null && material2.shader == MoodMaterials[4].shader)
+			if (BaseStripeMaterial != null && targetMaterial.shader == MoodMaterials[4].shader)
 			{
-				material = BaseStripeMaterial;
+				startMaterial = BaseStripeMaterial;
 			}
 			else
 			{
-				material = MoodMaterials[5];
+				startMaterial = MoodMaterials[5];
 			}
 		}
 
-		_lerpMaterialStart.shader = material.shader;
-		_lerpMaterialStart.CopyPropertiesFromMaterial(material);
-		_lerpMaterialEnd.shader = material2.shader;
-		_lerpMaterialEnd.CopyPropertiesFromMaterial(material2);
+		_lerpMaterialStart.shader = startMaterial.shader;
+		_lerpMaterialStart.CopyPropertiesFromMaterial(startMaterial);
+		_lerpMaterialEnd.shader = targetMaterial.shader;
+		_lerpMaterialEnd.CopyPropertiesFromMaterial(targetMaterial);
 		SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex].shader = _lerpMaterialStart.shader;
 		SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex].CopyPropertiesFromMaterial(_lerpMaterialStart);
 	}
@@ -224,14 +224,14 @@ public class BoovMoodManager : MonoBehaviour
 
 		_currentStripeColor = newColor;
 		Material material = SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex];
-		Material material2 = null;
+		Material stripeMaterial = null;
 
 		// Without BaseStripeMaterial or the stripe shader, the new colour is recorded but never
 		// applied.
 		if (BaseStripeMaterial != null && material.shader == MoodMaterials[4].shader)
 		{
-			material2 = BaseStripeMaterial;
-			if (material2.shader != material.shader && BaseStripeMaterial != null && material2.shader == MoodMaterials[4].shader)
+			stripeMaterial = BaseStripeMaterial;
+			if (stripeMaterial.shader != material.shader && BaseStripeMaterial != null && stripeMaterial.shader == MoodMaterials[4].shader)
 			{
 				material = BaseStripeMaterial;
 			}
@@ -239,12 +239,12 @@ public class BoovMoodManager : MonoBehaviour
 			// The snapshot is taken before the colours change, so the fade runs from the old
 			// stripe colour to the new one.
 			_lerpMaterialStart.CopyPropertiesFromMaterial(material);
-			Color rGB = GetRGB(_currentStripeColor);
+			Color stripeColor = GetRGB(_currentStripeColor);
 			_time = 0f;
 			_lerpRatio = 0f;
 			_fadeDuration = 0.4f;
 			material.SetColor("_Color", SkinBasicColor);
-			material.SetColor("_StripesColor", rGB);
+			material.SetColor("_StripesColor", stripeColor);
 			_lerpMaterialEnd.shader = material.shader;
 			_lerpMaterialEnd.CopyPropertiesFromMaterial(material);
 			SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex].shader = _lerpMaterialStart.shader;

@@ -115,7 +115,7 @@ public class BoovMoodManager : MonoBehaviour
 		Material material = SkinnedMeshRenderer.sharedMaterials[SkinMaterialIndex];
 		// MoodMaterials is indexed by BoovMoods value, so it needs at least six entries in enum
 		// order. Index 4 is the stripe material.
-		if (BaseStripeMaterial != null && material.shader != MoodMaterials[4].shader)
+		if (BaseStripeMaterial != null && material.shader != MoodMaterials[(int)BoovMoods.Stripes].shader)
 		{
 			material = BaseStripeMaterial;
 		}
@@ -168,7 +168,7 @@ public class BoovMoodManager : MonoBehaviour
 
 		// Leaving a striped look for Normal keeps the stripe shader by fading to
 		// BaseStripeMaterial.
-		if (newMood == BoovMoods.Normal && BaseStripeMaterial != null && startMaterial.shader == MoodMaterials[4].shader)
+		if (newMood == BoovMoods.Normal && BaseStripeMaterial != null && startMaterial.shader == MoodMaterials[(int)BoovMoods.Stripes].shader)
 		{
 			targetMaterial = BaseStripeMaterial;
 		}
@@ -190,13 +190,13 @@ public class BoovMoodManager : MonoBehaviour
 		// instead of the current look.
 		if (targetMaterial.shader != startMaterial.shader)
 		{
-			if (BaseStripeMaterial != null && targetMaterial.shader == MoodMaterials[4].shader)
+			if (BaseStripeMaterial != null && targetMaterial.shader == MoodMaterials[(int)BoovMoods.Stripes].shader)
 			{
 				startMaterial = BaseStripeMaterial;
 			}
 			else
 			{
-				startMaterial = MoodMaterials[5];
+				startMaterial = MoodMaterials[(int)BoovMoods.Normal];
 			}
 		}
 
@@ -228,10 +228,10 @@ public class BoovMoodManager : MonoBehaviour
 
 		// Without BaseStripeMaterial or the stripe shader, the new colour is recorded but never
 		// applied.
-		if (BaseStripeMaterial != null && material.shader == MoodMaterials[4].shader)
+		if (BaseStripeMaterial != null && material.shader == MoodMaterials[(int)BoovMoods.Stripes].shader)
 		{
 			stripeMaterial = BaseStripeMaterial;
-			if (stripeMaterial.shader != material.shader && BaseStripeMaterial != null && stripeMaterial.shader == MoodMaterials[4].shader)
+			if (stripeMaterial.shader != material.shader && BaseStripeMaterial != null && stripeMaterial.shader == MoodMaterials[(int)BoovMoods.Stripes].shader)
 			{
 				material = BaseStripeMaterial;
 			}

@@ -190,19 +190,19 @@ public class AvatarImageManager : MonoBehaviour
             MirrorsPlayer.Friend player = players[i];
             if (!String.IsNullOrEmpty(player.AvatarImageUrl))
             {
-                WWW url = new WWW(player.AvatarImageUrl);
-                yield return url;
+                WWW request = new WWW(player.AvatarImageUrl);
+                yield return request;
 
-                var texFb2 = new Texture2D(128, 128);
-                url.LoadImageIntoTexture(texFb2);
+                var avatarTexture = new Texture2D(128, 128);
+                request.LoadImageIntoTexture(avatarTexture);
                 // An 8x8 texture is what LoadImageIntoTexture leaves when the data is not a usable
                 // image, so the default picture is used instead.
-                if (texFb2.width == 8 && texFb2.height == 8)
+                if (avatarTexture.width == 8 && avatarTexture.height == 8)
                 {
-                    texFb2 = ServerCommandManager.Instance.DefaultFacebookPicture;
+                    avatarTexture = ServerCommandManager.Instance.DefaultFacebookPicture;
                 }
 
-                playerPictures.Add(texFb2);
+                playerPictures.Add(avatarTexture);
             }
         }
 

@@ -240,15 +240,15 @@ public class BundleManager : MonoBehaviour
 			{
 				// Extra bundles come first and progression bundles are appended without repeats.
 				// Extras {A} with progression {B, A} give {A, B}.
-				List<string> test = new List<string>(ExtraBundleToDownload);
+				List<string> mergedBundles = new List<string>(ExtraBundleToDownload);
 				
 				for (int i = 0; i < Bundle.Length; i++)
 				{
-					if (!test.Contains(Bundle[i]))
-						test.Add(Bundle[i]);
+					if (!mergedBundles.Contains(Bundle[i]))
+						mergedBundles.Add(Bundle[i]);
 				}
 				
-				Bundle = test.ToArray();
+				Bundle = mergedBundles.ToArray();
 			}
 		}
 

@@ -33,13 +33,13 @@ public class DebugFieldHeader : DebugField
 
         if (Input.GetMouseButtonDown(0))
         {
-            Vector3 xCursor = Input.mousePosition;
+            Vector3 screenCursor = Input.mousePosition;
 
-            Vector3 zCursor = UnityCamera.ScreenToWorldPoint(xCursor);
+            Vector3 worldCursor = UnityCamera.ScreenToWorldPoint(screenCursor);
 
             RaycastHit hit;
 
-            if (Physics.Raycast(zCursor, new Vector3(0f, 0f, 1f), out hit) && hit.collider == HeaderCollider)
+            if (Physics.Raycast(worldCursor, new Vector3(0f, 0f, 1f), out hit) && hit.collider == HeaderCollider)
             {
                 // Each click on this header's collider toggles the target between 0 (closed) and
                 // 1. It starts at 0.

@@ -29,12 +29,12 @@ public class DebugFieldSlider : DebugField
         bool ignoreEvent = false;
         if (Input.GetMouseButton(0))
         {
-            Vector3 xCursor = Input.mousePosition;
+            Vector3 screenCursor = Input.mousePosition;
 
-            Vector3 zCursor = UnityCamera.ScreenToWorldPoint(xCursor);
+            Vector3 worldCursor = UnityCamera.ScreenToWorldPoint(screenCursor);
 
             RaycastHit hit;
-            if (Physics.Raycast(zCursor, new Vector3(0f, 0f, 1f), out hit) && hit.collider == SliderCollider)
+            if (Physics.Raycast(worldCursor, new Vector3(0f, 0f, 1f), out hit) && hit.collider == SliderCollider)
             {
                 Vector3 cursorPositionTransformed = ProgressBar.Bar.transform.worldToLocalMatrix.MultiplyPoint(hit.point);
                 // Cursor position as 0 to 1 along the bar, from its local x between MinSize and

@@ -306,12 +306,12 @@ public class BoovVFX : MonoBehaviour {
 			uint seedLoc = _explosionSeed;
 			// Two 1 s phases half a period apart; odd (diagonal) directions use the first and even
 			// ones the second, so diagonals and straight lines pulse alternately.
-			float _deltaBigTime1 = (_deltaTimeCurrent%totalScaleTime)/totalScaleTime;
-			float _deltaBigTime2 = ((_deltaTimeCurrent+totalScaleTime/2f)%totalScaleTime)/totalScaleTime;
-			float sinPart1 = Mathf.Sin(_deltaBigTime1*360*Mathf.Deg2Rad);
-			float sinPart2 = Mathf.Sin(_deltaBigTime2*360*Mathf.Deg2Rad);
-			float _deltaMoveTime1 = (((_deltaTimeCurrent*TweakerDirectionnalBigSpeed)%totalMovementTime))/totalMovementTime;
-			float _deltaMoveTime2 = (((_deltaTimeCurrent*TweakerDirectionnalBigSpeed)+totalMovementTime/2f)%totalMovementTime)/totalMovementTime;
+			float deltaBigTime1 = (_deltaTimeCurrent%totalScaleTime)/totalScaleTime;
+			float deltaBigTime2 = ((_deltaTimeCurrent+totalScaleTime/2f)%totalScaleTime)/totalScaleTime;
+			float sinPart1 = Mathf.Sin(deltaBigTime1*360*Mathf.Deg2Rad);
+			float sinPart2 = Mathf.Sin(deltaBigTime2*360*Mathf.Deg2Rad);
+			float deltaMoveTime1 = (((_deltaTimeCurrent*TweakerDirectionnalBigSpeed)%totalMovementTime))/totalMovementTime;
+			float deltaMoveTime2 = (((_deltaTimeCurrent*TweakerDirectionnalBigSpeed)+totalMovementTime/2f)%totalMovementTime)/totalMovementTime;
 
 			int localDir = _currentEffect>>16;
 			for(int i = 0 ; i < 8 ; i ++)
@@ -326,7 +326,7 @@ public class BoovVFX : MonoBehaviour {
 				{
 					// Half sine: the big particle grows from 0.2 to 0.3 and back every 1/1.5 s,
 					// while its distance wobbles 45 ± 1.
-					float bigPulse = Mathf.Sin(((i&1)==1?_deltaMoveTime1:_deltaMoveTime2)*180*Mathf.Deg2Rad);
+					float bigPulse = Mathf.Sin(((i&1)==1?deltaMoveTime1:deltaMoveTime2)*180*Mathf.Deg2Rad);
 					float bigScale = (TweakerDirectionnalBigPulseScale-mainParticleScale)*bigPulse+mainParticleScale;
 					float currentDist = TweakerDirectionnalMovementStartDistance+TweakerDirectionnalBigDist*((i&1)==1?sinPart1:sinPart2);
 					_transformPool[particle].localScale = new Vector3(bigScale,bigScale,1.1234568f);

@@ -181,7 +181,7 @@ public class BoovVFX : MonoBehaviour {
 		NewEffect = ((NewEffect & (int)VFX.Explosion) == 0)?NewEffect:NewEffect&(~(int)VFX.Directionnal);
 		NewEffect = ((NewEffect & ((int)VFX.Directionnal | (int)VFX.Explosion)) != 0)?NewEffect:NewEffect&(~((int)VFX.AnyDirection | (int)VFX.MultiBomb));
 		bool NewDir = (NewEffect & (int)VFX.AnyDirection) != (_currentEffect & (int)VFX.AnyDirection);
-		int NewDirField = ((int)(NewEffect & (int)VFX.AnyDirection))>>16;
+		int NewDirField = (NewEffect & (int)VFX.AnyDirection)>>16;
 		bool regenDir = false;
 		int bitCounter = 0;
 		for(int i = 0 ; i < 8 ; i ++)
@@ -506,9 +506,8 @@ public class BoovVFX : MonoBehaviour {
 	private static float GetRandomRationFromSeed(uint inSeed, out uint outSeed, int shiftNB = 1)
 	{
 		int move = 3*shiftNB % 32;
-		float ret = (float)(inSeed & 1023u);
 		outSeed = (inSeed << move)|(inSeed >> (32 - move));
-		return ret/1024f;
+		return (float)(inSeed & 1023u)/1024f;
 	}
 
 

@@ -283,7 +283,7 @@ public class Bomb : Boov
 			boov.OnLevelNewTurn();
 			boov.CachedRigidBody.isKinematic = LevelManager.Instance.InTutorial;
 			this.NextPower = Boov.Powers.None;
-			this.SetState(0);
+			this.SetState(StateNormal);
 			LevelManager.Instance.RecycleObject(this);
 		}
 	}

@@ -199,7 +199,7 @@ public class Connect3BoovsBanner : MonoBehaviour {
 		// Lower half of an ellipse centred at (25, 18), 101 wide and 36 high each side. At x = 126
 		// y is 18, at x = 25 it dips to -18, at x = -76 it is back to 18; clamping x to _xLeft
 		// keeps the root's argument non-negative.
-		float yLocation = (float) -Mathf.Sqrt (_halfHeight * _halfHeight * (-((xLocation - _xCenter) * (xLocation - _xCenter)) / (_halfWidth * _halfWidth) + 1)) + _yCenter;
+		float yLocation = -Mathf.Sqrt (_halfHeight * _halfHeight * (-((xLocation - _xCenter) * (xLocation - _xCenter)) / (_halfWidth * _halfWidth) + 1)) + _yCenter;
 		_cachedHandTransform.localPosition = new Vector3 (xLocation, yLocation, -2);
 	}
 

@@ -186,28 +186,28 @@ public class AchievementManager : MonoBehaviour
 		// SendAchievements still runs.
 		switch(name)
         {
-            case "Tip":
+            case Character.kTip:
             {
                 GamePlatformServicesManager.Instance.ReportAchievementCounter("Unlock Tip", 1);
                 break;
             }
-            case "Smek":
+            case Character.kSmek:
             {
                 // "Smek" reports under the id "Unlock Captain Smek".
                 GamePlatformServicesManager.Instance.ReportAchievementCounter("Unlock Captain Smek", 1);
                 break;
             }
-            case "Lucy":
+            case Character.kLucy:
             {
                 GamePlatformServicesManager.Instance.ReportAchievementCounter("Unlock Lucy", 1);
                 break;
             }
-            case "Kyle":
+            case Character.kKyle:
             {
                 GamePlatformServicesManager.Instance.ReportAchievementCounter("Unlock Kyle", 1);
                 break;
             }
-            case "Pig":
+            case Character.kPig:
             {
                 GamePlatformServicesManager.Instance.ReportAchievementCounter("Unlock Pig", 1);
                 break;

@@ -168,10 +168,10 @@ public class DebugSectionGlobal : DebugSection
 		case "UnlockAllPowerups":
 		{
 			HomePlayerProfile.Powerup.SetPowerUpUnlocked("XClear", true);
-			HomePlayerProfile.Powerup.SetPowerUpUnlocked("Rainbowfy", true);
+			HomePlayerProfile.Powerup.SetPowerUpUnlocked(Rainbowfy.Id, true);
 			HomePlayerProfile.Powerup.SetPowerUpUnlocked("Kaboom", true);
-			HomePlayerProfile.Powerup.SetPowerUpUnlocked("MagneticPowerup", true);
-			HomePlayerProfile.Powerup.SetPowerUpUnlocked("CrossClear", true);
+			HomePlayerProfile.Powerup.SetPowerUpUnlocked(MagneticPowerup.Id, true);
+			HomePlayerProfile.Powerup.SetPowerUpUnlocked(CrossClear.Id, true);
 			return;
 		}
 		case "UnlockAllBoosters":

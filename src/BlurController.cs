@@ -149,32 +149,32 @@ public class BlurController : MonoBehaviour
     /// <summary>
     /// Any matches only controllers whose CurrentChannel is Any. All matches every controller.
     /// </summary>
-    public static void AddMaterial(MeshRenderer mat, Channel ch = Channel.Any)
+    public static void AddMaterial(MeshRenderer meshRenderer, Channel ch = Channel.Any)
     {
         for (int i = 0; i < _instance.Count; ++i)
         {
             if (ch == Channel.All || ch == _instance[i].CurrentChannel)
-                _instance[i].AddMaterial_priv(mat);
+                _instance[i].AddMaterial_priv(meshRenderer);
         }
     }
 
-    public static void RemoveMaterial (MeshRenderer mat, Channel ch = Channel.Any)
+    public static void RemoveMaterial (MeshRenderer meshRenderer, Channel ch = Channel.Any)
     {
         for (int i = 0; i < _instance.Count; ++i)
         {
             if (ch == Channel.All || ch == _instance[i].CurrentChannel)
-                _instance[i].RemoveMaterial_priv(mat);
+                _instance[i].RemoveMaterial_priv(meshRenderer);
         }
     }
 
-    void AddMaterial_priv(MeshRenderer mat)
+    void AddMaterial_priv(MeshRenderer meshRenderer)
     {
-            _meshListToUpdate.Add(mat);
+            _meshListToUpdate.Add(meshRenderer);
     }
 
-    void RemoveMaterial_priv(MeshRenderer mat)
+    void RemoveMaterial_priv(MeshRenderer meshRenderer)
     {
-        _meshListToUpdate.Remove(mat);
+        _meshListToUpdate.Remove(meshRenderer);
     }
 
     public void TakeScreenshotCamera()

@@ -196,21 +196,21 @@ public abstract class BaseLevel : ScriptableObject
 			_cachedGoals = new List<GoalBase>();
 			for(int i = 0; i < _serializedGoals.Count; ++i)
 			{
-				string[] temp = _serializedGoals[i].Split(';');
+				string[] goalParts = _serializedGoals[i].Split(';');
 
-				switch(temp[1])
+				switch(goalParts[1])
 				{
 				case "ClearObstacles":
-					_cachedGoals.Add(MirrorsJson.DeserializeObject<ClearObstacles>(temp[0]));
+					_cachedGoals.Add(MirrorsJson.DeserializeObject<ClearObstacles>(goalParts[0]));
 					break;
 				case "EarnMinimumScore":
-					_cachedGoals.Add(MirrorsJson.DeserializeObject<EarnMinimumScore>(temp[0]));
+					_cachedGoals.Add(MirrorsJson.DeserializeObject<EarnMinimumScore>(goalParts[0]));
 					break;
 				case "MatchGoal":
-					_cachedGoals.Add(MirrorsJson.DeserializeObject<MatchGoal>(temp[0]));
+					_cachedGoals.Add(MirrorsJson.DeserializeObject<MatchGoal>(goalParts[0]));
 					break;
 				case "BoovPowerGoal":
-					_cachedGoals.Add(MirrorsJson.DeserializeObject<BoovPowerGoal>(temp[0]));
+					_cachedGoals.Add(MirrorsJson.DeserializeObject<BoovPowerGoal>(goalParts[0]));
 					break;
 				}
 			}

@@ -334,14 +334,14 @@ public abstract class BaseLevel : ScriptableObject
 
 			_currentAbTestingInstanceVersion = Database.Instance.ABTestingData.Version;
 
-			ABTestingData.LevelDataOverride overriequestData;
+			ABTestingData.LevelDataOverride overrideData;
 			if (isMiniMapLevel) {
-				overriequestData = Database.Instance.ABTestingData.GetMiniLevelDataOverride(this.name);
+				overrideData = Database.Instance.ABTestingData.GetMiniLevelDataOverride(this.name);
 			}
 			else{
-				overriequestData = Database.Instance.ABTestingData.GetLevelDataOverride(this.name);
+				overrideData = Database.Instance.ABTestingData.GetLevelDataOverride(this.name);
 			}
-			if(overriequestData == null)
+			if(overrideData == null)
 			{
 				if(_currentAbTestingInstance != null)
 				{
@@ -360,26 +360,26 @@ public abstract class BaseLevel : ScriptableObject
 				// names still match.
 				_currentAbTestingInstance.name = this.name;
 
-				if(overriequestData.StarRequirements != null)
+				if(overrideData.StarRequirements != null)
 				{
 					//clear the star rating requirements and replace with the overrides
 					_currentAbTestingInstance.StarRatingRequirements.Clear();
-					_currentAbTestingInstance.StarRatingRequirements.AddRange(overriequestData.StarRequirements);
+					_currentAbTestingInstance.StarRatingRequirements.AddRange(overrideData.StarRequirements);
 				}
 
-				if(overriequestData.Restriction != null)
+				if(overrideData.Restriction != null)
 				{
 					//give us the correct restriction (overridden)
-					_currentAbTestingInstance._cachedRestriction = overriequestData.Restriction;
-					_currentAbTestingInstance.RestrictionSelected = overriequestData.Restriction is TimeLimit ? RestrictionType.TimeLimit : RestrictionType.LimitedMoves;
+					_currentAbTestingInstance._cachedRestriction = overrideData.Restriction;
+					_currentAbTestingInstance.RestrictionSelected = overrideData.Restriction is TimeLimit ? RestrictionType.TimeLimit : RestrictionType.LimitedMoves;
 				}
 
-				if(overriequestData.GoalCounts != null && Goals.Count == overriequestData.GoalCounts.Count)
+				if(overrideData.GoalCounts != null && Goals.Count == overrideData.GoalCounts.Count)
 				{
 					for(int i = 0; i < _currentAbTestingInstance.Goals.Count; ++i)
 					{
 						GoalBase goal = _currentAbTestingInstance.Goals[i];
-						int goalValue = overriequestData.GoalCounts[i];
+						int goalValue = overrideData.GoalCounts[i];
 						if(goal is ClearObstacles)
 						{
 							// int.MaxValue is a marker, not a count. For ClearObstacles it means
@@ -403,29 +403,29 @@ public abstract class BaseLevel : ScriptableObject
 				}
 
 				// A negative override value means "not overridden", so zero is a valid override.
-				if(overriequestData.RainbowSpawnRate >= 0)
-					_currentAbTestingInstance.RainbowSpawnRate = overriequestData.RainbowSpawnRate;
+				if(overrideData.RainbowSpawnRate >= 0)
+					_currentAbTestingInstance.RainbowSpawnRate = overrideData.RainbowSpawnRate;
 
-				if(overriequestData.BombDetonationCounter >= 0)
-					_currentAbTestingInstance.BombDetonationCounter = overriequestData.BombDetonationCounter;
+				if(overrideData.BombDetonationCounter >= 0)
+					_currentAbTestingInstance.BombDetonationCounter = overrideData.BombDetonationCounter;
 
-				if(overriequestData.BoovCount >= 0)
-					_currentAbTestingInstance.BoovCount = overriequestData.BoovCount;
+				if(overrideData.BoovCount >= 0)
+					_currentAbTestingInstance.BoovCount = overrideData.BoovCount;
 
-				if(overriequestData.GoalObjectSpawnAtStart != null)
-					_currentAbTestingInstance.SpawnObjectAtBeginning = overriequestData.GoalObjectSpawnAtStart.Value;
+				if(overrideData.GoalObjectSpawnAtStart != null)
+					_currentAbTestingInstance.SpawnObjectAtBeginning = overrideData.GoalObjectSpawnAtStart.Value;
 
-				if(overriequestData.GoalObjectSpawnEvery >= 0)
-					_currentAbTestingInstance.ObjectiveSpawnRate = overriequestData.GoalObjectSpawnEvery;
+				if(overrideData.GoalObjectSpawnEvery >= 0)
+					_currentAbTestingInstance.ObjectiveSpawnRate = overrideData.GoalObjectSpawnEvery;
 
-				if(overriequestData.MaxGoalObjectOnScreen >= 0)
-					_currentAbTestingInstance.MaxObjectiveOnScreen = overriequestData.MaxGoalObjectOnScreen;
+				if(overrideData.MaxGoalObjectOnScreen >= 0)
+					_currentAbTestingInstance.MaxObjectiveOnScreen = overrideData.MaxGoalObjectOnScreen;
 
 				for(int i = 0; i < _currentAbTestingInstance.OtherObjectsToSpawn.Count; ++i)
 				{
 					OtherObjectToSpawn otherObject = _currentAbTestingInstance.OtherObjectsToSpawn[i];
 					ABTestingData.OtherObjectToSpawnOverride otherObjOverride;
-					if(otherObject.Prefab != null &&  overriequestData.OtherObjectToSpawnOverrides.TryGetValue(otherObject.Prefab.name, out otherObjOverride))
+					if(otherObject.Prefab != null &&  overrideData.OtherObjectToSpawnOverrides.TryGetValue(otherObject.Prefab.name, out otherObjOverride))
 					{
 						otherObject.SpawnRate = otherObjOverride.SpawnEvery;
 						otherObject.MaxOnScreen = otherObjOverride.MaxOnScreen;

@@ -685,25 +685,25 @@ public class BundleManager : MonoBehaviour
 		// whether the server answers.
 		if (HavePotentialConnection ()) 
 		{
-			WWW hs_post = new WWW(BundleServerPath + "/" + DictionaryName);
+			WWW dictionaryRequest = new WWW(BundleServerPath + "/" + DictionaryName);
 			float wwwTimeOutTS = Time.realtimeSinceStartup;
 			// realtimeSinceStartup is used so the timeout runs even when time scale is zero. With
 			// a 10 second timeout and 0.25 second waits, this polls about 40 times.
-			while (!hs_post.isDone && string.IsNullOrEmpty(hs_post.error) && Time.realtimeSinceStartup - wwwTimeOutTS < DictionnaryDownloadTimeOut)
+			while (!dictionaryRequest.isDone && string.IsNullOrEmpty(dictionaryRequest.error) && Time.realtimeSinceStartup - wwwTimeOutTS < DictionnaryDownloadTimeOut)
 			{
 				yield return new WaitForSeconds(0.25f);
 			}
 
-			if (hs_post.isDone && string.IsNullOrEmpty(hs_post.error))
+			if (dictionaryRequest.isDone && string.IsNullOrEmpty(dictionaryRequest.error))
 			{
-				content = hs_post.text;
+				content = dictionaryRequest.text;
 			}
 			else
 			{
 				// Only a request still pending is disposed here; one that ended with an error is
 				// left as is.
-				if(!hs_post.isDone && string.IsNullOrEmpty(hs_post.error))
-					hs_post.Dispose();
+				if(!dictionaryRequest.isDone && string.IsNullOrEmpty(dictionaryRequest.error))
+					dictionaryRequest.Dispose();
 				
 				error = true;
 				
@@ -769,15 +769,15 @@ public class BundleManager : MonoBehaviour
 
 		if(newBundleDownloaded != null && newBundleDownloaded.Length > 0)
 		{
-			List<string> tempList = null;
+			List<string> downloadedBundles = null;
 
 			if(ListAlreadyDownloadedMasterBundle == null || ListAlreadyDownloadedMasterBundle.Length == 0)
 			{
-				tempList = new List<string>();
+				downloadedBundles = new List<string>();
 			}
 			else
 			{
-				tempList = new List<string>(ListAlreadyDownloadedMasterBundle);
+				downloadedBundles = new List<string>(ListAlreadyDownloadedMasterBundle);
 			}
 
 
@@ -788,15 +788,15 @@ public class BundleManager : MonoBehaviour
 
 				// newDownload turns true only when a name is really added. For example, owned {A}
 				// plus requested {A, B} gives {A, B}, while requested {A} alone changes nothing.
-				if(!tempList.Contains(newBundleDownloaded[i]))
+				if(!downloadedBundles.Contains(newBundleDownloaded[i]))
 				{
-					tempList.Add(newBundleDownloaded[i]);
+					downloadedBundles.Add(newBundleDownloaded[i]);
 					newDownload = true;
 				}
 			}
 
 			if(newDownload)
-				NewListAlreadyDownloadedMasterBundle = tempList.Count > 0 ? tempList.ToArray() : null;
+				NewListAlreadyDownloadedMasterBundle = downloadedBundles.Count > 0 ? downloadedBundles.ToArray() : null;
 		}
 
 		bool invalidSkema = false;

@@ -148,25 +148,21 @@ public class Lucy : Character
                 
                 // The candidate list is rebuilt on every entry to the dancing state so it
                 // matches the current board.
-                _boovsToSelect = null;
-                if (_boovsToSelect == null)
+                List<LevelObject> objects = LevelManager.Instance.Objects;
+                _boovsToSelect = new List<Boov>();
+                for (int i = 0; i < objects.Count; ++i)
                 {
-                    List<LevelObject> objects = LevelManager.Instance.Objects;
-                    _boovsToSelect = new List<Boov>();
-                    for (int i = 0; i < objects.Count; ++i)
+                    Boov boov = objects[i] as Boov;
+                    
+                    // Babies, mystery boxes, unfoompable boovs and clustered boovs are left
+                    // out of the flashing.
+                    if (boov != null &&
+                        !(boov is BoovBaby) &&
+                        !(boov is MysteryBox) &&
+                        !(boov is UnfoompableBoov) &&
+                        !boov.IsInCluster)
                     {
-                        Boov boov = objects[i] as Boov;
-                        
-                        // Babies, mystery boxes, unfoompable boovs and clustered boovs are left
-                        // out of the flashing.
-                        if (boov != null &&
-                            !(boov is BoovBaby) &&
-                            !(boov is MysteryBox) &&
-                            !(boov is UnfoompableBoov) &&
-                            !boov.IsInCluster)
-                        {
-                            _boovsToSelect.Add(boov);
-                        }
+                        _boovsToSelect.Add(boov);
                     }
                 }
                 

@@ -516,14 +516,11 @@ public class MapScreen : View
         else if (!_hasAskedForLivesNotification && !HomePlayerProfile.Player.HasEnoughLives(1)
                  && AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
         {
-            if (AppPersistentData.Permissions.MustAskNotificationPermission(AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill))
-            {
-                // The lives prompt is offered at most once per map instance.
-                _hasAskedForLivesNotification = true;
-                NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (view) => StartProgressionAnimation()) as NotificationConfirmationPopup;
-                popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill;
-                popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_NewLives");
-            }
+            // The lives prompt is offered at most once per map instance.
+            _hasAskedForLivesNotification = true;
+            NotificationConfirmationPopup popup = ViewManager.Instance.ShowView("NotificationConfirmationPopup", (view) => StartProgressionAnimation()) as NotificationConfirmationPopup;
+            popup.NotificationPermission = AppPersistentDataPages.PagePermissions.NotificationPermission.LifeRefill;
+            popup.Description = SellariaLocalization.Instance.GetValue("GetNotified_Desc_NewLives");
         }
         else if (GameFlowManager.Instance.AskForHighScorePushNotificationPermission)
         {

@@ -42,7 +42,6 @@ public class ClearObstaclesUI : GoalUI {
     {
         // Bounds start from the icon's bounds, so the height covers only the renderers.
         Bounds bounds = CachedIconRenderer.bounds;
-        bounds.Encapsulate(CachedIconRenderer.bounds);
         bounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
         return bounds.extents.y * 2;
     }

@@ -77,7 +77,6 @@ public class GorgGoalUI : GoalUI
     {
         // Bounds start from the icon's bounds, so the height covers only the two renderers.
         Bounds bounds = CachedIconRenderer.bounds;
-        bounds.Encapsulate(CachedIconRenderer.bounds);
         bounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
         return bounds.extents.y * 2.0f;
     }

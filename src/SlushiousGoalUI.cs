@@ -38,7 +38,6 @@ public class SlushiousGoalUI : GoalUI
 	{
         // The bounds start from the icon's own bounds, so the height covers only the icon and text.
         Bounds bounds = CachedIconRenderer.bounds;
-        bounds.Encapsulate(CachedIconRenderer.bounds);
         bounds.Encapsulate(CachedCompletionTextMeshRenderer.bounds);
 		return bounds.extents.y * 2.0f;
 	}

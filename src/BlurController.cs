@@ -77,6 +77,11 @@ public class BlurController : MonoBehaviour
             _instance.Remove(this);
         }
 
+        ReleaseLastRenderTarget();
+    }
+
+    void ReleaseLastRenderTarget()
+    {
         if (_lastRenderTarget != null)
         {
             _lastRenderTarget.Release();
@@ -216,11 +221,7 @@ public class BlurController : MonoBehaviour
             }
         }
 
-        if (_lastRenderTarget != null)
-        {
-            _lastRenderTarget.Release();
-            Destroy(_lastRenderTarget);
-        }
+        ReleaseLastRenderTarget();
         _lastRenderTarget = renderTarget;
 
         _targetUnityCamera.gameObject.SetActive(false);

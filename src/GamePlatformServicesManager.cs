@@ -457,7 +457,7 @@ public class GamePlatformServicesManager : MonoBehaviour
 			// Requests are served from the end of the list and removed only on success, so a
 			// failed request is retried after _kScoresRetryTime rather than skipped.
 			_currentScoreRequest = _wantedLeaderboardScores[_wantedLeaderboardScores.Count - 1];
-			DoRetrieveLeaderboardScores( _wantedLeaderboardScores[_wantedLeaderboardScores.Count - 1].LeaderboardType, _wantedLeaderboardScores[_wantedLeaderboardScores.Count - 1].Scope );
+			DoRetrieveLeaderboardScores( _currentScoreRequest.LeaderboardType, _currentScoreRequest.Scope );
 			return true;
 		}
 		return false;

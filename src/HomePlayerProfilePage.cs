@@ -53,11 +53,13 @@ public abstract class HomePlayerProfilePage : PlayerProfilePage
     #endregion
 
     /// <summary>
-    /// Saves only this page locally, and always into the current profile, even when this page
-    /// belongs to the pending one.
+    /// Saves only this page locally, into the profile that holds it: the pending one when this page
+    /// is one of its pages, else the current one.
     /// </summary>
     protected void ForceLocalSave()
     {
-        HomePlayerProfile.Instance.CurrentProfile.SavePage(this, PlayerProfile.ProviderTypes.Local);
+        PlayerProfile pendingProfile = HomePlayerProfile.Instance.PendingLoadedProfile;
+        PlayerProfile owner = pendingProfile != null && pendingProfile.Pages.Contains(this) ? pendingProfile : HomePlayerProfile.Instance.CurrentProfile;
+        owner.SavePage(this, PlayerProfile.ProviderTypes.Local);
     }
 }

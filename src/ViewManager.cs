@@ -140,11 +140,17 @@ public class ViewManager : MonoBehaviour
 
 	public void Clear(string downToViewName = null)
 	{
-		// Each RequestClose pops one history entry. With a name that is never reached, this closes
-		// everything.
+		// Each view closes through its own Close (callbacks, transition, then deactivated or destroyed),
+		// which pops one history entry. With a name that is never reached, this closes everything; a
+		// view that closes only later, or refuses, ends the clear.
 		while (_currentView != null && (downToViewName == null || _currentView.Name != downToViewName))
 		{
-			RequestClose(CurrentView);
+			View view = CurrentView;
+			view.Close();
+			if (CurrentView == view)
+			{
+				break;
+			}
 		}
 	}
 

@@ -322,12 +322,11 @@ public class tk2dUISnappableScrollableArea : MonoBehaviour
 		{
 			if (allowSnapping)
 			{
-				// With snapping on, the snap target is set and the plain step below still runs.
-				// The snap then eases from wherever that step left the content.
+				// With snapping on, a notch eases to the previous item. The plain step is left out,
+				// since setting Value would cancel the snap that was just started.
 				GoToUILayoutItemIndex(snappedUILayoutItemIndex - 1);
 			}
-
-			if (scrollBar)
+			else if (scrollBar)
 			{
 				scrollBar.ScrollUpFixed();
 			}
@@ -344,8 +343,7 @@ public class tk2dUISnappableScrollableArea : MonoBehaviour
 			{
 				GoToUILayoutItemIndex(snappedUILayoutItemIndex + 1);
 			}
-
-			if (scrollBar)
+			else if (scrollBar)
 			{
 				scrollBar.ScrollDownFixed();
 			}
@@ -485,6 +483,8 @@ public class tk2dUISnappableScrollableArea : MonoBehaviour
                 swipeScrollingContentDestLocalPos = swipeScrollingContentStartLocalPos;
                 isBackgroundButtonDown = true;
                 swipeCurrVelocity = 0.0f;
+                // A press stops a snap that is still running, so the release picks a new target.
+                isSnapInProgress = false;
             }
         }
     }
@@ -901,9 +901,8 @@ public class tk2dUISnappableScrollableArea : MonoBehaviour
         for (int i = 0; i < numChildren; ++i)
         {
             Transform c = t.GetChild(i);
-            // This checks the parent's activeSelf, not the child's. Children of an inactive object
-            // are skipped, but inactive children themselves are still walked.
-            if (t.gameObject.activeSelf)
+            // Inactive children are skipped with everything under them.
+            if (c.gameObject.activeSelf)
             {
                 GetRendererBoundsInChildren(rootWorldToLocal, minMax, c);
             }
@@ -996,10 +995,13 @@ public class tk2dUISnappableScrollableArea : MonoBehaviour
             curScrollContentPosition = swipeScrollingContentDestLocalPos.y;
         }
 
+        // The move is measured from the item snapped to before the drag.
+        curScrollContentPosition -= GetUILayoutItemDestPosition(contentLayoutContainer.layoutItems[snappedUILayoutItemIndex]);
+
 		float detectThreshold = visibleAreaLength * 0.001f;
         int newSnappedUILayoutItemIndex = snappedUILayoutItemIndex;
-        // Any movement past 0.1% of the view length steps one item. The sign of the content
-        // position picks the direction.
+        // Any movement past 0.1% of the view length steps one item. The sign of the move picks
+        // the direction.
         if (curScrollContentPosition < -detectThreshold) // <for scrolling item left or down
         {
             newSnappedUILayoutItemIndex--;

@@ -14,6 +14,10 @@ namespace Game.Tests
 			using (GameRun run = new GameRun())
 			{
 				Assert.Contains("[IAPDisclaimer]", run.Do("frames 5", "screen"));
+				// A wheel swiped again while the first swipe's snap still runs snaps where the second swipe ends.
+				Assert.Contains("AgeCheck/DayButton/Text: \"4\"", run.Do("tap 320 500", "send Days BackgroundButtonDown", "drag 320 500 320 555",
+					"send Days BackgroundButtonRelease", "frames 1", "send Days BackgroundButtonDown", "drag 320 555 320 635",
+					"send Days BackgroundButtonRelease", "frames 30", "screen"));
 				run.PastAgeGate();
 				Assert.Equal("MainMenu", GameRun.Shown().Name);
 				Assert.True(AppPersistentData.General.IAPDisclaimerHasBeenSeen);

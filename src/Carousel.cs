@@ -420,11 +420,11 @@ public class Carousel : MonoBehaviour
 				}
 			}
 		}
-		// A forced call with no centred item reaches Items[-1] here.
+		// A forced call with no centred item hides the text until an item is centred.
 		if ((centredIndex >= 0 && centredIndex != this._lastIndexDescriptionTextShown) || force)
 		{
 			this._lastIndexDescriptionTextShown = centredIndex;
-			string descriptionText = this.Items[centredIndex].GetDescriptionText();
+			string descriptionText = centredIndex >= 0 ? this.Items[centredIndex].GetDescriptionText() : null;
 			if (!string.IsNullOrEmpty(descriptionText))
 			{
 				this.LockedText.LockedTextMesh.text = descriptionText;

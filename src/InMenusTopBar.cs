@@ -23,9 +23,9 @@ public class InMenusTopBar : MonoBehaviour {
 	void Awake () {
 		Instance = this;
 		TopElementState = TopMenuState.Normal;
-		StartCoroutine("InitialPositioning");
 		_lifeAnimator = LifeContainer.GetComponent<EaseInEaseOutAnimator>();
 		_currencyAnimator = VirtualCurrencyContainer.GetComponent<EaseInEaseOutAnimator>();
+		StartCoroutine("InitialPositioning");
 	}
 
 

@@ -1324,17 +1324,7 @@ public class LevelManager : MonoBehaviour {
 		_activeGoalIndex = 0;
 		_lastLowestBombCounter = Int32.MaxValue;
 		IsRestarting = false;
-		// Fixed grid levels need far more position iterations to keep stacked columns from
-		// overlapping.
 		Physics2D.velocityIterations = 8;
-		if (IsFixedGridLevel)
-		{
-			Physics2D.positionIterations = 25;
-		}
-		else
-		{
-			Physics2D.positionIterations = 3;
-		}
 		
 		VictoryFanfareBase[] fanfares = gameObject.GetComponents<VictoryFanfareBase>();
 		if (fanfares.Length > 0)
@@ -1991,6 +1981,16 @@ public class LevelManager : MonoBehaviour {
 		}
 
 		_baseLevel = baseLevel;
+		// Fixed grid levels need far more position iterations to keep stacked columns from
+		// overlapping.
+		if (IsFixedGridLevel)
+		{
+			Physics2D.positionIterations = 25;
+		}
+		else
+		{
+			Physics2D.positionIterations = 3;
+		}
 		List<Boov.Colors> levelColors = _baseLevel.GetColors();
 		float lastValue = 0;
 		// Builds cumulative odds in the order of GetColors, so each entry is the running sum of
@@ -3280,7 +3280,7 @@ public class LevelManager : MonoBehaviour {
 				// Time variant truncates to int, e.g. 30 s left of 60 with a maximum of 5 gives 2.
 				_feelingBoovieMultiplier = (int)(timeLimit.TimeLeft * this.Level.MaximumFeelingBoovieMultiplier / timeLimit.Limit);
 			}
-			// Physics iterations drop during the fanfare; Reset restores them on the next load.
+			// Physics iterations drop during the fanfare; the next load restores them.
 			Physics2D.velocityIterations = 1;
 			Physics2D.positionIterations = 1;
 			OnGameWin(true, GetAnimationLength());

@@ -44,6 +44,8 @@ namespace Game.Tests
 				Assert.Equal(LevelManager.GameLogicStates.Playing, level.CurrentState);
 				Assert.Same(GameFlowManager.Instance.SelectedLevel, level.Level);
 				Assert.Equal(1, (level.Level as Level).LevelNumber);
+				// Level 1 is on the fixed grid, which its first load already gives the physics' extra position iterations.
+				Assert.Equal(25, Physics2D.positionIterations);
 				Assert.Equal(42, level.Objects.OfType<Boov>().Count(b => b.Color == Boov.Colors.Blue));
 				Assert.Equal(5, Assert.IsType<LimitedMoves>(level.Level.Restriction).MovesLeft);
 				Assert.Equal(1600, Assert.IsType<EarnMinimumScore>(Assert.Single(level.Level.Goals)).MinimumScore);
